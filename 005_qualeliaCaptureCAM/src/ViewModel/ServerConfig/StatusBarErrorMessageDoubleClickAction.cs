@@ -1,0 +1,9 @@
+namespace qualelia.CaptureCAM.ViewModel.ServerConfig
+{
+
+    public enum StatusBarErrorMessageDoubleClickAction
+    { 
+        None = 0,
+        EnterAdminPwd
+    }
+}

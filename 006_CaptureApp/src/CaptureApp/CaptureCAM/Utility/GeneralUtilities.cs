@@ -1,0 +1,12 @@
+namespace CaptureApp.CaptureCAM.Utility
+{
+    /// <summary>
+    /// Holds no members; only the default constructor is defined.
+    /// </summary>
+    public class GeneralUtilities
+    {
+        public GeneralUtilities()
+        {
+        }
+    }
+}
