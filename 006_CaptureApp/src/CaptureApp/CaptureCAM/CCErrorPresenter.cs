@@ -1,11 +1,11 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using CaptureApp.CaptureCAM.Utility;
+using qualelia.CaptureCAM.Utility;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 
-namespace CaptureApp.CaptureCAM
+namespace qualelia.CaptureCAM
 {
     /// <summary>
     /// Black error panel that shows a camera image with yellow text under it, plus optional login

@@ -12,11 +12,12 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Reflection;
-using CaptureApp.CaptureCAM.Streaming;
-using CaptureApp.CaptureCAM.Synchronization;
-using CaptureApp.CaptureCAM.Utility;
+using qualelia.CaptureCAM.Streaming;
+using qualelia.CaptureCAM.Synchronization;
+using qualelia.CaptureCAM.Utility;
+using qualelia.CaptureCAM.Data;
 
-namespace CaptureApp.CaptureCAM
+namespace qualelia.CaptureCAM
 {
   public partial class CCPlayer : UserControl
   {
@@ -1759,7 +1760,7 @@ namespace CaptureApp.CaptureCAM
         }
         catch (Exception e)
         {
-          CCLogger.Log(CaptureApp.Logging.Level.Exception, e.ToString());
+          CCLogger.Log(qualelia.Logging.Level.Exception, e.ToString());
         }
         finally
         {
@@ -2244,8 +2245,8 @@ namespace CaptureApp.CaptureCAM
         if (loginData.IsDomainAccount && loginData.IsAuthenticated && !ServerIsV4)
         {
           loginData.IsAuthenticated = false;
-          MessageBox.Show(CaptureApp.CaptureCAM.Utility.Localizer.GetString("AdNotSupported"),
-          CaptureApp.CaptureCAM.Utility.Localizer.GetString("ServerVersionError"),
+          MessageBox.Show(qualelia.CaptureCAM.Utility.Localizer.GetString("AdNotSupported"),
+          qualelia.CaptureCAM.Utility.Localizer.GetString("ServerVersionError"),
           MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
         if (loginChanged != null)

@@ -1,19 +1,17 @@
 using System;
 using System.Windows.Forms;
 using System.Runtime;
-using CaptureApp.CaptureCAM.PlayerComponents;
-using CaptureApp.CaptureCAM.Common;
-using CaptureApp.CaptureCAM.Common.Events;
-using CaptureApp.Logging;
+using qualelia.CaptureCAM.PlayerComponents;
+using qualelia.Logging;
 
-namespace CaptureApp.CaptureCAM
+namespace qualelia.CaptureCAM
 {
 #pragma warning disable 414
     /// <summary>
     /// A control that exists to provide a window handle for native rendering. The graph pointer it
     /// holds is not owned here.
     /// </summary>
-    class CCRenderTarget : Control
+    partial class CCRenderTarget : Control
     {
         unsafe protected CDSGraphManager* graph;
         protected bool bOnlyEventMessages = false;

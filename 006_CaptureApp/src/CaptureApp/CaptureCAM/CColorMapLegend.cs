@@ -3,9 +3,9 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using CaptureApp.CaptureCAM.Utility;
+using qualelia.CaptureCAM.Utility;
 
-namespace CaptureApp.CaptureCAM
+namespace qualelia.CaptureCAM
 {
 	class CColorMapLegend : Control
 	{

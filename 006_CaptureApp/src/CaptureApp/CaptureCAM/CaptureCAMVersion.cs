@@ -1,6 +1,6 @@
 using System;
 
-namespace CaptureApp.CaptureCAM
+namespace qualelia.CaptureCAM
 {
     class CaptureCAMVersion
     {

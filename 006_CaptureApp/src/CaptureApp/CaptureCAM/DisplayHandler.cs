@@ -1,8 +1,9 @@
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices.ComTypes;
+using qualelia.CaptureCAM.Data;
 
-namespace CaptureApp.CaptureCAM
+namespace qualelia.CaptureCAM
 {
     namespace PlayerComponents
     {

@@ -2,10 +2,10 @@ using System;
 using System.Runtime.ExceptionServices;
 using System.Drawing;
 using System.Net.Sockets;
-using CaptureApp.CaptureCAM.Filters;
+using qualelia.CaptureCAM.Filters;
 
 
-namespace CaptureApp.CaptureCAM
+namespace qualelia.CaptureCAM
 {
     public class EmbeddedPlayer : CCPlayer
     {

@@ -146,6 +146,11 @@ namespace qualelia.Logging
 				logger.Log(level, message);
 		}
 
+		public static void Log(string message)
+		{
+			Log(Level.Info, message);
+		}
+
 		public static void Log(Exception ex)
 		{
 			Log(Level.Exception, ex.ToString());

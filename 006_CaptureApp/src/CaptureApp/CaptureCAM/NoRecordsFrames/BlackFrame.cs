@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace CaptureApp.CaptureCAM.NoRecordsFrames
+namespace qualelia.CaptureCAM.NoRecordsFrames
 {
     partial class BlackFrame : IDisposable
     {

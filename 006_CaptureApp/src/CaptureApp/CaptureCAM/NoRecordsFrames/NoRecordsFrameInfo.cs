@@ -1,6 +1,6 @@
 using System;
 
-namespace CaptureApp.CaptureCAM.NoRecordsFrames
+namespace qualelia.CaptureCAM.NoRecordsFrames
 {
     /// <summary>
     /// Owns the native Data buffer; Dispose releases it through Module1.jld and nulls the pointer

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.CompilerServices;
-using CaptureApp.CaptureCAM.Utility;
-using CaptureApp.CaptureCAM.Exceptions;
+using qualelia.CaptureCAM.Utility;
+using qualelia.CaptureCAM.Data;
 using System.Threading;
 
-namespace CaptureApp.CaptureCAM.Streaming
+namespace qualelia.CaptureCAM.Streaming
 {
     /// <summary>
     /// Chooses an alternative live stream for the player's current display size and polls the

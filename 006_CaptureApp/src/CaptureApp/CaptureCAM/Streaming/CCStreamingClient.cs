@@ -2,9 +2,9 @@ using System;
 using System.ServiceModel;
 using System.Net.Sockets;
 using System.Threading;
-using CaptureApp.CaptureCAM.Utility;
+using qualelia.CaptureCAM.Utility;
 
-namespace CaptureApp.CaptureCAM.Streaming
+namespace qualelia.CaptureCAM.Streaming
 {
     class CCStreamingClient : ClientBase<ICCStreaming2>, ICCStreaming2, IDisposable
     {

@@ -4,13 +4,13 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using CaptureApp.CaptureCAM.Data;
-using CaptureApp.CaptureCAM.Filters.mp4.muxer;
-using CaptureApp.CaptureCAM.Filters;
-using CaptureApp.CaptureCAM.Utility;
+using qualelia.CaptureCAM.Data;
+using qualelia.CaptureCAM.Filters.mp4.muxer;
+using qualelia.CaptureCAM.Filters;
+using qualelia.CaptureCAM.Utility;
 using Microsoft.Win32;
 
-namespace CaptureApp.CaptureCAM.Streaming
+namespace qualelia.CaptureCAM.Streaming
 {
     partial class CReplayStreamSink : INetworkSink
     {

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Net.Sockets;
-using CaptureApp.CaptureCAM.Utility;
-using CaptureApp.CaptureCAM.Data;
-using CaptureApp.CaptureCAM.Filters;
+using qualelia.CaptureCAM.Utility;
+using qualelia.CaptureCAM.Data;
+using qualelia.CaptureCAM.Filters;
 using System.Threading;
 
-namespace CaptureApp.CaptureCAM.Streaming
+namespace qualelia.CaptureCAM.Streaming
 {
     #region live stream sink
     /// <summary>

@@ -1,11 +1,11 @@
 using System;
 using System.Threading;
 using System.Collections.Generic;
-using CaptureApp.CaptureCAM.Utility;
-using CaptureApp.Logging;
+using qualelia.CaptureCAM.Utility;
+using qualelia.Logging;
 using System.Runtime.InteropServices;
 
-namespace CaptureApp.CaptureCAM.Synchronization
+namespace qualelia.CaptureCAM.Synchronization
 {
     /// <summary>
     /// Wraps one CCPlayer, forwards its notifications to the group and runs queued commands on a

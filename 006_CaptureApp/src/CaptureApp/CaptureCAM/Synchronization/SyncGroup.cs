@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using CaptureApp.CaptureCAM.Synchronization;
-using CaptureApp.CaptureCAM.Utility;
-using CaptureApp.Logging;
+using qualelia.CaptureCAM.Synchronization;
+using qualelia.CaptureCAM.Utility;
+using qualelia.Logging;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Runtime.InteropServices;
 
-namespace CaptureApp.CaptureCAM.Synchronization
+namespace qualelia.CaptureCAM.Synchronization
 {
     /// <summary>
     /// Groups players that replay in step; one member becomes master and the rest are attached as

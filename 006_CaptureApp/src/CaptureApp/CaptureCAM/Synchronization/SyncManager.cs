@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CaptureApp.CaptureCAM.Utility;
+using qualelia.CaptureCAM.Utility;
 using System.Windows.Forms;
 
-namespace CaptureApp.CaptureCAM.Synchronization
+namespace qualelia.CaptureCAM.Synchronization
 { 
     /// <summary>
     /// Process-wide registry of players and of the sync groups keyed by master player id. A
@@ -23,7 +23,7 @@ namespace CaptureApp.CaptureCAM.Synchronization
         private object playersLock;
 
         /// <summary>
-        /// Gets the <see cref="CaptureApp.CaptureCAM.Synchronization.SyncManager"/> singleton instance.
+        /// Gets the <see cref="qualelia.CaptureCAM.Synchronization.SyncManager"/> singleton instance.
         /// </summary>
         /// <value>The instance.</value>
         internal static SyncManager Instance
@@ -252,7 +252,7 @@ namespace CaptureApp.CaptureCAM.Synchronization
         /// <param name="masterId">The master id.</param>
         /// <param name="cmd">The command.</param>
         /// <param name="params">The params.</param>
-        internal void ExecSynchronizedCommand(Guid masterId, SynchronizedCommands cmd, object[] @params)
+        internal void ExecSynchronizedCommand(Guid masterId, SynchronizedCommands cmd, params object[] @params)
         {
             if (!bDisposed && (masterId != Guid.Empty))
             {

@@ -1,11 +1,11 @@
 using System;
 
-namespace CaptureApp.CaptureCAM.Synchronization
+namespace qualelia.CaptureCAM.Synchronization
 {
     /// <summary>
     /// Carries the notification kind and an optional extra value from a player to its monitor.
     /// </summary>
-    class SyncMonitorNotifyArgs
+    public class SyncMonitorNotifyArgs
     {
         private NotifyAction action;
         public NotifyAction Action

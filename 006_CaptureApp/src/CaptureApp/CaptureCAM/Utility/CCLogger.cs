@@ -1,14 +1,14 @@
 using System;
 using System.Linq;
 using System.Text;
-using CaptureApp.Logging;
-using CaptureApp.Logging.Loggers;
+using qualelia.Logging;
+using qualelia.Logging.Loggers;
 using System.IO;
 using System.Diagnostics;
 using System.Windows.Forms;
-using CaptureApp.Utility;
+using qualelia.Utility;
 
-namespace CaptureApp.CaptureCAM.Utility
+namespace qualelia.CaptureCAM.Utility
 {
 	public class CCLogger
 	{

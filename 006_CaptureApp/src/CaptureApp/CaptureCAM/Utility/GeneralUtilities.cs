@@ -1,4 +1,4 @@
-namespace CaptureApp.CaptureCAM.Utility
+namespace qualelia.CaptureCAM.Utility
 {
     /// <summary>
     /// Holds no members; only the default constructor is defined.

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Reflection;
 
-namespace CaptureApp.CaptureCAM.Utility
+namespace qualelia.CaptureCAM.Utility
 {
 	/// <summary>
 	/// Localize texts.

@@ -1,0 +1,160 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml;
+
+namespace qualelia.CaptureCAM
+{
+    /// <summary>
+    /// What the player is told to do. The viewer names the same commands GoLive/Goto/None and
+    /// CC_Record/CC_Play, the glue Play.
+    /// </summary>
+    public enum CCPlayerCommand
+    {
+        Stop = 0,
+        None = Stop,
+        Live = 1,
+        GoLive = Live,
+        CC_Record = Live,
+        Replay = 2,
+        Goto = Replay,
+        Play = Replay,
+        CC_Play = Replay
+    }
+
+    /// <summary>
+    /// State of the player. The viewer names the same states Idle/Ok/NoSignal/NoData.
+    /// </summary>
+    public enum CCPlayerStatus
+    {
+        Stopped = 0,
+        Idle = Stopped,
+        Playing = 1,
+        Ok = Playing,
+        Paused = 2,
+        NoVideo = 3,
+        NoSignal = NoVideo,
+        NotConnected = 4,
+        NoRecords = 5,
+        NoData = NoRecords,
+        AccessDenied = 6,
+        ReplayError = 7,
+        Searching = 8,
+        Finished = 9
+    }
+
+    /// <summary>
+    /// Which live stream of a camera is shown: the main stream (0), an alternative stream by its
+    /// number, or none chosen.
+    /// </summary>
+    public enum CCPlayerLiveStream
+    {
+        Unset = -1,
+        Main = 0
+    }
+
+    /// <summary>
+    /// Progress of an export: the time code reached, then the end.
+    /// </summary>
+    public interface ICCExportProgress
+    {
+        void Progress(long timeCode);
+        void Finished(bool bSuccess, string error);
+    }
+
+    /// <summary>
+    /// Time codes of the server: 100 ns units since 1601-01-01 UTC (Windows file time).
+    /// </summary>
+    public static class CCTimeConverter
+    {
+        public static long ConvertToTimestamp(DateTime time)
+        {
+            return time.ToUniversalTime().ToFileTimeUtc();
+        }
+
+        public static DateTime ConvertToLocal(long timestamp)
+        {
+            return DateTime.FromFileTimeUtc(timestamp).ToLocalTime();
+        }
+
+        public static string ConvertToLocalString(long timestamp)
+        {
+            return ConvertToLocal(timestamp).ToString("yyyy-MM-dd HH:mm:ss.fff");
+        }
+    }
+
+    /// <summary>
+    /// Objects carried as bytes in diagnose answers.
+    /// </summary>
+    public static class ObjectSerializer
+    {
+        public static object ByteArrayToObject(byte[] data)
+        {
+            if (data == null)
+                return null;
+            using (MemoryStream ms = new MemoryStream(data))
+                return new BinaryFormatter().Deserialize(ms);
+        }
+
+        public static byte[] ObjectToByteArray(object obj)
+        {
+            if (obj == null)
+                return null;
+            using (MemoryStream ms = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(ms, obj);
+                return ms.ToArray();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Default display settings of a camera (image adjustment, orientation, zoom).
+    /// </summary>
+    public class CameraDisplayConfig
+    {
+        public double Brightness { get; set; }
+        public double Contrast { get; set; } = 1.0;
+        public double Saturation { get; set; } = 1.0;
+        public double Hue { get; set; }
+        public int Rotation { get; set; }
+        public bool Flip { get; set; }
+        /// <summary>Zoom centre in relative units (0..10000 on each axis).</summary>
+        public Point ZoomCenter { get; set; } = new Point(5000, 5000);
+        public double ZoomFactor { get; set; } = 1.0;
+
+        /// <summary>
+        /// Reads the settings from the child elements of root; with bIgnoreMissing a missing element
+        /// keeps its value, else it throws.
+        /// </summary>
+        public void LoadFromXml(XmlElement root, bool bIgnoreMissing)
+        {
+            Brightness = Read(root, "Brightness", Brightness, bIgnoreMissing);
+            Contrast = Read(root, "Contrast", Contrast, bIgnoreMissing);
+            Saturation = Read(root, "Saturation", Saturation, bIgnoreMissing);
+            Hue = Read(root, "Hue", Hue, bIgnoreMissing);
+            Rotation = (int)Read(root, "Rotation", Rotation, bIgnoreMissing);
+            Flip = Read(root, "Flip", Flip ? 1 : 0, bIgnoreMissing) != 0;
+            ZoomCenter = new Point((int)Read(root, "ZoomCenterX", ZoomCenter.X, bIgnoreMissing), (int)Read(root, "ZoomCenterY", ZoomCenter.Y, bIgnoreMissing));
+            ZoomFactor = Read(root, "ZoomFactor", ZoomFactor, bIgnoreMissing);
+        }
+
+        static double Read(XmlElement root, string name, double current, bool bIgnoreMissing)
+        {
+            XmlElement e = root[name];
+            if (e == null)
+            {
+                if (bIgnoreMissing)
+                    return current;
+                throw new XmlException("Missing display setting " + name);
+            }
+            string s = e.InnerText.Trim();
+            bool b;
+            if (bool.TryParse(s, out b))
+                return b ? 1 : 0;
+            return double.Parse(s, CultureInfo.InvariantCulture);
+        }
+    }
+}
