@@ -34,7 +34,7 @@ internal class CLoginHelper
         t = null;
         if (windowsLogin)
         {
-            bRes = LoginForm.AuthenticateAsync(String.Empty, String.Empty, true, false, pwd, ref t);
+            bRes = LoginForm.AuthenticateAsync(String.Empty, String.Empty, true, false, pwd, out t);
         }
         else
         {
@@ -58,7 +58,7 @@ internal class CLoginHelper
 
             string domain = usr.Substring(i);
 
-            bRes = LoginForm.AuthenticateAsync(acc, pwd, false, false, domain, ref t);
+            bRes = LoginForm.AuthenticateAsync(acc, pwd, false, false, domain, out t);
         }
         if (!bRes)
         {
