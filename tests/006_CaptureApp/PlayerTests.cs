@@ -1,0 +1,213 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using qualelia.CaptureCAM;
+using Xunit;
+
+namespace qualelia.Tests
+{
+    public class PlayerServerFixture : IDisposable
+    {
+        public readonly PlayerTestServer Server;
+
+        public PlayerServerFixture()
+        {
+            CCPlayer.Initialize(false, Path.Combine(Path.GetTempPath(), "qualelia-player-tests"), true, "4.0.4");
+            Server = new PlayerTestServer();
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+
+    static class PlayerTestHelper
+    {
+        /// <summary>Runs the window's messages until cond holds or the time is up.</summary>
+        public static bool Until(Func<bool> cond, int timeoutMs)
+        {
+            DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            while (DateTime.UtcNow < end)
+            {
+                Application.DoEvents();
+                if (cond())
+                    return true;
+                Thread.Sleep(10);
+            }
+            return cond();
+        }
+
+        public static CCPlayer Open(Form form, string password)
+        {
+            CCPlayer player = new CCPlayer();
+            player.Size = new Size(320, 240);
+            form.Controls.Add(player);
+            if (!form.Visible)
+                form.Show();
+            player.ServerAddress = "127.0.0.1";
+            player.SourceName = "cam1";
+            player.SetLogin("admin", password);
+            return player;
+        }
+
+        public static string ErrorText(CCPlayer player)
+        {
+            Image image = null;
+            string text = null;
+            player.GetErrorImageAndText(ref image, ref text);
+            return text;
+        }
+    }
+
+    class ExportProgress : ICCExportProgress
+    {
+        public readonly ManualResetEvent Done = new ManualResetEvent(false);
+        public long LastTimeCode;
+        public bool Success;
+        public string Error;
+
+        public void Progress(long timeCode) { LastTimeCode = timeCode; }
+
+        public void Finished(bool bSuccess, string error)
+        {
+            Success = bSuccess;
+            Error = error;
+            Done.Set();
+        }
+    }
+
+    public class PlayerTests : IClassFixture<PlayerServerFixture>
+    {
+        readonly PlayerTestServer server;
+
+        public PlayerTests(PlayerServerFixture fixture)
+        {
+            server = fixture.Server;
+        }
+
+        [Fact]
+        public void PlayerShowsLiveThenRecordedFramesSeeksAndChangesSpeed()
+        {
+            using (Form form = new Form())
+            using (CCPlayer player = PlayerTestHelper.Open(form, "pw"))
+            {
+                player.Command = CCPlayerCommand.Live;
+                Assert.True(PlayerTestHelper.Until(() => player.Status == CCPlayerStatus.Playing && player.CurrentTimeCode > server.RecordingEnd, 10000), "no live video: " + PlayerTestHelper.ErrorText(player));
+                using (Bitmap live = player.GetCurrentImage())
+                    Assert.Equal(new Size(64, 48), live.Size);
+
+                long from = server.RecordingBegin + 20 * 10000000L;
+                player.GotoTimeCode = from;
+                player.Command = CCPlayerCommand.Replay;
+                Assert.True(PlayerTestHelper.Until(() => player.Status == CCPlayerStatus.Playing && player.CurrentTimeCode >= from && player.CurrentTimeCode < from + 30000000L, 10000),
+                    "no recorded video at the goto time: " + player.Status + " " + player.CurrentTimeCode);
+                Assert.True(player.WaitGotoComplete(5000));
+
+                player.ReplaySpeed = 0;
+                PlayerTestHelper.Until(() => false, 300);
+                long paused = player.CurrentTimeCode;
+                PlayerTestHelper.Until(() => false, 500);
+                Assert.Equal(paused, player.CurrentTimeCode);
+
+                player.Seek(5);
+                Assert.True(PlayerTestHelper.Until(() => player.CurrentTimeCode == paused + 5 * PlayerTestServer.FrameDuration, 5000), "seek by 5 frames: " + (player.CurrentTimeCode - paused));
+
+                player.GotoTimeCode = from + 100000000L;
+                Assert.True(PlayerTestHelper.Until(() => player.CurrentTimeCode == from + 100000000L, 5000), "goto did not show the frame at the time");
+
+                player.ReplaySpeed = 400;
+                long start = player.CurrentTimeCode;
+                DateTime t0 = DateTime.UtcNow;
+                Assert.True(PlayerTestHelper.Until(() => player.CurrentTimeCode - start > 20000000L, 5000), "fast replay did not advance");
+                Assert.True((DateTime.UtcNow - t0).TotalMilliseconds < 1900, "replay at 400% is not faster than real time");
+                player.Command = CCPlayerCommand.Stop;
+            }
+        }
+
+        [Fact]
+        public void PlayersOfOneSyncGroupFollowTheirMaster()
+        {
+            using (Form form = new Form())
+            using (CCPlayer master = PlayerTestHelper.Open(form, "pw"))
+            using (CCPlayer slave = PlayerTestHelper.Open(form, "pw"))
+            {
+                slave.Location = new Point(320, 0);
+                master.PreferredSynchronizationMaster = master.Id;
+                slave.PreferredSynchronizationMaster = master.Id;
+
+                long from = server.RecordingBegin + 10 * 10000000L;
+                master.GotoTimeCode = from;
+                master.Command = CCPlayerCommand.Replay;
+                Assert.True(PlayerTestHelper.Until(() => slave.Command == CCPlayerCommand.Replay && slave.Status == CCPlayerStatus.Playing
+                    && master.Status == CCPlayerStatus.Playing, 10000), "the slave did not replay with its master");
+                Assert.True(PlayerTestHelper.Until(() => master.IsSynchronizationMaster, 5000));
+
+                master.ReplaySpeed = 200;
+                Assert.True(PlayerTestHelper.Until(() => slave.ReplaySpeed == 200, 5000), "the slave did not take the master's speed");
+                Assert.True(PlayerTestHelper.Until(() => Math.Abs(slave.CurrentTimeCode - master.CurrentTimeCode) < 10000000L
+                    && slave.CurrentTimeCode > from + 10000000L, 8000), "the slave does not follow the master's time");
+                master.PreferredSynchronizationMaster = Guid.Empty;
+                slave.PreferredSynchronizationMaster = Guid.Empty;
+            }
+        }
+
+        [Fact]
+        public void ExportWritesTheTimeRangeToAFile()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "qualelia-export-" + Guid.NewGuid() + ".mp4");
+            using (Form form = new Form())
+            using (CCPlayer player = PlayerTestHelper.Open(form, "pw"))
+            {
+                long begin = server.RecordingBegin + 5 * 10000000L;
+                var progress = new ExportProgress();
+                Assert.True(player.Export(file, begin, begin + 10000000L, progress));
+                Assert.True(progress.Done.WaitOne(10000));
+                Assert.True(progress.Success, progress.Error);
+                Assert.True(new FileInfo(file).Length > 0);
+                Assert.True(progress.LastTimeCode >= begin + 9000000L && progress.LastTimeCode <= begin + 10000000L);
+                File.Delete(file);
+
+                var none = new ExportProgress();
+                Assert.True(player.Export(file, server.RecordingBegin - 20000000L, server.RecordingBegin - 10000000L, none));
+                Assert.True(none.Done.WaitOne(10000));
+                Assert.False(none.Success);
+                Assert.False(File.Exists(file));
+            }
+        }
+
+        [Fact]
+        public void RefusedLoginShowsAccessDenied()
+        {
+            using (Form form = new Form())
+            using (CCPlayer player = PlayerTestHelper.Open(form, "wrong"))
+            {
+                player.Command = CCPlayerCommand.Live;
+                Assert.True(PlayerTestHelper.Until(() => player.Status == CCPlayerStatus.AccessDenied, 10000), "live: " + player.Status);
+                Assert.True(PlayerTestHelper.Until(() => PlayerTestHelper.ErrorText(player) == "AccessDenied", 2000));
+
+                player.GotoTimeCode = server.RecordingBegin + 10000000L;
+                player.Command = CCPlayerCommand.Replay;
+                Assert.True(PlayerTestHelper.Until(() => player.Status == CCPlayerStatus.AccessDenied, 10000), "replay: " + player.Status);
+            }
+        }
+    }
+
+    public class PlayerWithoutServerTests
+    {
+        [Fact]
+        public void ServerThatDoesNotAnswerShowsNoConnection()
+        {
+            CCPlayer.Initialize(false, Path.Combine(Path.GetTempPath(), "qualelia-player-tests"), true, "4.0.4");
+            using (Form form = new Form())
+            using (CCPlayer player = PlayerTestHelper.Open(form, "pw"))
+            {
+                player.Command = CCPlayerCommand.Live;
+                Assert.True(PlayerTestHelper.Until(() => player.Status == CCPlayerStatus.NotConnected, 15000), "status " + player.Status);
+                Assert.Equal("NoConnection", PlayerTestHelper.ErrorText(player));
+            }
+        }
+    }
+}
