@@ -164,15 +164,15 @@ namespace qualelia.Tests
                 long begin = server.RecordingBegin + 5 * 10000000L;
                 var progress = new ExportProgress();
                 Assert.True(player.Export(file, begin, begin + 10000000L, progress));
-                Assert.True(progress.Done.WaitOne(10000));
+                Assert.True(progress.Done.WaitOne(10000), "export did not finish");
                 Assert.True(progress.Success, progress.Error);
                 Assert.True(new FileInfo(file).Length > 0);
-                Assert.True(progress.LastTimeCode >= begin + 9000000L && progress.LastTimeCode <= begin + 10000000L);
+                Assert.True(progress.LastTimeCode >= begin + 9000000L && progress.LastTimeCode <= begin + 10000000L, "last exported frame at " + (progress.LastTimeCode - begin));
                 File.Delete(file);
 
                 var none = new ExportProgress();
                 Assert.True(player.Export(file, server.RecordingBegin - 20000000L, server.RecordingBegin - 10000000L, none));
-                Assert.True(none.Done.WaitOne(10000));
+                Assert.True(none.Done.WaitOne(10000), "export of no records did not finish");
                 Assert.False(none.Success);
                 Assert.False(File.Exists(file));
             }

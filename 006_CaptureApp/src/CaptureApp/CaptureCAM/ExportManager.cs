@@ -19,6 +19,7 @@ namespace qualelia.CaptureCAM
             private readonly CCPlayer player;
             private Thread exportThread;
             private volatile bool bCancel;
+            private volatile bool bExporting;
             private EventHandler exportFileDeleted;
 
             public ExportManager(CCPlayer player)
@@ -34,7 +35,7 @@ namespace qualelia.CaptureCAM
 
             public bool IsExporting
             {
-                get { Thread t = exportThread; return t != null && t.IsAlive; }
+                get { return bExporting; }
             }
 
             public bool Export(String destinationFileName, long begin, long end, ICCExportProgress callback)
@@ -47,6 +48,7 @@ namespace qualelia.CaptureCAM
                 string source = player.SourceName;
                 LoginData login = player.LoginData;
                 bCancel = false;
+                bExporting = true;
                 exportThread = new Thread(() => Run(server, source, login, destinationFileName, begin, end, callback));
                 exportThread.Name = "garreNix export thread";
                 exportThread.IsBackground = true;
@@ -132,6 +134,7 @@ namespace qualelia.CaptureCAM
                     }
                     catch (Exception) { }
                 }
+                bExporting = false;
                 callback.Finished(bSuccess, error);
             }
 
