@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using qualelia.CaptureCAM.Utility;
-using qualelia.CaptureCAM.Utility.Collections;
 using qualelia.Logging;
 using System.ServiceModel.Channels;
 

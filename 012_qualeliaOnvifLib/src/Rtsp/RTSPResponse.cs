@@ -165,7 +165,7 @@ namespace qualelia.OnvifLib.Rtsp
 					this.spsBytes = fmtpAttribute.SPropParamSet.SPSBytes;
 				}
 
-				string[] profileLevelID = fmtpAttribute.ProfileLevelId;
+				byte[] profileLevelID = fmtpAttribute.ProfileLevelId;
 				if (profileLevelID != null && profileLevelID.Length >= 3)
 				{
 					qualeliaLogger.DebugFormat("Profile_idc: {0}; Profile_iop: {1}; Level_idc: {2}", profileLevelID[0], profileLevelID[1], profileLevelID[2]);
