@@ -640,7 +640,7 @@ namespace qualelia.View.velveNor
             {
                 bQualeliaPlayer = ip.StartsWith("qualelia\\");
                 if (bQualeliaPlayer)
-                    ip = ip.Substring(4);
+                    ip = ip.Substring(9);
             }
             // A player is recreated only when none exists or its type must change, so settings
             // held by the existing player survive a channel update.
@@ -1614,7 +1614,7 @@ namespace qualelia.View.velveNor
             {
                 s = cc.VideoServer;
                 if (s.StartsWith("qualelia\\"))
-                    s = s.Substring(4, s.Length - 4);
+                    s = s.Substring(9, s.Length - 9);
             }
 
             string liveStreamText = GetLiveStreamTooltipText();

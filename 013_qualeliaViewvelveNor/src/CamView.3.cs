@@ -675,10 +675,10 @@ namespace qualelia.View.velveNor
             for (int i = 0; i < scenarioNewCams.Length && i < rule.Commands.Count; i++)
             {
                 bool bLive = rule.Commands[i].Action.Mode == ActionMode.Live;
-                // A live command takes an existing cam whose TimerMode is false, and a replay
-                // command takes one whose TimerMode is true. If no cam has the matching mode, any
+                // A live command takes an existing cam whose IsReplayMode is false, and a replay
+                // command takes one whose IsReplayMode is true. If no cam has the matching mode, any
                 // remaining old cam is used.
-                scenarioNewCams[i] = scenarioOldCams.Find(el => el.TimerMode == !bLive);
+                scenarioNewCams[i] = scenarioOldCams.Find(el => el.IsReplayMode == !bLive);
                 if (scenarioNewCams[i] == null)
                     scenarioNewCams[i] = scenarioOldCams.Find(el => true);
                 // True means the slot reuses an existing cam. Its commands are run at the timer

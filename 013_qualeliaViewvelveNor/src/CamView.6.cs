@@ -1135,5 +1135,21 @@ namespace qualelia.View.velveNor
                 return false;
             }
         }
+
+        public void SetJoystickActive(bool bActive, bool bActivateLast)
+        {
+            if (bActive)
+                SelectCameraForJoystick(!bActivateLast);
+            else
+            {
+                foreach (var camvar in cams)
+                    camvar.JoystickActive = false;
+            }
+        }
+
+        private void OnSelectCameraForJoystick(bool bNextCam)
+        {
+            SelectCameraForJoystick(bNextCam);
+        }
     }
 }

@@ -13,13 +13,6 @@ using DevExpress.XtraBars.Docking2010;
 
 namespace qualelia.View.velveNor
 {
-    internal class JoystickHotkeyAction
-    {
-        public JoystickButton JoystickButton { get; set; }
-
-        public ButtonActionClass ButtonAction { get; set; }
-    }
-
     public partial class JoystickHotkeysForm : BaseQualeliaDxForm
     {
         private const int FormControlsMargin = 6;

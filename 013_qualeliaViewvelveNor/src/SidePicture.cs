@@ -376,7 +376,7 @@ namespace qualelia.View.velveNor
 
         protected override void OnMouseEnter( EventArgs e )
         {
-            this.Cursor = (this.group.Alignment == Alignment.Horizontal) ? Cursors.SizeWE : Cursors.SizeNS;
+            this.Cursor = (this.group.Alignment == Align.Horizontal) ? Cursors.SizeWE : Cursors.SizeNS;
         }
 
 
@@ -412,7 +412,7 @@ namespace qualelia.View.velveNor
                     // one divider gives 15..385.
                     if (this.group.Separators.Count == 1)
                     {
-                        if (this.group.Alignment == Alignment.Horizontal)
+                        if (this.group.Alignment == Align.Horizontal)
                         {
                             min = this.group.Bounds.Left + SPACE;
                             max = this.group.Bounds.Right - SPACE;
@@ -425,7 +425,7 @@ namespace qualelia.View.velveNor
                     }
                     else if (index == 0)
                     {
-                        if (this.group.Alignment == Alignment.Horizontal)
+                        if (this.group.Alignment == Align.Horizontal)
                         {
                             min = this.group.Bounds.Left + SPACE;
                             max = this.group.Separators[index + 1].Bounds.Left - SPACE;
@@ -438,7 +438,7 @@ namespace qualelia.View.velveNor
                     }
                     else if (index == (this.group.Separators.Count - 1))
                     {
-                        if (this.group.Alignment == Alignment.Horizontal)
+                        if (this.group.Alignment == Align.Horizontal)
                         {
                             min = this.group.Separators[index - 1].Bounds.Right + SPACE;
                             max = this.group.Bounds.Right - SPACE;
@@ -451,7 +451,7 @@ namespace qualelia.View.velveNor
                     }
                     else
                     {
-                        if (this.group.Alignment == Alignment.Horizontal)
+                        if (this.group.Alignment == Align.Horizontal)
                         {
                             min = this.group.Separators[index-1].Bounds.Right + SPACE;
                             max = this.group.Separators[index + 1].Bounds.Left - SPACE;
@@ -477,7 +477,7 @@ namespace qualelia.View.velveNor
         {
             if (this.moving)
             {
-                if (this.group.Alignment == Alignment.Horizontal)
+                if (this.group.Alignment == Align.Horizontal)
                 {
                     // The move is taken from the offset since mouse down, so the grab point stays
                     // under the cursor; it is then clamped so the whole control stays within
@@ -529,7 +529,7 @@ namespace qualelia.View.velveNor
         {
             if (this.moving)
             {
-                if (this.group.Alignment == Alignment.Horizontal)
+                if (this.group.Alignment == Align.Horizontal)
                 {
                     // Stores the new position relative to the group, e.g. divider at x 150 in a
                     // group from 50 of width 400 gives 0.25.
@@ -551,7 +551,7 @@ namespace qualelia.View.velveNor
             // The bar is painted only while dragging, inset 2 pixels across its thickness.
             if (this.moving)
             {
-                if (this.group.Alignment == Alignment.Horizontal)
+                if (this.group.Alignment == Align.Horizontal)
                 {
                     e.Graphics.FillRectangle(this.borderBrush, new Rectangle(0, 2, this.Width, this.Height - 4));
                 }
