@@ -7,16 +7,13 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using C21;
 using qualelia.CaptureCAM;
-using qualelia.CaptureCAM.AATreeControl;
 using qualelia.CaptureCAM.Player;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Forms;
 using qualelia.Client.View;
 using qualelia.Logging;
 using qualelia.View.velveNor.Properties;
-using AxisJoystickModuleLib;
 namespace qualelia.View.velveNor
 {
 	internal partial class CamView : Control, ICamView5, ICamView4, ICamView3, ICamView2, ICamView, IView, IDisposable, IViewWithProperties2, IViewWithProperties, IPrintable, IJoystickView, ICommandableView

@@ -17,6 +17,7 @@ using qualelia.Client.View;
 using qualelia.View.velveNor.Properties;
 using System.Drawing;
 using qualelia.View.Utility;
+using Action = qualelia.View.velveNor.Scenario.Action;
 
 using qualelia.Logging;
 

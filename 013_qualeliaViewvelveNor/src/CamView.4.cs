@@ -1,11 +1,6 @@
 using DevExpress.XtraBars;
 using qualelia;
 using qualelia.CaptureCAM;
-using qualelia.Data;
-using qualelia.Data.DataProviders;
-using qualelia.Processing;
-using qualelia.Processing.Rules;
-using qualelia.SharedGUI;
 using qualelia.Utility;
 using qualelia.View;
 using qualelia.View.velveNor;

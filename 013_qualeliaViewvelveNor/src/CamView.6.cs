@@ -23,10 +23,8 @@ using qualelia.Client.View;
 using qualelia.Client.Data;
 using qualelia.View.Utility;
 using qualelia.CaptureCAM;
-using qualelia.AxisJoystick;
 using qualelia.CaptureCAM.CamPlayer;
 using qualelia.Logging;
-using AxC21Display;
 
 namespace qualelia.View.velveNor
 {

@@ -11,14 +11,10 @@ using System.Threading;
 using System.Runtime.ExceptionServices;
 
 using qualelia.Client.View;
-using qualelia.Data;
 using qualelia.CaptureCAM;
 using qualelia.Utility;
-using qualelia.Plugins;
 using qualelia.Logging;
 using qualelia.View.Utility;
-using qualelia.View.velveNor.Interop;
-using DotNetMagic.Menus;
 using DevExpress.LookAndFeel;
 
 namespace qualelia.View.velveNor

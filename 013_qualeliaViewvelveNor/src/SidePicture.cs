@@ -6,9 +6,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-using Crownwood.DotNetMagic.Common;
-using Crownwood.DotNetMagic.Controls;
-using Crownwood.DotNetMagic.Docking;
 
 using System.Xml.Serialization;
 

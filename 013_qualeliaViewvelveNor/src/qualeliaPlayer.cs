@@ -7,11 +7,9 @@ using System.ComponentModel;
 
 using qualelia.CaptureCAM;
 
-using qualelia.View.VideoSegments;
 using System.Linq;
 using qualelia.View.Utility;
 using System.ServiceModel;
-using C21Display;
 using System.IO;
 using System.Runtime.CompilerServices;
 

@@ -13,12 +13,8 @@ using System.Linq;
 
 using qualelia.Client.View;
 using qualelia.CaptureCAM;
-using qualelia.Data;
 using qualelia.Logging;
 using qualelia.Utility;
-using qualelia.View.Windows;
-using qualelia.View.Components;
-using qualelia.View.Dialogs;
 using qualelia.View.Utility;
 using qualelia.View.velveNor.Axis.ControlBoard;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using qualelia.View.Utility;
+using Action = qualelia.View.velveNor.Scenario.Action;
 
 namespace qualelia.View.velveNor
 {

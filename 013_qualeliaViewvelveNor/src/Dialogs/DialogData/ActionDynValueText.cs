@@ -5,7 +5,6 @@ using System.Xml;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using qualelia.Client.View;
-using qualelia.Data;
 using qualelia.View.velveNor.Properties;
 
 namespace qualelia.View.velveNor.Dialogs.DialogData

@@ -1,4 +1,3 @@
-using qualelia.View.velveNor.Dialogs.Data.Axis.ActionPar;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
