@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using qualelia.Client.Data;
+using qualelia.Client.View;
 
 namespace qualelia.View.velveNor
 {

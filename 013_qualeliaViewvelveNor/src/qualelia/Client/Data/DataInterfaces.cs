@@ -172,4 +172,12 @@ namespace qualelia.Client.Data
     {
         IChannel GetChannel(string id);
     }
+
+    /// <summary>
+    /// An object that receives its channel info when a two-pass reference change ends.
+    /// </summary>
+    public interface TwoPassProvidable
+    {
+        IChannelInfo2 ChannelInfo { set; }
+    }
 }

@@ -78,14 +78,6 @@ namespace qualelia.View.Utility
     }
 
     /// <summary>
-    /// An object that receives its channel info when a two-pass reference change ends.
-    /// </summary>
-    public interface TwoPassProvidable
-    {
-        IChannelInfo2 ChannelInfo { set; }
-    }
-
-    /// <summary>
     /// The edges of a signal a trigger reacts to.
     /// </summary>
     [System.Flags]
