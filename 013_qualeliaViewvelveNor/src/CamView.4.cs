@@ -17,6 +17,7 @@ using System.Net.NetworkInformation;
 using System.ServiceModel;
 using System.Windows.Forms;
 using System.Windows.Forms.Layout;
+using qualelia.Client.View;
 
 namespace qualelia.View.velveNor
 {

@@ -184,6 +184,8 @@ namespace qualelia.View.velveNor
 
     internal delegate void OnSpeedChangedHandler(double oldSpeed, double newSpeed);
 
+    internal delegate IAxisButtonActionParameter[] ShowAxisActionParameterConfigurationWindowDelegate(Dialogs.DialogData.AxisButtonActionKey key, Dialogs.DialogData.IAxisButtonData buttondata, Dictionary<int, string> overrides, AxisDevices deviceInfo, out Dialogs.DialogData.AxisButtonActionKey oldKey, out bool canceled);
+
     /// <summary>
     /// Key frame choices of the ribbon (index = settings.keyFrameOnly).
     /// </summary>

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
+using qualelia.CaptureCAM;
 using qualelia.Client.Data;
 
 namespace qualelia.Client.View
@@ -92,6 +93,14 @@ namespace qualelia.Client.View
         void ActivateJoystickView(IJoystickView view);
         void ActivateNextJoystickView(IJoystickView view);
         void ActivatePrevJoystickView(IJoystickView view);
+    }
+
+    /// <summary>
+    /// Shows the view's error reports in the host.
+    /// </summary>
+    public interface ICamviewReporter
+    {
+        void ReportError(CamviewMessage kind, string message);
     }
 
     /// <summary>
