@@ -62,7 +62,14 @@ namespace qualelia.CaptureCAM
             }
             catch (Exception)
             {
-                client.Abort();
+                try
+                {
+                    client.Abort();
+                }
+                catch (Exception)
+                {
+                    // a channel that never connected has nothing to abort
+                }
             }
         }
 
@@ -83,6 +90,11 @@ namespace qualelia.CaptureCAM
             }
             catch (TimeoutException)
             {
+                return default(TResult);
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+                // Mono connects when the channel is made and reports a refused connection as is.
                 return default(TResult);
             }
             finally

@@ -1,0 +1,126 @@
+// Stands in for the recording server: the WCF services (net.tcp, port 14809) that the Manager, the
+// viewer and the player call. It keeps its state in memory, reports no licence, refuses live
+// sessions, and records the commands it receives.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using qualelia.CaptureCAM;
+using qualelia.CaptureCAM.ServiceReference;
+using qualelia.CaptureCAM.Streaming;
+
+namespace RecordingServer
+{
+    /// <summary>A command as the server received it.</summary>
+    public class ReceivedCommand
+    {
+        public int CommandId;
+        public string CameraId;
+        public string UserName;
+        public string Argument;
+        public long Begin;
+        public long End;
+    }
+
+    /// <summary>The server's state: run state, configuration, users, session and received commands.</summary>
+    public class RecordingServerState
+    {
+        public const int ServerVersion = 0x04000000; // 4.0.0
+
+        public readonly object Lock = new object();
+        public ServerRunState RunState = ServerRunState.ServerRunning;
+        public VideoServerConfiguration Configuration = VideoServerConfiguration.CreateDefaultConfiguration(true);
+        public readonly Dictionary<string, string> Users = new Dictionary<string, string> { { "admin", string.Empty } };
+        public readonly List<ReceivedCommand> Commands = new List<ReceivedCommand>();
+        public Guid ConfigSessionId = Guid.Empty;
+        public string ConfigSessionUser;
+        public string ConfigSessionOwner;
+
+        public bool CheckLogin(string userName, string password)
+        {
+            string pwd;
+            lock (Lock)
+                return userName != null && Users.TryGetValue(userName, out pwd) && pwd == (password ?? string.Empty);
+        }
+
+        /// <summary>Cameras can't record without a licence.</summary>
+        public CameraStatus GetCameraStatus(CameraConfig camera)
+        {
+            return new CameraStatus
+            {
+                Id = camera.Id,
+                Name = camera.Name,
+                State = camera.Enabled ? CameraState.LicenseNotAvailable : CameraState.Disabled,
+                AltLiveStreams = new string[0],
+            };
+        }
+    }
+
+    /// <summary>Hosts every service on net.tcp://{address}:14809.</summary>
+    public class RecordingServerHost : IDisposable
+    {
+        private readonly ServiceHost host;
+        private readonly System.ServiceModel.NetTcpBinding binding = CCServiceEndpoints.CreateBinding();
+
+        public RecordingServerState State { get; private set; }
+
+        public RecordingServerHost(string address)
+        {
+            State = new RecordingServerState();
+            // One host for all services: under Mono each host opens its own listener on the port.
+            host = new ServiceHost(new RecordingService(State));
+            binding.HostNameComparisonMode = HostNameComparisonMode.Exact;
+            var debug = host.Description.Behaviors.Find<ServiceDebugBehavior>();
+            if (debug != null)
+                debug.IncludeExceptionDetailInFaults = true;
+            Add<ICCCommand>(address, CCServiceEndpoints.Command);
+            Add<ICCDiagnostics>(address, CCServiceEndpoints.Diagnostics);
+            Add<ICCDiagnoseProvider>(address, CCServiceEndpoints.DiagnoseProvider);
+            Add<ICCServerBrowse>(address, CCServiceEndpoints.ServerBrowse);
+            Add<ICCFileRetrieve>(address, CCServiceEndpoints.FileRetrieve);
+            Add<ICCStreaming2>(address, CCServiceEndpoints.Streaming);
+            Add<ICCManagement>(address, CCServiceEndpoints.Management);
+            Add<ICCConfigSession>(address, CCServiceEndpoints.ConfigSession);
+            Add<ICCUserManagement>(address, CCServiceEndpoints.UserManagement);
+        }
+
+        private void Add<TContract>(string address, string name)
+        {
+            // All endpoints listen on one address (Mono opens a listener per listen address); the
+            // messages find their service by the address they are sent to.
+            host.AddServiceEndpoint(typeof(TContract), binding, CCServiceEndpoints.GetUri(address, name),
+                new Uri(string.Format("net.tcp://{0}:{1}/", address, CCServiceEndpoints.PortNr)));
+        }
+
+        public void Open()
+        {
+            host.Open();
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                host.Close(TimeSpan.FromSeconds(2));
+            }
+            catch (Exception)
+            {
+                host.Abort();
+            }
+        }
+
+        public static int Main(string[] args)
+        {
+            string address = args.Length > 0 ? args[0] : "127.0.0.1";
+            using (var server = new RecordingServerHost(address))
+            {
+                server.Open();
+                Console.WriteLine("Recording server stand-in on net.tcp://{0}:{1}/ (no licence). Enter ends it.", address, CCServiceEndpoints.PortNr);
+                Console.ReadLine();
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,364 @@
+// Stands in for the recording server: the services behind the contracts of
+// qualeliaCaptureCAMUtility, working on the in-memory RecordingServerState.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using qualelia.CaptureCAM;
+using qualelia.CaptureCAM.ServiceReference;
+using qualelia.CaptureCAM.Streaming;
+
+namespace RecordingServer
+{
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    public partial class RecordingService : ICCCommand
+    {
+        private readonly RecordingServerState state;
+        public RecordingService(RecordingServerState state) { this.state = state; }
+
+
+        public int GetServerVersion()
+        {
+            return RecordingServerState.ServerVersion;
+        }
+
+        public void DoCommand(int commandId, string cameraId, string userName, string password, string argument, long begin, long end)
+        {
+            if (!state.CheckLogin(userName, password))
+                throw new FaultException<CCError>(new CCError("Access denied"), "Access denied");
+            Record(commandId, cameraId, userName, argument, begin, end);
+        }
+
+        public void DoCommandV4(int commandId, string cameraId, LoginData login, string argument, long begin, long end)
+        {
+            if (login == null || !state.CheckLogin(login.UserName, login.Pwd))
+                throw new FaultException<CCError>(new CCError("Access denied"), "Access denied");
+            Record(commandId, cameraId, login.UserName, argument, begin, end);
+        }
+
+        private void Record(int commandId, string cameraId, string userName, string argument, long begin, long end)
+        {
+            lock (state.Lock)
+            {
+                if (cameraId != null && !state.Configuration.Cameras.Any(camera => camera.Id == cameraId))
+                    throw new FaultException<CCError>(new CCError("Unknown camera " + cameraId), "Unknown camera");
+                state.Commands.Add(new ReceivedCommand { CommandId = commandId, CameraId = cameraId, UserName = userName, Argument = argument, Begin = begin, End = end });
+            }
+        }
+    }
+
+    public partial class RecordingService : ICCDiagnostics
+    {
+
+        /// <summary>The run state in the low byte of ServerStateV4; no licence bits (0xFF00 stays 0).</summary>
+        public CCStatus GetStatus()
+        {
+            lock (state.Lock)
+            {
+                var status = new CCStatus { ServerMode = "Normal" };
+                status.SetRunStatus(state.RunState, false);
+                status.SetRunStatus(state.RunState, true);
+                status.Cameras = state.Configuration.Cameras.Select(state.GetCameraStatus).ToArray();
+                return status;
+            }
+        }
+
+        public CameraStatus GetCameraStatus(string cameraId)
+        {
+            lock (state.Lock)
+            {
+                var camera = state.Configuration.Cameras.FirstOrDefault(c => c.Id == cameraId);
+                return camera == null ? null : state.GetCameraStatus(camera);
+            }
+        }
+
+        public LicenseInfo GetLicenseInfo()
+        {
+            return new LicenseInfo { HasServerLicense = false, LicenseUsage = new LicenseUsage() };
+        }
+
+        /// <summary>Nothing is recorded without a licence.</summary>
+        public CCSegment[] GetCameraSegments(string cameraId)
+        {
+            return new CCSegment[0];
+        }
+
+        public List<ClientConnectionInfo> GetClientConnections()
+        {
+            return new List<ClientConnectionInfo>();
+        }
+
+        public string GetConfiguration()
+        {
+            lock (state.Lock)
+                return state.Configuration.SerializeToXml(true);
+        }
+
+        public List<CCSequence> GetSequences(string cameraId, string nameFilter, long beginFilter, long endFilter)
+        {
+            return new List<CCSequence>();
+        }
+
+        public bool HasRight(string userName, string password, string cameraId, uint right)
+        {
+            return state.CheckLogin(userName, password);
+        }
+
+        public bool HasRightV4(LoginData login, string cameraId, uint right)
+        {
+            return login != null && state.CheckLogin(login.UserName, login.Pwd);
+        }
+    }
+
+    /// <summary>Answers no diagnose type: every request gets no answer.</summary>
+    public partial class RecordingService : ICCDiagnoseProvider
+    {
+        public List<byte[]> DoRequest(List<DiagnoseRequest> requests)
+        {
+            return new List<byte[]>();
+        }
+    }
+
+    /// <summary>Browses the drives and folders of the machine it runs on.</summary>
+    public partial class RecordingService : ICCServerBrowse
+    {
+        public List<ServerDriveInfo> GetDrives()
+        {
+            return DriveInfo.GetDrives().Select(drive => new ServerDriveInfo
+            {
+                Name = drive.Name,
+                Root = drive.RootDirectory.FullName,
+                IsReady = drive.IsReady,
+                VolumeLabel = drive.IsReady ? drive.VolumeLabel : string.Empty,
+            }).ToList();
+        }
+
+        public List<string> GetDirectories(string path)
+        {
+            return Directory.Exists(path) ? Directory.GetDirectories(path).Select(Path.GetFileName).ToList() : null;
+        }
+
+        public bool DirExists(string path)
+        {
+            return Directory.Exists(path);
+        }
+
+        public ServerStorageInfo GetStorageInfo(string location)
+        {
+            var drive = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(location)));
+            return new ServerStorageInfo { FreeBytesAvailable = drive.AvailableFreeSpace, TotalBytesAvailable = drive.TotalSize, TotalFreeBytes = drive.TotalFreeSpace };
+        }
+
+        public VideoStorageInfo GetVideoStorageInfo(string location)
+        {
+            long size = Directory.Exists(location) ? new DirectoryInfo(location).GetFiles("*", SearchOption.AllDirectories).Sum(f => f.Length) : 0;
+            return new VideoStorageInfo { VideoStorageBytes = size };
+        }
+
+        public List<ServerFileInfo> GetFilesInFolder(string path, string filter)
+        {
+            if (!Directory.Exists(path))
+                return null;
+            return new DirectoryInfo(path).GetFiles(string.IsNullOrEmpty(filter) ? "*" : filter)
+                .Select(f => new ServerFileInfo { FileName = f.Name, Size = f.Length }).ToList();
+        }
+    }
+
+    public partial class RecordingService : ICCFileRetrieve
+    {
+        public Stream RetrieveFile(string path)
+        {
+            return new MemoryStream(File.ReadAllBytes(path));
+        }
+    }
+
+    /// <summary>Answers stream info; live sessions are refused, as there is no licence. No frames are sent.</summary>
+    public partial class RecordingService : ICCStreaming2
+    {
+
+        public CCStreamingInfo GetCameraStreamInfo(string cameraId)
+        {
+            lock (state.Lock)
+            {
+                var camera = state.Configuration.Cameras.FirstOrDefault(c => c.Id == cameraId);
+                if (camera == null)
+                    return new CCStreamingInfo { ServerVersion = RecordingServerState.ServerVersion, ErrorMessage = "Unknown camera " + cameraId };
+                return new CCStreamingInfo { ServerVersion = RecordingServerState.ServerVersion, Status = state.GetCameraStatus(camera), LiveStreams = new CCLiveStreamData[0] };
+            }
+        }
+
+        public CCLiveStreamInfo StartLiveSession(string cameraId, int destPortNr, StreamMode mode, bool bKeyFrameOnly, string username, string password)
+        {
+            return Refuse();
+        }
+
+        public CCLiveStreamInfo StartLiveSessionV4(string cameraId, int destPortNr, StreamMode mode, bool bKeyFrameOnly, LoginData logindata)
+        {
+            return Refuse();
+        }
+
+        private static CCLiveStreamInfo Refuse()
+        {
+            return new CCLiveStreamInfo { SessionId = 0, ErrorCode = 1, ErrorMessage = "No licence for live streams" };
+        }
+
+        public void KeepSessionAlive(string cameraId, int sessionId, bool bKeyFrameOnly) { }
+
+        public void EndSession(string cameraId, int sessionId) { }
+
+        public bool IsAlternativeLiveStreamReady(string altStreamId)
+        {
+            return false;
+        }
+    }
+
+    public partial class RecordingService : ICCManagement
+    {
+        private int lastClientId;
+        private readonly Dictionary<string, int> clientIds = new Dictionary<string, int>();
+
+        public int RegisterClient()
+        {
+            int id = System.Threading.Interlocked.Increment(ref lastClientId);
+            lock (clientIds)
+                clientIds[OperationContext.Current.SessionId ?? string.Empty] = id;
+            return id;
+        }
+
+        public bool Login(string userName, string password)
+        {
+            return state.CheckLogin(userName, password);
+        }
+
+        public bool LoginV4(LoginData login)
+        {
+            return login != null && state.CheckLogin(login.UserName, login.Pwd);
+        }
+
+        public bool ManageCaptureService(Guid sessionId, CaptureServiceManagementCommand command, out string error)
+        {
+            lock (state.Lock)
+            {
+                if (sessionId != state.ConfigSessionId || sessionId == Guid.Empty)
+                {
+                    error = "No configuration session";
+                    return false;
+                }
+                state.RunState = command == CaptureServiceManagementCommand.Start ? ServerRunState.ServerRunning : ServerRunState.ServerStopped;
+                error = null;
+                return true;
+            }
+        }
+
+        /// <summary>Stores the configuration and reports the end of the operation to the caller.</summary>
+        public void ApplyConfiguration(Guid sessionId, string xmlConfiguration, bool isV4)
+        {
+            var callback = OperationContext.Current.GetCallbackChannel<ICCManagementCallback>();
+            lock (state.Lock)
+            {
+                if (sessionId != state.ConfigSessionId || sessionId == Guid.Empty)
+                    throw new FaultException<CCError>(new CCError("No configuration session"), "No configuration session");
+                state.Configuration = VideoServerConfiguration.DeserializeFromXml(xmlConfiguration, isV4);
+            }
+            int id;
+            lock (clientIds)
+                clientIds.TryGetValue(OperationContext.Current.SessionId ?? string.Empty, out id);
+            callback.OperationFinished(id);
+        }
+
+        public int GetGigEDiagnosticsPort()
+        {
+            return -1;
+        }
+    }
+
+    /// <summary>One configuration session at a time; a second caller is refused while it is open.</summary>
+    public partial class RecordingService : ICCConfigSession
+    {
+
+        public CCConfigSessionData OpenSession(string userName)
+        {
+            string owner = OperationContext.Current.SessionId;
+            lock (state.Lock)
+            {
+                if (state.ConfigSessionId != Guid.Empty && state.ConfigSessionOwner != owner)
+                    return new CCConfigSessionData { IsSuccess = false, Message = state.ConfigSessionUser };
+                state.ConfigSessionId = Guid.NewGuid();
+                state.ConfigSessionUser = userName;
+                state.ConfigSessionOwner = owner;
+                return new CCConfigSessionData { IsSuccess = true, SessionId = state.ConfigSessionId };
+            }
+        }
+
+        public void ChangeUserName(Guid sessionId, string userName)
+        {
+            lock (state.Lock)
+                if (sessionId == state.ConfigSessionId)
+                    state.ConfigSessionUser = userName;
+        }
+
+        public void CloseSession()
+        {
+            string owner = OperationContext.Current.SessionId;
+            lock (state.Lock)
+            {
+                if (state.ConfigSessionOwner != owner)
+                    return;
+                state.ConfigSessionId = Guid.Empty;
+                state.ConfigSessionUser = null;
+                state.ConfigSessionOwner = null;
+            }
+        }
+    }
+
+    /// <summary>User management is off: the one user is admin with an empty password.</summary>
+    public partial class RecordingService : ICCUserManagement
+    {
+
+        public bool IsUserManagementOn()
+        {
+            return false;
+        }
+
+        CUserOperationResult ICCUserManagement.Login(string userName, string password)
+        {
+            bool ok = state.CheckLogin(userName, password);
+            return new CUserOperationResult { Successful = ok, Message = ok ? null : "Login failed" };
+        }
+
+        CUserOperationResult ICCUserManagement.LoginV4(LoginData login)
+        {
+            return login == null ? new CUserOperationResult { Message = "Login failed" } : ((ICCUserManagement)this).Login(login.UserName, login.Pwd);
+        }
+
+        public void Logout() { }
+
+        public string GetListOfUsers()
+        {
+            lock (state.Lock)
+                return "<Users>" + string.Concat(state.Users.Keys.Select(name => "<User Name=\"" + System.Security.SecurityElement.Escape(name) + "\" />")) + "</Users>";
+        }
+
+        public List<MappedAdGroup> GetMappedAdGroups()
+        {
+            return new List<MappedAdGroup>();
+        }
+
+        public CUserOperationResult SetPassword(string userName, string password, Guid sessionId)
+        {
+            lock (state.Lock)
+            {
+                if (sessionId != state.ConfigSessionId || !state.Users.ContainsKey(userName))
+                    return new CUserOperationResult { Message = "Not allowed" };
+                state.Users[userName] = password ?? string.Empty;
+                return new CUserOperationResult { Successful = true };
+            }
+        }
+
+        public CUserOperationResult ApplyUsers(string usersXml, Guid sessionId)
+        {
+            return new CUserOperationResult { Message = "User management is off" };
+        }
+    }
+}
