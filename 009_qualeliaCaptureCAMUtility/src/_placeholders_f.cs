@@ -1,5 +1,8 @@
-// Placeholders of types written by other helpers, so that this branch compiles alone.
-// The lead deletes this file at merge.
+// PLACEHOLDERS, to be replaced: the contracts in 009 use LoginData, CCSequence, StreamMode and
+// CCLiveStreamData, so their real definitions (006's player types) must live in 009, namespace
+// qualelia.CaptureCAM: whoever writes them for real moves them here into their own files and deletes them
+// from this file. ClientConnectionInfo and Data.VideoFormat are written for real by part 010's work in 009:
+// delete them here when that lands.
 using System;
 using System.Runtime.Serialization;
 
