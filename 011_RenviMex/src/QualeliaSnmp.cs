@@ -31,11 +31,11 @@ namespace RenviMex
         private readonly List<string> _securityCommunityList = new List<string> {"public"};
 
         private readonly List<QualeliaSnmpUserAccount> _securityUserList = new List<QualeliaSnmpUserAccount>{
-            new QualeliaSnmpUserAccount(Username: @"public", 
-                                   Password: @"12345678",
-                                   AuthAlgorithm: QualeliaSnmpAuthenticationAlgorithm.Md5,
-                                   EncryptionKey: @"12345678", 
-                                   EncrAlgorithm: QualeliaSnmpEncryptionAlgorithm.Des)  
+            new QualeliaSnmpUserAccount(username: @"public", 
+                                   password: @"12345678",
+                                   authAlg: QualeliaSnmpAuthenticationAlgorithm.Md5,
+                                   encryptionKey: @"12345678", 
+                                   encrAlg: QualeliaSnmpEncryptionAlgorithm.Des)  
         };
         private readonly DateTime _startTime;
         private readonly QualeliaSnmpDiag _snmpDiag = new QualeliaSnmpDiag();
@@ -234,7 +234,7 @@ namespace RenviMex
                 CreateOidObject(OidMib2SystemObjectId, null, null, "sysObjectID instance");
                 ValueMib2SystemObjectId = OidQualeliaProduct;
 
-                var requestHandler = CreateTimeTickObject(OidMib2SystemUpTime, null, null, "sysUpTime instance");
+                QualeliaSnmpObjectBase requestHandler = CreateTimeTickObject(OidMib2SystemUpTime, null, null, "sysUpTime instance");
                 requestHandler.Requested += OnMib2SystemUpTimeRequested;
 
                 requestHandler = CreateStringObject(OidMib2SystemContact, null, null, "sysContact instance");
@@ -307,7 +307,7 @@ namespace RenviMex
             {
                 var prefix = GetMibName(OidQualeliaProduct) + "License";
 
-                var requestHandler = CreateDateObject(OidQualeliaProductGeneralLicensingSoftwareBuildDate, prefix + "SoftwareBuildDate",
+                QualeliaSnmpObjectBase requestHandler = CreateDateObject(OidQualeliaProductGeneralLicensingSoftwareBuildDate, prefix + "SoftwareBuildDate",
                     "Software Build Date", "Software Build Date");
                 requestHandler.Requested += OnLicensingSoftwareBuildDateRequested;
                 requestHandler = CreateDateObject(OidQualeliaProductGeneralLicensingEupDate, prefix + "EupDate", "EUP Date", "EUP Date");

@@ -149,21 +149,21 @@ namespace RenviMex
         /// Version is a set of flags, so a station that used both V1 and V3 shows both; V2 and V2U
         /// count as V2c.
         /// </summary>
-        public void OnMessageReceived(VersionCode ver)
+        public void OnMessageReceived(Lextm.SharpSnmpLib.VersionCode ver)
         {
             LastMessageReceived = DateTime.UtcNow;
             MessageCount++;
 
             switch (ver)
             {
-                case VersionCode.V1:
+                case Lextm.SharpSnmpLib.VersionCode.V1:
                     Version |= QualeliaSnmpProtocolVersions.V1;
                     break;
-                case VersionCode.V2:
-                case VersionCode.V2U:
+                case Lextm.SharpSnmpLib.VersionCode.V2:
+                case Lextm.SharpSnmpLib.VersionCode.V2U:
                     Version |= QualeliaSnmpProtocolVersions.V2c;
                     break;
-                case VersionCode.V3:
+                case Lextm.SharpSnmpLib.VersionCode.V3:
                     Version |= QualeliaSnmpProtocolVersions.V3;
                     break;
             }

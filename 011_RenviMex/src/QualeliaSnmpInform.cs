@@ -35,7 +35,7 @@ namespace RenviMex
 
                 case VersionCode.V2:
                     ret = Messenger.SendInformAsync(requestId,
-                        VersionCode.V2,
+                        Lextm.SharpSnmpLib.VersionCode.V2,
                         endPoint,
                         new OctetString(CommunityString),
                         oid,
@@ -82,7 +82,7 @@ namespace RenviMex
 
             var report = task.Result;
             Messenger.SendInformAsync(data.RequestId,
-                VersionCode.V3,
+                Lextm.SharpSnmpLib.VersionCode.V3,
                 data.EndPoint,
                 data.CommunityString,
                 data.Oid,
