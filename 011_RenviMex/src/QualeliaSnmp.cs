@@ -1917,7 +1917,7 @@ namespace RenviMex
         public void CreateUserValue(QualeliaSnmpOid oidSuffix, int initialValue, string mibName = null, string mibDescription = null,
             EventHandler<QualeliaSnmpObjectValueRequestedEventArgs> handler = null, object tag = null)
         {
-            CreateUserValue(oidSuffix, initialValue, QualeliaSnmpValueType.Int32, mibName, mibDescription, handler, tag);
+            CreateUserValue(oidSuffix, (object)initialValue, QualeliaSnmpValueType.Int32, mibName, mibDescription, handler, tag);
         }
 
         /// <summary>
@@ -1933,7 +1933,7 @@ namespace RenviMex
         public void CreateUserValue(QualeliaSnmpOid oidSuffix, uint initialValue, string mibName = null, string mibDescription = null,
             EventHandler<QualeliaSnmpObjectValueRequestedEventArgs> handler = null, object tag = null)
         {
-            CreateUserValue(oidSuffix, initialValue, QualeliaSnmpValueType.Uint32, mibName, mibDescription, handler, tag);
+            CreateUserValue(oidSuffix, (object)initialValue, QualeliaSnmpValueType.Uint32, mibName, mibDescription, handler, tag);
         }
 
         /// <summary>
@@ -1957,7 +1957,7 @@ namespace RenviMex
                 throw new ArgumentOutOfRangeException(nameof(valueType), valueType,
                     $"Only {QualeliaSnmpValueType.FloatStr} and {QualeliaSnmpValueType.FloatTc} types are supported for a float value");
             }
-            CreateUserValue(oidSuffix, initialValue, valueType,
+            CreateUserValue(oidSuffix, (object)initialValue, valueType,
                 mibName, mibDescription, handler, tag);
         }
 
@@ -1983,7 +1983,7 @@ namespace RenviMex
                     $"Only {QualeliaSnmpValueType.DoubleStr} and {QualeliaSnmpValueType.DoubleTc} types are supported for a double value");
 
             }
-            CreateUserValue(oidSuffix, initialValue, valueType,
+            CreateUserValue(oidSuffix, (object)initialValue, valueType,
                 mibName, mibDescription, handler, tag);
         }
 
@@ -2009,7 +2009,7 @@ namespace RenviMex
                     $"Only {QualeliaSnmpValueType.DateTimeStr} and {QualeliaSnmpValueType.DateTimeTc} types are supported for a DateTime value");
 
             }
-            CreateUserValue(oidSuffix, initialValue, valueType, mibName, mibDescription, handler, tag);
+            CreateUserValue(oidSuffix, (object)initialValue, valueType, mibName, mibDescription, handler, tag);
         }
 
         /// <summary>
@@ -2028,7 +2028,7 @@ namespace RenviMex
         {
             AssertInEnumRegion(valueType);
             AssertEnumDataTypeRegistered(valueType);
-            CreateUserValue(oidSuffix, initialValue, valueType, mibName, mibDescription, handler, tag);
+            CreateUserValue(oidSuffix, (object)initialValue, valueType, mibName, mibDescription, handler, tag);
         }
 
         /// <summary>
