@@ -133,11 +133,6 @@ namespace Lextm.SharpSnmpLib
             Ber.WriteTlv(stream, (byte)SnmpType.Integer32, Ber.EncodeInteger(ToInt32Value));
         }
 
-        public int ToInt32()
-        {
-            return ToInt32Value;
-        }
-
         public override string ToString()
         {
             return ToInt32Value.ToString();
@@ -159,11 +154,6 @@ namespace Lextm.SharpSnmpLib
         public void AppendBytesTo(Stream stream)
         {
             Ber.WriteTlv(stream, (byte)TypeCode, Ber.EncodeUnsigned(Value));
-        }
-
-        public uint ToUInt32()
-        {
-            return Value;
         }
 
         public override string ToString()
@@ -240,7 +230,7 @@ namespace Lextm.SharpSnmpLib
         }
     }
 
-    public sealed class ObjectIdentifier : ISnmpData, IEquatable<ObjectIdentifier>, IComparable<ObjectIdentifier>
+    public sealed class ObjectIdentifier : ISnmpData, IEquatable<ObjectIdentifier>
     {
         private readonly uint[] _ids;
 
@@ -328,17 +318,6 @@ namespace Lextm.SharpSnmpLib
             return _ids.Aggregate(17, (h, i) => h * 31 + (int)i);
         }
 
-        public int CompareTo(ObjectIdentifier other)
-        {
-            var n = Math.Min(_ids.Length, other._ids.Length);
-            for (var i = 0; i < n; i++)
-            {
-                if (_ids[i] != other._ids[i])
-                    return _ids[i] < other._ids[i] ? -1 : 1;
-            }
-            return _ids.Length.CompareTo(other._ids.Length);
-        }
-
         public override string ToString()
         {
             return string.Join(".", _ids);
@@ -354,13 +333,13 @@ namespace Lextm.SharpSnmpLib
             Data = data ?? new Null();
         }
 
-        public Variable(ObjectIdentifier id) : this(id, new Null())
+        internal Variable(ObjectIdentifier id) : this(id, new Null())
         {
         }
 
-        public ObjectIdentifier Id { get; }
+        internal ObjectIdentifier Id { get; }
 
-        public ISnmpData Data { get; }
+        internal ISnmpData Data { get; }
 
         public override string ToString()
         {

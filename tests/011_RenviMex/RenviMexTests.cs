@@ -143,6 +143,12 @@ namespace qualelia.Tests
 				Assert.Equal(SnmpType.ReportPdu, refused.Pdu.Type);
 				Assert.Equal("1.3.6.1.6.3.15.1.1.5.0", refused.Pdu.Variables[0].Id.ToString()); // usmStatsWrongDigests
 
+				var stale = V3(report, "tester", privacy, Request(SnmpType.GetRequestPdu, oid));
+				stale.EngineBoots++;
+				var late = Exchange(stale, port);
+				Assert.Equal("1.3.6.1.6.3.15.1.1.2.0", late.Pdu.Variables[0].Id.ToString()); // usmStatsNotInTimeWindows
+				Assert.True(late.IsAuthenticated && late.VerifyDigest(privacy.AuthenticationProvider, report.EngineId.GetRaw()));
+
 				var unknownUser = Exchange(V3(report, "nobody", privacy, Request(SnmpType.GetRequestPdu, oid)), port);
 				Assert.Equal("1.3.6.1.6.3.15.1.1.3.0", unknownUser.Pdu.Variables[0].Id.ToString()); // usmStatsUnknownUserNames
 			}

@@ -27,7 +27,7 @@ namespace Lextm.SharpSnmpLib.Messaging
 
     public sealed class ExceptionRaisedEventArgs : EventArgs
     {
-        public ExceptionRaisedEventArgs(Exception exception)
+        internal ExceptionRaisedEventArgs(Exception exception)
         {
             Exception = exception;
         }
@@ -37,12 +37,9 @@ namespace Lextm.SharpSnmpLib.Messaging
 
     public sealed class PortInUseException : Exception
     {
-        public PortInUseException(string message, IPEndPoint endpoint, Exception inner) : base(message, inner)
+        internal PortInUseException(string message, Exception inner) : base(message, inner)
         {
-            Endpoint = endpoint;
         }
-
-        public IPEndPoint Endpoint { get; }
     }
 
     public sealed class Listener : IDisposable
@@ -56,15 +53,6 @@ namespace Lextm.SharpSnmpLib.Messaging
         public event EventHandler<MessageReceivedEventArgs> MessageReceived;
 
         public event EventHandler<ExceptionRaisedEventArgs> ExceptionRaised;
-
-        public bool Active
-        {
-            get
-            {
-                lock (_lock)
-                    return _bindings.Count > 0;
-            }
-        }
 
         public void AddBinding(IPEndPoint endpoint)
         {
@@ -96,7 +84,7 @@ namespace Lextm.SharpSnmpLib.Messaging
                     {
                         StopBindings();
                         if (ex.SocketErrorCode == SocketError.AddressAlreadyInUse)
-                            throw new PortInUseException($"Endpoint {endPoint} is already in use", endPoint, ex);
+                            throw new PortInUseException($"Endpoint {endPoint} is already in use", ex);
                         throw;
                     }
                     _bindings.Add(binding);

@@ -24,7 +24,7 @@ namespace Lextm.SharpSnmpLib.Pipeline
             Variable = new Variable(id ?? throw new ArgumentNullException(nameof(id)));
         }
 
-        public Variable Variable { get; }
+        internal Variable Variable { get; }
 
         public abstract ISnmpData Data { get; set; }
     }
@@ -42,9 +42,7 @@ namespace Lextm.SharpSnmpLib.Pipeline
 
         internal Pdu Response { get; set; }
 
-        public ISnmpMessage Request => RequestMessage;
-
-        public IPEndPoint Sender { get; }
+        internal IPEndPoint Sender { get; }
     }
 
     public interface IMembershipProvider
@@ -139,7 +137,7 @@ namespace Lextm.SharpSnmpLib.Pipeline
             _command = ParseCommand(command.Trim());
         }
 
-        public IMessageHandler Handler { get; }
+        internal IMessageHandler Handler { get; }
 
         internal bool CanHandle(SnmpMessage request)
         {

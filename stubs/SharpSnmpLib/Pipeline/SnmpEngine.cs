@@ -83,8 +83,6 @@ namespace Lextm.SharpSnmpLib.Pipeline
 
         public event EventHandler<ExceptionRaisedEventArgs> ExceptionRaised;
 
-        public bool Active => Listener.Active;
-
         public void Start()
         {
             if (_disposed)

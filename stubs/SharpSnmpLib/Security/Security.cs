@@ -294,12 +294,11 @@ namespace Lextm.SharpSnmpLib.Security
     {
         private readonly Dictionary<OctetString, IPrivacyProvider> _users = new Dictionary<OctetString, IPrivacyProvider>();
 
-        public UserRegistry Add(OctetString userName, IPrivacyProvider provider)
+        public void Add(OctetString userName, IPrivacyProvider provider)
         {
             if (userName == null)
                 throw new ArgumentNullException(nameof(userName));
             _users[userName] = provider ?? throw new ArgumentNullException(nameof(provider));
-            return this;
         }
 
         internal IPrivacyProvider Find(OctetString userName)
