@@ -31,11 +31,11 @@ namespace RenviMex
         private readonly List<string> _securityCommunityList = new List<string> {"public"};
 
         private readonly List<QualeliaSnmpUserAccount> _securityUserList = new List<QualeliaSnmpUserAccount>{
-            new QualeliaSnmpUserAccount(Username: @"public", 
-                                   Password: @"12345678",
-                                   AuthAlgorithm: QualeliaSnmpAuthenticationAlgorithm.Md5,
-                                   EncryptionKey: @"12345678", 
-                                   EncrAlgorithm: QualeliaSnmpEncryptionAlgorithm.Des)  
+            new QualeliaSnmpUserAccount(username: @"public", 
+                                   password: @"12345678",
+                                   authAlg: QualeliaSnmpAuthenticationAlgorithm.Md5,
+                                   encryptionKey: @"12345678", 
+                                   encrAlg: QualeliaSnmpEncryptionAlgorithm.Des)  
         };
         private readonly DateTime _startTime;
         private readonly QualeliaSnmpDiag _snmpDiag = new QualeliaSnmpDiag();
@@ -234,7 +234,7 @@ namespace RenviMex
                 CreateOidObject(OidMib2SystemObjectId, null, null, "sysObjectID instance");
                 ValueMib2SystemObjectId = OidQualeliaProduct;
 
-                var requestHandler = CreateTimeTickObject(OidMib2SystemUpTime, null, null, "sysUpTime instance");
+                QualeliaSnmpObjectBase requestHandler = CreateTimeTickObject(OidMib2SystemUpTime, null, null, "sysUpTime instance");
                 requestHandler.Requested += OnMib2SystemUpTimeRequested;
 
                 requestHandler = CreateStringObject(OidMib2SystemContact, null, null, "sysContact instance");
@@ -307,7 +307,7 @@ namespace RenviMex
             {
                 var prefix = GetMibName(OidQualeliaProduct) + "License";
 
-                var requestHandler = CreateDateObject(OidQualeliaProductGeneralLicensingSoftwareBuildDate, prefix + "SoftwareBuildDate",
+                QualeliaSnmpObjectBase requestHandler = CreateDateObject(OidQualeliaProductGeneralLicensingSoftwareBuildDate, prefix + "SoftwareBuildDate",
                     "Software Build Date", "Software Build Date");
                 requestHandler.Requested += OnLicensingSoftwareBuildDateRequested;
                 requestHandler = CreateDateObject(OidQualeliaProductGeneralLicensingEupDate, prefix + "EupDate", "EUP Date", "EUP Date");
@@ -1917,7 +1917,7 @@ namespace RenviMex
         public void CreateUserValue(QualeliaSnmpOid oidSuffix, int initialValue, string mibName = null, string mibDescription = null,
             EventHandler<QualeliaSnmpObjectValueRequestedEventArgs> handler = null, object tag = null)
         {
-            CreateUserValue(oidSuffix, initialValue, QualeliaSnmpValueType.Int32, mibName, mibDescription, handler, tag);
+            CreateUserValue(oidSuffix, (object)initialValue, QualeliaSnmpValueType.Int32, mibName, mibDescription, handler, tag);
         }
 
         /// <summary>
@@ -1933,7 +1933,7 @@ namespace RenviMex
         public void CreateUserValue(QualeliaSnmpOid oidSuffix, uint initialValue, string mibName = null, string mibDescription = null,
             EventHandler<QualeliaSnmpObjectValueRequestedEventArgs> handler = null, object tag = null)
         {
-            CreateUserValue(oidSuffix, initialValue, QualeliaSnmpValueType.Uint32, mibName, mibDescription, handler, tag);
+            CreateUserValue(oidSuffix, (object)initialValue, QualeliaSnmpValueType.Uint32, mibName, mibDescription, handler, tag);
         }
 
         /// <summary>
@@ -1957,7 +1957,7 @@ namespace RenviMex
                 throw new ArgumentOutOfRangeException(nameof(valueType), valueType,
                     $"Only {QualeliaSnmpValueType.FloatStr} and {QualeliaSnmpValueType.FloatTc} types are supported for a float value");
             }
-            CreateUserValue(oidSuffix, initialValue, valueType,
+            CreateUserValue(oidSuffix, (object)initialValue, valueType,
                 mibName, mibDescription, handler, tag);
         }
 
@@ -1983,7 +1983,7 @@ namespace RenviMex
                     $"Only {QualeliaSnmpValueType.DoubleStr} and {QualeliaSnmpValueType.DoubleTc} types are supported for a double value");
 
             }
-            CreateUserValue(oidSuffix, initialValue, valueType,
+            CreateUserValue(oidSuffix, (object)initialValue, valueType,
                 mibName, mibDescription, handler, tag);
         }
 
@@ -2009,7 +2009,7 @@ namespace RenviMex
                     $"Only {QualeliaSnmpValueType.DateTimeStr} and {QualeliaSnmpValueType.DateTimeTc} types are supported for a DateTime value");
 
             }
-            CreateUserValue(oidSuffix, initialValue, valueType, mibName, mibDescription, handler, tag);
+            CreateUserValue(oidSuffix, (object)initialValue, valueType, mibName, mibDescription, handler, tag);
         }
 
         /// <summary>
@@ -2028,7 +2028,7 @@ namespace RenviMex
         {
             AssertInEnumRegion(valueType);
             AssertEnumDataTypeRegistered(valueType);
-            CreateUserValue(oidSuffix, initialValue, valueType, mibName, mibDescription, handler, tag);
+            CreateUserValue(oidSuffix, (object)initialValue, valueType, mibName, mibDescription, handler, tag);
         }
 
         /// <summary>
