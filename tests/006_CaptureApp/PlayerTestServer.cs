@@ -71,8 +71,7 @@ namespace qualelia.Tests
         {
             return new CCStreamingInfo
             {
-                CameraId = cameraId,
-                Status = new CCStatus { Format = new VideoFormat { Width = 64, Height = 48, FrameDuration = FrameDuration, GopSize = Gop } },
+                Status = new CameraStatus { Id = cameraId, Format = new VideoFormat { Width = 64, Height = 48, FrameDuration = FrameDuration, GopSize = Gop } },
                 StreamPortNr = ReplayPort,
                 ServerVersion = 0x04000000
             };

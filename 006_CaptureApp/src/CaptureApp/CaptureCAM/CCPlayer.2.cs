@@ -1439,7 +1439,7 @@ namespace qualelia.CaptureCAM
       {
         List<DiagnoseRequest> requests = new List<DiagnoseRequest>();
         requests.Add(request);
-        client = CachedClientFactory.CreateCachedClient<ICCDiagnoseProvider>(idDiagnoseProvider, serverAddress);
+        client = (CCDiagnoseProviderCached)CachedClientFactory.CreateCachedClient<ICCDiagnoseProvider>(idDiagnoseProvider, serverAddress);
         List<byte[]> answers = client.DoRequest(requests);
 
         List<object> result = new List<object>();
