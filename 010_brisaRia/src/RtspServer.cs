@@ -32,6 +32,9 @@ namespace brisaRia
         TcpListener _listener;
         public string ErrorMessage { get; private set; }
 
+        /// <summary>Address the RTSP port and the RTP/RTCP ports are bound to; any address unless set.</summary>
+        public IPAddress ListenAddress { get; set; } = IPAddress.Any;
+
         public uint LicensedSessionCount
         {
             get
@@ -103,7 +106,8 @@ namespace brisaRia
                 try
                 {
                     _stopEvent.Reset();
-                    _listener = new TcpListener(IPAddress.Any, _port);
+                    RtpUdpBaseSocket.LocalAddress = ListenAddress;
+                    _listener = new TcpListener(ListenAddress, _port);
                     _listener.Start();
                     _runThread = new Thread(RunServer);
                     _runThread.Name = "RTSP server";

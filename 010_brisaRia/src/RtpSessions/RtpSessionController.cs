@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using qualelia.Logging;
 using brisaRia.Interfaces;
 using brisaRia.Enums;
-using brisaRia.RtspMessageItems;
 using brisaRia.Responses;
 
 namespace brisaRia.RtpSessions

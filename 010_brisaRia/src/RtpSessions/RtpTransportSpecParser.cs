@@ -2,7 +2,6 @@ using System;
 
 using brisaRia.Enums;
 using brisaRia.Interfaces;
-using brisaRia.Utils;
 
 namespace brisaRia.RtpSessions
 {

@@ -33,11 +33,14 @@ namespace brisaRia.RtpSessions
 
         public int Port { get;}
 
+        /// <summary>Address the sockets are bound to; any address unless the server sets it.</summary>
+        public static IPAddress LocalAddress { get; set; } = IPAddress.Any;
+
         protected UdpClient CreateSocket()
         {
             if (_rtpSocket == null)
             {
-                _rtpSocket = new UdpClient(Port);
+                _rtpSocket = new UdpClient(new IPEndPoint(LocalAddress, Port));
                 RtspLogger.Log(qualelia.Logging.Level.Debug, $"RtpUdpBaseSocket.CreateSocket(): UDP socket on port {Port} is opened.");
                 _rtpSocket.Client.ReceiveBufferSize = RECEIVE_BUFF_SIZE;
                 _rtpSocket.Client.SendBufferSize = SEND_BUFF_SIZE;

@@ -656,7 +656,7 @@ namespace brisaRia.RtpSessions
 
 			private bool IsBasicValid(IRtspRequest request, string authString, out IRtspResponse response)
 			{
-				if (!FixedTimeEquals(authString, basicString))
+				if (!FixedTimeEquals(authString.Substring("Basic ".Length).Trim(), basicString))
 				{
 					response = manager.CreateUnauthorizedResponse(request, false);
 					return false;

@@ -28,7 +28,7 @@ namespace brisaRia.VideoSources
 
             if (_sw.IsRunning == false)
             {
-                if (frame.Type != FrameType.IFrame)
+                if (frame.Type != FrameType.I)
                     return;
 
                 OnFrameGenerated?.Invoke(this, new GeneratedFrameEventArgs() { Timestamp = 0, Frame = frame });
@@ -54,7 +54,7 @@ namespace brisaRia.VideoSources
                     return;
 
                 _playbackParams = playbackParams ?? throw new ArgumentNullException("playbackParams");
-                if (playbackParams.Mode != EPlaybackMode.Live)
+                if (playbackParams.Mode != Enums.PlaybackMode.Live)
                     throw new ArgumentOutOfRangeException("Mode", "Only 'live' mode allowed here!");
 
                 _camera.LiveFrameReceived += OnFrameReceived;

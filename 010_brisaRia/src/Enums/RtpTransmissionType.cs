@@ -1,0 +1,8 @@
+namespace brisaRia.Enums
+{
+    public enum RtpTransmissionType
+    {
+        Unicast,
+        Multicast
+    }
+}

@@ -1,0 +1,10 @@
+namespace brisaRia.Interfaces
+{
+    public interface IMediaSource
+    {
+        uint SSRC { get; }
+        string Uri { get; }
+        string Name { get; }
+        string ID { get; }
+    }
+}

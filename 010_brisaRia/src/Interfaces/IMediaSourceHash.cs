@@ -1,0 +1,7 @@
+namespace brisaRia.Interfaces
+{
+    public interface IMediaSourceHash
+    {
+        uint GetHash(IMediaSource src);
+    }
+}

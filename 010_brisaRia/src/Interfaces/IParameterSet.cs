@@ -1,0 +1,7 @@
+namespace brisaRia.Interfaces
+{
+    public interface IParameterSet
+    {
+        string ToBase64EncodedString();
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace brisaRia.Interfaces
+{
+    public interface IUdpControlSocket : IDisposable
+    {
+        event EventHandler<byte[]> RtcpMessage;
+        void Close();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Net;
+
+namespace brisaRia.Interfaces
+{
+    public interface IUdpDataSocket : IDisposable
+    {
+        int SendData(byte[] data, IPEndPoint dest);
+        void Close();
+    }
+}
