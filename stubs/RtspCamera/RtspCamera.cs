@@ -115,7 +115,8 @@ namespace RtspCamera
     /// <summary>
     /// Stand-in for the recording server's frame reader: the recording holds the camera's stream,
     /// repeated, one frame every FrameDuration from RecordingBegin to RecordingEnd. Frames are read
-    /// only with the replay right (bit 0).
+    /// only with the replay right (bit 0). Past the end, Next returns no frames (as for a recording
+    /// that has no newer frames yet).
     /// </summary>
     public class RecordingReader : IVideoReader
     {
@@ -161,7 +162,8 @@ namespace RtspCamera
                 frames.Add(_camera.MakeFrame(_position, _camera.RecordingBegin.Ticks + _position * _camera.Format.FrameDuration));
                 _position++;
             }
-            eos = frames.Count == 0;
+            // the batch that reaches the end of the recording carries the end of stream
+            eos = _position >= count;
             return frames;
         }
 

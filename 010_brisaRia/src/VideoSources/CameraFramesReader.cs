@@ -141,13 +141,12 @@ namespace brisaRia.VideoSources
                     if (_stopEvent.WaitOne(0))
                         break;
 
-                    if (eos)
-                        break;
-
                     if (newFrames == null 
                         || newFrames.Count <= 0)
                         continue;
                         
+                    if (eos)
+                        break;
 
                     buff.AddRange(newFrames);
 
