@@ -23,10 +23,8 @@ using qualelia.Client.View;
 using qualelia.Client.Data;
 using qualelia.View.Utility;
 using qualelia.CaptureCAM;
-using qualelia.AxisJoystick;
 using qualelia.CaptureCAM.CamPlayer;
 using qualelia.Logging;
-using AxC21Display;
 
 namespace qualelia.View.velveNor
 {
@@ -1134,6 +1132,22 @@ namespace qualelia.View.velveNor
                         return true;
                 return false;
             }
+        }
+
+        public void SetJoystickActive(bool bActive, bool bActivateLast)
+        {
+            if (bActive)
+                SelectCameraForJoystick(!bActivateLast);
+            else
+            {
+                foreach (var camvar in cams)
+                    camvar.JoystickActive = false;
+            }
+        }
+
+        private void OnSelectCameraForJoystick(bool bNextCam)
+        {
+            SelectCameraForJoystick(bNextCam);
         }
     }
 }
