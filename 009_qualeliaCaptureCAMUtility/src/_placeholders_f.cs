@@ -1,19 +1,12 @@
 // PLACEHOLDERS, to be replaced: the contracts in 009 use LoginData, CCSequence, StreamMode and
 // CCLiveStreamData, so their real definitions (006's player types) must live in 009, namespace
 // qualelia.CaptureCAM: whoever writes them for real moves them here into their own files and deletes them
-// from this file. ClientConnectionInfo and Data.VideoFormat are written for real by part 010's work in 009:
-// delete them here when that lands.
+// from this file.
 using System;
 using System.Runtime.Serialization;
 
 namespace qualelia.CaptureCAM
 {
-    [DataContract]
-    public class ClientConnectionInfo
-    {
-        [DataMember] public string Address { get; set; }
-    }
-
     [DataContract]
     public class LoginData
     {
@@ -39,16 +32,5 @@ namespace qualelia.CaptureCAM
     public class CCLiveStreamData
     {
         [DataMember] public string Id { get; set; }
-    }
-}
-
-namespace qualelia.CaptureCAM.Data
-{
-    [DataContract]
-    public class VideoFormat
-    {
-        [DataMember] public int Width { get; set; }
-        [DataMember] public int Height { get; set; }
-        [DataMember] public int GopSize { get; set; }
     }
 }
