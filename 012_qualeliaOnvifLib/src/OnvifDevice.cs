@@ -7,6 +7,7 @@ using qualelia.Logging;
 using qualelia.OnvifLib.Onvif;
 using qualelia.OnvifLib.OnvifWSDL.DeviceManagement;
 using qualelia.OnvifLib.OnvifWSDL.Imaging;
+using AutoFocusMode = qualelia.OnvifLib.OnvifWSDL.Imaging.AutoFocusMode;
 
 namespace qualelia.OnvifLib
 {
