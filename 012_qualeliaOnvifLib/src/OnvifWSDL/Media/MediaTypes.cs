@@ -44,8 +44,35 @@ namespace qualelia.OnvifLib.OnvifWSDL.Media
 
         public IntRectangle Bounds;
 
+        public VideoSourceConfigurationExtension Extension;
+
         [System.Xml.Serialization.XmlAttributeAttribute()]
         public string token;
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public class VideoSourceConfigurationExtension
+    {
+        public Rotate Rotate;
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public class Rotate
+    {
+        public RotateMode Mode;
+
+        public int Degree;
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool DegreeSpecified;
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public enum RotateMode
+    {
+        OFF,
+        ON,
+        AUTO,
     }
 
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
@@ -103,12 +130,31 @@ namespace qualelia.OnvifLib.OnvifWSDL.Media
         H264,
     }
 
+    /// <summary>
+    /// Compared by value (width, then height) and shown as "WidthxHeight", as the configuration screens list and
+    /// match resolutions.
+    /// </summary>
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
-    public class VideoResolution
+    public class VideoResolution : System.IComparable<VideoResolution>
     {
         public int Width;
 
         public int Height;
+
+        public int CompareTo(VideoResolution other)
+        {
+            if (other == null)
+                return 1;
+            int widthComparisonResult = Width.CompareTo(other.Width);
+            if (widthComparisonResult != 0)
+                return widthComparisonResult;
+            return Height.CompareTo(other.Height);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("{0}x{1}", Width, Height);
+        }
     }
 
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
