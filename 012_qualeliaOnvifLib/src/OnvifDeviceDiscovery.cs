@@ -91,11 +91,14 @@ namespace qualelia.OnvifLib
                 CustomBinding customBinding = discoEndpoint.Binding as CustomBinding;
                 if (customBinding != null)
                 {
-                    UdpTransportBindingElement udp = customBinding.Elements.Find<TransportBindingElement>() as UdpTransportBindingElement;
-                    if (udp != null)
+                    // Mono has no UdpTransportBindingElement (System.ServiceModel.Channels); there the probe
+                    // keeps the default time to live.
+                    try
                     {
-                        // Allows multicast probes to cross up to five routers.
-                        udp.TimeToLive = 5;
+                        SetTimeToLive(customBinding);
+                    }
+                    catch (System.IO.FileNotFoundException)
+                    {
                     }
                 }
 
@@ -119,6 +122,19 @@ namespace qualelia.OnvifLib
             catch (Exception e)
             {
                 qualeliaLogger.DebugFormat("Cannot start asynchronous Find: {0}.", e.Message);
+            }
+        }
+
+        /// <summary>
+        /// A method of its own, so that a runtime without UdpTransportBindingElement fails on calling it only.
+        /// </summary>
+        private static void SetTimeToLive(CustomBinding customBinding)
+        {
+            UdpTransportBindingElement udp = customBinding.Elements.Find<TransportBindingElement>() as UdpTransportBindingElement;
+            if (udp != null)
+            {
+                // Allows multicast probes to cross up to five routers.
+                udp.TimeToLive = 5;
             }
         }
 
