@@ -54,6 +54,10 @@ namespace qualelia.OnvifLib
             try
             {
                 client = new ImagingPortClient(binding, new EndpointAddress(uri));
+                // The header goes on before the first call: behaviours added after the channel opens are
+                // not applied.
+                if ( !String.IsNullOrEmpty(device.LoginName) )
+                    device.AddSecurityHeader(client.Endpoint);
 
                 // Try to execute an method to verifiy if device needs digest authorization
                 try
@@ -87,6 +91,8 @@ namespace qualelia.OnvifLib
                         // WCF only applies behaviours added before the channel opens, so this has
                         // to come before the first call.
                         client.Endpoint.Behaviors.Add(new HttpAuthorizationBehaviour(digestAuth));
+                        if ( !String.IsNullOrEmpty(device.LoginName) )
+                            device.AddSecurityHeader(client.Endpoint);
 
                         try
                         {
@@ -107,10 +113,6 @@ namespace qualelia.OnvifLib
                     client = null;
                 }
 
-                // The security header goes only on a client that got through the probe, and only
-                // when a login name is set.
-                if ( client != null && !String.IsNullOrEmpty(device.LoginName) )
-                    device.AddSecurityHeader(client.Endpoint);
             }
             catch ( Exception ex )
             {
