@@ -3,7 +3,7 @@ using qualelia.Capture.Utility;
 
 namespace qualelia.Capture.Encoders
 {
-    public class CEncoderManager
+    public partial class CEncoderManager
     {
         /// <summary>
         /// Lazily created without locking, so two threads reaching the first access at once could
