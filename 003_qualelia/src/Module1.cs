@@ -5,7 +5,7 @@ using System.Text;
 using qualelia.Capture.GigE;
 using qualelia.Logging;
 
-internal class Module1
+internal partial class Module1
 {
     #region user-defined code
 

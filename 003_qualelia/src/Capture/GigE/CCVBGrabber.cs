@@ -7,7 +7,6 @@ using System.Threading;
 using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.Utility;
 using qualelia.Logging;
-using qualelia.CaptureCAM.Interfaces;
 using qualelia.Capture.Encoders;
 
 namespace qualelia.Capture.GigE
@@ -254,7 +253,7 @@ namespace qualelia.Capture.GigE
             }
         }
 
-        protected override GigEStats GetGigEStats()
+        public override GigEStats GetGigEStats()
         {
             long aux = 0;
             // The address is read back as an integer; it is converted only when positive, and a
@@ -310,7 +309,7 @@ namespace qualelia.Capture.GigE
             return s;
         }
 
-        protected override void ResetGigEStats()
+        public override void ResetGigEStats()
         {
             base.ResetGigEStats();
             processedFrames = 0;

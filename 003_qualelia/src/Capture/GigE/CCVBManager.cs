@@ -13,7 +13,7 @@ namespace qualelia.Capture.GigE
 	/// <summary>
 	/// Manager object to interact with GigE cameras supported by the CVB runtime.
 	/// </summary>
-    public class CCVBManager : CGrabberManager {
+    public partial class CCVBManager : CGrabberManager {
 		/// <summary>
 		/// The version is cached after the first successful query; if the query fails, null is
 		/// returned and the next call asks again. Parts that do not parse are left at 0; for

@@ -9,7 +9,7 @@ using qualelia.Capture.Encoders;
 
 namespace qualelia.Capture.GigE
 {
-	public abstract class CGigEGrabber : IRemoteEncOutputDevice, IDisposable
+	public abstract partial class CGigEGrabber : IRemoteEncOutputDevice, IDisposable
 	{
 		public CGigEGrabber()
 		{
@@ -233,7 +233,7 @@ namespace qualelia.Capture.GigE
 			CEncoderManager.Instance.DeleteEncoder(enc);
 		}
 
-		protected virtual void ResetGigEStats()
+		public virtual void ResetGigEStats()
 		{
 			EncRejectedFrames = 0;
 			EncBytes = 0;
@@ -304,11 +304,6 @@ namespace qualelia.Capture.GigE
 			System.GC.SuppressFinalize(this);
 		}
 
-		[DllImport("kernel32.dll")]
-		private static extern unsafe bool UnmapViewOfFile(void* lpBaseAddress);
-
-		[DllImport("kernel32.dll")]
-		private static extern unsafe bool CloseHandle(void* hObject);
 
 
 		protected CGigECamSourceConfig runningConfig;

@@ -4,7 +4,6 @@ using System.ServiceModel;
 using System.Windows.Forms;
 using qualelia.CaptureCAM.Utility;
 using qualelia.Logging;
-using qualelia.CCUtil;
 using qualelia.Capture;
 using qualelia.Capture.Encoders;
 
@@ -567,7 +566,7 @@ namespace qualelia.Capture.GigE
 		{
 			// Both managers' IsDiscovering change notices are forwarded under this class's own
 			// property name.
-			if (e.PropertyName == CGigEManager.IsDiscoveringPropertyName || e.PropertyName == CMILManager.IsDiscoveringPropertyName)
+			if (e.PropertyName == CGigEManager.IsDiscoveringPropertyName || e.PropertyName == CGrabberManager.IsDiscoveringPropertyName)
 				RaisePropertyChanged(IsDiscoveringPropertyName);
 		}
 

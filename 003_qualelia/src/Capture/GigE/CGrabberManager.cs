@@ -13,7 +13,7 @@ namespace qualelia.Capture.GigE
 	/// <summary>
 	/// Base manager object to interact with GigE cameras supported by a GigE SDK runtime.
 	/// </summary>
-	public abstract class CGrabberManager : BaseBindingObject, IGigEManager, IDisposable {
+	public abstract partial class CGrabberManager : BaseBindingObject, IGigEManager, IDisposable {
 		/// <summary>
 		/// Name passed to RaisePropertyChanged when discovery starts.
 		/// </summary>

@@ -102,7 +102,7 @@ namespace qualelia.CaptureCAM
     /// <summary>
     /// Class used as a high resolution timer.
     /// </summary>
-    internal class CHiResTimer
+    internal partial class CHiResTimer
     {
         /// <summary>
         /// Static and process-wide; once enabled it stays enabled.

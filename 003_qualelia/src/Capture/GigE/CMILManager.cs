@@ -208,7 +208,7 @@ namespace qualelia.Capture.GigE
                         // LogValidationAttempt returns whether this attempt should be written,
                         // throttling repeated failures; the debug log then adds the running
                         // attempt count.
-                        if (CGigEManager.LogValidationAttempt(msg, callback, writeLog: false))
+                        if (CGigEManager.LogValidationAttempt(msg, callback, bLog: false))
                         {
                             if (CGigEManager.ValidationAttempts == 0)
                             {
@@ -227,7 +227,7 @@ namespace qualelia.Capture.GigE
                     if (!grabber.Initialize(gigEConfig, callback))
                     {
                         string msg = string.Format("MIL grabber <<{0}>> initialization failed: {1}", grabber.MAC, grabber.ValidationError);
-                        if (CGigEManager.LogValidationAttempt(msg, callback, writeLog: false))
+                        if (CGigEManager.LogValidationAttempt(msg, callback, bLog: false))
                         {
                             if (CGigEManager.ValidationAttempts == 0)
                             {

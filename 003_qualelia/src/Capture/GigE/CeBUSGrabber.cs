@@ -14,10 +14,11 @@ using qualelia.Capture.Encoders;
 using qualelia.Logging;
 using qualelia.Utility;
 using PvDotNet;
+using static Module1;
 
 namespace qualelia.Capture.GigE
 {
-    public class CeBUSGrabber : CGigEGrabber
+    public partial class CeBUSGrabber : CGigEGrabber
     {
         private double maxStatsLogInterval = 30;
 
@@ -346,7 +347,7 @@ namespace qualelia.Capture.GigE
             Stop(true);
         }
 
-        protected override GigEStats GetGigEStats()
+        public override GigEStats GetGigEStats()
         {
             GigEStats stats = base.GetGigEStats();
             stats.IsSlave = bIsSlave;
@@ -376,7 +377,7 @@ namespace qualelia.Capture.GigE
             return (stats);
         }
 
-        protected override void ResetGigEStats()
+        public override void ResetGigEStats()
         {
             CLock lk = null;
 
@@ -1319,14 +1320,14 @@ namespace qualelia.Capture.GigE
                                     if (conversionType != default(PvPixelType))
                                     {
                                         converter.Convert(buffer, convertBuffer, true);
-                                        if (!encoder.EncodeFrame(convertBuffer.Image.DataPointer.ToPointer(), imgTS, 0))
+                                        if (!encoder.EncodeFrame(convertBuffer.Image.DataPointer.ToPointer(), imgTS, null))
                                         {
                                             EncRejectedFrames++;
                                         }
                                     }
                                     else
                                     {
-                                        if (!encoder.EncodeFrame(buffer.Image.DataPointer.ToPointer(), imgTS, 0))
+                                        if (!encoder.EncodeFrame(buffer.Image.DataPointer.ToPointer(), imgTS, null))
                                         {
                                             EncRejectedFrames++;
                                         }

@@ -14,7 +14,7 @@ namespace qualelia.Capture.GigE
 	/// <summary>
 	/// Manager object to interact with GigE cameras supported by the eBUS runtime.
 	/// </summary>
-	public class CeBUSManager : CGrabberManager {
+	public partial class CeBUSManager : CGrabberManager {
 		/// <summary>
 		/// Registers PvDotNet with the GAC resolver before any eBUS type is used by this class.
 		/// </summary>

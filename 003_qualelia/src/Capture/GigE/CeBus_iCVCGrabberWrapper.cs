@@ -80,7 +80,7 @@ namespace qualelia.Capture.GigE
 
                     try
                     {
-                        result = (grabberC2PControlService.GetStatus() == GrabberStatus.g_error);
+                        result = ((GrabberStatus)grabberC2PControlService.GetStatus() == GrabberStatus.g_error);
                     }
                     catch (Exception)
                     {
@@ -424,7 +424,7 @@ namespace qualelia.Capture.GigE
         {
 
             EndpointAddress uri = null;
-            NetNamedPipeBinding pipeBinding = null;
+            NetTcpBinding pipeBinding = null;
             System.ServiceModel.ICommunicationObject o = null;
             IAsyncResult ar = null;
 
@@ -446,10 +446,10 @@ namespace qualelia.Capture.GigE
             try
             {
                 // Must match the URI format and id the grabber's host was opened with.
-                uri = new EndpointAddress(string.Format(GrabberCoreToProcessParams.GrabberC2PControlServiceURI, this.macId));
+                uri = new EndpointAddress(GrabberCoreToProcessParams.GetControlServiceURI(this.macId));
 
                 // Mirrors the host binding limits; smaller quotas here would reject large replies.
-                pipeBinding = new NetNamedPipeBinding(NetNamedPipeSecurityMode.None);
+                pipeBinding = new NetTcpBinding(SecurityMode.None);
                 pipeBinding.ReceiveTimeout = TimeSpan.FromSeconds(60);
                 pipeBinding.SendTimeout = TimeSpan.FromSeconds(60);
                 pipeBinding.OpenTimeout = TimeSpan.FromSeconds(60);

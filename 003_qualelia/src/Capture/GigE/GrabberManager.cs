@@ -1,9 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using qualelia.CaptureCAM;
-using qualelia.Diagnostics;
 using qualelia.Logging;
-using qualelia.Processing;
 
 namespace qualelia.Capture.GigE
 {
@@ -34,7 +32,17 @@ namespace qualelia.Capture.GigE
         /// {0} is filled with a per-process id so each grabber process gets its own named pipe
         /// endpoint.
         /// </summary>
-        public static string GrabberC2PControlServiceURI = @"net.pipe://localhost/qualeliaGrabberC2PControlService_{0}";
+        public static string GrabberC2PControlServiceURI = @"net.tcp://127.0.0.1:{1}/qualeliaGrabberC2PControlService_{0}";
+        /// <summary>
+        /// The grabber processes listen on net.tcp (Mono has no net.pipe client): the port of
+        /// process id is GrabberC2PControlBasePort + id % GrabberC2PControlPortRange.
+        /// </summary>
+        public static int GrabberC2PControlBasePort = 19000;
+        public static int GrabberC2PControlPortRange = 500;
+        public static string GetControlServiceURI(ulong procId)
+        {
+            return string.Format(GrabberC2PControlServiceURI, procId, GrabberC2PControlBasePort + (int)(procId % (ulong)GrabberC2PControlPortRange));
+        }
         public GrabberCoreToProcessParams()
         {
         }

@@ -49,12 +49,12 @@ namespace qualelia.Capture.GigE
 
             try
             {
-                // The pipe URI is built from procId; the grabber wrapper builds its client address
+                // The URI is built from procId; the grabber wrapper builds its client address
                 // from the same format and the camera's MAC id, so both sides must use the same
                 // value.
                 host = ExposeService
                 ( 
-                    string.Format(GrabberCoreToProcessParams.GrabberC2PControlServiceURI, procId),
+                    GrabberCoreToProcessParams.GetControlServiceURI(procId),
                     typeof(IGrabberCoreToProcessWCF),
                     context);
 
@@ -87,10 +87,10 @@ namespace qualelia.Capture.GigE
             }
         }
 
-        private static NetNamedPipeBinding CreateNamedPipeBinding()
+        private static NetTcpBinding CreateNamedPipeBinding()
         {
-            // No transport security; the channel is a local named pipe.
-            var binding = new NetNamedPipeBinding(NetNamedPipeSecurityMode.None);
+            // No transport security; the channel is local (127.0.0.1).
+            var binding = new NetTcpBinding(SecurityMode.None);
 
             binding.ReceiveTimeout = TimeSpan.FromSeconds(60);
             binding.SendTimeout = TimeSpan.FromSeconds(60);

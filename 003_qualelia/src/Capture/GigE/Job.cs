@@ -2,7 +2,7 @@ using System;
 
 namespace qualelia.Capture.GigE
 {
-    public class Job : IDisposable
+    public partial class Job : IDisposable
     {
         unsafe void* m_handle = null;
         bool m_disposed;

@@ -11,12 +11,9 @@ using PvDotNet;
 using qualelia.Logging;
 using qualelia.Logging.Loggers;
 using qualelia.Utility;
-using qualelia.Processing;
-using qualelia.Diagnostics;
 using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.Utility;
 using System.Collections.Generic;
-using qualelia.Win32;
 
 namespace qualelia.Capture.GigE
 {

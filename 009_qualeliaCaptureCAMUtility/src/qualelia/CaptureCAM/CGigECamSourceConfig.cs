@@ -24,7 +24,7 @@ namespace qualelia.CaptureCAM
         }
 
         [DataMember] public string CameraName { get; set; }
-        [DataMember] public string CameraMAC { get; set; }
+        [DataMember] public ulong CameraMAC { get; set; }
         [DataMember] public int DeviceNumber { get; set; }
         [DataMember] public GigESDK ActiveGigESDK { get; set; }
         [DataMember] public bool IsSlave { get; set; }
