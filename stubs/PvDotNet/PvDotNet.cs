@@ -515,7 +515,8 @@ namespace PvDotNet
             Parameters.SetValue("Height", 480L);
             Parameters.SetValue("PixelFormat", PvPixelType.Mono8);
             Parameters.SetValue("AcquisitionFrameRate", 25.0);
-            Parameters.SetValue("GevCurrentIPAddress", (long)BitConverter.ToUInt32(System.Net.IPAddress.Parse(ip).GetAddressBytes(), 0));
+            byte[] ipBytes = System.Net.IPAddress.Parse(ip).GetAddressBytes();
+            Parameters.SetValue("GevCurrentIPAddress", ((long)ipBytes[0] << 24) | ((long)ipBytes[1] << 16) | ((long)ipBytes[2] << 8) | ipBytes[3]);
             Parameters.SetValue("GevSCDA", 0L);
             Parameters.SetValue("GevSCPHostPort", 0L);
             Parameters.SetCommand("AcquisitionStart", () => Start());

@@ -48,9 +48,11 @@ namespace qualelia.Capture.GigE
                 {
                     CGigEManager manager = CGigEManager.Instance;
                     manager.PortNr = port;
+                    // Both services share one listener (one binding) on the port.
+                    NetTcpBinding binding = CreateBinding();
                     newHost = new ServiceHost(manager, new Uri[] { });
-                    newHost.AddServiceEndpoint(typeof(IGigEWCFControlService2), CreateBinding(), ServiceUri("127.0.0.1", port, ControlServicePath));
-                    newHost.AddServiceEndpoint(typeof(IGigEWCFDiagService), CreateBinding(), ServiceUri("127.0.0.1", port, DiagServicePath));
+                    newHost.AddServiceEndpoint(typeof(IGigEWCFControlService2), binding, ServiceUri("127.0.0.1", port, ControlServicePath));
+                    newHost.AddServiceEndpoint(typeof(IGigEWCFDiagService), binding, ServiceUri("127.0.0.1", port, DiagServicePath));
                     newHost.Open();
                     host = newHost;
                     return true;

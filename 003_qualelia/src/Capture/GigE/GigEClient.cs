@@ -66,19 +66,13 @@ namespace qualelia.Capture.GigE
         public FlirAx5MeasurementData GetFlirAx5MeasurementData(int digitizerId) { return Channel.GetFlirAx5MeasurementData(digitizerId); }
         public void Ping() { Channel.Ping(); }
 
+        /// <summary>
+        /// Drops the session. (Under Mono a graceful close of a duplex net.tcp session waits for
+        /// the whole send timeout, so the session is aborted.)
+        /// </summary>
         public void Dispose()
         {
-            try
-            {
-                if (State == CommunicationState.Opened)
-                    Close();
-                else
-                    Abort();
-            }
-            catch (Exception)
-            {
-                Abort();
-            }
+            Abort();
         }
     }
 

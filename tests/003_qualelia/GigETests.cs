@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.MemoryMappedFiles;
+using System.Linq;
+using System.Threading;
+using qualelia.Capture;
+using qualelia.Capture.Encoders;
+using qualelia.Capture.GigE;
+using qualelia.CaptureCAM;
+using Xunit;
+
+namespace qualelia.Tests
+{
+    /// <summary>
+    /// The grabber side of the GigE capture: the eBUS grabber process's control service (hosted
+    /// in-process as the grabber process hosts it), driven by the grabber wrapper, and the GigE
+    /// manager's services. The camera is the eBUS stand-in's test camera.
+    /// </summary>
+    public class GigETests
+    {
+        const string CameraMac = "00:11:1C:F0:00:01";
+
+        static GigETests()
+        {
+            GrabberCoreToProcessParams.GrabberC2PControlBasePort = 19850;
+            GrabberCoreToProcessParams.GrabberC2PControlPortRange = 40;
+            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
+        }
+
+        /// <summary>The capture consumer's end of the shared memory link of one communication id.</summary>
+        sealed class Consumer : IDisposable
+        {
+            readonly int commId;
+            readonly MemoryMappedFile memory;
+            readonly MemoryMappedViewAccessor view;
+            readonly EventWaitHandle request, reply;
+            readonly Thread thread;
+            volatile bool stop;
+            public readonly List<Tuple<byte[], bool>> Frames = new List<Tuple<byte[], bool>>();
+            public readonly ManualResetEvent ThreeFrames = new ManualResetEvent(false);
+
+            public Consumer(int commId)
+            {
+                this.commId = commId;
+                memory = MemoryMappedFile.CreateNew(EncSharedMemoryNames.Memory(commId), EncSharedMemoryNames.Size);
+                view = memory.CreateViewAccessor();
+                request = new EventWaitHandle(false, EventResetMode.AutoReset, EncSharedMemoryNames.RequestEvent(commId));
+                reply = new EventWaitHandle(false, EventResetMode.AutoReset, EncSharedMemoryNames.ReplyEvent(commId));
+                thread = new Thread(Run) { IsBackground = true };
+                thread.Start();
+            }
+
+            void Run()
+            {
+                var buffers = new Dictionary<int, MemoryMappedFile>();
+                while (!stop)
+                {
+                    if (!request.WaitOne(100))
+                        continue;
+                    int message = view.ReadInt32(0);
+                    int index = view.ReadInt32(8);
+                    if (message == (int)MessageId.MAP_BUFFER)
+                        buffers[index] = MemoryMappedFile.OpenExisting(EncSharedBuffers.BufferName(commId, index));
+                    else if (message == (int)MessageId.UNMAP_BUFFER && buffers.ContainsKey(index))
+                    {
+                        buffers[index].Dispose();
+                        buffers.Remove(index);
+                    }
+                    else if (message == (int)MessageId.ENCODED_FRAME)
+                    {
+                        int size = view.ReadInt32(12);
+                        bool key = view.ReadBoolean(24);
+                        byte[] data = new byte[size];
+                        using (var v = buffers[index].CreateViewAccessor(0, size))
+                            v.ReadArray(0, data, 0, size);
+                        lock (Frames)
+                        {
+                            Frames.Add(Tuple.Create(data, key));
+                            if (Frames.Count >= 3)
+                                ThreeFrames.Set();
+                        }
+                    }
+                    reply.Set();
+                }
+            }
+
+            public void Dispose()
+            {
+                stop = true;
+                thread.Join();
+                view.Dispose();
+                memory.Dispose();
+                request.Close();
+                reply.Close();
+            }
+        }
+
+        static string CameraSettingsFile(int width)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pvcfg");
+            File.WriteAllText(file, "<configuration><parameter name=\"Width\">" + width + "</parameter><parameter name=\"PixelFormat\">Mono8</parameter></configuration>");
+            return file;
+        }
+
+        static CGigECamSourceConfig CameraConfig(int width)
+        {
+            var config = new CGigECamSourceConfig();
+            config.ActiveGigESDK = GigESDK.eBUS;
+            config.CameraMAC = (ulong)HelperClass.MACStringToInt64(CameraMac);
+            config.CameraName = "Cam 1";
+            config.Dataformat = CameraSettingsFile(width);
+            config.UpdateDigitizerConfiguration();
+            config.EncConfig = new EncoderConfig { EncType = EncoderType.Intel, BitrateControl = BitrateControlType.ConstBitrate, Bitrate = 2000 };
+            return config;
+        }
+
+        static GigEStats CameraData()
+        {
+            return new GigEStats { MACAddress = CameraMac, IPAddress = "127.0.0.1", CameraVendor = "Stand-in", CameraModel = "GEV Test Pattern" };
+        }
+
+        [Fact]
+        public void GrabberServiceValidatesStartsAndDeliversEncodedFramesToSharedMemory()
+        {
+            ulong macId = (ulong)HelperClass.MACStringToInt64(CameraMac);
+            using (var consumer = new Consumer(7))
+            using (var context = new eBUSContext(macId))
+            using (var wrapper = new CeBUSGrabberWrapper(CameraData(), 0))
+            {
+                context.Initialize(CameraData());   // as the wrapper does right after starting the process
+                var result = wrapper.Validate(CameraConfig(640), 7, null, null);
+                Assert.True(result.Success, string.Join("; ", result.Messages.Select(m => m.Item2)));
+                Assert.Equal(640, result.Config.Width);
+                Assert.Equal(480, result.Config.Height);
+
+                string err = null;
+                Assert.True(wrapper.Start(ref err), err);
+                Assert.True(consumer.ThreeFrames.WaitOne(10000), "no encoded frames arrived");
+                Assert.True(wrapper.Stop());
+
+                lock (consumer.Frames)
+                {
+                    Assert.True(consumer.Frames[0].Item2);                       // starts with a key frame
+                    Assert.Equal(13 + 40 * 30, consumer.Frames[0].Item1.Length);  // one value per 16x16 block of 640x480
+                    Assert.NotEqual(consumer.Frames[1].Item1.Skip(13), consumer.Frames[2].Item1.Skip(13)); // the pattern moves
+                }
+                Assert.True(wrapper.GetGigEStats().EncFrames >= 3);
+            }
+        }
+
+        [Fact]
+        public void GrabberValidationReportsAWidthTheEncoderRefuses()
+        {
+            ulong macId = (ulong)HelperClass.MACStringToInt64(CameraMac);
+            using (var context = new eBUSContext(macId))
+            using (var wrapper = new CeBUSGrabberWrapper(CameraData(), 0))
+            {
+                context.Initialize(CameraData());
+                var result = wrapper.Validate(CameraConfig(1000), 8, null, null);
+                Assert.False(result.Success);
+                Assert.Contains(result.Messages, m => m.Item1 == WCFValidationMessageType.Error && m.Item2 == "Enc_Error_InvalidWidth");
+                Assert.Equal(1000, result.Config.Width);
+                string err = null;
+                Assert.False(wrapper.Start(ref err));   // not valid: not started
+            }
+        }
+
+        [Fact]
+        public void GigEManagerServiceListsTheCamerasAndAnswersPing()
+        {
+            const int port = 19860;
+            Assert.True(CWcfManager.Initialize(port));
+            try
+            {
+                Assert.True(CGigEManager.Instance.LoadMILAsync().Success);
+                Assert.Equal(GigESDK.eBUS, CGigEManager.Instance.Mode);
+
+                List<GigECamera> cams = null;
+                var client = new GigEDiagClient("127.0.0.1", port);
+                try
+                {
+                    for (int i = 0; i < 50 && (cams == null || cams.Count == 0); i++)
+                    {
+                        cams = client.GetGigECams();
+                        if (cams == null || cams.Count == 0)
+                            Thread.Sleep(100);
+                    }
+                }
+                finally
+                {
+                    qualelia.CaptureCAM.Utility.SafeCloseExtension.SafeClose(client);
+                }
+                Assert.NotNull(cams);
+                var cam = Assert.Single(cams);
+                Assert.Equal(CameraMac, cam.DeviceData.MACAddress);
+                Assert.Equal("127.0.0.1", cam.DeviceData.IPAddress);
+
+                using (var control = new GigEClient(null, port))
+                {
+                    Assert.True(control.ChannelIsOpen);
+                    Assert.True(control.IsMILLoaded());
+                    Assert.Equal(port, control.GetDiagnosticsPort());
+                }
+            }
+            finally
+            {
+                CWcfManager.Uninitialize();
+                CGigEManager.ClearManager();
+            }
+        }
+    }
+}
