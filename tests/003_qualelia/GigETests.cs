@@ -25,7 +25,24 @@ namespace qualelia.Tests
         {
             GrabberCoreToProcessParams.GrabberC2PControlBasePort = 19850;
             GrabberCoreToProcessParams.GrabberC2PControlPortRange = 40;
+        }
+
+        /// <summary>
+        /// The grabber process's context, made without installing a forms synchronization context
+        /// on the test thread (the process runs its message loop; the test thread does not).
+        /// </summary>
+        static eBUSContext NewContext(ulong macId)
+        {
+            bool autoInstall = System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall;
             System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
+            try
+            {
+                return new eBUSContext(macId);
+            }
+            finally
+            {
+                System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
+            }
         }
 
         /// <summary>The capture consumer's end of the shared memory link of one communication id.</summary>
@@ -125,7 +142,7 @@ namespace qualelia.Tests
         {
             ulong macId = (ulong)HelperClass.MACStringToInt64(CameraMac);
             using (var consumer = new Consumer(7))
-            using (var context = new eBUSContext(macId))
+            using (var context = NewContext(macId))
             using (var wrapper = new CeBUSGrabberWrapper(CameraData(), 0))
             {
                 context.Initialize(CameraData());   // as the wrapper does right after starting the process
@@ -153,7 +170,7 @@ namespace qualelia.Tests
         public void GrabberValidationReportsAWidthTheEncoderRefuses()
         {
             ulong macId = (ulong)HelperClass.MACStringToInt64(CameraMac);
-            using (var context = new eBUSContext(macId))
+            using (var context = NewContext(macId))
             using (var wrapper = new CeBUSGrabberWrapper(CameraData(), 0))
             {
                 context.Initialize(CameraData());
