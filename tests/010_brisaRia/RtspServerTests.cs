@@ -8,6 +8,7 @@ using System.Threading;
 using brisaRia;
 using qualelia.CaptureCAM.StreamUtilities.Rtsp;
 using qualelia.OnvifLib.OnvifWSDL.Media;
+using IPAddress = System.Net.IPAddress;
 using qualelia.OnvifLib.Rtsp;
 using RtspCamera;
 using Xunit;
