@@ -30,6 +30,66 @@ namespace qualelia.CaptureCAM
         [DataMember] public bool EnableLiveVideoWhenNotRecording { get; set; }
         [DataMember] public bool IsMarkedForDelete { get; set; }
         [XmlIgnore] public bool ReadOnly { get; set; }
+        [DataMember] public CameraSourceConfig Source { get; set; }
+        [DataMember] public CameraStreamConfig Stream { get; set; }
+        [DataMember] public CameraDisplayConfig DisplaySettings { get; set; }
+        [DataMember] public List<AlternativeLiveSourceConfig> AlternativeLiveSources { get; set; }
+
+        /// <summary>The storage as it is saved (a V4 server's storage is a <see cref="CameraStorageConfigV4"/>).</summary>
+        [DataMember(Name = "Storage")]
+        [XmlElement("Storage")]
+        public CameraStorageConfig StorageSettings { get; set; }
+
+        [XmlIgnore]
+        public ICameraStorageConfig Storage
+        {
+            get { return StorageSettings; }
+            set { StorageSettings = (CameraStorageConfig)value; }
+        }
+
+        public CameraConfig()
+        {
+        }
+
+        /// <summary>A new camera of type <paramref name="type"/>: its source settings, ports, display and storage.</summary>
+        public CameraConfig(CameraType type, bool isV4)
+        {
+            CamType = type;
+            Enabled = true;
+            Source = CreateSourceConfig(type);
+            Stream = new CameraStreamConfig();
+            DisplaySettings = new CameraDisplayConfig();
+            Storage = isV4 ? new CameraStorageConfigV4() : new CameraStorageConfig();
+        }
+
+        /// <summary>The source settings class of a camera type.</summary>
+        public static CameraSourceConfig CreateSourceConfig(CameraType type)
+        {
+            switch (type)
+            {
+                case CameraType.ONVIFCam:
+                case CameraType.RTSPCam:
+                    return new OnvifSourceConfig();
+                case CameraType.NetworkCam:
+                    return new AxisSourceConfig();
+                case CameraType.Live:
+                    return new PicoloDiligentSourceConfig();
+                case CameraType.Live_H264:
+                    return new UxH264SourceConfig();
+                case CameraType.HMICam:
+                    return new HMICameraConfig();
+                case CameraType.VMVCam:
+                    return new MachineVisionSourceConfig();
+                case CameraType.GigeESimple:
+                case CameraType.GigeESimpleSlave:
+                case CameraType.GigeE:
+                case CameraType.GigeM:
+                case CameraType.Gige:
+                    return new CGigECamSourceConfig();
+                default:
+                    return new CameraSourceConfig();
+            }
+        }
     }
 
     /// <summary>
@@ -44,10 +104,24 @@ namespace qualelia.CaptureCAM
         {
             Cameras = new List<CameraConfig>();
             CamIdsMarkedForStorageDeletion = new List<string>();
+            GeneralSettings = new GeneralServerConfig();
+            GlobalCameraSettings = new GeneralCameraConfig();
+            LiveViewPriorities = new SACPriorityConfig();
+            PTP = new PTPConfig();
+            PdaComm = new PdaCommConfig();
+            RtspServerConfig = new RtspServerConfig();
+            Snmp = new SNMPConfig();
         }
 
         [DataMember] public List<CameraConfig> Cameras { get; set; }
         [DataMember] public List<string> CamIdsMarkedForStorageDeletion { get; set; }
+        [DataMember] public GeneralServerConfig GeneralSettings { get; set; }
+        [DataMember] public GeneralCameraConfig GlobalCameraSettings { get; set; }
+        [DataMember] public SACPriorityConfig LiveViewPriorities { get; set; }
+        [DataMember] public PTPConfig PTP { get; set; }
+        [DataMember] public PdaCommConfig PdaComm { get; set; }
+        [DataMember] public RtspServerConfig RtspServerConfig { get; set; }
+        [DataMember] public SNMPConfig Snmp { get; set; }
         [XmlIgnore] public bool IsV4 { get; set; }
         [XmlIgnore] public bool ReadOnly { get; set; }
         [XmlIgnore] public bool CreatedFromFile { get; set; }
@@ -79,11 +153,18 @@ namespace qualelia.CaptureCAM
             }
         }
 
-        /// <summary>Copies the cameras that have an id, and the deletion list, into <paramref name="target"/>.</summary>
+        /// <summary>Copies the cameras that have an id, the deletion list and the server settings into <paramref name="target"/>.</summary>
         public void CopyValidMembersTo(VideoServerConfiguration target)
         {
             target.Cameras = Cameras.Where(camera => camera != null && !string.IsNullOrEmpty(camera.Id)).ToList();
             target.CamIdsMarkedForStorageDeletion = new List<string>(CamIdsMarkedForStorageDeletion);
+            target.GeneralSettings = GeneralSettings ?? new GeneralServerConfig();
+            target.GlobalCameraSettings = GlobalCameraSettings ?? new GeneralCameraConfig();
+            target.LiveViewPriorities = LiveViewPriorities ?? new SACPriorityConfig();
+            target.PTP = PTP ?? new PTPConfig();
+            target.PdaComm = PdaComm ?? new PdaCommConfig();
+            target.RtspServerConfig = RtspServerConfig ?? new RtspServerConfig();
+            target.Snmp = Snmp ?? new SNMPConfig();
         }
 
         public void LoadFromFile(string filename, bool isV4)
