@@ -24,7 +24,7 @@ namespace RecordingServer
         public long End;
     }
 
-    /// <summary>The server's state: run state, configuration, users, session and received commands.</summary>
+    /// <summary>The server's state: run state, configuration, users, session, received commands and PTZ of the cameras.</summary>
     public class RecordingServerState
     {
         public const int ServerVersion = 0x04000000; // 4.0.0
@@ -34,6 +34,7 @@ namespace RecordingServer
         public VideoServerConfiguration Configuration = VideoServerConfiguration.CreateDefaultConfiguration(true);
         public readonly Dictionary<string, string> Users = new Dictionary<string, string> { { "admin", string.Empty } };
         public readonly List<ReceivedCommand> Commands = new List<ReceivedCommand>();
+        public readonly Dictionary<string, CameraPtzState> Ptz = new Dictionary<string, CameraPtzState>();
         public Guid ConfigSessionId = Guid.Empty;
         public string ConfigSessionUser;
         public string ConfigSessionOwner;
@@ -84,6 +85,7 @@ namespace RecordingServer
             Add<ICCManagement>(address, CCServiceEndpoints.Management);
             Add<ICCConfigSession>(address, CCServiceEndpoints.ConfigSession);
             Add<ICCUserManagement>(address, CCServiceEndpoints.UserManagement);
+            Add<ICCPTZ>(address, CCServiceEndpoints.PTZ);
         }
 
         private void Add<TContract>(string address, string name)

@@ -20,6 +20,7 @@ namespace qualelia.CaptureCAM
         public const string Management = "CCManagement";
         public const string ConfigSession = "CCConfigSession";
         public const string UserManagement = "CCUserManagement";
+        public const string PTZ = "CCPTZ";
 
         public static NetTcpBinding CreateBinding()
         {

@@ -163,7 +163,7 @@ namespace qualelia.CaptureCAM
         [DataMember] public int MVisionControlPort { get; set; }
         [DataMember] public int MVisionDataPort { get; set; }
         [DataMember] public string ProgramName { get; set; }
-        [DataMember] public int ProgramID { get; set; }
+        [DataMember] public uint ProgramID { get; set; }
         [DataMember] public bool OfflineProcess { get; set; }
         [DataMember] public string OfflineSyncCamId { get; set; }
         [DataMember] public string CameraName { get; set; }
