@@ -13,7 +13,7 @@ namespace qualelia.CaptureCAM
     /// and the encoder settings. Validated by the GigE manager and handed to the grabber process.
     /// </summary>
     [DataContract]
-    public class CGigECamSourceConfig
+    public class CGigECamSourceConfig : CameraSourceConfig
     {
         public CGigECamSourceConfig()
         {
@@ -28,11 +28,8 @@ namespace qualelia.CaptureCAM
         [DataMember] public int DeviceNumber { get; set; }
         [DataMember] public GigESDK ActiveGigESDK { get; set; }
         [DataMember] public bool IsSlave { get; set; }
-        [DataMember] public int Width { get; set; }
-        [DataMember] public int Height { get; set; }
         [DataMember] public int MonoBits { get; set; }
         [DataMember] public int BandSize { get; set; }
-        [DataMember] public int GopSize { get; set; }
         /// <summary>Milliseconds.</summary>
         [DataMember] public int FrameTimeout { get; set; }
         [DataMember] public bool UseTurboDrive { get; set; }
