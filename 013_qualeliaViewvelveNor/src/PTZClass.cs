@@ -1,4 +1,4 @@
-// PTZ control of one camera tile (qualelia.CaptureCAM): PTZ mode by the mouse wheel button, pan/tilt by
+// PTZ control of one camera tile (qualelia.View.velveNor, where its callers look for it): PTZ mode by the mouse wheel button, pan/tilt by
 // dragging from the tile centre, zoom by the wheel, the overlay showing the move, mouse and joystick
 // settings, joystick button actions. The Axis joystick module is a device: with none attached
 // IsJoystickAvailable is false and the joystick has no buttons. The recording server's PTZ service
@@ -9,9 +9,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using qualelia.View.velveNor;
+using qualelia.CaptureCAM;
 
-namespace qualelia.CaptureCAM
+namespace qualelia.View.velveNor
 {
     /// <summary>
     /// Mouse PTZ settings: speed factor per axis (negative = inverted) and dead zone in pixels.
