@@ -2,6 +2,7 @@
 // form header, message/yes-no/exception dialogs with "do not show anymore", and the message box whose
 // choice can be remembered in the registry. Used by 005 and 013; in their plainest working form.
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
@@ -10,14 +11,45 @@ using Microsoft.Win32;
 namespace qualelia.CaptureCAM.Utility
 {
     /// <summary>
-    /// Base of the client's dialogs: a DevExpress form that opens centred on its parent.
+    /// Base of the client's dialogs: a DevExpress form that opens centred on its parent and tells
+    /// its data bindings when one of its properties (or one of a child control's) changed.
     /// </summary>
-    public class BaseQualeliaDxForm : DevExpress.XtraEditors.XtraForm
+    public class BaseQualeliaDxForm : DevExpress.XtraEditors.XtraForm, INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public BaseQualeliaDxForm()
         {
             StartPosition = FormStartPosition.CenterParent;
             ShowInTaskbar = false;
+        }
+
+        protected void RaisePropertyChanged(string propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        protected void RaisePropertyChanged(BaseBindingControl control, string propertyName)
+        {
+            if (control != null)
+                control.RaisePropertyChanged(propertyName);
+        }
+    }
+
+    /// <summary>
+    /// A user control whose properties can be bound: it reports their changes.
+    /// </summary>
+    public class BaseBindingControl : UserControl, INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public void RaisePropertyChanged(string propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 
