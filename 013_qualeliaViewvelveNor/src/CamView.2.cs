@@ -8,7 +8,6 @@ using System.ServiceModel;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using qualelia.CaptureCAM;
-using qualelia.CaptureCAM.Player;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Forms;
 using qualelia.Client.View;

@@ -11,7 +11,6 @@ using DevExpress.XtraLayout;
 using DevExpress.XtraLayout.Utils;
 using DevExpress.XtraLayout.Customization;
 using qualelia.CaptureCAM;
-using qualelia.CaptureCAM.Client;
 using qualelia.Client.Data;
 using qualelia.Client.View;
 using qualelia.View.velveNor.Properties;

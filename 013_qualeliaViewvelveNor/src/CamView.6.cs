@@ -23,7 +23,6 @@ using qualelia.Client.View;
 using qualelia.Client.Data;
 using qualelia.View.Utility;
 using qualelia.CaptureCAM;
-using qualelia.CaptureCAM.CamPlayer;
 using qualelia.Logging;
 
 namespace qualelia.View.velveNor

@@ -8,7 +8,6 @@ using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using qualelia.CaptureCAM;
-using qualelia.CaptureCAM.Server.Service;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Controls;
 using qualelia.Logging;

@@ -12,7 +12,7 @@ using System.Xml;
 using qualelia.Client.Data;
 using qualelia.Client.View;
 
-namespace qualelia.View.Utility
+namespace qualelia.Client.View
 {
     [Flags]
     public enum ChannelTreeFilter
@@ -45,7 +45,10 @@ namespace qualelia.View.Utility
         event EventHandler AfterSelectionChanged;
         event ChannelTreeDoubleClickHandler DoubleClick;
     }
+}
 
+namespace qualelia.View.Utility
+{
     /// <summary>
     /// A combo whose drop-down is a control (Popup); reports a changed value.
     /// </summary>
