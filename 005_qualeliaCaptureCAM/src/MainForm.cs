@@ -70,9 +70,9 @@ namespace qualelia.CaptureCAM
 			SetAppMode(AppMode.LiveView);
 
             ScreenModes viewMode;
-            // Restores the screen mode from the live view's settings. ScreenModes.None keeps the
+            // Restores the screen mode from the live view's settings. ScreenModes.Normal keeps the
             // normal window.
-            if (liveViewControl.DataContext.GetCurrentScreenMode(out viewMode) && viewMode != ScreenModes.None)
+            if (liveViewControl.DataContext.GetCurrentScreenMode(out viewMode) && viewMode != ScreenModes.Normal)
             {
                 SwitchScreenMode(viewMode);
             }
@@ -541,7 +541,7 @@ namespace qualelia.CaptureCAM
 
         internal void SwitchScreenMode(ScreenModes mode)
         {
-            if (mode == ScreenModes.None) ResetNormalScreenMode();
+            if (mode == ScreenModes.Normal) ResetNormalScreenMode();
             else
             {
                 Control camview = null;

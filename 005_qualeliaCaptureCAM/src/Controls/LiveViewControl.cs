@@ -1576,13 +1576,13 @@ namespace qualelia.CaptureCAM.Controls
 			{
 				if (screenMode == ScreenModes.Normal)
 				{
-					// With Alt held, several monitors give AllScreens and a single monitor gives
-					// WindowFullscreen. Without Alt, a maximized main form gives WindowFullscreen,
-					// otherwise FullscreenMaximized.
+					// With Alt held, several monitors give FullAllScreens and a single monitor gives
+					// FullScreen. Without Alt, a maximized main form gives FullScreen,
+					// otherwise Enlarged.
 					if (altKeyPressed)
-						newScreenMode = (System.Windows.Forms.Screen.AllScreens.Length > 1 ? ScreenModes.AllScreens : ScreenModes.WindowFullscreen);
+						newScreenMode = (System.Windows.Forms.Screen.AllScreens.Length > 1 ? ScreenModes.FullAllScreens : ScreenModes.FullScreen);
 					else
-						newScreenMode = (MainForm.Instance.WindowState == FormWindowState.Maximized ? ScreenModes.WindowFullscreen : ScreenModes.FullscreenMaximized);
+						newScreenMode = (MainForm.Instance.WindowState == FormWindowState.Maximized ? ScreenModes.FullScreen : ScreenModes.Enlarged);
 					liveViewModel.SetScreenMode(newScreenMode);
 					return true;
 				}

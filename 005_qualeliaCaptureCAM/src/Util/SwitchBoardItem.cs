@@ -12,7 +12,8 @@ namespace qualelia.CaptureCAM.Util
         OpenConfig, SaveConfig, DoorExit, EmptyConfig, UndoPendingChanges, HomePosition, Pin,
         RebootCamera, OpenCamera,
         MatroxCaptureAssistant, MatroxIntellicam,Star,Stop_UAC,Play_UAC,Restart_UAC,
-        StartCapture, StopCapture, ApplyStorageAllCams
+        StartCapture, StopCapture, ApplyStorageAllCams,
+        ErrorMsg, WarningMsg
     };
     /// <summary>
     /// Values are image list positions. LoadingStart to LoadingEnd (3 to 10) is an animation range,
@@ -27,7 +28,9 @@ namespace qualelia.CaptureCAM.Util
         PDA,PDAChanges,
         RebootAnimatedFirst, RebootAnimatedLast = 34,
         CameraRemove, SNMPServer,SNMPServerChanges,SACLivePriorities, SACLivePrioritiesChanges, TimeSync, TimeSyncChanges,
-        ConfigurationChanges, RTSPServer, RTSPServerChanges
+        ConfigurationChanges, RTSPServer, RTSPServerChanges,
+        Error, ApplyOK, ApplyNeeded, Disabled,
+        Refresh = LoadingStart
     }
 
     public enum LiveViewRibbonImageIndex { ServerAdd = 0, ServerDelete, ServerRefresh, ServerConfigure, Erase,Refresh,Configure, New, Open, Save, Info , World, Spread}

@@ -665,7 +665,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
 
         bool LoadC21Cameras()
         {
-            if (PlatformInfo.Platform == Platform.WinX64)
+            if (PlatformInfo.Platform == Platform.Win64)
                 return false;
 
             bool success = false;

@@ -23,7 +23,6 @@ using qualelia.CaptureCAM.AD;
 using System.Threading;
 using qualelia.CaptureCAM.Services;
 using System.Security.Principal;
-using CaptureVersionInfo = qualelia.CaptureCAM.Utility.CaptureVersionInfo;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig
 {
