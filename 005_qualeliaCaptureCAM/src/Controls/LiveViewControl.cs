@@ -1108,7 +1108,7 @@ namespace qualelia.CaptureCAM.Controls
 		{
 			try
 			{
-				qualelia.evriZa.CCSupportFileCreator.Create();
+				qualelia.evriZa.SilentRunner.CreateSupportFile();
 			}
 			catch (Exception ex)
 			{

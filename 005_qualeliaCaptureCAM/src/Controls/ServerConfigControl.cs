@@ -142,25 +142,6 @@ namespace qualelia.CaptureCAM.Controls
         #region Drag & Drop - enums/Structs
 
         /// <summary>
-        /// Last received/last processed mouse state for the treelist. Needed for Drag & Drop 
-        /// </summary>
-        enum TreelistMouseState
-        {
-            /// <summary>
-            /// Plain states take single low bits; the drag states use the 0x0100 and 0x0200 bits,
-            /// and MouseDragging (0xFF00) covers the whole high byte, so it can be tested as a mask
-            /// against both drag states.
-            /// </summary>
-            None = 0,
-            MouseDown_Left = 1,
-            MouseUp_Left = 2,
-            MouseMove = 4,
-            MouseDragging = 0xFF00,
-            MouseDragStarted = 0x0100,
-            MouseDragDropped = 0x0200
-        }
-
-        /// <summary>
         /// Distance in pixels the mouse must move from ptDragStart after a left button press before
         /// a drag begins, so small jitter during a click does not start a drag.
         /// </summary>
@@ -177,7 +158,7 @@ namespace qualelia.CaptureCAM.Controls
         /// <summary>
         /// currently selected action for click on the status bar error message
         /// </summary>
-        StatusBarErrorMessageDoubleClickAction currErrorDoubleClickedAction = StatusBarErrorMessageDoubleClickAction.NoAction;
+        StatusBarErrorMessageDoubleClickAction currErrorDoubleClickedAction = StatusBarErrorMessageDoubleClickAction.None;
         #endregion Drag & Drop enums/Structs
 
         #region Drag & Drop
@@ -187,9 +168,9 @@ namespace qualelia.CaptureCAM.Controls
         DevExpress.XtraTreeList.Nodes.TreeListNode _dropNode;
 
         /// <summary>
-        /// By default any of the drag states in the MouseDragging mask allows dragging.
+        /// By default a pressed user, user group or camera allows dragging.
         /// </summary>
-        TreelistMouseState allowDragState = TreelistMouseState.MouseDragging;
+        TreelistMouseState allowDragState = TreelistMouseState.LocalUserObject | TreelistMouseState.DomainUser | TreelistMouseState.DomainUserGroup | TreelistMouseState.SingleCamera;
         /// <summary>
         /// Point.Empty means no drag start has been recorded yet.
         /// </summary>

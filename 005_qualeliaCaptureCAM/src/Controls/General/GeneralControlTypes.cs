@@ -7,8 +7,6 @@ namespace qualelia.CaptureCAM.Controls.General
         BestFit = 2
     }
 
-    public delegate void BarResizedHandler(object sender, BarResizedEventArgs e);
-
     public enum LabelPosition
     {
         BelowBar = 0,

@@ -662,7 +662,7 @@ namespace qualelia.CaptureCAM.Controls.General
 							new Rectangle((int)labelLeft, (int)Math.Ceiling(topLabelY), (int)Math.Ceiling(label.TextSize.Width), (int)Math.Ceiling(label.TextSize.Height));
 					}
 
-					if (bar != null && LabelPosition == LabelPosition.BelowBar && _annotationLabelKind != AnnotationToLabelKind.None)
+					if (bar != null && LabelPosition == LabelPosition.BelowBar && _annotationLabelKind != AnnotationToLabelKind.Never)
 					{
 						bool bDraw = false;
 						if (_annotationLabelKind == AnnotationToLabelKind.Always)

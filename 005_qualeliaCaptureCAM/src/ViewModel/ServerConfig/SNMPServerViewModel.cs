@@ -30,7 +30,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
         [Obfuscation(Feature = "renaming", ApplyToMembers = false)]
         public class QualeliaSnmpDiagClientVM:BaseBindingObject
         {
-            private CCSnmpDiagClient diag;
+            private QualeliaSnmpDiagClient diag;
             private string protocol;
             private string lastMessage;
 
@@ -39,7 +39,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
             /// </summary>
             /// <param name="newDiag">The new diag.</param>
             /// <returns>true if an update happened, false if not.</returns>
-            public bool UpdateDiag(CCSnmpDiagClient newDiag)
+            public bool UpdateDiag(QualeliaSnmpDiagClient newDiag)
             {
                 // A null newDiag never takes this early return, so passing null always clears the
                 // row and raises change notifications.
@@ -65,7 +65,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
                         case QualeliaSnmpProtocolVersions.V1:
                             sb.Append("V1,");
                             break;
-                        case QualeliaSnmpProtocolVersions.V2C:
+                        case QualeliaSnmpProtocolVersions.V2c:
                             sb.Append("V2c,");
                             break;
                         case QualeliaSnmpProtocolVersions.V3:
@@ -568,7 +568,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
         /// </summary>
         public void CreateTree()
         {
-            using (QualeliaSnmp snmp = new QualeliaSnmp(QualeliaSnmpProductId.CCAM))
+            using (QualeliaSnmp snmp = new QualeliaSnmp(QualeliaSnmpProductId.GarreNix))
             {
                 // The root node's display name and full Oid are both the base OID. Children build
                 // their Oid by appending their sub-ID.
@@ -685,10 +685,10 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
                 // The first reply is shown at once; later values come through HandleDiagnoseInfo
                 // from the periodic request.
                 var diags = await server.DoRequest(req);
-                CCSnmpObjectInfo objectInfo = null;
+                QualeliaSnmpObjectInfo objectInfo = null;
                 if (diags != null && diags.Count > 0)
                 {
-                    objectInfo = diags[0] as CCSnmpObjectInfo;
+                    objectInfo = diags[0] as QualeliaSnmpObjectInfo;
                 }
                 UpdateObjectInfo(objectInfo);
             }
@@ -759,9 +759,9 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
                 if (diag != null)
                 {
                     // An exact type match is used, so subclasses of these types are ignored.
-                    if (diag.GetType() == typeof(CCSnmpObjectInfo))
+                    if (diag.GetType() == typeof(QualeliaSnmpObjectInfo))
                     {
-                        UpdateObjectInfo(diag as CCSnmpObjectInfo);
+                        UpdateObjectInfo(diag as QualeliaSnmpObjectInfo);
                     } else if (diag.GetType() == typeof(CCSnmpDiag))
                     {
                         UpdateServerDiag(diag as CCSnmpDiag);
@@ -771,7 +771,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
 
         }
 
-        public void UpdateObjectInfo(CCSnmpObjectInfo objectInfo)
+        public void UpdateObjectInfo(QualeliaSnmpObjectInfo objectInfo)
         {
             // The OID check runs before the UI-thread hop, so a stale reply is dropped on any
             // thread. A null objectInfo passes through and clears the displayed fields.
@@ -784,7 +784,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
             // control's thread; without a control the update runs on the calling thread.
             if (control != null && control.InvokeRequired)
             {
-                control.BeginInvoke(new Action<CCSnmpObjectInfo>(UpdateObjectInfo), objectInfo);
+                control.BeginInvoke(new Action<QualeliaSnmpObjectInfo>(UpdateObjectInfo), objectInfo);
                 return;
             }
 

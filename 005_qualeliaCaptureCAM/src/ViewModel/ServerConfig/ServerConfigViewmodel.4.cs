@@ -285,9 +285,9 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
                 rtspServerVm.SafeAdd(newCamVm);
             }
 
-            // Only ApplyLive sends the config to the server. Any other non-cancel command finishes
+            // Only FinishWithApply sends the config to the server. Any other non-cancel command finishes
             // locally, marks the monitor as wizard-applied and selects the new camera.
-            if (newCamVm.WizardCommand == CustomWizardCommand.ApplyLive)
+            if (newCamVm.WizardCommand == CustomWizardCommand.FinishWithApply)
             {
                 newCamVm.SetApplyDescription(Properties.Resources.CameraConfigurationWizard_Finish_Applying);
                 ApplyConfigToServer(ccManagementMonitor);

@@ -28,7 +28,7 @@ using qualelia.CaptureCAM.Utility.Upgrades;
 using qualelia.CaptureCAM.Util.PTZ;
 using qualelia.CaptureCAM.Utility.AD;
 using System.Threading.Tasks.Schedulers;
-using renviMex;
+using RenviMex;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraOverview;
 using qualelia.CaptureCAM.ViewModel.FileBrowse;
@@ -37,7 +37,7 @@ using qualeliaCCInterfaces;
 using System.IO;
 using System.Security.Principal;
 using qualeliaCCPlayer;
-using evriZa;
+using qualelia.evriZa;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig
 {

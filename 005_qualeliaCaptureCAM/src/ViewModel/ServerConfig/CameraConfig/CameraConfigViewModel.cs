@@ -1548,8 +1548,8 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             WizardCommand = wizardCommand;
             switch (wizardCommand)
             {
-                case CustomWizardCommand.Finish:
-                case CustomWizardCommand.Apply:
+                case CustomWizardCommand.FinishWithoutApply:
+                case CustomWizardCommand.FinishWithApply:
                     wizardcontrol.FinishWizard();
                     break;
                 case CustomWizardCommand.Cancel:

@@ -10,7 +10,7 @@ using qualelia.OnvifLib;
 using qualelia.OnvifLib.Onvif;
 using qualelia.OnvifLib.OnvifWSDL.DeviceManagement;
 using qualelia.OnvifLib.OnvifWSDL.Media;
-using qualelia.OnvifLib.Utilities;
+using static qualelia.OnvifLib.Utilities;
 using qualelia.Utility;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using DevExpress.XtraEditors;
 using qualelia.CaptureCAM.Controls;
 using qualelia.CaptureCAM.Controls.Converters;
-using qualelia.CaptureCAM.Controls.General.StackedBarsControl;
+using static qualelia.CaptureCAM.Controls.General.StackedBarsControl;
 using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Storage;
 using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.Utility;

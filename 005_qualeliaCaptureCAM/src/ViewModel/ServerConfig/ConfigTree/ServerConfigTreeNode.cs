@@ -96,7 +96,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree
                 case ConfigTreeNodeTypes.UserMgmtDomainUserGroups: return Properties.Resources.UserManagement_NodeText_DomainUserGroups;
                 case ConfigTreeNodeTypes.PDAConfig: return Properties.Resources.ConfigTree_NodeText_PDAComm;
                 case ConfigTreeNodeTypes.SNMPServer: return Properties.Resources.ConfigTree_NodeText_SNMPServer;
-                case ConfigTreeNodeTypes.ServerAccess: return Properties.Resources.ConfigTree_NodeText_ServerAccess;
+                case ConfigTreeNodeTypes.SACRoot: return Properties.Resources.ConfigTree_NodeText_ServerAccess;
                 case ConfigTreeNodeTypes.SACLivePriorities: return Properties.Resources.ConfigTree_NodeText_LiveViewPriorities;
                 case ConfigTreeNodeTypes.SACReservedLicenses: return Properties.Resources.ConfigTree_NodeText_PDALicenseReservation;
                 case ConfigTreeNodeTypes.TimeSync: return Properties.Resources.ConfigTree_NodeText_TimeSync;
@@ -114,7 +114,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree
             switch (NodeType)
             {
                 case ConfigTreeNodeTypes.ServiceRoot: CreateServiceChildNodes(); break;
-                case ConfigTreeNodeTypes.ServerAccess: CreateServerAccessChildNodes(); break;
+                case ConfigTreeNodeTypes.SACRoot: CreateServerAccessChildNodes(); break;
                 case ConfigTreeNodeTypes.CameraConfigRoot: CreateCameraConfigChildNodes(); break;
                 // Leaf types keep childNodes null; callers and VirtualTreeGetChildNodes must allow
                 // for that.
@@ -375,7 +375,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree
                         return nImageIndex;
                     }
                 case ConfigTreeNodeTypes.CameraConfigRoot:
-                case ConfigTreeNodeTypes.ServerAccess:
+                case ConfigTreeNodeTypes.SACRoot:
                 case ConfigTreeNodeTypes.GeneralServerSettings:
                 case ConfigTreeNodeTypes.GeneralCameraSettings:
                     {

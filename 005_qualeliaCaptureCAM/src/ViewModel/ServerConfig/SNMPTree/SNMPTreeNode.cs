@@ -25,7 +25,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.SNMPTree
             Type = type;
             // Type is a flag set, so every type with the Container bit set gets a child list.
             // Other nodes have null Children and show no children.
-            if ((type & SNMPTreeNodeTypes.Container) != 0)
+            if ((type & SNMPTreeNodeTypes.Folder) != 0)
                 Children = new List<TreeList.IVirtualTreeListData>();
         }
         

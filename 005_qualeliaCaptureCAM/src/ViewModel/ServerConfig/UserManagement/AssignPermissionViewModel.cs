@@ -10,8 +10,6 @@ using qualelia.CaptureCAM.Properties;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement
 {
-    public delegate void CCPermissionChangedHandler(uint rightId, bool bAll, bool bNone, List<string> camsAllowed);
-    public delegate void CCPermissionsChangedErrorHandler(string message);
 
     [Obfuscation]
     public class AssignPermissionViewModel : IDisposable
