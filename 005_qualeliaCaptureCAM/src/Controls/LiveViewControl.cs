@@ -27,7 +27,7 @@ using qualelia.CaptureCAM.Controls.General;
 
 namespace qualelia.CaptureCAM.Controls
 {
-	public partial class LiveViewControl : BaseQualeliaDxControl, qualelia.CaptureCAM.Utility.IVisualRibbonProvider, view.ICamDiagnosticsMonitor
+	public partial class LiveViewControl : BaseQualeliaDxControl, qualelia.CaptureCAM.Controls.IVisualRibbonProvider, view.ICamDiagnosticsMonitor
 	{
 		internal LiveViewModel DataContext { get { return liveViewModel; } }
 

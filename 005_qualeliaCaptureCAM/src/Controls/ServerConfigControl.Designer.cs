@@ -5,7 +5,7 @@ using qualelia.CaptureCAM.Util;
 
 namespace qualelia.CaptureCAM.Controls
 {
-    public partial class ServerConfigControl : qualelia.CaptureCAM.Utility.BaseQualeliaDxControl, qualelia.CaptureCAM.Utility.IVisualRibbonProvider, qualelia.CaptureCAM.ViewModel.ServerConfig.IServiceMonitor, qualelia.CaptureCAM.Utility.IBodyControlContainer, qualelia.CaptureCAM.Utility.IFormInvoker, qualelia.View.velveNor.ICamDiagnosticsMonitor
+    public partial class ServerConfigControl : qualelia.CaptureCAM.Utility.BaseQualeliaDxControl, qualelia.CaptureCAM.Controls.IVisualRibbonProvider, qualelia.CaptureCAM.ViewModel.ServerConfig.IServiceMonitor, qualelia.CaptureCAM.Controls.IBodyControlContainer, qualelia.CaptureCAM.Utility.IFormInvoker, qualelia.View.velveNor.ICamDiagnosticsMonitor
     {
         private void InitBinding()
         {
