@@ -468,7 +468,7 @@ namespace DevExpress.XtraTreeList
             void VirtualTreeSetCellValue(VirtualTreeSetCellValueInfo info);
         }
 
-        private readonly TreeView view = new TreeView { Dock = DockStyle.Fill, HideSelection = false, DrawMode = TreeViewDrawMode.OwnerDrawText, FullRowSelect = true, BorderStyle = BorderStyle.None };
+        private readonly TreeView view = new TreeView { Dock = DockStyle.Fill, HideSelection = false, DrawMode = TreeViewDrawMode.OwnerDrawText, FullRowSelect = true, BorderStyle = System.Windows.Forms.BorderStyle.None };
         private readonly Panel header = new Panel { Dock = DockStyle.Top, Height = 20 };
         private object dataSource;
         private TreeListNode focusedNode;
