@@ -142,9 +142,18 @@ namespace DevExpress.XtraBars
         internal virtual void PerformClick(BarItemLink link)
         {
             if (!enabled) return;
+            OnPress(link);
+            OnClick(link);
+        }
+
+        /// <summary>Raises ItemPress for a press on the item.</summary>
+        protected virtual void OnPress(BarItemLink link) { ItemPress?.Invoke(this, new ItemClickEventArgs(this, link)); }
+
+        /// <summary>Raises ItemClick on the item and its host.</summary>
+        protected virtual void OnClick(BarItemLink link)
+        {
             ItemClickEventArgs args = new ItemClickEventArgs(this, link);
             ItemClick?.Invoke(this, args);
-            ItemPress?.Invoke(this, args);
             Host?.RaiseItemClick(args);
         }
 
@@ -808,11 +817,12 @@ namespace DevExpress.XtraBars
             Fill(strip.Items);
             strip.Closed += (s, e) => CloseUp?.Invoke(this, EventArgs.Empty);
             strip.Show(screenPoint);
-            Popup?.Invoke(this, EventArgs.Empty);
+            OnPopup();
         }
 
         public void ShowPopup(BarManager manager, Point screenPoint) { Manager = manager; ShowPopup(screenPoint); }
         public void HidePopup() { if (strip != null && strip.Visible) strip.Close(); }
+        protected virtual void OnPopup() { Popup?.Invoke(this, EventArgs.Empty); }
 
         void IBarItemHost.OnItemChanged(BarItem item) { if (strip == null) return; foreach (BarItemLink link in ItemLinks) if (link.Item == item && link.ShownItem != null) item.ApplyTo(link.ShownItem, true); }
         void IBarItemHost.OnLinksChanged() { }

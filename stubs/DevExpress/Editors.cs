@@ -1308,4 +1308,3 @@ namespace DevExpress.XtraEditors.ButtonPanel
     }
 }
 
-namespace DevExpress.XtraEditors.Popup { }

@@ -58,9 +58,6 @@ namespace DevExpress.Data.Filtering
     }
 }
 
-namespace DevExpress.Data.Filtering.Helpers { }
-namespace DevExpress.Data.Access { }
-namespace DevExpress.Data.Mask { }
 
 namespace DevExpress.XtraGrid
 {

@@ -660,4 +660,3 @@ namespace DevExpress.XtraLayout.HitInfo
     }
 }
 
-namespace DevExpress.XtraLayout.Customization { }

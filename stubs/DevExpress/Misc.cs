@@ -141,7 +141,6 @@ namespace DevExpress.XtraVerticalGrid.Events
     public delegate void CustomDrawRowValueCellEventHandler(object sender, CustomDrawRowValueCellEventArgs e);
 }
 
-namespace DevExpress.XtraVerticalGrid.ViewInfo { }
 
 namespace DevExpress.XtraEditors.DXErrorProvider
 {
@@ -182,7 +181,6 @@ namespace DevExpress.XtraPrinting
     public class PrintingSystem : Component { }
 }
 
-namespace DevExpress.Printing.Core.Native { }
 namespace DevExpress.Export { public enum ExportType { Default, DataAware, WYSIWYG } }
 namespace DevExpress.XtraPrinting
 {
@@ -531,3 +529,15 @@ namespace DevExpress.XtraGauges.Win.Gauges.Circular
         }
     }
 }
+
+// Namespaces the callers import without naming a type of them.
+namespace DevExpress.Data.Access { internal static class NamespaceMarker { } }
+namespace DevExpress.Data.Filtering.Helpers { internal static class NamespaceMarker { } }
+namespace DevExpress.Data.Mask { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraLayout.Customization { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraEditors.Popup { internal static class NamespaceMarker { } }
+namespace DevExpress.Utils.Registrator { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraTreeList.StyleFormatConditions { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraBars.Ribbon.ViewInfo { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraVerticalGrid.ViewInfo { internal static class NamespaceMarker { } }
+namespace DevExpress.Printing.Core.Native { internal static class NamespaceMarker { } }

@@ -96,7 +96,8 @@ namespace DevExpress.XtraBars.Navigation
         public string Text { get { return text; } set { text = value ?? ""; AccordionControl?.UpdateHeader(this); } }
         public string Hint { get; set; }
         public ElementStyle Style { get; set; }
-        public bool Expanded { get { return expanded; } set { if (expanded == value) return; expanded = value; AccordionControl?.OnElementExpanded(this); } }
+        public bool Expanded { get { return expanded; } set { if (expanded != value) SetExpanded(value, false); } }
+        protected virtual void SetExpanded(bool value, bool shouldRunAnimation) { expanded = value; AccordionControl?.OnElementExpanded(this); }
         public bool Visible { get { return visible; } set { visible = value; AccordionControl?.Rebuild(); } }
         public bool Enabled { get { return enabled; } set { enabled = value; AccordionControl?.UpdateHeader(this); } }
         public Image Image { get { return image; } set { image = value; AccordionControl?.UpdateHeader(this); } }

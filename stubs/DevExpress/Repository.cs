@@ -475,7 +475,8 @@ namespace DevExpress.XtraEditors.Repository
         public bool ShowValueToolTip { get; set; }
         public bool ShowLabels { get; set; }
         public bool HighlightSelectedRange { get; set; }
-        public AppearanceObject LabelAppearance { get; } = new AppearanceObject();
+        public virtual AppearanceObject LabelAppearance { get { return labelAppearance; } }
+        private readonly AppearanceObject labelAppearance = new AppearanceObject();
         public TrackBarLabelCollection Labels { get; } = new TrackBarLabelCollection();
         public event EventHandler<TrackBarValueToolTipEventArgs> BeforeShowValueToolTip;
         internal string RaiseBeforeShowValueToolTip(object sender, int value)

@@ -988,4 +988,3 @@ namespace DevExpress.XtraTreeList.ViewInfo
     }
 }
 
-namespace DevExpress.XtraTreeList.StyleFormatConditions { }

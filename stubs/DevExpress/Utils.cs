@@ -563,4 +563,3 @@ namespace DevExpress.Utils.Serializing
     }
 }
 
-namespace DevExpress.Utils.Registrator { }
