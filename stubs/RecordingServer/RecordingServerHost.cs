@@ -37,6 +37,7 @@ namespace RecordingServer
         public Guid ConfigSessionId = Guid.Empty;
         public string ConfigSessionUser;
         public string ConfigSessionOwner;
+        public RecordingStreams Streams;
 
         public bool CheckLogin(string userName, string password)
         {
@@ -69,6 +70,7 @@ namespace RecordingServer
         public RecordingServerHost(string address)
         {
             State = new RecordingServerState();
+            State.Streams = new RecordingStreams(State, address);
             // One host for all services: under Mono each host opens its own listener on the port.
             host = new ServiceHost(new RecordingService(State));
             binding.HostNameComparisonMode = HostNameComparisonMode.Exact;
@@ -97,10 +99,12 @@ namespace RecordingServer
         public void Open()
         {
             host.Open();
+            State.Streams.Open();
         }
 
         public void Dispose()
         {
+            State.Streams.Dispose();
             try
             {
                 host.Close(TimeSpan.FromSeconds(2));

@@ -173,46 +173,6 @@ namespace RecordingServer
         }
     }
 
-    /// <summary>Answers stream info; live sessions are refused, as there is no licence. No frames are sent.</summary>
-    public partial class RecordingService : ICCStreaming2
-    {
-
-        public CCStreamingInfo GetCameraStreamInfo(string cameraId)
-        {
-            lock (state.Lock)
-            {
-                var camera = state.Configuration.Cameras.FirstOrDefault(c => c.Id == cameraId);
-                if (camera == null)
-                    return new CCStreamingInfo { ServerVersion = RecordingServerState.ServerVersion, ErrorMessage = "Unknown camera " + cameraId };
-                return new CCStreamingInfo { ServerVersion = RecordingServerState.ServerVersion, Status = state.GetCameraStatus(camera), LiveStreams = new CCLiveStreamData[0] };
-            }
-        }
-
-        public CCLiveStreamInfo StartLiveSession(string cameraId, int destPortNr, StreamMode mode, bool bKeyFrameOnly, string username, string password)
-        {
-            return Refuse();
-        }
-
-        public CCLiveStreamInfo StartLiveSessionV4(string cameraId, int destPortNr, StreamMode mode, bool bKeyFrameOnly, LoginData logindata)
-        {
-            return Refuse();
-        }
-
-        private static CCLiveStreamInfo Refuse()
-        {
-            return new CCLiveStreamInfo { SessionId = 0, ErrorCode = 1, ErrorMessage = "No licence for live streams" };
-        }
-
-        public void KeepSessionAlive(string cameraId, int sessionId, bool bKeyFrameOnly) { }
-
-        public void EndSession(string cameraId, int sessionId) { }
-
-        public bool IsAlternativeLiveStreamReady(string altStreamId)
-        {
-            return false;
-        }
-    }
-
     public partial class RecordingService : ICCManagement
     {
         private int lastClientId;

@@ -4,18 +4,33 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using qualelia.CaptureCAM;
+using RecordingServer;
 using Xunit;
 
 namespace qualelia.Tests
 {
+    /// <summary>
+    /// The recording server stand-in on 127.0.0.1 with camera cam1, user admin (password "pw") and a
+    /// recording of cam1 of one minute, from two minutes ago, on replay stream port 19250.
+    /// Live sessions start past the licence check: the test gives them their slot.
+    /// </summary>
     public class PlayerServerFixture : IDisposable
     {
-        public readonly PlayerTestServer Server;
+        public const int ReplayPort = 19250;
+        public readonly RecordingServerHost Server;
+        public readonly Recording Recording;
 
         public PlayerServerFixture()
         {
             CCPlayer.Initialize(false, Path.Combine(Path.GetTempPath(), "qualelia-player-tests"), true, "4.0.4");
-            Server = new PlayerTestServer();
+            Server = new RecordingServerHost("127.0.0.1");
+            Server.State.Configuration.Cameras.Add(new CameraConfig { Id = "cam1", Name = "Camera 1", Enabled = true, CamType = CameraType.Onvif });
+            Server.State.Users["admin"] = "pw";
+            long begin = CCTimeConverter.ConvertToTimestamp(DateTime.Now.AddMinutes(-2));
+            Recording = new Recording { Begin = begin, End = begin + 60 * 10000000L, StreamPortNr = ReplayPort };
+            Server.State.Streams.Recordings["cam1"] = Recording;
+            Server.State.Streams.LiveRegistrator = cameraId => true;
+            Server.Open();
         }
 
         public void Dispose()
@@ -81,11 +96,11 @@ namespace qualelia.Tests
 
     public class PlayerTests : IClassFixture<PlayerServerFixture>
     {
-        readonly PlayerTestServer server;
+        readonly Recording server;
 
         public PlayerTests(PlayerServerFixture fixture)
         {
-            server = fixture.Server;
+            server = fixture.Recording;
         }
 
         [Fact]
@@ -95,11 +110,11 @@ namespace qualelia.Tests
             using (CCPlayer player = PlayerTestHelper.Open(form, "pw"))
             {
                 player.Command = CCPlayerCommand.Live;
-                Assert.True(PlayerTestHelper.Until(() => player.Status == CCPlayerStatus.Playing && player.CurrentTimeCode > server.RecordingEnd, 10000), "no live video: " + PlayerTestHelper.ErrorText(player));
+                Assert.True(PlayerTestHelper.Until(() => player.Status == CCPlayerStatus.Playing && player.CurrentTimeCode > server.End, 10000), "no live video: " + PlayerTestHelper.ErrorText(player));
                 using (Bitmap live = player.GetCurrentImage())
                     Assert.Equal(new Size(64, 48), live.Size);
 
-                long from = server.RecordingBegin + 20 * 10000000L;
+                long from = server.Begin + 20 * 10000000L;
                 player.GotoTimeCode = from;
                 player.Command = CCPlayerCommand.Replay;
                 Assert.True(PlayerTestHelper.Until(() => player.Status == CCPlayerStatus.Playing && player.CurrentTimeCode >= from && player.CurrentTimeCode < from + 30000000L, 10000),
@@ -113,7 +128,7 @@ namespace qualelia.Tests
                 Assert.Equal(paused, player.CurrentTimeCode);
 
                 player.Seek(5);
-                Assert.True(PlayerTestHelper.Until(() => player.CurrentTimeCode == paused + 5 * PlayerTestServer.FrameDuration, 5000), "seek by 5 frames: " + (player.CurrentTimeCode - paused));
+                Assert.True(PlayerTestHelper.Until(() => player.CurrentTimeCode == paused + 5 * RecordingStreams.FrameDuration, 5000), "seek by 5 frames: " + (player.CurrentTimeCode - paused));
 
                 player.GotoTimeCode = from + 100000000L;
                 Assert.True(PlayerTestHelper.Until(() => player.CurrentTimeCode == from + 100000000L, 5000), "goto did not show the frame at the time");
@@ -138,7 +153,7 @@ namespace qualelia.Tests
                 master.PreferredSynchronizationMaster = master.Id;
                 slave.PreferredSynchronizationMaster = master.Id;
 
-                long from = server.RecordingBegin + 10 * 10000000L;
+                long from = server.Begin + 10 * 10000000L;
                 master.GotoTimeCode = from;
                 master.Command = CCPlayerCommand.Replay;
                 Assert.True(PlayerTestHelper.Until(() => slave.Command == CCPlayerCommand.Replay && slave.Status == CCPlayerStatus.Playing
@@ -161,7 +176,7 @@ namespace qualelia.Tests
             using (Form form = new Form())
             using (CCPlayer player = PlayerTestHelper.Open(form, "pw"))
             {
-                long begin = server.RecordingBegin + 5 * 10000000L;
+                long begin = server.Begin + 5 * 10000000L;
                 var progress = new ExportProgress();
                 Assert.True(player.Export(file, begin, begin + 10000000L, progress));
                 Assert.True(progress.Done.WaitOne(10000), "export did not finish");
@@ -171,7 +186,7 @@ namespace qualelia.Tests
                 File.Delete(file);
 
                 var none = new ExportProgress();
-                Assert.True(player.Export(file, server.RecordingBegin - 20000000L, server.RecordingBegin - 10000000L, none));
+                Assert.True(player.Export(file, server.Begin - 20000000L, server.Begin - 10000000L, none));
                 Assert.True(none.Done.WaitOne(10000), "export of no records did not finish");
                 Assert.False(none.Success);
                 Assert.False(File.Exists(file));
@@ -188,7 +203,7 @@ namespace qualelia.Tests
                 Assert.True(PlayerTestHelper.Until(() => player.Status == CCPlayerStatus.AccessDenied, 10000), "live: " + player.Status);
                 Assert.True(PlayerTestHelper.Until(() => PlayerTestHelper.ErrorText(player) == "AccessDenied", 2000));
 
-                player.GotoTimeCode = server.RecordingBegin + 10000000L;
+                player.GotoTimeCode = server.Begin + 10000000L;
                 player.Command = CCPlayerCommand.Replay;
                 Assert.True(PlayerTestHelper.Until(() => player.Status == CCPlayerStatus.AccessDenied, 10000), "replay: " + player.Status);
             }
