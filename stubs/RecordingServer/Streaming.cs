@@ -2,7 +2,8 @@
 // and the stream sockets of the player, in the form its sinks read (StreamMessage in the player):
 // live frames pushed over TCP to the port the player's live sink listens on, and each camera's
 // recording served on its replay stream port (commands 3 goto, 4 more frames, 5/6 login).
-// Time codes are file times (100 ns since 1601, UTC). Frames are small pictures (the player's stand-in graph shows images), a key frame every GopSize.
+// Time codes are file times (100 ns since 1601, UTC). Frames are small pictures (the player's
+// stand-in graph shows images), a key frame every GopSize.
 // Without a licence every live session is refused (LiveRegistrator).
 using System;
 using System.Collections.Generic;
