@@ -38,6 +38,7 @@ namespace RecordingServer
         public Guid ConfigSessionId = Guid.Empty;
         public string ConfigSessionUser;
         public string ConfigSessionOwner;
+        public RecordingStreams Streams;
 
         public bool CheckLogin(string userName, string password)
         {
@@ -70,6 +71,7 @@ namespace RecordingServer
         public RecordingServerHost(string address)
         {
             State = new RecordingServerState();
+            State.Streams = new RecordingStreams(State, address);
             // One host for all services: under Mono each host opens its own listener on the port.
             host = new ServiceHost(new RecordingService(State));
             binding.HostNameComparisonMode = HostNameComparisonMode.Exact;
@@ -99,10 +101,12 @@ namespace RecordingServer
         public void Open()
         {
             host.Open();
+            State.Streams.Open();
         }
 
         public void Dispose()
         {
+            State.Streams.Dispose();
             try
             {
                 host.Close(TimeSpan.FromSeconds(2));
