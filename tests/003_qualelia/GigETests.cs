@@ -183,6 +183,57 @@ namespace qualelia.Tests
             }
         }
 
+        /// <summary>
+        /// The CVB grabber process: the camera (the Cvb stand-in's, in RGB8 by its settings file,
+        /// which also names a read-only feature the camera refuses) grabbed through IGrab2, each
+        /// image copied as B, G, R, A pixels and encoded into shared memory.
+        /// </summary>
+        [Fact]
+        public void CVBGrabberServiceValidatesStartsAndDeliversEncodedFramesToSharedMemory()
+        {
+            const string cvbMac = "00:01:0D:C0:00:03";
+            var camera = new GigEStats { MACAddress = cvbMac, IPAddress = "127.0.0.1", CameraVendor = "Stand-in", CameraModel = "GEV Test Pattern",
+                AccessToken = "{\"mac\":\"" + cvbMac + "\",\"ip\":\"127.0.0.1\"}" };
+            string settings = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".gcs");
+            File.WriteAllText(settings, "# GenApi persistence file\nPixelFormat\tRGB8\nWidth\t320\nGevCurrentIPAddress\t1\n");
+            var config = CameraConfig(320);
+            config.ActiveGigESDK = GigESDK.CVB;
+            config.CameraMAC = (ulong)HelperClass.MACStringToInt64(cvbMac);
+            config.Dataformat = settings;
+            config.UpdateDigitizerConfiguration();
+
+            ulong macId = (ulong)HelperClass.MACStringToInt64(cvbMac);
+            bool autoInstall = System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall;
+            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
+            CVBContext newContext;
+            try { newContext = new CVBContext(macId); }
+            finally { System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = autoInstall; }
+
+            using (var consumer = new Consumer(9))
+            using (var context = newContext)
+            using (var wrapper = new CCVBGrabberWrapper(camera, 0, false))
+            {
+                context.Initialize(camera);
+                var result = wrapper.Validate(config, 9, null, null);
+                Assert.True(result.Success, string.Join("; ", result.Messages.Select(m => m.Item2)));
+                Assert.Equal(320, result.Config.Width);
+                Assert.Equal(480, result.Config.Height);
+
+                string err = null;
+                Assert.True(wrapper.Start(ref err), err);
+                Assert.True(consumer.ThreeFrames.WaitOne(10000), "no encoded frames arrived");
+                Assert.True(wrapper.Stop());
+
+                lock (consumer.Frames)
+                {
+                    Assert.True(consumer.Frames[0].Item2);
+                    Assert.Equal(13 + 20 * 30, consumer.Frames[0].Item1.Length);  // one value per 16x16 block of 320x480
+                    Assert.NotEqual(consumer.Frames[1].Item1.Skip(13), consumer.Frames[2].Item1.Skip(13));
+                }
+                Assert.True(wrapper.GetGigEStats().EncFrames >= 3);
+            }
+        }
+
         [Fact]
         public void GigEManagerServiceListsTheCamerasAndAnswersPing()
         {

@@ -8,6 +8,7 @@ using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.Utility;
 using qualelia.Logging;
 using qualelia.Capture.Encoders;
+using static Module1;
 
 namespace qualelia.Capture.GigE
 {
@@ -782,7 +783,7 @@ namespace qualelia.Capture.GigE
 
                     var res = false;
                     if (bCopyRequired)
-                        res = encoder.EncodeFrame(copyBuffer, ts, 0);
+                        res = encoder.EncodeFrame(copyBuffer, ts, null);
                     else
                     {
                         var intPtr = IntPtr.Zero;
@@ -792,7 +793,7 @@ namespace qualelia.Capture.GigE
                         // address is fetched per frame because the driver may hand out a different
                         // buffer each time.
                         Utilities.GetLinearAccess(img, 0, ref intPtr, ref pitchX, ref pitchY);
-                        res = encoder.EncodeFrame(intPtr.ToPointer(), ts, 0);
+                        res = encoder.EncodeFrame(intPtr.ToPointer(), ts, null);
                     }
 
                     if (!res)

@@ -2,7 +2,7 @@ using System;
 using System.Resources;
 using System.Runtime.ExceptionServices;
 using Cvb;
-using Cvb.Driver;
+using static Cvb.Driver;
 using qualelia.Utility;
 using qualelia.Logging;
 using System.Runtime.CompilerServices;
