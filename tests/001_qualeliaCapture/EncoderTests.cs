@@ -79,7 +79,7 @@ namespace qualelia.Tests
             try
             {
                 Assert.False(enc.Validate(Config(EncoderType.Intel, 1000, 480), cb, ref err));
-                Assert.Equal("Enc_Error_InvalidWidth", err);
+                Assert.Equal("Enc_Error_InvalidWidth 1000", err);   // the message carries the refused width
                 Assert.Contains(cb.Messages, m => m.Item1 == WCFValidationMessageType.Error && m.Item2 == err);
             }
             finally

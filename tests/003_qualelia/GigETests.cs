@@ -176,7 +176,7 @@ namespace qualelia.Tests
                 context.Initialize(CameraData());
                 var result = wrapper.Validate(CameraConfig(1000), 8, null, null);
                 Assert.False(result.Success);
-                Assert.Contains(result.Messages, m => m.Item1 == WCFValidationMessageType.Error && m.Item2 == "Enc_Error_InvalidWidth");
+                Assert.Contains(result.Messages, m => m.Item1 == WCFValidationMessageType.Error && m.Item2 == "Enc_Error_InvalidWidth 1000");
                 Assert.Equal(1000, result.Config.Width);
                 string err = null;
                 Assert.False(wrapper.Start(ref err));   // not valid: not started
