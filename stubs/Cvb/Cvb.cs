@@ -16,52 +16,6 @@ namespace Cvb
         }
     }
 
-    /// <summary>List of discovered devices.</summary>
-    public class ATLIST
-    {
-        internal readonly List<Dictionary<DeviceDiscovery.InfoCommand, string>> Entries = new List<Dictionary<DeviceDiscovery.InfoCommand, string>>();
-    }
-
-    public static class DeviceDiscovery
-    {
-        public enum InfoCommand { AccessToken, DeviceMac, DeviceIP, DeviceVendor, DeviceModel, DeviceUsername, InterfaceDisplayName, InterfaceDriverType }
-
-        /// <summary>Finds the GigE Vision devices on all interfaces; 0 on success.</summary>
-        public static int DiscoverDevices(out ATLIST list)
-        {
-            list = new ATLIST();
-            foreach (TestCamera camera in TestCamera.All)
-            {
-                list.Entries.Add(new Dictionary<InfoCommand, string>
-                {
-                    { InfoCommand.DeviceMac, camera.MAC },
-                    { InfoCommand.DeviceIP, camera.IP },
-                    { InfoCommand.DeviceVendor, "Stand-in" },
-                    { InfoCommand.DeviceModel, "GEV Test Pattern" },
-                    { InfoCommand.DeviceUsername, "TestCam3" },
-                    { InfoCommand.InterfaceDisplayName, "lo " + camera.IP },
-                    { InfoCommand.InterfaceDriverType, "Socket" },
-                    { InfoCommand.AccessToken, camera.AccessToken },
-                });
-            }
-            return 0;
-        }
-
-        public static int GetNumEntries(ATLIST list) { return list == null ? 0 : list.Entries.Count; }
-
-        /// <summary>Reads one field of an entry; negative when the entry or field is missing.</summary>
-        public static int GetATEntryInfo(ATLIST list, int index, InfoCommand cmd, ref string info)
-        {
-            if (list == null || index < 0 || index >= list.Entries.Count)
-                return -1;
-            string s;
-            if (!list.Entries[index].TryGetValue(cmd, out s))
-                return -2;
-            info = s;
-            return 0;
-        }
-    }
-
     public class SharedNodeMap { internal readonly Dictionary<string, SharedNode> Nodes = new Dictionary<string, SharedNode>(); }
 
     /// <summary>
@@ -248,6 +202,52 @@ namespace Cvb
 
     public static partial class Driver
     {
+        /// <summary>List of discovered devices.</summary>
+        public class ATLIST
+        {
+            internal readonly List<Dictionary<DeviceDiscovery.InfoCommand, string>> Entries = new List<Dictionary<DeviceDiscovery.InfoCommand, string>>();
+        }
+
+        public static class DeviceDiscovery
+        {
+            public enum InfoCommand { AccessToken, DeviceMac, DeviceIP, DeviceVendor, DeviceModel, DeviceUsername, InterfaceDisplayName, InterfaceDriverType }
+
+            /// <summary>Finds the GigE Vision devices on all interfaces; 0 on success.</summary>
+            public static int DiscoverDevices(out ATLIST list)
+            {
+                list = new ATLIST();
+                foreach (TestCamera camera in TestCamera.All)
+                {
+                    list.Entries.Add(new Dictionary<InfoCommand, string>
+                    {
+                        { InfoCommand.DeviceMac, camera.MAC },
+                        { InfoCommand.DeviceIP, camera.IP },
+                        { InfoCommand.DeviceVendor, "Stand-in" },
+                        { InfoCommand.DeviceModel, "GEV Test Pattern" },
+                        { InfoCommand.DeviceUsername, "TestCam3" },
+                        { InfoCommand.InterfaceDisplayName, "lo " + camera.IP },
+                        { InfoCommand.InterfaceDriverType, "Socket" },
+                        { InfoCommand.AccessToken, camera.AccessToken },
+                    });
+                }
+                return 0;
+            }
+
+            public static int GetNumEntries(ATLIST list) { return list == null ? 0 : list.Entries.Count; }
+
+            /// <summary>Reads one field of an entry; negative when the entry or field is missing.</summary>
+            public static int GetATEntryInfo(ATLIST list, int index, InfoCommand cmd, ref string info)
+            {
+                if (list == null || index < 0 || index >= list.Entries.Count)
+                    return -1;
+                string s;
+                if (!list.Entries[index].TryGetValue(cmd, out s))
+                    return -2;
+                info = s;
+                return 0;
+            }
+        }
+
         public static class INodeMapHandle
         {
             public static bool CanNodeMapHandle(SharedImg img) { return img != null && img.NodeMap != null; }

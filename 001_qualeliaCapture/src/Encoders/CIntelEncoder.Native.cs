@@ -80,7 +80,7 @@ namespace qualelia.Capture.Encoders
             p->gopSize = encConfig.GopSize;
             p->targetUsage = encConfig.TargetUsage;
             p->asyncDepth = encConfig.AsyncDepth;
-            p->impl = encConfig.Impl;
+            p->impl = (int)encConfig.Impl;
             p->color = encConfig.Color ? 1 : 0;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Cvb;
+using static Cvb.Driver;
 
 namespace qualelia.Capture.GigE
 {

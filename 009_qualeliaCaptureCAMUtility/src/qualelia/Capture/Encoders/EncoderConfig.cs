@@ -60,7 +60,7 @@ namespace qualelia.Capture.Encoders
         [DataMember] public int GopSize { get; set; }
         [DataMember] public bool Color { get; set; }
         [DataMember] public bool UseSharedMemory { get; set; }
-        [DataMember] public int Impl { get; set; }
+        [DataMember] public SdkImplementation Impl { get; set; }
         [DataMember] public int TargetUsage { get; set; }
         [DataMember] public int AsyncDepth { get; set; }
         [DataMember] public bool UseDirect3D { get; set; }
