@@ -306,7 +306,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             return true;
         }
 
-        public void BindEditMode(BaseEdit[] editors)
+        public void BindEditMode(params BaseEdit[] editors)
         {
             if (editors == null)
                 return;

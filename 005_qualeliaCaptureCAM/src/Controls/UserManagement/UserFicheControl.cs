@@ -1,0 +1,134 @@
+namespace qualelia.CaptureCAM.Controls.UserManagement
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Windows.Forms;
+
+    using qualelia.CaptureCAM.Controls.General;
+    using qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement;
+
+    /// <summary>
+    /// Fiche of a user (or, in UserGroupFicheControl, of a user group): its name and kind, the
+    /// groups it belongs to (or its members), where groups (members) can be dropped and the
+    /// ticked ones removed, and its permissions.
+    /// </summary>
+    public class UserFicheControl : BaseUserManagementControl
+    {
+        private EditorTable table;
+        private Label lblTitle;
+        private CheckedListBox lstMembers;
+        private bool bFilling;
+
+        public UserFicheControl(UserManagementViewModel mgmtVm)
+        {
+            if (mgmtVm == null)
+                throw new Exception("Unreferenced UserManagementViewModel passed");
+            Name = GetType().Name;
+            table = new EditorTable();
+            lblTitle = table.AddRow("Title", new Label { AutoSize = true });
+            lstMembers = table.AddRow("MemberUserList", new CheckedListBox { Height = 150, CheckOnClick = true });
+            lstMembers.ItemCheck += LstMembers_ItemCheck;
+            table.AddButton("RemoveSelectedMembers", (s, e) =>
+            {
+                if (DataContext != null && DataContext.HasSelectedMembers)
+                    DataContext.RemoveSelectedMembers();
+            });
+            table.AddRow(null, CreatePermissionsGrid(mgmtVm));
+            Controls.Add(table);
+
+            AllowDrop = true;
+            DragOver += UserFicheControl_DragOver;
+            DragDrop += UserFicheControl_DragDrop;
+        }
+
+        protected override void InitBinding()
+        {
+            lblTitle.Text = DataContext.Title;
+            FillMembers();
+            DataContext.MemberUserList.ListChanged += MemberUserList_ListChanged;
+        }
+
+        protected override void ClearDatabindings()
+        {
+            if (DataContext != null && DataContext.MemberUserList != null)
+                DataContext.MemberUserList.ListChanged -= MemberUserList_ListChanged;
+        }
+
+        private void MemberUserList_ListChanged(object sender, System.ComponentModel.ListChangedEventArgs e)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(FillMembers));
+                return;
+            }
+            FillMembers();
+        }
+
+        private void FillMembers()
+        {
+            bFilling = true;
+            try
+            {
+                lstMembers.Items.Clear();
+                if (DataContext == null || DataContext.MemberUserList == null)
+                    return;
+                foreach (SelectableCCUser member in DataContext.MemberUserList)
+                    lstMembers.Items.Add(member, member.IsSelected);
+            }
+            finally
+            {
+                bFilling = false;
+            }
+        }
+
+        private void LstMembers_ItemCheck(object sender, ItemCheckEventArgs e)
+        {
+            if (bFilling || DataContext == null)
+                return;
+            ((SelectableCCUser)lstMembers.Items[e.Index]).IsSelected = e.NewValue == CheckState.Checked;
+            DataContext.MemberListCheckedChanged(IsUserGroupControl);
+        }
+
+        private void UserFicheControl_DragOver(object sender, DragEventArgs e)
+        {
+            List<UserViewModel> userObjects;
+            e.Effect = DataContext != null && CanDrop(e.Data, out userObjects) ? DragDropEffects.Link : DragDropEffects.None;
+        }
+
+        private void UserFicheControl_DragDrop(object sender, DragEventArgs e)
+        {
+            List<UserViewModel> userObjects;
+            if (DataContext == null || !CanDrop(e.Data, out userObjects))
+                return;
+            foreach (UserViewModel userObject in userObjects)
+            {
+                // Users are dropped onto a group, groups onto a user.
+                if (IsUserGroupControl)
+                    DataContext.AddMembers(userObject);
+                else
+                    DataContext.AddToGroup(userObject);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                DragOver -= UserFicheControl_DragOver;
+                DragDrop -= UserFicheControl_DragDrop;
+                lstMembers.ItemCheck -= LstMembers_ItemCheck;
+            }
+            base.Dispose(disposing);
+        }
+    }
+
+    public class UserGroupFicheControl : UserFicheControl
+    {
+        public UserGroupFicheControl(UserManagementViewModel mgmtVm)
+            : base(mgmtVm)
+        {
+        }
+
+        protected override bool IsUserGroupControl { get { return true; } }
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using qualelia.CaptureCAM.Controls.General;
+using qualelia.CaptureCAM.Utility;
+using qualelia.CaptureCAM.Utility.Forms;
+using qualelia.CaptureCAM.ViewModel.ServerConfig;
+
+namespace qualelia.CaptureCAM.Forms
+{
+    /// <summary>
+    /// Shown while a server configuration is applied: the step being done, the tree of messages
+    /// the apply adds and its feedback. The apply task reports to it and closes it from its own
+    /// thread; its members may therefore be called from any thread.
+    /// </summary>
+    public class ApplyConfigurationForm : XtraForm, IFormInvoker
+    {
+        private readonly object invokeLock = new object();
+        private readonly ServerConfigViewmodel configVm;
+        private LabelControl lblProgress;
+        private ApplyConfigurationTree treeMessages;
+
+        /// <summary>The fault of the apply task, thrown again by the caller after the form closed.</summary>
+        public Exception ApplyException { get; set; }
+
+        public ApplyConfigurationForm(ServerConfigViewmodel vm)
+        {
+            if (vm == null)
+                throw new Exception("Unreferenced ServerConfigViewmodel passed");
+            configVm = vm;
+            Name = "ApplyConfigurationForm";
+            Text = Properties.Resources.ApplyConfigWindow_ProgressCaption;
+            StartPosition = FormStartPosition.CenterParent;
+            Size = new System.Drawing.Size(560, 420);
+            EditorTable table = new EditorTable();
+            lblProgress = table.AddRow(null, new LabelControl { Text = Properties.Resources.ApplyConfigWindow_ProgressDescription });
+            treeMessages = table.AddRow(null, new ApplyConfigurationTree { Height = 260 });
+            treeMessages.DataContext = vm.ApplyMessageTree;
+            table.AddInfo(null, vm, ServerConfigViewmodel.ApplyFeedbackPropName);
+            SimpleButton btnOk = table.AddButton(Properties.Resources.DialogForm_OK_Default, (s, e) => CloseForm(DialogResult.OK));
+            AcceptButton = btnOk;
+            Controls.Add(table);
+        }
+
+        public object InvokeLock { get { return invokeLock; } }
+
+        public Control FormObject { get { return this; } }
+
+        public string FormName { get { return Name; } }
+
+        public void SetProgressDescription(string description)
+        {
+            if (IsDisposed)
+                return;
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<string>(SetProgressDescription), description);
+                return;
+            }
+            lblProgress.Text = description;
+        }
+
+        /// <summary>Asks whether to apply although nothing changed.</summary>
+        public bool ContinueWithNoPendingChanges()
+        {
+            if (InvokeRequired)
+                return (bool)Invoke(new Func<bool>(ContinueWithNoPendingChanges));
+            return DialogForm.ShowYesNo(this, Properties.Resources.CameraConfiguration_Apply_NoChanges).HasFlag(ExtendedDialogResult.Yes);
+        }
+
+        public void CloseForm(DialogResult result)
+        {
+            lock (invokeLock)
+            {
+                if (IsDisposed || Disposing)
+                    return;
+                if (InvokeRequired)
+                {
+                    BeginInvoke(new Action<DialogResult>(CloseForm), result);
+                    return;
+                }
+            }
+            DialogResult = result;
+            Close();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            lock (invokeLock)
+            {
+                if (disposing)
+                    treeMessages.DataContext = null;
+                base.Dispose(disposing);
+            }
+        }
+    }
+}
