@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using qualelia.CaptureCAM.Controls.General;
 using qualelia.CaptureCAM.Utility;
-using qualelia.CaptureCAM.ServiceReference;
 
 namespace qualelia.CaptureCAM.Forms
 {
@@ -142,7 +141,7 @@ namespace qualelia.CaptureCAM.Forms
             browser.GetFilesInFolderAsync(SelectedFolder, filter.Filter, OnFilesLoaded);
         }
 
-        private void OnFilesLoaded(string filter, List<ServerFileInfo> files)
+        private void OnFilesLoaded(string filter, List<qualelia.CaptureCAM.ServiceReference.ServerFileInfo> files)
         {
             if (IsDisposed)
                 return;
@@ -154,7 +153,7 @@ namespace qualelia.CaptureCAM.Forms
             lstFiles.Items.Clear();
             if (files == null)
                 return;
-            foreach (ServerFileInfo file in files)
+            foreach (qualelia.CaptureCAM.ServiceReference.ServerFileInfo file in files)
                 lstFiles.Items.Add(file.FileName);
         }
 

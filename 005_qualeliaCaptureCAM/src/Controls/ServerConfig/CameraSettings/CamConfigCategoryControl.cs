@@ -43,7 +43,7 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings
         {
             if (sourceCategories == null || (sourceCategories.Length == 0))
             {
-                Logging.qualeliaLogger.Log(Level.Warning, "No categories retrieved for the CamConfigCategoryControl");
+                qualelia.Logging.qualeliaLogger.Log(Level.Warning, "No categories retrieved for the CamConfigCategoryControl");
                 return;
             }
             // Categories are shown in ascending NavigationSequence order, so index 0 and

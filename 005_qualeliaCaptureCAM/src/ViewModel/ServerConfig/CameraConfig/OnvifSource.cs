@@ -162,7 +162,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             {
                 if (!l.LockAcquired)
                 {
-                    Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to lock in StartDiscovery");
+                    qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to lock in StartDiscovery");
                     return;
                 }
 
@@ -182,7 +182,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             {
                 if (!l.LockAcquired)
                 {
-                    Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to discoveryLock in OnDeviceDiscovered");
+                    qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to discoveryLock in OnDeviceDiscovered");
                     return;
                 }
 
@@ -203,7 +203,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             {
                 if (!l.LockAcquired)
                 {
-                    Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to discoveryLock in OnDiscoveryFinished");
+                    qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to discoveryLock in OnDiscoveryFinished");
                     return;
                 }
             }
@@ -217,7 +217,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             {
                 if (!l.LockAcquired)
                 {
-                    Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to monitorlock in BroadcastDiscoveryChanged");
+                    qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to monitorlock in BroadcastDiscoveryChanged");
                     return;
                 }
 
@@ -234,7 +234,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             {
                 if (!l.LockAcquired)
                 {
-                    Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to monitorlock in BroadcastDiscoveryFinished");
+                    qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to monitorlock in BroadcastDiscoveryFinished");
                     return;
                 }
 
@@ -254,7 +254,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             {
                 if (!l.LockAcquired)
                 {
-                    Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to lock in AttachMonitor");
+                    qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to lock in AttachMonitor");
                     return;
                 }
 
@@ -272,7 +272,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             {
                 if (!l.LockAcquired)
                 {
-                    Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to lock in DetachMonitor");
+                    qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to lock in DetachMonitor");
                     return;
                }
                 monitors.Remove(monitor);
@@ -291,7 +291,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             {
                 if (!l.LockAcquired)
                 {
-                    Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to lock in RestartDiscover");
+                    qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to lock in RestartDiscover");
                     return;
                 }
 
@@ -939,7 +939,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                 {
                     if (!l.LockAcquired)
                     {
-                        Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to lock in DiscoveredDevices");
+                        qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Warning, "Unable to lock in DiscoveredDevices");
                         return null;
                     }
 

@@ -1,0 +1,39 @@
+using System;
+using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
+
+namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Onvif
+{
+    /// <summary>
+    /// Page of an ONVIF camera's video: the device, its media profile and what the profile
+    /// streams, the transport and the frame rate and GOP size.
+    /// </summary>
+    public class OnvifVideoSettingsControl : PlainCameraConfigControl
+    {
+        protected readonly OnvifSource _config;
+
+        public override bool ReadOnly => _config.ConfigReadOnly;
+
+        public OnvifVideoSettingsControl(OnvifSource vm)
+        {
+            if (vm == null)
+                throw new Exception("Unreferenced OnvifSource passed");
+            _config = vm;
+            Table.AddInfo("Model", vm, "Model");
+            Table.AddInfo("Firmware", vm, "Firmware");
+            InitProfileRows();
+            Table.AddChoice("ProtocolWrapper", vm, "ProtocolWrapper", vm.NetworkProtocols);
+            Table.AddCheck("UseKeepAliveTimer", vm, "UseKeepAliveTimer").DataBindings.Add("Enabled", vm, "KeepAliveTimerConfigIsSupported", false, System.Windows.Forms.DataSourceUpdateMode.Never);
+            Table.AddSpin("FrameRate", vm, "FrameRate", 1, int.MaxValue);
+            Table.AddSpin("GopSize", vm, "GopSize", 1, int.MaxValue);
+            Table.BindReadOnly(vm, "ReadOnly");
+        }
+
+        /// <summary>The media profile and what it streams.</summary>
+        protected virtual void InitProfileRows()
+        {
+            Table.AddChoice("DeviceProfile", _config, "DeviceProfile", _config.Profiles).DataBindings.Add("Enabled", _config, "DeviceProfileAllowed", false, System.Windows.Forms.DataSourceUpdateMode.Never);
+            foreach (string property in new[] { "Source", "Encoding", "Resolution", "Quality", "FrameRateLimit", "BitRateLimit" })
+                Table.AddInfo(property, _config, property);
+        }
+    }
+}
