@@ -77,7 +77,7 @@ namespace qualelia.CaptureCAM.Forms
             browser.LoadRootsAsync(OnRootsLoaded);
         }
 
-        private void OnRootsLoaded(ServerRoots result)
+        private void OnRootsLoaded(Utility.ServerRoots result)
         {
             if (IsDisposed)
                 return;
@@ -93,11 +93,11 @@ namespace qualelia.CaptureCAM.Forms
             }
             lblFeedback.Text = string.Empty;
             treeFolders.Nodes.Clear();
-            foreach (ServerBrowseItem root in result.Roots)
+            foreach (Utility.ServerBrowseItem root in result.Roots)
                 treeFolders.Nodes.Add(CreateNode(root));
         }
 
-        private static TreeNode CreateNode(ServerBrowseItem item)
+        private static TreeNode CreateNode(Utility.ServerBrowseItem item)
         {
             TreeNode node = new TreeNode(item.Name) { Tag = item };
             // A placeholder child makes the node expandable; its folders load on expanding.
@@ -112,10 +112,10 @@ namespace qualelia.CaptureCAM.Forms
             e.Node.Nodes.Clear();
             try
             {
-                List<ServerBrowseItem> folders = browser.LoadSubFolders(((ServerBrowseItem)e.Node.Tag).Path);
+                List<Utility.ServerBrowseItem> folders = browser.LoadSubFolders(((Utility.ServerBrowseItem)e.Node.Tag).Path);
                 if (folders != null)
-                    foreach (ServerBrowseItem folder in folders)
-                        if (folder.ItemType != ServerBrowseItemType.File)
+                    foreach (Utility.ServerBrowseItem folder in folders)
+                        if (folder.ItemType != Utility.ServerBrowseItemType.File)
                             e.Node.Nodes.Add(CreateNode(folder));
             }
             catch (Exception ex)
@@ -127,7 +127,7 @@ namespace qualelia.CaptureCAM.Forms
 
         private string SelectedFolder
         {
-            get { return treeFolders.SelectedNode != null ? ((ServerBrowseItem)treeFolders.SelectedNode.Tag).Path : null; }
+            get { return treeFolders.SelectedNode != null ? ((Utility.ServerBrowseItem)treeFolders.SelectedNode.Tag).Path : null; }
         }
 
         private void LoadFiles()

@@ -12,6 +12,8 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings
     {
         private MachineVisionSource _config;
         private ListBox lstServers;
+        private DevExpress.XtraEditors.ComboBoxEdit cbPrograms;
+        private DevExpress.XtraEditors.ComboBoxEdit cbVideoOutputs;
 
         public override bool ReadOnly => _config.ConfigReadOnly;
 
@@ -30,13 +32,38 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings
             Table.AddInfo("ProgressText", vm, "ProgressText");
             Table.AddText("HostName", vm, "HostName");
             Table.AddSpin("PortNr", vm, "PortNr", 1, 65535);
-            Table.AddChoice("SelectedProg", vm, "SelectedProg", vm.ProgramList);
-            Table.AddChoice("SelectedVideoOutput", vm, "SelectedVideoOutput", vm.VideoOutputList);
+            cbPrograms = Table.AddChoice("SelectedProg", vm, "SelectedProg", vm.ProgramList);
+            cbVideoOutputs = Table.AddChoice("SelectedVideoOutput", vm, "SelectedVideoOutput", vm.VideoOutputList);
             Table.BindReadOnly(vm, "ReadOnly");
             Table.AddButton("ValidateSelectedServerLocation", (s, e) => _config.ValidateSelectedServerLocation());
             foreach (string property in new[] { "Resolution", "OfflineProcess", "OfflineSyncCam", "OfflineError", "ErrorMessage" })
                 Table.AddInfo(property, vm, property);
             vm.AttachControl(this);
+        }
+
+        public void UpdateProgramList()
+        {
+            FillChoices(cbPrograms, _config.ProgramList);
+        }
+
+        public void UpdateVideoOutputList()
+        {
+            FillChoices(cbVideoOutputs, _config.VideoOutputList);
+        }
+
+        private void FillChoices(DevExpress.XtraEditors.ComboBoxEdit comboBox, System.Collections.IEnumerable items)
+        {
+            if (IsDisposed)
+                return;
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<DevExpress.XtraEditors.ComboBoxEdit, System.Collections.IEnumerable>(FillChoices), comboBox, items);
+                return;
+            }
+            comboBox.Properties.Items.Clear();
+            if (items != null)
+                foreach (object item in items)
+                    comboBox.Properties.Items.Add(item);
         }
 
         protected override void Dispose(bool disposing)
