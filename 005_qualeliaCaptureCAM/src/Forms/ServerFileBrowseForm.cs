@@ -83,7 +83,7 @@ namespace qualelia.CaptureCAM.Forms
                 return;
             if (InvokeRequired)
             {
-                BeginInvoke(new LoadRootsCallback(OnRootsLoaded), result);
+                BeginInvoke(new Action<Utility.ServerRoots>(OnRootsLoaded), result);
                 return;
             }
             if (result == null || !result.Succeeded || result.Roots == null)
@@ -147,7 +147,7 @@ namespace qualelia.CaptureCAM.Forms
                 return;
             if (InvokeRequired)
             {
-                BeginInvoke(new LoadFilesCallback(OnFilesLoaded), filter, files);
+                BeginInvoke(new Action<string, List<qualelia.CaptureCAM.ServiceReference.ServerFileInfo>>(OnFilesLoaded), filter, files);
                 return;
             }
             lstFiles.Items.Clear();
