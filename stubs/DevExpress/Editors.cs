@@ -83,6 +83,7 @@ namespace DevExpress.XtraEditors
         }
         private ToolTipController EffectiveToolTipController { get { return toolTipController ?? ToolTipController.DefaultController; } }
         public virtual bool IsLoading { get { return false; } }
+        public void ResetSuperTip() { SuperTip = null; }
     }
 
     /// <summary>An editor: a value (EditValue) shown by a hosted WinForms control or drawn by the painter of its kind.</summary>
@@ -119,6 +120,7 @@ namespace DevExpress.XtraEditors
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public RepositoryItem Properties { get { return properties; } }
+        public bool AutoSizeInLayoutControl { get; set; }
 
         public event EventHandler EditValueChanged;
         public event ChangingEventHandler EditValueChanging;
@@ -411,6 +413,7 @@ namespace DevExpress.XtraEditors
             ButtonPressed?.Invoke(this, args);
             ButtonClick?.Invoke(this, args);
             Properties.RaiseButtonClick(this, args);
+            button?.RaiseClick();
         }
     }
 
@@ -756,6 +759,8 @@ namespace DevExpress.XtraEditors
         }
 
         public event ButtonPressedEventHandler ButtonClick;
+        /// <summary>Raised when Value changes (with EditValueChanged).</summary>
+        public event EventHandler ValueChanged { add { EditValueChanged += value; } remove { EditValueChanged -= value; } }
 
         private decimal Clamp(decimal value)
         {
@@ -1251,14 +1256,57 @@ namespace DevExpress.XtraEditors
 
     public enum FormShowMode { Default, AfterInitialization }
 
-    /// <summary>A list box (a WinForms ListBox).</summary>
+    /// <summary>A list box (a WinForms ListBox); handlers of DrawItem paint the items (owner draw).</summary>
     public class ListBoxControl : ListBox
     {
+        private ListBoxDrawItemEventHandler drawItem;
+
         public ListBoxControl() { }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public IStyleController StyleController { get; set; }
         public bool HotTrackItems { get; set; }
+
+        public new event ListBoxDrawItemEventHandler DrawItem
+        {
+            add { drawItem += value; DrawMode = DrawMode.OwnerDrawFixed; }
+            remove { drawItem -= value; if (drawItem == null) DrawMode = DrawMode.Normal; }
+        }
+
+        /// <summary>The value of the item at index (its ValueMember field, else the item).</summary>
+        public object GetItemValue(int index) { return index < 0 || index >= Items.Count ? null : FilterItemOnProperty(Items[index], ValueMember); }
+
+        protected override void OnSelectedIndexChanged(EventArgs e) { OnSelectionChanged(); }
+        /// <summary>Raises SelectedIndexChanged (and the selected value's change).</summary>
+        protected virtual void OnSelectionChanged() { base.OnSelectedIndexChanged(EventArgs.Empty); }
+
+        protected override void OnDrawItem(DrawItemEventArgs e)
+        {
+            if (e.Index < 0 || e.Index >= Items.Count) return;
+            AppearanceObject appearance = new AppearanceObject(Appearance);
+            if (!appearance.HasFont) appearance.Font = Font;
+            ListBoxDrawItemEventArgs args = new ListBoxDrawItemEventArgs(new DevExpress.Utils.Drawing.GraphicsCache(e.Graphics), appearance, e.Bounds, Items[e.Index], e.Index, e.State);
+            drawItem?.Invoke(this, args);
+            if (args.Handled) return;
+            e.DrawBackground();
+            TextRenderer.DrawText(e.Graphics, GetItemText(Items[e.Index]), Font, e.Bounds, (e.State & DrawItemState.Selected) != 0 ? SystemColors.HighlightText : ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
+            e.DrawFocusRectangle();
+        }
     }
+
+    public class ListBoxDrawItemEventArgs : EventArgs
+    {
+        public ListBoxDrawItemEventArgs(DevExpress.Utils.Drawing.GraphicsCache cache, AppearanceObject appearance, Rectangle bounds, object item, int index, DrawItemState state)
+        { Cache = cache; Appearance = appearance; Bounds = bounds; Item = item; Index = index; State = state; }
+        public DevExpress.Utils.Drawing.GraphicsCache Cache { get; }
+        public Graphics Graphics { get { return Cache.Graphics; } }
+        public AppearanceObject Appearance { get; }
+        public Rectangle Bounds { get; }
+        public object Item { get; }
+        public int Index { get; }
+        public DrawItemState State { get; }
+        public bool Handled { get; set; }
+    }
+    public delegate void ListBoxDrawItemEventHandler(object sender, ListBoxDrawItemEventArgs e);
 
     public class ListBoxItemCollection : ArrayList { }
 
@@ -1269,8 +1317,22 @@ namespace DevExpress.XtraEditors
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public IStyleController StyleController { get; set; }
         public bool HotTrackItems { get; set; }
+        public bool ShowFocusRect { get; set; } = true;
+        public int ItemCount { get { return Items.Count; } }
+        public object GetItem(int index) { return Items[index]; }
         public void CheckAll() { for (int i = 0; i < Items.Count; i++) SetItemChecked(i, true); }
         public void UnCheckAll() { for (int i = 0; i < Items.Count; i++) SetItemChecked(i, false); }
+
+        /// <summary>Asks OnSetItemCheckState before a check state changes; a cancel keeps the old state.</summary>
+        protected override void OnItemCheck(ItemCheckEventArgs ice)
+        {
+            ItemCheckingEventArgs e = new ItemCheckingEventArgs(ice.Index, ice.NewValue, ice.CurrentValue);
+            OnSetItemCheckState(e);
+            if (e.Cancel) { ice.NewValue = ice.CurrentValue; return; }
+            base.OnItemCheck(ice);
+        }
+
+        protected virtual void OnSetItemCheckState(ItemCheckingEventArgs e) { }
     }
 
     /// <summary>A horizontal or vertical line.</summary>
@@ -1299,7 +1361,8 @@ namespace DevExpress.XtraEditors
 
 namespace DevExpress.XtraEditors.ButtonPanel
 {
-    public interface IBaseButton { string Caption { get; } object Tag { get; } }
+    public interface IBaseButton { string Caption { get; } object Tag { get; } IButtonProperties Properties { get; } }
+    public interface IButtonProperties { bool Enabled { get; set; } bool Visible { get; set; } string Caption { get; set; } }
     public class BaseButtonCollection : CollectionBase
     {
         public IBaseButton this[int index] { get { return (IBaseButton)List[index]; } }

@@ -48,6 +48,8 @@ namespace DevExpress.XtraEditors.Controls
         public object Tag { get; set; }
         public SuperToolTip SuperTip { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public event EventHandler Click;
+        internal void RaiseClick() { Click?.Invoke(this, EventArgs.Empty); }
         public int Index { get { return Collection == null ? -1 : Collection.IndexOf(this); } }
         internal EditorButtonCollection Collection;
 
@@ -104,6 +106,15 @@ namespace DevExpress.XtraEditors.Controls
         public object NewValue { get; set; }
     }
     public delegate void ChangingEventHandler(object sender, ChangingEventArgs e);
+
+    /// <summary>A check state about to change in a CheckedListBoxControl; Cancel keeps the old one.</summary>
+    public class ItemCheckingEventArgs : CancelEventArgs
+    {
+        public ItemCheckingEventArgs(int index, CheckState newValue, CheckState oldValue) { Index = index; NewValue = newValue; OldValue = oldValue; }
+        public int Index { get; }
+        public CheckState NewValue { get; set; }
+        public CheckState OldValue { get; }
+    }
 
     public class ConvertEditValueEventArgs : EventArgs
     {

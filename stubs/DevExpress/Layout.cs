@@ -231,8 +231,48 @@ namespace DevExpress.XtraLayout
 
     public class SimpleLabelItem : BaseLayoutItem
     {
-        public SimpleLabelItem() { }
+        public SimpleLabelItem() { ViewInfo = new SimpleLabelItemViewInfo(this); }
         internal override Size GetPreferredSize() { return new Size(Math.Max(Size.Width, 10), Math.Max(Size.Height, Control.DefaultFont.Height + 6)); }
+        /// <summary>Where the label's Image sits inside the item.</summary>
+        public ContentAlignment ImageAlignment { get; set; } = ContentAlignment.MiddleLeft;
+        public SimpleLabelItemViewInfo ViewInfo { get; }
+    }
+
+    /// <summary>Where the parts of a label item were placed by the last layout.</summary>
+    public class SimpleLabelItemViewInfo
+    {
+        private readonly SimpleLabelItem owner;
+        internal SimpleLabelItemViewInfo(SimpleLabelItem owner) { this.owner = owner; }
+        public LabelInfo LabelInfo { get { return new LabelInfo(owner); } }
+    }
+
+    public class LabelInfo
+    {
+        private readonly SimpleLabelItem owner;
+        internal LabelInfo(SimpleLabelItem owner) { this.owner = owner; }
+
+        /// <summary>The bounds of the label's Image by its ImageAlignment inside the item's padded bounds (empty without image).</summary>
+        public Rectangle ImageBounds
+        {
+            get
+            {
+                if (owner.Image == null) return Rectangle.Empty;
+                Rectangle area = new Rectangle(owner.Bounds.X + owner.Padding.Left, owner.Bounds.Y + owner.Padding.Top, Math.Max(0, owner.Bounds.Width - owner.Padding.Width), Math.Max(0, owner.Bounds.Height - owner.Padding.Height));
+                Size size = owner.Image.Size;
+                int x = area.X, y = area.Y + (area.Height - size.Height) / 2;
+                switch (owner.ImageAlignment)
+                {
+                    case ContentAlignment.TopCenter: case ContentAlignment.MiddleCenter: case ContentAlignment.BottomCenter: x = area.X + (area.Width - size.Width) / 2; break;
+                    case ContentAlignment.TopRight: case ContentAlignment.MiddleRight: case ContentAlignment.BottomRight: x = area.Right - size.Width; break;
+                }
+                switch (owner.ImageAlignment)
+                {
+                    case ContentAlignment.TopLeft: case ContentAlignment.TopCenter: case ContentAlignment.TopRight: y = area.Y; break;
+                    case ContentAlignment.BottomLeft: case ContentAlignment.BottomCenter: case ContentAlignment.BottomRight: y = area.Bottom - size.Height; break;
+                }
+                return new Rectangle(new Point(x, y), size);
+            }
+        }
     }
 
     public class SplitterItem : BaseLayoutItem { public SplitterItem() { TextVisible = false; } }
@@ -270,7 +310,7 @@ namespace DevExpress.XtraLayout
 
         public LayoutGroupItemCollection Items { get; }
         public bool GroupBordersVisible { get { return groupBordersVisible; } set { groupBordersVisible = value; Changed(); } }
-        public bool EnableIndentsWithoutBorders { get; set; }
+        public DefaultBoolean EnableIndentsWithoutBorders { get; set; }
         public bool ExpandButtonVisible { get; set; }
         public bool Expanded { get; set; } = true;
         public LayoutMode LayoutMode { get { return layoutMode; } set { layoutMode = value; Changed(); } }
@@ -535,6 +575,8 @@ namespace DevExpress.XtraLayout
             {
                 LayoutControlGroup group = item as LayoutControlGroup;
                 if (group != null) { group.Paint(graphics, font); continue; }
+                SimpleLabelItem label = item as SimpleLabelItem;
+                if (label != null && label.Image != null) graphics.DrawImage(label.Image, label.ViewInfo.LabelInfo.ImageBounds);
                 if (!item.TextVisible || string.IsNullOrEmpty(item.Text) || item is EmptySpaceItem) continue;
                 LayoutControlItem controlItem = item as LayoutControlItem;
                 if (controlItem != null && !controlItem.ContentVisible) continue;
@@ -566,7 +608,7 @@ namespace DevExpress.XtraLayout
     }
 
     /// <summary>A container that lays out the items of Root: each item's control with its caption.</summary>
-    public class LayoutControl : ContainerControl, ISupportInitialize
+    public class LayoutControl : ContainerControl, ISupportInitialize, DevExpress.XtraEditors.IStyleController
     {
         private LayoutControlGroup root;
         private int updateCount;
@@ -592,6 +634,8 @@ namespace DevExpress.XtraLayout
         public bool UseLocalBindingContext { get; set; }
         public bool IsUpdateLocked { get { return updateCount > 0; } }
         public ToolTipController ToolTipController { get; set; }
+        /// <summary>The look shared with the editors that name this control as their StyleController.</summary>
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
 
         public List<BaseLayoutItem> Items
         {
@@ -614,6 +658,7 @@ namespace DevExpress.XtraLayout
             return null;
         }
 
+        public LayoutControlGroup AddGroup() { return root.AddGroup(); }
         public LayoutControlGroup AddGroup(string text) { return root.AddGroup(text); }
         public LayoutControlItem AddItem(string text, Control control) { return root.AddItem(text, control); }
 
@@ -646,6 +691,15 @@ namespace DevExpress.XtraLayout
         }
 
         public override Size GetPreferredSize(Size proposedSize) { return root == null ? base.GetPreferredSize(proposedSize) : root.GetPreferredSize(); }
+
+        /// <summary>The innermost visible item whose last layout bounds contain the point (client coordinates).</summary>
+        public DevExpress.XtraLayout.HitInfo.BaseLayoutItemHitInfo CalcHitInfo(Point hitPoint)
+        {
+            DevExpress.XtraLayout.HitInfo.BaseLayoutItemHitInfo info = new DevExpress.XtraLayout.HitInfo.BaseLayoutItemHitInfo { HitPoint = hitPoint };
+            foreach (BaseLayoutItem item in Items)
+                if (!item.IsHidden && item.Bounds.Contains(hitPoint)) { info.Item = item; info.HitType = DevExpress.XtraLayout.HitInfo.LayoutItemHitTest.Item; }
+            return info;
+        }
     }
 }
 

@@ -114,6 +114,7 @@ namespace DevExpress.XtraWaitForm
         public WaitingAnimatorType WaitAnimationType { get; set; }
         public int LineAnimationElementHeight { get; set; }
         public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
+        public DevExpress.XtraEditors.IStyleController StyleController { get; set; }
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel(null);
         public void BeginInit() { }
         public void EndInit() { }

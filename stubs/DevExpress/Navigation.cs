@@ -43,7 +43,41 @@ namespace DevExpress.XtraBars.Navigation
     /// <summary>The panel an accordion item shows when expanded.</summary>
     public class AccordionContentContainer : Panel
     {
-        public AccordionContentContainer() { Height = 100; }
+        public AccordionContentContainer()
+        {
+            Height = 100;
+            Appearance.Changed += (s, e) => { if (!Appearance.BackColor.IsEmpty) BackColor = Appearance.BackColor; };
+        }
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public bool AlwaysScrollActiveControlIntoView { get; set; } = true;
+    }
+
+    /// <summary>Where an accordion element's header was shown by the last layout, and its shown child elements.</summary>
+    public class AccordionElementBaseViewInfo
+    {
+        internal AccordionElementBaseViewInfo(AccordionControlElement element)
+        {
+            Element = element;
+            if (element.Expanded || !element.HeaderVisible)
+                foreach (AccordionControlElement child in element.Elements)
+                    if (child.Visible) ElementsInfo.Add(child.Style == ElementStyle.Group ? (AccordionElementBaseViewInfo)new AccordionGroupViewInfo(child) : new AccordionItemViewInfo(child));
+        }
+        public AccordionControlElement Element { get; }
+        public Rectangle HeaderBounds { get { Button header = Element.HeaderButton; return header != null && !header.IsDisposed && header.Parent != null ? header.Bounds : Rectangle.Empty; } }
+        public List<AccordionElementBaseViewInfo> ElementsInfo { get; } = new List<AccordionElementBaseViewInfo>();
+    }
+
+    public class AccordionGroupViewInfo : AccordionElementBaseViewInfo { internal AccordionGroupViewInfo(AccordionControlElement element) : base(element) { } }
+    public class AccordionItemViewInfo : AccordionElementBaseViewInfo { internal AccordionItemViewInfo(AccordionControlElement element) : base(element) { } }
+
+    public class AccordionControlViewInfo
+    {
+        internal AccordionControlViewInfo(AccordionControl control)
+        {
+            foreach (AccordionControlElement element in control.Elements)
+                if (element.Visible) ElementsInfo.Add(element.Style == ElementStyle.Group ? (AccordionElementBaseViewInfo)new AccordionGroupViewInfo(element) : new AccordionItemViewInfo(element));
+        }
+        public List<AccordionElementBaseViewInfo> ElementsInfo { get; } = new List<AccordionElementBaseViewInfo>();
     }
 
     public class AccordionElementCollection : CollectionBase, IEnumerable<AccordionControlElement>
@@ -151,6 +185,7 @@ namespace DevExpress.XtraBars.Navigation
         public void EndInit() { if (updateCount > 0 && --updateCount == 0) Rebuild(); }
         public void BeginUpdate() { BeginInit(); }
         public void EndUpdate() { EndInit(); }
+        public AccordionControlViewInfo GetViewInfo() { return new AccordionControlViewInfo(this); }
         public void ExpandAll() { foreach (AccordionControlElement e in AllElements()) e.Expanded = true; }
         public void CollapseAll() { foreach (AccordionControlElement e in AllElements()) e.Expanded = false; }
 

@@ -417,6 +417,7 @@ namespace DevExpress.XtraEditors.Repository
         public CheckStyles CheckStyle { get; set; }
         public int RadioGroupIndex { get; set; } = -1;
         public bool FullFocusRect { get; set; }
+        public bool HotTrackWhenReadOnly { get; set; } = true;
         public event EventHandler CheckedChanged;
         internal void RaiseCheckedChanged(object sender) { CheckedChanged?.Invoke(sender, EventArgs.Empty); }
         protected override BaseEdit CreateDefaultEditor() { return new CheckEdit(); }
@@ -501,6 +502,7 @@ namespace DevExpress.XtraEditors.Repository
     {
         public TrackBarLabel() { }
         public TrackBarLabel(string label, int value) { Label = label; Value = value; }
+        public TrackBarLabel(string label, int value, bool visible) : this(label, value) { Visible = visible; }
         public string Label { get; set; }
         public int Value { get; set; }
         public bool Visible { get; set; } = true;

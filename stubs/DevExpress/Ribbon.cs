@@ -500,10 +500,12 @@ namespace DevExpress.XtraBars.Ribbon
 
     public class BackstageViewItemBase : Component
     {
+        private bool enabled = true;
         public string Name { get; set; }
         public string Caption { get; set; }
-        public bool Enabled { get; set; } = true;
+        public bool Enabled { get { return enabled; } set { enabled = value; Owner?.BuildTabs(); } }
         public bool Visible { get; set; } = true;
+        internal BackstageViewControl Owner { get; set; }
         public Image Glyph { get; set; }
         public object Tag { get; set; }
         public event BackstageViewItemEventHandler ItemPressed;
@@ -514,8 +516,18 @@ namespace DevExpress.XtraBars.Ribbon
 
     public class BackstageViewTabItem : BackstageViewItemBase
     {
-        public BackstageViewClientControl ContentControl { get; set; }
+        public BackstageViewClientControl ContentControl { get; set; } = new BackstageViewClientControl();
         public bool Selected { get; set; }
+    }
+
+    /// <summary>The items of a BackstageViewControl; a change rebuilds its tab buttons.</summary>
+    public class BackstageViewItemCollection : System.Collections.ObjectModel.Collection<BackstageViewItemBase>
+    {
+        private readonly BackstageViewControl owner;
+        internal BackstageViewItemCollection(BackstageViewControl owner) { this.owner = owner; }
+        protected override void InsertItem(int index, BackstageViewItemBase item) { base.InsertItem(index, item); item.Owner = owner; owner.BuildTabs(); }
+        protected override void RemoveItem(int index) { this[index].Owner = null; base.RemoveItem(index); owner.BuildTabs(); }
+        protected override void ClearItems() { foreach (BackstageViewItemBase item in this) item.Owner = null; base.ClearItems(); owner.BuildTabs(); }
     }
 
     public class BackstageViewButtonItem : BackstageViewItemBase { }
@@ -524,21 +536,27 @@ namespace DevExpress.XtraBars.Ribbon
     public class BackstageViewControl : Control, ISupportInitialize
     {
         private readonly FlowLayoutPanel tabs = new FlowLayoutPanel { Dock = DockStyle.Left, Width = 150, FlowDirection = FlowDirection.TopDown };
-        public BackstageViewControl() { Controls.Add(tabs); }
-        public List<BackstageViewItemBase> Items { get; } = new List<BackstageViewItemBase>();
+        public BackstageViewControl() { Items = new BackstageViewItemCollection(this); Controls.Add(tabs); }
+        public BackstageViewItemCollection Items { get; }
+        public bool AllowGlyphSkinning { get; set; }
+        public RibbonControlColorScheme ColorScheme { get; set; }
         public RibbonControl Ribbon { get; set; }
         public BackstageViewStyle Style { get; set; }
-        public BackstageViewTabItem SelectedTab { get { return selectedTab; } set { selectedTab = value; ShowTab(); SelectedTabChanged?.Invoke(this, EventArgs.Empty); } }
+        public BackstageViewTabItem SelectedTab { get { return selectedTab; } set { if (selectedTab == value) return; selectedTab = value; ShowTab(); SelectedTabChanged?.Invoke(this, new BackstageViewItemEventArgs(value)); } }
         private BackstageViewTabItem selectedTab;
-        public int SelectedTabIndex { get { return Items.OfType<BackstageViewTabItem>().ToList().IndexOf(selectedTab); } }
-        public event EventHandler SelectedTabChanged;
+        public int SelectedTabIndex
+        {
+            get { return Items.OfType<BackstageViewTabItem>().ToList().IndexOf(selectedTab); }
+            set { List<BackstageViewTabItem> tabItems = Items.OfType<BackstageViewTabItem>().ToList(); SelectedTab = value >= 0 && value < tabItems.Count ? tabItems[value] : null; }
+        }
+        public event BackstageViewItemEventHandler SelectedTabChanged;
         public event BackstageViewItemEventHandler ItemClick;
         public event EventHandler Shown;
         public event EventHandler Hidden;
         public void BeginInit() { }
         public void EndInit() { BuildTabs(); }
 
-        private void BuildTabs()
+        internal void BuildTabs()
         {
             tabs.Controls.Clear();
             foreach (BackstageViewItemBase item in Items)

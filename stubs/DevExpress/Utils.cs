@@ -18,6 +18,8 @@ namespace DevExpress.Utils
     public enum ToolTipType { Default, Standard, SuperTip, Flyout }
     public enum ToolTipLocation { Default, BottomLeft, BottomRight, BottomCenter, TopLeft, TopRight, TopCenter, LeftTop, LeftBottom, LeftCenter, RightTop, RightBottom, RightCenter }
     public enum ToolTipIconType { None, Application, Asterisk, Error, Exclamation, Hand, Information, Question, Warning, WindLogo }
+    public enum ToolTipStyle { Default, Windows7, WindowsXP }
+    public enum ToolTipImageAlignment { Default, Left, Right }
 
     public class AppearanceOptions
     {
@@ -67,7 +69,7 @@ namespace DevExpress.Utils
         public Color BorderColor { get; set; }
         public LinearGradientMode GradientMode { get; set; }
         public Image Image { get; set; }
-        public HorzAlignment ImageAlign { get; set; }
+        public ContentAlignment ImageAlign { get; set; }
         public AppearanceOptions Options { get; } = new AppearanceOptions();
         public TextOptions TextOptions { get; } = new TextOptions();
 
@@ -180,6 +182,9 @@ namespace DevExpress.Utils
 
         public void AddImage(Image image) { images.Add(image); }
         public void AddImage(Image image, string name) { images.Add(image, name); }
+        public void AddImageStrip(Image strip) { images.AddImageStrip(strip); }
+        /// <summary>Puts the image at index under the name (the designer's resource form; resourceType only names where it came from).</summary>
+        public void InsertImage(Image image, string name, Type resourceType, int index) { images.Insert(index, image, name); }
         public int Count { get { return images.Count; } }
 
         public void BeginInit() { }
@@ -221,6 +226,29 @@ namespace DevExpress.Utils
             owner.ImageList.Images.Add(name ?? "", image);
             return List.Count - 1;
         }
+
+        /// <summary>Cuts a horizontal strip into images of the collection's ImageSize width and adds them left to right.</summary>
+        public void AddImageStrip(Image strip)
+        {
+            if (strip == null) return;
+            Size size = owner.ImageSize;
+            int width = size.Width > 0 ? size.Width : strip.Height;
+            for (int x = 0; x + width <= strip.Width; x += width)
+            {
+                Bitmap image = new Bitmap(width, strip.Height);
+                using (Graphics graphics = Graphics.FromImage(image))
+                    graphics.DrawImage(strip, new Rectangle(0, 0, width, strip.Height), new Rectangle(x, 0, width, strip.Height), GraphicsUnit.Pixel);
+                Add(image);
+            }
+        }
+
+        internal void Insert(int index, Image image, string name)
+        {
+            index = Math.Max(0, Math.Min(index, List.Count));
+            List.Insert(index, image); names.Insert(index, name ?? "");
+            owner.ImageList.Images.Clear();
+            for (int i = 0; i < List.Count; i++) owner.ImageList.Images.Add(names[i], List[i]);
+        }
         public void SetKeyName(int index, string name) { while (names.Count <= index) names.Add(""); names[index] = name; }
         public void Clear() { List.Clear(); names.Clear(); owner.ImageList.Images.Clear(); }
         public System.Collections.IEnumerator GetEnumerator() { return List.GetEnumerator(); }
@@ -234,10 +262,13 @@ namespace DevExpress.Utils
         public ImageCollectionStreamer(ImageCollection owner) { Owner = owner; }
     }
 
-    public class SuperToolTip
+    public class SuperToolTip : IDisposable
     {
-        public List<object> Items { get; } = new List<object>();
+        public ToolTipItemCollection Items { get; } = new ToolTipItemCollection();
         public bool AllowHtmlText { get; set; }
+        public bool FixedTooltipWidth { get; set; }
+        public int MaxWidth { get; set; }
+        public void Dispose() { Items.Clear(); }
         public void Setup(SuperToolTipSetupArgs args)
         {
             Items.Clear();
@@ -249,12 +280,34 @@ namespace DevExpress.Utils
 
     public class ToolTipItemText { public string Text { get; set; } public Image Image { get; set; } }
 
+    /// <summary>The lines of a SuperToolTip (each shown by its text).</summary>
+    public class ToolTipItemCollection : List<object>
+    {
+        public ToolTipTitleItem AddTitle(string title) { ToolTipTitleItem item = new ToolTipTitleItem { Text = title }; Add(item); return item; }
+    }
+
+    public class BaseToolTipItem
+    {
+        public string Text { get; set; }
+        public Image Image { get; set; }
+        public override string ToString() { return Text ?? ""; }
+    }
+
+    public class ToolTipTitleItem : BaseToolTipItem { }
+
+    public class ToolTipItem : BaseToolTipItem
+    {
+        public ToolTipImageAlignment ImageAlign { get; set; }
+        public int ImageToTextDistance { get; set; }
+    }
+
     public class SuperToolTipSetupArgs
     {
         public ToolTipItemText Title { get; } = new ToolTipItemText();
         public ToolTipItemText Contents { get; } = new ToolTipItemText();
         public ToolTipItemText Footer { get; } = new ToolTipItemText();
         public bool ShowFooterSeparator { get; set; }
+        public DefaultBoolean AllowHtmlText { get; set; }
     }
 
     public class ToolTipControlInfo
@@ -270,6 +323,7 @@ namespace DevExpress.Utils
         public ToolTipIconType IconType { get; set; }
         public ToolTipType ToolTipType { get; set; }
         public SuperToolTip SuperTip { get; set; }
+        public Image ToolTipImage { get; set; }
         public Point ToolTipPosition { get; set; }
         public ToolTipLocation ToolTipLocation { get; set; }
     }
@@ -296,7 +350,8 @@ namespace DevExpress.Utils
         public ToolTipType ToolTipType { get; set; }
         public ToolTipLocation ToolTipLocation { get; set; }
         public ToolTipIconType IconType { get; set; }
-        public bool AllowHtmlText { get; set; }
+        public DefaultBoolean AllowHtmlText { get; set; }
+        public ToolTipStyle ToolTipStyle { get; set; }
     }
 
     /// <summary>Shows tool tips over the controls it is attached to; asks GetActiveObjectInfo for the text at the mouse.</summary>
@@ -322,7 +377,7 @@ namespace DevExpress.Utils
         public bool Rounded { get; set; }
         public bool ShowBeak { get; set; }
         public bool KeepWhileHovered { get; set; }
-        public bool CloseOnClick { get; set; }
+        public DefaultBoolean CloseOnClick { get; set; }
         public ToolTipType ToolTipType { get; set; }
         public ToolTipIconType IconType { get; set; }
         public ToolTipLocation ToolTipLocation { get; set; }
@@ -378,6 +433,7 @@ namespace DevExpress.Utils
         }
         public void ShowHint(ToolTipControlInfo info) { ShowHint(info.Text, Control.MousePosition); }
         public void ShowHint(ToolTipControllerShowEventArgs args) { ShowHint(args.ToolTip, Control.MousePosition); }
+        public void ShowHint(ToolTipControllerShowEventArgs args, Point screenPosition) { ShowHint(args.SuperTip != null ? args.SuperTip.ToString() : args.ToolTip, screenPosition); }
         public void ShowHint(string text, string title, Control control, ToolTipLocation location)
         {
             toolTip.Show(string.IsNullOrEmpty(title) ? text : title + Environment.NewLine + text, control, 0, control.Height);
