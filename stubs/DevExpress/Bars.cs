@@ -39,12 +39,25 @@ namespace DevExpress.XtraBars
     }
     public delegate void ItemCancelEventHandler(object sender, ItemCancelEventArgs e);
 
+    public class HighlightedLinkChangedEventArgs : EventArgs
+    {
+        public HighlightedLinkChangedEventArgs(BarItemLink link, BarItemLink prevLink) { Link = link; PrevLink = prevLink; }
+        public BarItemLink Link { get; }
+        public BarItemLink PrevLink { get; }
+    }
+    public delegate void HighlightedLinkChangedEventHandler(object sender, HighlightedLinkChangedEventArgs e);
+
+    /// <summary>The window a popup menu is shown in; CustomControl holds its items.</summary>
+    public interface IPopup { Control CustomControl { get; } }
+
     public class BarItemAppearance
     {
         public AppearanceObject Normal { get; } = new AppearanceObject();
         public AppearanceObject Hovered { get; } = new AppearanceObject();
         public AppearanceObject Pressed { get; } = new AppearanceObject();
         public AppearanceObject Disabled { get; } = new AppearanceObject();
+        /// <summary>Gives every state the font.</summary>
+        public void SetFont(Font font) { Normal.Font = font; Hovered.Font = font; Pressed.Font = font; Disabled.Font = font; }
     }
 
     public class BarItemImageOptions
@@ -60,7 +73,7 @@ namespace DevExpress.XtraBars
     }
 
     /// <summary>A command of a bar, menu or ribbon; its links place it; the host shows it and calls PerformClick.</summary>
-    public class BarItem : Component
+    public class BarItem : Component, IBindableComponent
     {
         private string caption = "";
         private bool enabled = true;
@@ -103,6 +116,7 @@ namespace DevExpress.XtraBars
         public int Width { get; set; }
         public int SmallWithTextWidth { get; set; }
         public int SmallWithoutTextWidth { get; set; }
+        public DefaultBoolean AllowHtmlText { get; set; }
         public BarManager Manager { get; set; }
         public BarItemLinkCollectionReadOnly Links { get { return new BarItemLinkCollectionReadOnly(links); } }
         internal bool IsShown { get { return visibility == BarItemVisibility.Always || visibility == BarItemVisibility.OnlyInRuntime; } }
@@ -125,6 +139,16 @@ namespace DevExpress.XtraBars
         public void EndUpdate() { OnChanged(); }
         public virtual void Refresh() { OnChanged(); }
         public void ResetSuperTip() { SuperTip = null; }
+
+        private ControlBindingsCollection dataBindings;
+        private BindingContext bindingContext;
+        public ControlBindingsCollection DataBindings { get { return dataBindings ?? (dataBindings = new ControlBindingsCollection(this)); } }
+        public BindingContext BindingContext
+        {
+            get { return bindingContext ?? Manager?.Form?.BindingContext ?? (bindingContext = new BindingContext()); }
+            set { bindingContext = value; }
+        }
+        event EventHandler IComponent.Disposed { add { Disposed += value; } remove { Disposed -= value; } }
 
         protected virtual void OnChanged() { foreach (IBarItemHost host in ItemHosts()) host.OnItemChanged(this); }
 
@@ -184,6 +208,7 @@ namespace DevExpress.XtraBars
             toolItem.TextImageRelation = large ? TextImageRelation.ImageAboveText : TextImageRelation.ImageBeforeText;
             toolItem.ImageScaling = ToolStripItemImageScaling.None;
             toolItem.Tag = this;
+            if (ItemAppearance.Normal.Options.UseFont && ItemAppearance.Normal.HasFont) toolItem.Font = ItemAppearance.Normal.Font;
         }
     }
 
@@ -482,12 +507,13 @@ namespace DevExpress.XtraBars
     public class BarLinkContainerExItem : BarLinkContainerItem { }
 
     /// <summary>The place of an item in a bar, group or menu.</summary>
-    public class BarItemLink
+    public class BarItemLink : IDisposable
     {
         private bool beginGroup;
         private bool visible = true;
         internal BarItemLink(BarItem item, BarItemLinkCollection links) { Item = item; Links = links; }
         public BarItem Item { get; }
+        public int ItemId { get { return Item.Id; } }
         public BarItemLinkCollection Links { get; }
         internal IBarItemHost Host { get { return Links?.Owner; } }
         public bool BeginGroup { get { return beginGroup; } set { beginGroup = value; Host?.OnLinksChanged(); } }
@@ -506,6 +532,8 @@ namespace DevExpress.XtraBars
         internal ToolStripItem ShownItem { get; set; }
         public void Focus() { ShownItem?.Select(); }
         public void ShowPopup() { (ShownItem as ToolStripDropDownItem)?.ShowDropDown(); }
+        /// <summary>Takes the link out of its collection (if still there).</summary>
+        public void Dispose() { if (Links != null && Links.IndexOf(this) >= 0) Links.Remove(this); ShownItem = null; }
     }
 
     public class BarEditItemLink : BarItemLink
@@ -534,6 +562,7 @@ namespace DevExpress.XtraBars
         public BarItemLink Add(BarItem item, bool beginGroup) { BarItemLink link = Add(item); link.BeginGroup = beginGroup; return link; }
         public BarItemLink Add(BarItem item, string keyTip) { BarItemLink link = Add(item); link.KeyTip = keyTip; return link; }
         public void AddRange(BarItem[] items) { foreach (BarItem item in items) Add(item); }
+        public void AddRange(IEnumerable<BarItem> items) { foreach (BarItem item in items) Add(item); }
         public BarItemLink Insert(int index, BarItem item)
         {
             BarItemLink link = item is BarEditItem ? new BarEditItemLink((BarEditItem)item, this) : new BarItemLink(item, this);
@@ -612,6 +641,10 @@ namespace DevExpress.XtraBars
         public bool ShowFullMenus { get; set; }
         public bool ShowScreenTipsInToolbars { get; set; } = true;
         public bool ShowShortcutInScreenTips { get; set; } = true;
+        public bool ShowScreenTipsInMenus { get; set; }
+        public ToolTipAnchor ToolTipAnchor { get; set; }
+        public bool UseF10KeyForMenu { get; set; } = true;
+        public bool UseAltKeyForMenu { get; set; } = true;
         public BarAndDockingController Controller { get; set; }
         public Bar MainMenu { get; set; }
         public Bar StatusBar { get; set; }
@@ -625,6 +658,17 @@ namespace DevExpress.XtraBars
         public void EndInit() { EndUpdate(); }
         public void ForceInitialize() { }
         public int GetNewItemId() { return MaxItemId++; }
+
+        /// <summary>The link under the mouse in a shown popup menu (null when none).</summary>
+        public BarItemLink HighlightedLink { get; private set; }
+        public event HighlightedLinkChangedEventHandler HighlightedLinkChanged;
+        internal void SetHighlightedLink(BarItemLink link)
+        {
+            if (HighlightedLink == link) return;
+            BarItemLink prevLink = HighlightedLink;
+            HighlightedLink = link;
+            HighlightedLinkChanged?.Invoke(this, new HighlightedLinkChangedEventArgs(link, prevLink));
+        }
 
         internal void RaiseItemClick(ItemClickEventArgs e) { ItemClick?.Invoke(this, e); ItemPress?.Invoke(this, e); }
         void IBarItemHost.RaiseItemClick(ItemClickEventArgs e) { RaiseItemClick(e); }
@@ -741,6 +785,7 @@ namespace DevExpress.XtraBars
         public BarPropertiesBar PropertiesBar { get; } = new BarPropertiesBar();
         public BarAppearances AppearancesBar { get; } = new BarAppearances();
         public BarAppearances AppearancesRibbon { get; } = new BarAppearances();
+        public string PaintStyleName { get; set; }
         public void BeginInit() { }
         public void EndInit() { }
     }
@@ -761,10 +806,27 @@ namespace DevExpress.XtraBars
         public AppearanceObject PageGroupCaption { get; } = new AppearanceObject();
     }
 
-    /// <summary>A context menu of links (a ContextMenuStrip built when it opens).</summary>
+    public class MenuAppearance
+    {
+        public StateAppearances AppearanceMenu { get; } = new StateAppearances();
+        public AppearanceObject HeaderItemAppearance { get; } = new AppearanceObject();
+    }
+
+    /// <summary>A context menu of links: a borderless window with the links in a vertical tool strip, built when it opens.</summary>
     public class PopupMenu : Component, IBarItemHost
     {
-        private ContextMenuStrip strip;
+        private PopupMenuForm strip;
+
+        private sealed class PopupMenuForm : Form, IPopup
+        {
+            internal readonly ToolStrip Bar = new ToolStrip { Dock = DockStyle.Fill, LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow, GripStyle = ToolStripGripStyle.Hidden, RenderMode = ToolStripRenderMode.System, CanOverflow = false };
+            internal PopupMenuForm() { FormBorderStyle = FormBorderStyle.None; ShowInTaskbar = false; StartPosition = FormStartPosition.Manual; TopMost = true; Controls.Add(Bar); }
+            public Control CustomControl { get { return Bar; } }
+        }
+
+        /// <summary>The shown menu window (null while closed).</summary>
+        protected IPopup IPopup { get { return strip != null && !strip.IsDisposed ? strip : null; } }
+        public MenuAppearance MenuAppearance { get; } = new MenuAppearance();
 
         public PopupMenu() { ItemLinks = new BarItemLinkCollection(this); LinksPersistInfo.Target = ItemLinks; }
         public PopupMenu(IContainer container) : this() { container?.Add(this); }
@@ -808,20 +870,36 @@ namespace DevExpress.XtraBars
             }
         }
 
-        /// <summary>Shows the menu at a screen point.</summary>
+        /// <summary>Shows the menu at a screen point; a click on an item (not a sub menu) or on another window closes it.</summary>
         public void ShowPopup(Point screenPoint)
         {
             if (!RaiseBeforePopup()) return;
             HidePopup();
-            strip = new ContextMenuStrip();
-            Fill(strip.Items);
-            strip.Closed += (s, e) => CloseUp?.Invoke(this, EventArgs.Empty);
-            strip.Show(screenPoint);
+            PopupMenuForm popup = new PopupMenuForm();
+            Fill(popup.Bar.Items);
+            foreach (BarItemLink link in ItemLinks.VisibleLinks)
+            {
+                BarItemLink current = link;
+                if (link.ShownItem == null) continue;
+                link.ShownItem.MouseEnter += (s, e) => Manager?.SetHighlightedLink(current);
+                link.ShownItem.MouseLeave += (s, e) => { if (Manager?.HighlightedLink == current) Manager.SetHighlightedLink(null); };
+            }
+            popup.Bar.ItemClicked += (s, e) =>
+            {
+                ToolStripDropDownItem dropDown = e.ClickedItem as ToolStripDropDownItem;
+                if (dropDown == null || !dropDown.HasDropDownItems) popup.BeginInvoke(new Action(HidePopup));
+            };
+            popup.Deactivate += (s, e) => popup.BeginInvoke(new Action(HidePopup));
+            popup.FormClosed += (s, e) => { Manager?.SetHighlightedLink(null); CloseUp?.Invoke(this, EventArgs.Empty); };
+            popup.ClientSize = popup.Bar.GetPreferredSize(Size.Empty);
+            popup.Location = screenPoint;
+            strip = popup;
+            popup.Show();
             OnPopup();
         }
 
         public void ShowPopup(BarManager manager, Point screenPoint) { Manager = manager; ShowPopup(screenPoint); }
-        public void HidePopup() { if (strip != null && strip.Visible) strip.Close(); }
+        public void HidePopup() { PopupMenuForm popup = strip; if (popup != null && !popup.IsDisposed && popup.Visible) { strip = null; popup.Close(); } }
         protected virtual void OnPopup() { Popup?.Invoke(this, EventArgs.Empty); }
 
         void IBarItemHost.OnItemChanged(BarItem item) { if (strip == null) return; foreach (BarItemLink link in ItemLinks) if (link.Item == item && link.ShownItem != null) item.ApplyTo(link.ShownItem, true); }
@@ -833,10 +911,24 @@ namespace DevExpress.XtraBars
     }
 
     /// <summary>A panel shown as a drop-down.</summary>
-    public class PopupControlContainer : Panel
+    public class PopupControlContainer : Panel, ISupportInitialize
     {
         private ToolStripDropDown dropDown;
-        public PopupControlContainer() { Visible = false; BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle; }
+        private DevExpress.XtraEditors.Controls.BorderStyles borderStyle;
+        public PopupControlContainer()
+        {
+            Visible = false; base.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            Appearance.Changed += (s, e) => { if (!Appearance.BackColor.IsEmpty) BackColor = Appearance.BackColor; };
+        }
+        public PopupControlContainer(IContainer container) : this() { container?.Add(this); }
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public new DevExpress.XtraEditors.Controls.BorderStyles BorderStyle
+        {
+            get { return borderStyle; }
+            set { borderStyle = value; base.BorderStyle = value == DevExpress.XtraEditors.Controls.BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle; }
+        }
+        public void BeginInit() { }
+        public void EndInit() { }
         public BarManager Manager { get; set; }
         public DevExpress.XtraBars.Ribbon.RibbonControl Ribbon { get; set; }
         public bool ShowCloseButton { get; set; }

@@ -65,7 +65,8 @@ namespace DevExpress.XtraBars.Docking
         public DockingStyle SavedDock { get; set; }
         public ControlContainer ControlContainer { get { foreach (Control c in Controls) if (c is ControlContainer) return (ControlContainer)c; return null; } }
         public new DockingStyle Dock { get { return dock; } set { dock = value; Place(); } }
-        public DockVisibility Visibility { get { return visibility; } set { visibility = value; Place(); } }
+        public DockVisibility Visibility { get { return visibility; } set { bool changed = visibility != value; visibility = value; Place(); if (changed) VisibilityChanged?.Invoke(this, new VisibilityChangedEventArgs(this, value)); } }
+        public event VisibilityChangedEventHandler VisibilityChanged;
         public FloatForm FloatForm { get { return floatForm ?? (floatForm = new FloatForm { Text = Text }); } }
         public override string Text { get { return base.Text; } set { base.Text = value; Invalidate(); } }
         public void BeginInit() { }
@@ -128,6 +129,13 @@ namespace DevExpress.XtraBars.Docking
     }
 
     public delegate void DockPanelCancelEventArgsHandler(object sender, DockPanelCancelEventArgs e);
+
+    public class VisibilityChangedEventArgs : DockPanelEventArgs
+    {
+        public VisibilityChangedEventArgs(DockPanel panel, DockVisibility visibility) : base(panel) { Visibility = visibility; }
+        public DockVisibility Visibility { get; }
+    }
+    public delegate void VisibilityChangedEventHandler(object sender, VisibilityChangedEventArgs e);
     public delegate void DockPanelEventHandler(object sender, DockPanelEventArgs e);
 
     public class DockPanelCollection : List<DockPanel>

@@ -142,6 +142,8 @@ namespace DevExpress.XtraSplashScreen
         private static readonly object sync = new object();
 
         public static SplashScreenManager Default { get; private set; }
+        /// <summary>True while a wait form is being started and not yet shown.</summary>
+        public static bool FormInPendingState { get; private set; }
 
         public static void ShowWaitForm() { ShowDefaultWaitForm("Please Wait", "Loading ..."); }
         public static void ShowDefaultWaitForm() { ShowDefaultWaitForm("Please Wait", "Loading ..."); }
@@ -163,12 +165,16 @@ namespace DevExpress.XtraSplashScreen
                     Application.Run(form);
                 }) { IsBackground = true, Name = "WaitForm" };
                 thread.SetApartmentState(System.Threading.ApartmentState.STA);
+                FormInPendingState = true;
                 thread.Start();
                 shown.WaitOne(5000);
+                FormInPendingState = false;
             }
         }
 
         public static void CloseDefaultWaitForm() { CloseWaitForm(); }
+        /// <summary>Closes the default form shown (the wait form: the only one this stand-in shows).</summary>
+        public static void CloseDefaultSplashScreen() { CloseWaitForm(); }
 
         public static void CloseWaitForm()
         {

@@ -243,6 +243,7 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonBarItems Items { get; }
         public RibbonBarManager Manager { get; }
         public RibbonQuickAccessToolbar Toolbar { get; }
+        public DevExpress.XtraEditors.Repository.RepositoryItemCollection RepositoryItems { get; } = new DevExpress.XtraEditors.Repository.RepositoryItemCollection();
         public object Images { get; set; }
         public object LargeImages { get; set; }
         public int MaxItemId { get; set; }
@@ -478,6 +479,7 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonControl Ribbon { get; set; }
         public RibbonStatusBar StatusBar { get; set; }
         public bool AllowDisplayRibbon { get; set; } = true;
+        public DefaultBoolean AllowFormGlass { get; set; }
     }
 
     public class ApplicationMenu : PopupMenu
