@@ -88,7 +88,14 @@ namespace DevExpress.XtraGrid
         { GridGroupSummaryItem item = new GridGroupSummaryItem(type, fieldName, showInColumn, displayFormat); Add(item); return item; }
     }
 
-    public class GridToolTipInfo { }
+    public class GridToolTipInfo
+    {
+        public GridToolTipInfo(DevExpress.XtraGrid.Views.Base.BaseView view, DevExpress.XtraGrid.Views.Base.CellToolTipInfo info) { View = view; Info = info; }
+        public DevExpress.XtraGrid.Views.Base.BaseView View { get; }
+        public DevExpress.XtraGrid.Views.Base.CellToolTipInfo Info { get; }
+        public override bool Equals(object obj) { GridToolTipInfo other = obj as GridToolTipInfo; return other != null && other.View == View && other.Info.RowHandle == Info.RowHandle && other.Info.Column == Info.Column; }
+        public override int GetHashCode() { return Info.RowHandle ^ (Info.Column?.GetHashCode() ?? 0); }
+    }
 
     public class ViewRepositoryCollection : List<BaseView>
     {
@@ -98,6 +105,7 @@ namespace DevExpress.XtraGrid
     /// <summary>The grid: shows its MainView's rows of DataSource in a DataGridView.</summary>
     public class GridControl : Control, ISupportInitialize
     {
+        public const int InvalidRowHandle = -2147483648;
         private BaseView mainView;
         private object dataSource;
         internal readonly DataGridView Grid = new DataGridView
@@ -124,6 +132,7 @@ namespace DevExpress.XtraGrid
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel(null);
         public ToolTipController ToolTipController { get; set; }
         public bool UseEmbeddedNavigator { get; set; }
+        public bool ShowOnlyPredefinedDetails { get; set; }
         public object DataSource { get { return dataSource; } set { dataSource = value; mainView?.OnDataSourceChanged(); } }
         public string DataMember { get; set; }
         public BaseView FocusedView { get { return mainView; } }
@@ -455,7 +464,7 @@ namespace DevExpress.XtraGrid.Views.Base
     /// <summary>The base of the grid's views.</summary>
     public abstract class BaseView : Component, ISupportInitialize
     {
-        public DevExpress.XtraGrid.GridControl GridControl { get; internal set; }
+        public DevExpress.XtraGrid.GridControl GridControl { get; set; }
         public string Name { get; set; }
         public string ViewCaption { get; set; }
         public object Tag { get; set; }

@@ -453,11 +453,18 @@ namespace DevExpress.XtraGrid.Views.Base
         public void ExportToCsv(string path) { ExportToCsv(path, null); }
         public void ExportToCsv(string path, object options)
         {
-            using (System.IO.StreamWriter writer = new System.IO.StreamWriter(path))
+            DevExpress.XtraPrinting.CsvExportOptionsEx csv = options as DevExpress.XtraPrinting.CsvExportOptionsEx;
+            string separator = csv?.Separator ?? ",";
+            using (System.IO.StreamWriter writer = new System.IO.StreamWriter(path, false, csv?.Encoding ?? System.Text.Encoding.UTF8))
             {
                 List<GridColumn> columns = VisibleColumns;
-                writer.WriteLine(string.Join(",", columns.Select(c => Quote(c.Caption))));
-                for (int handle = 0; handle < order.Count; handle++) writer.WriteLine(string.Join(",", columns.Select(c => Quote(GetRowCellDisplayText(handle, c)))));
+                writer.WriteLine(string.Join(separator, columns.Select(c => Quote(c.Caption))));
+                for (int handle = 0; handle < order.Count; handle++)
+                {
+                    List<string> cells = columns.Select(c => Quote(GetRowCellDisplayText(handle, c))).ToList();
+                    if (csv != null && csv.SkipEmptyRows && cells.All(string.IsNullOrEmpty)) continue;
+                    writer.WriteLine(string.Join(separator, cells));
+                }
             }
         }
         private static string Quote(string text) { text = text ?? ""; return text.IndexOfAny(new[] { ',', '"', '\n' }) >= 0 ? "\"" + text.Replace("\"", "\"\"") + "\"" : text; }
@@ -554,7 +561,9 @@ namespace DevExpress.XtraGrid.Views.Grid
         public DrawFocusRectStyle FocusRectStyle { get; set; }
         public int RowHeight { get; set; } = -1;
         public int IndicatorWidth { get; set; } = -1;
-        public int GroupCount { get { return 0; } }
+        /// <summary>Kept as set: this grid shows no group rows.</summary>
+        public int GroupCount { get; set; }
+        public event DevExpress.XtraEditors.Controls.ConvertEditValueEventHandler CustomFilterDisplayText;
         public string GroupFormat { get; set; }
         public DevExpress.XtraGrid.GridGroupSummaryItemCollection GroupSummary { get; } = new DevExpress.XtraGrid.GridGroupSummaryItemCollection();
         public DevExpress.XtraGrid.GroupSummarySortInfoCollection GroupSummarySortInfo { get; } = new DevExpress.XtraGrid.GroupSummarySortInfoCollection();
@@ -675,6 +684,19 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
         public Rectangle DataBounds { get { return Bounds; } }
     }
 
+    /// <summary>A group row's column and caption (this grid shows no group rows).</summary>
+    public class GridGroupRowInfo
+    {
+        public GridColumn Column { get; internal set; }
+        public string GroupText { get; set; }
+    }
+
+    public class GridViewRects
+    {
+        /// <summary>The rows' area (below the column headers).</summary>
+        public Rectangle Scroll { get; internal set; }
+    }
+
     public class GridCellInfo
     {
         public int RowHandle { get; internal set; }
@@ -687,6 +709,17 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
     {
         private readonly GridView view;
         internal GridViewInfo(GridView view) { this.view = view; }
+        public GridViewRects ViewRects
+        {
+            get
+            {
+                DataGridView grid = view?.GridControl?.Grid;
+                if (grid == null) return new GridViewRects();
+                Rectangle area = grid.DisplayRectangle;
+                int top = grid.ColumnHeadersVisible ? grid.ColumnHeadersHeight : 0;
+                return new GridViewRects { Scroll = new Rectangle(area.X, area.Y + top, area.Width, Math.Max(0, area.Height - top)) };
+            }
+        }
         public GridDataRowInfo GetGridRowInfo(int rowHandle)
         {
             DataGridView grid = view?.GridControl?.Grid;

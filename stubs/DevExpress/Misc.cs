@@ -184,7 +184,18 @@ namespace DevExpress.XtraPrinting
 namespace DevExpress.Export { public enum ExportType { Default, DataAware, WYSIWYG } }
 namespace DevExpress.XtraPrinting
 {
-    public class CsvExportOptionsEx { public CsvExportOptionsEx() { } public DevExpress.Export.ExportType ExportType { get; set; } public string Separator { get; set; } = ","; }
+    public enum TextExportMode { Value, Text }
+    public class CsvExportOptionsEx
+    {
+        public CsvExportOptionsEx() { }
+        public DevExpress.Export.ExportType ExportType { get; set; }
+        public string Separator { get; set; } = ",";
+        public System.Text.Encoding Encoding { get; set; } = System.Text.Encoding.UTF8;
+        public bool SkipEmptyRows { get; set; } = true;
+        public bool SkipEmptyColumns { get; set; } = true;
+        /// <summary>Kept: cells are written as their display text.</summary>
+        public TextExportMode TextExportMode { get; set; }
+    }
     public class CsvExportOptions : CsvExportOptionsEx { }
 }
 
