@@ -232,6 +232,30 @@ namespace DevExpress.XtraTreeList
         public Point MousePoint { get; internal set; }
         public bool InRowCell { get { return HitInfoType == HitInfoType.Cell; } }
         public bool InRow { get { return Node != null; } }
+        /// <summary>What the point hit: the node and column (the same as this info's).</summary>
+        public TreeListHitTest HitTest { get { return new TreeListHitTest(Node, Column, HitInfoType); } }
+    }
+
+    public class TreeListHitTest
+    {
+        internal TreeListHitTest(TreeListNode node, TreeListColumn column, HitInfoType hitInfoType) { Node = node; Column = column; HitInfoType = hitInfoType; }
+        public TreeListNode Node { get; }
+        public TreeListColumn Column { get; }
+        public HitInfoType HitInfoType { get; }
+    }
+
+    /// <summary>How many rows the tree shows.</summary>
+    public class TreeListViewInfo
+    {
+        private readonly TreeView view;
+        internal TreeListViewInfo(TreeView view) { this.view = view; }
+        public int VisibleRowCount { get { return view.VisibleCount; } }
+    }
+
+    /// <summary>The images shown beside a dragged node (CalcNodeDragImageIndex picks one by index).</summary>
+    public class TreeListPainter
+    {
+        public ImageCollection NodeDragImages { get; } = new ImageCollection();
     }
 
     public class VirtualTreeGetChildNodesInfo
@@ -569,6 +593,8 @@ namespace DevExpress.XtraTreeList
         public int RowHeight { get { return view.ItemHeight; } set { if (value > 0) view.ItemHeight = value; } }
         public int ColumnPanelRowHeight { get; set; }
         public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
+        public TreeListPainter Painter { get; } = new TreeListPainter();
+        protected TreeListViewInfo ViewInfo { get { return new TreeListViewInfo(view); } }
         public bool IsLoading { get { return updateCount > 0; } }
         public TreeListState State { get { return TreeListState.Regular; } }
         public int TopVisibleNodeIndex { get { TreeNode top = view.TopNode; return top == null ? -1 : GetVisibleIndexByNode(top.Tag as TreeListNode); } set { TreeListNode node = GetNodeByVisibleIndex(value); if (node?.ViewNode != null) view.TopNode = node.ViewNode; } }
@@ -862,7 +888,8 @@ namespace DevExpress.XtraTreeList
             int image = node.SelectImageIndex >= 0 ? node.SelectImageIndex : node.ImageIndex;
             if (GetSelectImage != null) { GetSelectImageEventArgs args = new GetSelectImageEventArgs(node, image, node == focusedNode); GetSelectImage(this, args); image = args.NodeImageIndex; }
             int state = node.StateImageIndex;
-            if (GetStateImage != null) { GetStateImageEventArgs args = new GetStateImageEventArgs(node, state); GetStateImage(this, args); state = args.NodeImageIndex; node.StateImageIndex = state; }
+            RaiseGetStateImage(node, ref state);
+            node.StateImageIndex = state;
             int shown = selectImageList != null ? image : state;
             node.ViewNode.ImageIndex = shown;
             node.ViewNode.SelectedImageIndex = shown;
@@ -936,7 +963,7 @@ namespace DevExpress.XtraTreeList
                 if (column != null) appearance.Assign(column.AppearanceCell);
                 if (appearance.Options.UseFont == false) appearance.Font = Font;
                 if (selected) { appearance.BackColor = view.Focused ? SystemColors.Highlight : SystemColors.ControlLight; appearance.ForeColor = view.Focused ? SystemColors.HighlightText : SystemColors.ControlText; }
-                NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(column, node, appearance));
+                appearance = RaiseGetCustomNodeCellStyle(new GetCustomNodeCellStyleEventArgs(column, node, appearance)) ?? appearance;
                 object value = column == null ? node.Data : GetNodeValue(node, column);
                 string text = column == null ? Convert.ToString(value) : column.Format.GetDisplayText(value);
                 if (CustomDrawNodeCell != null)
@@ -959,6 +986,22 @@ namespace DevExpress.XtraTreeList
             PopupMenuShowingEventArgs args = new PopupMenuShowingEventArgs(menu, point) { HitInfo = CalcHitInfo(point) };
             PopupMenuShowing(this, args);
             if (args.Allow && menu.Items.Count > 0) menu.ShowPopup(view, location);
+        }
+
+        /// <summary>Asks GetStateImage for the node's state image.</summary>
+        protected virtual void RaiseGetStateImage(TreeListNode node, ref int nodeImageIndex)
+        {
+            if (GetStateImage == null) return;
+            GetStateImageEventArgs args = new GetStateImageEventArgs(node, nodeImageIndex);
+            GetStateImage(this, args);
+            nodeImageIndex = args.NodeImageIndex;
+        }
+
+        /// <summary>Asks NodeCellStyle for the look of a cell; returns the appearance to draw with.</summary>
+        protected virtual AppearanceObject RaiseGetCustomNodeCellStyle(GetCustomNodeCellStyleEventArgs e)
+        {
+            NodeCellStyle?.Invoke(this, e);
+            return e.Appearance;
         }
 
         internal int RaiseCalcNodeDragImageIndex(TreeListNode node, Point point, DragEventArgs e)

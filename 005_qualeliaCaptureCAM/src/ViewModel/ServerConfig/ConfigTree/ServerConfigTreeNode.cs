@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using DevExpress.XtraTreeList;
-using DevExpress.XtraTreeList.TreeList;
+using static DevExpress.XtraTreeList.TreeList;
 using qualelia.CaptureCAM.Utility;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree
