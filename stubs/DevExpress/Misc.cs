@@ -21,6 +21,7 @@ namespace DevExpress.XtraVerticalGrid
 
     public class VGridOptionsBehavior { public bool Editable { get; set; } = true; public PropertySort PropertySort { get; set; } public bool ResizeRowHeaders { get; set; } = true; }
     public class VGridOptionsView { public bool ShowRootCategories { get; set; } = true; public bool ShowButtons { get; set; } = true; public bool ShowFocusedFrame { get; set; } = true; public bool ShowHorzLines { get; set; } = true; public bool ShowVertLines { get; set; } = true; }
+    public class VGridOptionsSelectionAndFocus { public bool EnableAppearanceFocusedRow { get; set; } = true; }
 
     /// <summary>A two-column grid of the rows: caption and value of the selected object's property.</summary>
     public class PropertyGridControl : Control, ISupportInitialize
@@ -32,6 +33,7 @@ namespace DevExpress.XtraVerticalGrid
         public object SelectedObject { get { return selectedObject; } set { selectedObject = value; Invalidate(); } }
         public VGridOptionsView OptionsView { get; } = new VGridOptionsView();
         public VGridOptionsBehavior OptionsBehavior { get; } = new VGridOptionsBehavior();
+        public VGridOptionsSelectionAndFocus OptionsSelectionAndFocus { get; } = new VGridOptionsSelectionAndFocus();
         public int RecordWidth { get; set; } = 100;
         public int RowHeaderWidth { get; set; } = 100;
         public bool AutoGenerateRows { get; set; } = true;
@@ -43,6 +45,34 @@ namespace DevExpress.XtraVerticalGrid
         public void RetrieveFields() { }
         public void UpdateRows() { Invalidate(); }
 
+        private int RowHeight { get { return Font.Height + 6; } }
+
+        /// <summary>Where the visible rows are drawn (one below the other).</summary>
+        public DevExpress.XtraVerticalGrid.ViewInfo.BaseViewInfo ViewInfo
+        {
+            get
+            {
+                DevExpress.XtraVerticalGrid.ViewInfo.BaseViewInfo info = new DevExpress.XtraVerticalGrid.ViewInfo.BaseViewInfo();
+                int y = 0;
+                foreach (DevExpress.XtraVerticalGrid.Rows.BaseRow row in Rows)
+                {
+                    if (!row.Visible) continue;
+                    info.RowsViewInfo.Add(new DevExpress.XtraVerticalGrid.ViewInfo.BaseRowViewInfo(row, new Rectangle(0, y, Width, RowHeight)));
+                    y += RowHeight;
+                }
+                return info;
+            }
+        }
+
+        /// <summary>Widens the row headers to their longest caption.</summary>
+        public void BestFit()
+        {
+            int width = 0;
+            foreach (DevExpress.XtraVerticalGrid.Rows.BaseRow row in Rows) if (row.Visible) width = Math.Max(width, TextRenderer.MeasureText(row.Properties.Caption ?? "", Font).Width + 8);
+            if (width > 0) RowHeaderWidth = width;
+            Invalidate();
+        }
+
         private object GetValue(DevExpress.XtraVerticalGrid.Rows.BaseRow row)
         {
             if (selectedObject == null || string.IsNullOrEmpty(row.Properties.FieldName)) return null;
@@ -53,7 +83,7 @@ namespace DevExpress.XtraVerticalGrid
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            int y = 0, height = Font.Height + 6;
+            int y = 0, height = RowHeight;
             int header = Math.Min(RowHeaderWidth, Width / 2);
             foreach (DevExpress.XtraVerticalGrid.Rows.BaseRow row in Rows)
             {
@@ -86,6 +116,7 @@ namespace DevExpress.XtraVerticalGrid.Rows
         public DevExpress.XtraEditors.Repository.RepositoryItem RowEdit { get; set; }
         public FormatInfo Format { get; } = new FormatInfo();
         public string ToolTip { get; set; }
+        public Padding Padding { get; set; }
     }
 
     public class BaseRow : Component
@@ -247,6 +278,10 @@ namespace DevExpress.XtraCharts
         public bool Visible { get; set; } = true;
         public DefaultBoolean ShowInLegend { get; set; }
         public string LegendText { get; set; }
+        public string LegendName { get; set; }
+        public DefaultBoolean LabelsVisibility { get; set; }
+        public DefaultBoolean CrosshairEnabled { get; set; }
+        public DefaultBoolean ToolTipEnabled { get; set; }
         public object Tag { get; set; }
     }
 
@@ -451,6 +486,7 @@ namespace DevExpress.XtraGauges.Win.Gauges.Circular
         public ArcScaleComponent ArcScale { get; set; }
         public BackgroundLayerShapeType ShapeType { get; set; }
         public DevExpress.XtraGauges.Core.Base.PointF2D ScaleCenterPos { get; set; }
+        public SizeF Size { get; set; }
         public int ZOrder { get; set; }
         public void BeginInit() { }
         public void EndInit() { }
@@ -469,12 +505,18 @@ namespace DevExpress.XtraGauges.Win.Gauges.Circular
     }
 
     /// <summary>A scale from MinValue to MaxValue over an arc; Value moves the needle.</summary>
-    public class ArcScaleComponent : Component, ISupportInitialize
+    public class ArcScaleComponent : Component, ISupportInitialize, IBindableComponent
     {
         private float value;
+        private float maxValue = 100;
+        private ControlBindingsCollection dataBindings;
+        private BindingContext bindingContext;
         public string Name { get; set; }
         public float MinValue { get; set; }
-        public float MaxValue { get; set; } = 100;
+        public float MaxValue { get { return maxValue; } set { maxValue = value; Gauge?.Owner?.Invalidate(); } }
+        public ControlBindingsCollection DataBindings { get { return dataBindings ?? (dataBindings = new ControlBindingsCollection(this)); } }
+        public BindingContext BindingContext { get { return bindingContext ?? Gauge?.Owner?.BindingContext ?? (bindingContext = new BindingContext()); } set { bindingContext = value; } }
+        event EventHandler IComponent.Disposed { add { Disposed += value; } remove { Disposed -= value; } }
         public float Value { get { return value; } set { this.value = value; Gauge?.Owner?.Invalidate(); } }
         public float StartAngle { get; set; } = -240;
         public float EndAngle { get; set; } = 60;
@@ -550,5 +592,14 @@ namespace DevExpress.XtraEditors.Popup { internal static class NamespaceMarker {
 namespace DevExpress.Utils.Registrator { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraTreeList.StyleFormatConditions { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraBars.Ribbon.ViewInfo { internal static class NamespaceMarker { } }
-namespace DevExpress.XtraVerticalGrid.ViewInfo { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraVerticalGrid.ViewInfo
+{
+    public class BaseViewInfo { public List<BaseRowViewInfo> RowsViewInfo { get; } = new List<BaseRowViewInfo>(); }
+    public class BaseRowViewInfo
+    {
+        internal BaseRowViewInfo(DevExpress.XtraVerticalGrid.Rows.BaseRow row, Rectangle rowRect) { Row = row; RowRect = rowRect; }
+        public DevExpress.XtraVerticalGrid.Rows.BaseRow Row { get; }
+        public Rectangle RowRect { get; }
+    }
+}
 namespace DevExpress.Printing.Core.Native { internal static class NamespaceMarker { } }

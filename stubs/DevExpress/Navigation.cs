@@ -581,6 +581,9 @@ namespace DevExpress.XtraWizard
             if (index + 1 < Pages.Count) ChangePage(Pages[index + 1], Direction.Forward);
         }
 
+        /// <summary>Moves to the next page as the Next button does.</summary>
+        public void SetNextPage() { SelectNextPage(); }
+
         public void SelectPrevPage()
         {
             WizardCommandButtonClickEventArgs click = new WizardCommandButtonClickEventArgs(selectedPage);
