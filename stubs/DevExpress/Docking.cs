@@ -55,7 +55,7 @@ namespace DevExpress.XtraBars.Docking
         public event DockPanelCancelEventArgsHandler ClosingPanel;
         public event DockPanelEventHandler ClosedPanel;
 
-        public string ID { get; set; }
+        public Guid ID { get; set; }
         public DockManager DockManager { get; internal set; }
         public DockPanelOptions Options { get; } = new DockPanelOptions();
         public Size OriginalSize { get; set; }

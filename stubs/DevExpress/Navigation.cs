@@ -457,7 +457,10 @@ namespace DevExpress.XtraWizard
             return args.Valid;
         }
         internal void RaisePageInit() { PageInit?.Invoke(this, EventArgs.Empty); }
-        internal void RaisePageCommit(Direction direction) { PageCommit?.Invoke(this, new WizardPageCommitEventArgs(direction)); }
+        internal void CommitPage(Direction direction) { PageCommit?.Invoke(this, new WizardPageCommitEventArgs(direction)); }
+        /// <summary>Commits the page going forward (callers reach it by reflection before Finish).</summary>
+        private void RaisePageCommit() { CommitPage(Direction.Forward); }
+        internal void RaisePageRollback() { PageRollback?.Invoke(this, EventArgs.Empty); }
     }
 
     public class WizardPage : BaseWizardPage { }
@@ -581,6 +584,22 @@ namespace DevExpress.XtraWizard
             if (index + 1 < Pages.Count) ChangePage(Pages[index + 1], Direction.Forward);
         }
 
+        /// <summary>The pages passed on the way to the selected one (last passed on top).</summary>
+        protected Stack<BaseWizardPage> PagesStack { get; } = new Stack<BaseWizardPage>();
+
+        /// <summary>Raises FinishClick; true when no handler cancelled.</summary>
+        protected bool RaiseFinishClick() { CancelEventArgs args = new CancelEventArgs(); FinishClick?.Invoke(this, args); return !args.Cancel; }
+
+        /// <summary>Raises CancelClick; true when no handler cancelled.</summary>
+        protected bool RaiseCancelClick() { CancelEventArgs args = new CancelEventArgs(); CancelClick?.Invoke(this, args); return !args.Cancel; }
+
+        /// <summary>Raises PageRollback on the selected page and every passed page, latest first.</summary>
+        protected void ProcessRollbackAll()
+        {
+            selectedPage?.RaisePageRollback();
+            while (PagesStack.Count > 0) PagesStack.Pop().RaisePageRollback();
+        }
+
         /// <summary>Moves to the next page as the Next button does.</summary>
         public void SetNextPage() { SelectNextPage(); }
 
@@ -601,7 +620,8 @@ namespace DevExpress.XtraWizard
             SelectedPageChanging?.Invoke(this, changing);
             if (changing.Cancel) return;
             BaseWizardPage old = selectedPage;
-            old?.RaisePageCommit(direction);
+            old?.CommitPage(direction);
+            if (old != null) { if (direction == Direction.Forward) PagesStack.Push(old); else if (PagesStack.Count > 0) PagesStack.Pop(); }
             selectedPage = changing.Page;
             foreach (BaseWizardPage p in Pages) p.Visible = p == selectedPage;
             title.Text = selectedPage?.Text;

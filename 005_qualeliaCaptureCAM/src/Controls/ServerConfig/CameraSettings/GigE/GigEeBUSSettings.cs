@@ -52,8 +52,8 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.GigE
         {
             // These limits replace the designer's MinValue and MaxValue, so TimeoutLimits must
             // hold at least two entries, minimum first.
-            seTimeout.Properties.MinValue = GigeVisionSource.TimeoutLimits[0];
-            seTimeout.Properties.MaxValue = GigeVisionSource.TimeoutLimits[1];
+            seTimeout.Properties.MinValue = (decimal)GigeVisionSource.TimeoutLimits[0];
+            seTimeout.Properties.MaxValue = (decimal)GigeVisionSource.TimeoutLimits[1];
             var image = qualelia.CaptureCAM.Properties.Resources.folder_open_16;
             txtBrowserLocal.Properties.Buttons.AddRange(new[]{
                 new EditorButton(ButtonPredefines.Glyph, "", -1, true, true, false, DevExpress.XtraEditors.ImageLocation.MiddleLeft, image,
