@@ -813,7 +813,7 @@ namespace DevExpress.XtraBars
     }
 
     /// <summary>A context menu of links: a borderless window with the links in a vertical tool strip, built when it opens.</summary>
-    public class PopupMenu : Component, IBarItemHost
+    public class PopupMenu : Component, IBarItemHost, ISupportInitialize
     {
         private PopupMenuForm strip;
 
@@ -855,6 +855,8 @@ namespace DevExpress.XtraBars
         public void RemoveLink(BarItemLink link) { ItemLinks.Remove(link); }
         public void BeginUpdate() { }
         public void EndUpdate() { }
+        public void BeginInit() { }
+        public void EndInit() { }
 
         internal bool RaiseBeforePopup() { CancelEventArgs args = new CancelEventArgs(); BeforePopup?.Invoke(this, args); return !args.Cancel; }
 

@@ -1257,11 +1257,13 @@ namespace DevExpress.XtraEditors
     public enum FormShowMode { Default, AfterInitialization }
 
     /// <summary>A list box (a WinForms ListBox); handlers of DrawItem paint the items (owner draw).</summary>
-    public class ListBoxControl : ListBox
+    public class ListBoxControl : ListBox, ISupportInitialize
     {
         private ListBoxDrawItemEventHandler drawItem;
 
         public ListBoxControl() { }
+        public void BeginInit() { }
+        public void EndInit() { }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public IStyleController StyleController { get; set; }
         public bool HotTrackItems { get; set; }
@@ -1311,9 +1313,11 @@ namespace DevExpress.XtraEditors
     public class ListBoxItemCollection : ArrayList { }
 
     /// <summary>A list of check boxes (a WinForms CheckedListBox).</summary>
-    public class CheckedListBoxControl : CheckedListBox
+    public class CheckedListBoxControl : CheckedListBox, ISupportInitialize
     {
         public CheckedListBoxControl() { CheckOnClick = true; }
+        public void BeginInit() { }
+        public void EndInit() { }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public IStyleController StyleController { get; set; }
         public bool HotTrackItems { get; set; }

@@ -186,12 +186,14 @@ namespace DevExpress.XtraEditors.DXErrorProvider
     }
 
     /// <summary>Shows error icons beside controls (a WinForms ErrorProvider).</summary>
-    public class DXErrorProvider : Component
+    public class DXErrorProvider : Component, ISupportInitialize
     {
         private readonly ErrorProvider provider = new ErrorProvider { BlinkStyle = ErrorBlinkStyle.NeverBlink };
         private readonly Dictionary<Control, string> errors = new Dictionary<Control, string>();
         public DXErrorProvider() { }
         public DXErrorProvider(IContainer container) { container?.Add(this); }
+        public void BeginInit() { }
+        public void EndInit() { }
         public ContainerControl ContainerControl { get { return provider.ContainerControl; } set { provider.ContainerControl = value; } }
         public object DataSource { get { return provider.DataSource; } set { provider.DataSource = value; } }
         public string DataMember { get; set; }
@@ -262,11 +264,11 @@ namespace DevExpress.XtraCharts
 
     public class LineStyle { public int Thickness { get; set; } = 1; }
 
-    public abstract class SeriesViewBase { public Color Color { get; set; } = Color.Empty; }
+    public abstract class SeriesViewBase : ISupportInitialize { public Color Color { get; set; } = Color.Empty; public void BeginInit() { } public void EndInit() { } }
     public class SwiftPlotSeriesView : SeriesViewBase { public LineStyle LineStyle { get; } = new LineStyle(); public bool Antialiasing { get; set; } }
     public class LineSeriesView : SwiftPlotSeriesView { }
 
-    public class Series
+    public class Series : ISupportInitialize
     {
         public Series() { Points = new SeriesPointCollection(); }
         public Series(string name, ViewType viewType) : this() { Name = name; }
@@ -279,6 +281,8 @@ namespace DevExpress.XtraCharts
         public DefaultBoolean ShowInLegend { get; set; }
         public string LegendText { get; set; }
         public string LegendName { get; set; }
+        public void BeginInit() { }
+        public void EndInit() { }
         public DefaultBoolean LabelsVisibility { get; set; }
         public DefaultBoolean CrosshairEnabled { get; set; }
         public DefaultBoolean ToolTipEnabled { get; set; }
@@ -319,7 +323,7 @@ namespace DevExpress.XtraCharts
     public class SwiftPlotDiagramAxisX : AxisBase { }
     public class SwiftPlotDiagramAxisY : AxisBase { }
 
-    public abstract class Diagram { }
+    public abstract class Diagram : ISupportInitialize { public void BeginInit() { } public void EndInit() { } }
     public class SwiftPlotDiagram : Diagram
     {
         public SwiftPlotDiagramAxisX AxisX { get; } = new SwiftPlotDiagramAxisX();
