@@ -178,7 +178,7 @@ namespace qualelia.Capture.Encoders
                     // process ends without showing anything.
                     IntPtr hWnd = User32.FindWindow(null, "qualeliaCapEncoderMsgWnd");
                     if (hWnd.ToInt32() != 0)
-                        User32.SendMessage(hWnd, 33089u, 0, 0);
+                        User32.SendMessage(hWnd, (uint)StatusMessageWindow.WM_SHOW, 0, 0);
                 }
             }
         }

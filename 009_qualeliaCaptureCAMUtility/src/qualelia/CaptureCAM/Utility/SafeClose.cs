@@ -1,10 +1,11 @@
 using System;
 using System.ServiceModel;
+using System.Windows.Forms;
 
 namespace qualelia.CaptureCAM.Utility
 {
     /// <summary>
-    /// Closes a WCF client or channel without throwing: a faulted or failing close is aborted.
+    /// Closes a WCF client or channel without throwing: a faulted or failing close is aborted; or a form.
     /// </summary>
     public static class SafeCloseExtension
     {
@@ -22,6 +23,25 @@ namespace qualelia.CaptureCAM.Utility
             catch (Exception)
             {
                 client.Abort();
+            }
+        }
+
+        /// <summary>
+        /// Closes a form on its own thread unless it is already gone; errors while closing are ignored.
+        /// </summary>
+        public static void SafeClose(this Form form)
+        {
+            if (form == null || form.IsDisposed || form.Disposing)
+                return;
+            try
+            {
+                if (form.InvokeRequired)
+                    form.Invoke(new Action(form.Close));
+                else
+                    form.Close();
+            }
+            catch (Exception)
+            {
             }
         }
     }
