@@ -68,14 +68,14 @@ namespace qualelia.Capture.Encoders
 
             // General: state with start/stop, SDK and encoder versions, automatic start, log files
             var general = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, Padding = new Padding(8) };
-            labelStatus = new LabelControl { Name = "labelStatus", AutoSize = true };
+            labelStatus = new LabelControl { Name = "labelStatus", AutoSize = false, Width = 500 };
             buttonStart = new SimpleButton { Name = "buttonStart", Text = Properties.Resources.Start, Image = Properties.Resources.media_play_16, AutoSize = true };
             buttonStop = new SimpleButton { Name = "buttonStop", Text = Properties.Resources.Stop, Image = Properties.Resources.media_stop_16, AutoSize = true };
             var startStop = new FlowLayoutPanel { AutoSize = true };
             startStop.Controls.AddRange(new Control[] { buttonStart, buttonStop });
-            labelGigESDK = new LabelControl { Name = "labelGigESDK", AutoSize = true };
-            labelIntelVersion = new LabelControl { Name = "labelIntelVersion", AutoSize = true };
-            labelNvidiaVersion = new LabelControl { Name = "labelNvidiaVersion", AutoSize = true };
+            labelGigESDK = new LabelControl { Name = "labelGigESDK", AutoSize = false, Width = 500 };
+            labelIntelVersion = new LabelControl { Name = "labelIntelVersion", AutoSize = false, Width = 500 };
+            labelNvidiaVersion = new LabelControl { Name = "labelNvidiaVersion", AutoSize = false, Width = 500 };
             checkAutoStart = new CheckEdit { Name = "checkAutoStart", Text = "checkAutoStart", Width = 300 };
             buttonOpenLogDir = new SimpleButton { Name = "buttonOpenLogDir", Text = "buttonOpenLogDir", Image = Properties.Resources.document_text_16, AutoSize = true };
             buttonOpenLogFile = new SimpleButton { Name = "buttonOpenLogFile", Text = "buttonOpenLogFile", Image = Properties.Resources.document_text_16, AutoSize = true };

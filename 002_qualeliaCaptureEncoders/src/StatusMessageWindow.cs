@@ -56,7 +56,16 @@ namespace qualelia.Capture.Encoders
         public override void DestroyHandle()
         {
             CloseRegMon();
-            base.DestroyHandle();
+            try
+            {
+                base.DestroyHandle();
+            }
+            catch (InvalidCastException)
+            {
+                // Mono's X11 driver takes every window it destroys for a control's window; for
+                // this plain message window it throws, and only the handle is let go.
+                ReleaseHandle();
+            }
         }
 
         protected override void WndProc(ref System.Windows.Forms.Message m)

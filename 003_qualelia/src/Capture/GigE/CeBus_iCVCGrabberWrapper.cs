@@ -514,6 +514,14 @@ namespace qualelia.Capture.GigE
             catch (Exception)
             {
                 this.CloseControlWcfChannel();
+
+                // Over net.tcp a grabber process that is not listening yet fails in EndOpen (not
+                // in BeginOpen), so the retries are taken here as well.
+                if (nrRetries > 0)
+                {
+                    System.Threading.Thread.Sleep(500);
+                    return OpenControlWcfChannel(nrRetries - 1);
+                }
             }
 
             return false;
