@@ -42,6 +42,34 @@ namespace qualelia.CaptureCAM
             MappedAdGroupSids = mappedAdGroupSids;
         }
 
+        /// <summary>The login of a user of the server's user management.</summary>
+        public LoginData(CCUser user)
+            : this(user.SecurityScope == Scope.Domain ? user.NameInScope : user.Name, user.Password, user.SecurityScope == Scope.Domain ? user.Domain : null, null)
+        {
+            Succeeded = true;
+        }
+
+        /// <summary>Sets the account: domain\user, "user@domain" or a plain name.</summary>
+        public void SetUser(string userName, string pwd)
+        {
+            UserName = userName ?? "";
+            Pwd = pwd ?? "";
+            DomainUserName = UserName;
+            Domain = null;
+            int i = UserName.IndexOf('\\');
+            int at = UserName.LastIndexOf('@');
+            if (i > 0 && i < UserName.Length - 1)
+            {
+                Domain = UserName.Substring(0, i);
+                DomainUserName = UserName.Substring(i + 1);
+            }
+            else if (at > 0 && at < UserName.Length - 1)
+            {
+                DomainUserName = UserName.Substring(0, at);
+                Domain = UserName.Substring(at + 1);
+            }
+        }
+
         [DataMember]
         public string UserName { get; set; }
 
@@ -65,6 +93,14 @@ namespace qualelia.CaptureCAM
 
         [DataMember]
         public List<byte[]> MappedAdGroupSids { get; set; }
+
+        /// <summary>Names of the domain groups of the user that the server maps.</summary>
+        [DataMember]
+        public List<string> MappedAdGroupNames { get; set; }
+
+        /// <summary>The binary SID of a domain account, once the domain confirmed it.</summary>
+        [DataMember]
+        public byte[] UserSID { get; set; }
 
         public bool SavePwd { get; set; }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -195,8 +196,10 @@ namespace qualelia.CaptureCAM
     [DataContract]
     [KnownType(typeof(SACPriorityLicense))]
     [KnownType(typeof(SACReservedLicense))]
+    [KnownType(typeof(SACNetworkRange))]
     [XmlInclude(typeof(SACPriorityLicense))]
     [XmlInclude(typeof(SACReservedLicense))]
+    [XmlInclude(typeof(SACNetworkRange))]
     public class SACLicense
     {
         [DataMember] public string Name { get; set; }
@@ -219,6 +222,39 @@ namespace qualelia.CaptureCAM
     public class SACReservedLicense : SACLicense
     {
         [DataMember] public int PDALicense { get; set; }
+    }
+
+    /// <summary>A rule for the clients of an address range (From to To).</summary>
+    [DataContract]
+    public class SACNetworkRange : SACLicense
+    {
+        public SACNetworkRange()
+        {
+            Name = string.Empty;
+            FromAddress = "0.0.0.0";
+            ToAddress = "0.0.0.0";
+        }
+
+        [DataMember] public string FromAddress { get; set; }
+        [DataMember] public string ToAddress { get; set; }
+
+        [XmlIgnore]
+        public IPAddress From
+        {
+            get { return ParseAddress(FromAddress); }
+        }
+
+        [XmlIgnore]
+        public IPAddress To
+        {
+            get { return ParseAddress(ToAddress); }
+        }
+
+        private static IPAddress ParseAddress(string address)
+        {
+            IPAddress ip;
+            return IPAddress.TryParse(address, out ip) ? ip : IPAddress.Any;
+        }
     }
 
     /// <summary>The live view priorities of the clients.</summary>

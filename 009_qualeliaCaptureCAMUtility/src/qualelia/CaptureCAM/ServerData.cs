@@ -387,22 +387,31 @@ namespace qualelia.CaptureCAM
         [EnumMember] SysConfig,
     }
 
-    /// <summary>Rights of a user (bit values; 65536 is Video_Recorded).</summary>
+    /// <summary>Rights of a user (bit values; the player asks 65536 for export and 1048576 for PTZ, the
+    /// Manager 0x01000000 security, 0x02000000 camera and 0x04000000 live priority configuration).</summary>
     public static class RightId
     {
+        public const uint Trigger_Panic = 0x00004000;
         public const uint Video_Live = 0x00008000;
-        public const uint Video_Recorded = 0x00010000;
-        public const uint Site_Protected = 0x00020000;
-        public const uint Site_Locked = 0x00040000;
-        public const uint Stream_Mainstream = 0x00080000;
-        public const uint Trigger_Export = 0x00100000;
-        public const uint Trigger_AcceptProtect = 0x00200000;
-        public const uint Trigger_AcceptLock = 0x00400000;
-        public const uint Trigger_Panic = 0x00800000;
-        public const uint Control_PTZ = 0x01000000;
-        public const uint Admin_PushSecurityConfig = 0x02000000;
-        public const uint Admin_PushCamConfig = 0x04000000;
-        public const uint Admin_PushLivePriorities = 0x08000000;
+        public const uint Trigger_Export = 0x00010000;
+        public const uint Video_Recorded = 0x00020000;
+        public const uint Site_Protected = 0x00040000;
+        public const uint Site_Locked = 0x00080000;
+        public const uint Control_PTZ = 0x00100000;
+        public const uint Stream_Mainstream = 0x00200000;
+        public const uint Trigger_AcceptProtect = 0x00400000;
+        public const uint Trigger_AcceptLock = 0x00800000;
+        public const uint Admin_PushSecurityConfig = 0x01000000;
+        public const uint Admin_PushCamConfig = 0x02000000;
+        public const uint Admin_PushLivePriorities = 0x04000000;
+
+        /// <summary>Every right above.</summary>
+        public static readonly uint[] All =
+        {
+            Trigger_Panic, Video_Live, Trigger_Export, Video_Recorded, Site_Protected, Site_Locked, Control_PTZ,
+            Stream_Mainstream, Trigger_AcceptProtect, Trigger_AcceptLock, Admin_PushSecurityConfig,
+            Admin_PushCamConfig, Admin_PushLivePriorities
+        };
 
         public static RightKind GetRightKind(uint rightId)
         {
