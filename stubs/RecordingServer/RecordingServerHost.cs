@@ -32,7 +32,9 @@ namespace RecordingServer
         public readonly object Lock = new object();
         public ServerRunState RunState = ServerRunState.ServerRunning;
         public VideoServerConfiguration Configuration = VideoServerConfiguration.CreateDefaultConfiguration(true);
-        public readonly Dictionary<string, string> Users = new Dictionary<string, string> { { "admin", string.Empty } };
+        /// <summary>The users, groups and rights of the user management; at first only admin with an empty password (management off).</summary>
+        public readonly CCSecurityManager Security = CCSecurityManager.LoadFromXml("<Users />");
+        public readonly UserPasswords Users;
         public readonly List<ReceivedCommand> Commands = new List<ReceivedCommand>();
         public readonly Dictionary<string, CameraPtzState> Ptz = new Dictionary<string, CameraPtzState>();
         public Guid ConfigSessionId = Guid.Empty;
@@ -40,11 +42,40 @@ namespace RecordingServer
         public string ConfigSessionOwner;
         public RecordingStreams Streams;
 
+        public RecordingServerState()
+        {
+            Users = new UserPasswords(this);
+            Security.Add(new CCUser("admin", string.Empty, true));
+        }
+
+        /// <summary>User management is on once admin has a password.</summary>
+        public bool IsUserManagementOn
+        {
+            get
+            {
+                CCUser admin = FindUser("admin");
+                return admin != null && !string.IsNullOrEmpty(admin.Password);
+            }
+        }
+
+        /// <summary>The user (not group) of that name, a domain user as domain\name.</summary>
+        public CCUser FindUser(string userName)
+        {
+            lock (Lock)
+                return Security.LocalUsers.Concat(Security.DomainUsers)
+                    .FirstOrDefault(u => string.Equals(u.ToString(), userName, StringComparison.OrdinalIgnoreCase));
+        }
+
         public bool CheckLogin(string userName, string password)
         {
-            string pwd;
-            lock (Lock)
-                return userName != null && Users.TryGetValue(userName, out pwd) && pwd == (password ?? string.Empty);
+            CCUser user = userName == null ? null : FindUser(userName);
+            return user != null && user.SecurityScope != Scope.Domain && user.Password == (password ?? string.Empty);
+        }
+
+        /// <summary>A known user holding the right for the camera; with user management off any login will do.</summary>
+        public bool HasRight(string userName, string password, string cameraId, uint right)
+        {
+            return CheckLogin(userName, password) && (!IsUserManagementOn || FindUser(userName).IsAllowed(cameraId, right));
         }
 
         /// <summary>Cameras can't record without a licence.</summary>
@@ -57,6 +88,44 @@ namespace RecordingServer
                 State = camera.Enabled ? CameraState.LicenseNotAvailable : CameraState.Disabled,
                 AltLiveStreams = new string[0],
             };
+        }
+    }
+
+    /// <summary>The passwords of the users by name (a new name adds a local user).</summary>
+    public class UserPasswords
+    {
+        private readonly RecordingServerState state;
+
+        public UserPasswords(RecordingServerState state)
+        {
+            this.state = state;
+        }
+
+        public string this[string userName]
+        {
+            get
+            {
+                CCUser user = state.FindUser(userName);
+                if (user == null)
+                    throw new KeyNotFoundException(userName);
+                return user.Password;
+            }
+            set
+            {
+                lock (state.Lock)
+                {
+                    CCUser user = state.FindUser(userName);
+                    if (user == null)
+                        state.Security.Add(new CCUser(userName, value, false));
+                    else
+                        user.Password = value ?? string.Empty;
+                }
+            }
+        }
+
+        public bool ContainsKey(string userName)
+        {
+            return state.FindUser(userName) != null;
         }
     }
 

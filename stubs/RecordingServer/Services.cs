@@ -102,12 +102,12 @@ namespace RecordingServer
 
         public bool HasRight(string userName, string password, string cameraId, uint right)
         {
-            return state.CheckLogin(userName, password);
+            return state.HasRight(userName, password, cameraId, right);
         }
 
         public bool HasRightV4(LoginData login, string cameraId, uint right)
         {
-            return login != null && state.CheckLogin(login.UserName, login.Pwd);
+            return login != null && state.HasRight(login.UserName, login.Pwd, cameraId, right);
         }
     }
 
@@ -272,19 +272,27 @@ namespace RecordingServer
         }
     }
 
-    /// <summary>User management is off: the one user is admin with an empty password.</summary>
+    /// <summary>
+    /// The users, groups and rights (the user XML of CCSecurityManager), kept in memory. User
+    /// management is off while admin's password is empty. Domain accounts can't be checked here
+    /// and are refused at login.
+    /// </summary>
     public partial class RecordingService : ICCUserManagement
     {
 
         public bool IsUserManagementOn()
         {
-            return false;
+            return state.IsUserManagementOn;
         }
 
         CUserOperationResult ICCUserManagement.Login(string userName, string password)
         {
-            bool ok = state.CheckLogin(userName, password);
-            return new CUserOperationResult { Successful = ok, Message = ok ? null : "Login failed" };
+            if (!state.CheckLogin(userName, password))
+                return new CUserOperationResult { Message = "Login failed" };
+            var sb = new System.Text.StringBuilder();
+            using (var writer = System.Xml.XmlWriter.Create(sb, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true }))
+                state.FindUser(userName).WriteXml(writer);
+            return new CUserOperationResult { Successful = true, User = sb.ToString() };
         }
 
         CUserOperationResult ICCUserManagement.LoginV4(LoginData login)
@@ -297,28 +305,44 @@ namespace RecordingServer
         public string GetListOfUsers()
         {
             lock (state.Lock)
-                return "<Users>" + string.Concat(state.Users.Keys.Select(name => "<User Name=\"" + System.Security.SecurityElement.Escape(name) + "\" />")) + "</Users>";
+                return state.Security.SaveToXml(false);
         }
 
         public List<MappedAdGroup> GetMappedAdGroups()
         {
-            return new List<MappedAdGroup>();
+            lock (state.Lock)
+                return state.Security.DomainGroups.Select(g => new MappedAdGroup { Name = g.Name, Domain = g.Domain, SID = g.SID != null ? g.SID.Value : null }).ToList();
         }
 
         public CUserOperationResult SetPassword(string userName, string password, Guid sessionId)
         {
             lock (state.Lock)
             {
-                if (sessionId != state.ConfigSessionId || !state.Users.ContainsKey(userName))
+                CCUser user = state.FindUser(userName);
+                if (sessionId != state.ConfigSessionId || user == null)
                     return new CUserOperationResult { Message = "Not allowed" };
-                state.Users[userName] = password ?? string.Empty;
+                user.Password = password ?? string.Empty;
                 return new CUserOperationResult { Successful = true };
             }
         }
 
+        /// <summary>Takes the users of the XML in place of the present ones; admin must stay.</summary>
         public CUserOperationResult ApplyUsers(string usersXml, Guid sessionId)
         {
-            return new CUserOperationResult { Message = "User management is off" };
+            CCSecurityManager users = CCSecurityManager.LoadFromXml(usersXml);
+            lock (state.Lock)
+            {
+                if (sessionId != state.ConfigSessionId || sessionId == Guid.Empty)
+                    return new CUserOperationResult { Message = "No configuration session" };
+                if (users == null || !users.LocalUsers.Any(u => u.Name == "admin" && u.IsAdmin))
+                    return new CUserOperationResult { Message = "Invalid user list" };
+                state.Security.Clear();
+                state.Security.Add(users.LocalGroups);
+                state.Security.Add(users.DomainGroups);
+                state.Security.Add(users.LocalUsers);
+                state.Security.Add(users.DomainUsers);
+                return new CUserOperationResult { Successful = true };
+            }
         }
     }
 }

@@ -217,11 +217,11 @@ namespace qualelia.CaptureCAM
         [DataMember] public int Priority { get; set; }
     }
 
-    /// <summary>Live streams reserved for a client (PDA licences).</summary>
+    /// <summary>A client for which a live stream (a PDA licence) is reserved, when PDALicense is set.</summary>
     [DataContract]
     public class SACReservedLicense : SACLicense
     {
-        [DataMember] public int PDALicense { get; set; }
+        [DataMember] public bool PDALicense { get; set; }
     }
 
     /// <summary>A rule for the clients of an address range (From to To).</summary>
