@@ -178,7 +178,7 @@ namespace qualelia.Tests
                     Assert.True(client.ChannelIsOpen);
                     GigEValidationReply reply = client.Validate(config, 11);
                     Assert.Equal(GigEValidationStatus.ConfigError, reply.Status);
-                    Assert.True(PumpUntil(() => { lock (messages.Messages) return messages.Messages.Contains("Enc_Error_InvalidWidth"); }, 5000),
+                    Assert.True(PumpUntil(() => { lock (messages.Messages) return messages.Messages.Contains("Enc_Error_InvalidWidth 1000"); }, 5000),
                         "no width error from the grabber process: " + string.Join("; ", messages.Messages));
                 }
                 Assert.Single(GrabberProcesses(macId));
