@@ -76,7 +76,7 @@ namespace qualelia.Tests
 		{
 			Exception refused = Assert.ThrowsAny<Exception>(() => fixture.Connect("wrong"));
 
-			Assert.Equal("AUTHORIZATION_ERROR", refused.Data["ExceptionId"]);
+			Assert.True("AUTHORIZATION_ERROR" == (string)refused.Data["ExceptionId"], refused.ToString());
 			FaultException fault = Assert.IsAssignableFrom<FaultException>(refused.InnerException);
 			Assert.Equal("NotAuthorized", fault.Code.SubCode.Name);
 		}
