@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Runtime.Serialization;
-using qualelia.CaptureCAM.ServiceReference;
 
 namespace qualelia.CaptureCAM
 {
@@ -26,42 +24,4 @@ namespace qualelia.CaptureCAM
         Starting = StartPending,
         Stopping = StopPending,
     }
-
-    public enum ServerBrowseItemType
-    {
-        Drive,
-        Directory,
-    }
-
-    /// <summary>A drive or folder of the server as the server browser shows it: caption and full path.</summary>
-    public class ServerBrowseItem
-    {
-        public ServerBrowseItem(ServerBrowseItemType type, string name, string path)
-        {
-            ItemType = type;
-            Name = name;
-            Path = path;
-        }
-
-        public ServerBrowseItemType ItemType { get; private set; }
-        public string Name { get; private set; }
-        public string Path { get; private set; }
-
-        public override string ToString()
-        {
-            return Name;
-        }
-    }
-
-    /// <summary>The drives of the server, or that they could not be loaded.</summary>
-    public class ServerRoots
-    {
-        public bool Succeeded { get; set; }
-        public List<ServerBrowseItem> Roots { get; set; }
-    }
-
-    public delegate void LoadRootsCallback(ServerRoots roots);
-
-    /// <summary>The files of a folder that match <paramref name="filter"/>; null when they could not be loaded.</summary>
-    public delegate void LoadFilesCallback(string filter, List<ServerFileInfo> files);
 }
