@@ -1,6 +1,5 @@
 using DevExpress.XtraBars.Ribbon;
 using qualelia.CaptureCAM.Controls;
-using qualelia.CaptureCAM.LocalSetting;
 using qualelia.CaptureCAM.Properties;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Util;

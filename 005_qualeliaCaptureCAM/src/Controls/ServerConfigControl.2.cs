@@ -10,19 +10,15 @@ using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 
 using qualelia.CaptureCAM.Controls;
-using qualelia.CaptureCAM.Data.Configuration;
 using qualelia.CaptureCAM.Interfaces;
 using qualelia.CaptureCAM.LayoutConfiguration;
 using qualelia.CaptureCAM.Properties;
 using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.Utility;
-using qualelia.CaptureCAM.Utility.Extension;
 using qualelia.CaptureCAM.Utility.Forms;
-using qualelia.CaptureCAM.Utility.Persistence;
 using qualelia.CaptureCAM.ViewModel;
 using qualelia.CaptureCAM.ViewModel.ServerConfig;
 
-using qualelia.Data;
 using qualelia.Logging;
 using qualelia.Utility;
 

@@ -5,13 +5,10 @@ namespace qualelia.CaptureCAM.Controls
     using DevExpress.XtraTreeList.Nodes;
     using qualelia.CaptureCAM.Controls.General;
     using qualelia.CaptureCAM.Controls.ServerConfig;
-    using qualelia.CaptureCAM.Controls.ServerConfig.CameraConfig.Views;
     using qualelia.CaptureCAM.Controls.ServerConfig.WizardPages;
     using qualelia.CaptureCAM.Controls.UserManagement;
-    using qualelia.CaptureCAM.Resources;
     using qualelia.CaptureCAM.Util;
     using qualelia.CaptureCAM.Utility;
-    using qualelia.CaptureCAM.View.Ribbon;
     using qualelia.CaptureCAM.ViewModel.ServerConfig;
     using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
     using qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree;

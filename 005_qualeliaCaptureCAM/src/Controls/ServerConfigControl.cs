@@ -24,14 +24,11 @@ using qualelia.CaptureCAM.ViewModel;
 using qualelia.CaptureCAM.ViewModel.ServerConfig;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree;
-using qualelia.CaptureCAM.ViewModel.ServerConfig.GlobalCameraSettings;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement;
 using qualelia.CaptureCAM.Controls.General;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Controls;
-using qualelia.Data;
 using qualelia.View.velveNor;
-using qualelia.CaptureCAM.Controls.General.Helpers;
 using System.Windows.Forms.VisualStyles;
 
 namespace qualelia.CaptureCAM.Controls

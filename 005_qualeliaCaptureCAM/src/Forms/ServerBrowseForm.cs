@@ -13,7 +13,6 @@ using DevExpress.XtraLayout.Utils;
 using DevExpress.XtraGrid.Columns;
 
 using qualelia.CaptureCAM.Interfaces;
-using qualelia.CaptureCAM.Player;
 using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.Utility;
 

@@ -154,4 +154,9 @@ namespace qualelia.CaptureCAM.Controls.Converters
             return base.ConvertTo(context, culture, value, destinationType);
         }
     }
+
+    /// <summary>A PTZ position (pan, tilt or zoom) as a float, from and to text.</summary>
+    public class PTZConverter : SingleConverter
+    {
+    }
 }

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Reflection;
 using System.ComponentModel.Design;
 using DevExpress.Utils;
-using qualelia.CaptureCAM.ViewModel.ServerConfig.PLCConfig;
 
 namespace qualelia.CaptureCAM.Controls.General
 {

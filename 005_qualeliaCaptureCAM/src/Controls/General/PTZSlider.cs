@@ -1,4 +1,4 @@
-using qualelia.CaptureCAM.PTZLib.Onvif;
+using qualelia.OnvifLib.OnvifWSDL.PTZ;
 using System;
 using System.Linq;
 using System.Drawing;
@@ -95,13 +95,13 @@ namespace qualelia.CaptureCAM.Controls.General
                | ControlStyles.OptimizedDoubleBuffer, true);
         }
 
-        public void SetRange(PTZRange range)
+        public void SetRange(FloatRange range)
         {
             if (range == null)
                 return;
 
-            this.minimum = range.min;
-            this.maximum = range.max;
+            this.minimum = range.Min;
+            this.maximum = range.Max;
 
             // A valid range is the only thing here that enables the slider; a null range leaves
             // both the range and the enabled state unchanged.

@@ -13,7 +13,6 @@ using qualelia.CaptureCAM.Utility.Forms;
 using qualelia.CaptureCAM.ViewModel.LiveView;
 using qualelia.CaptureCAM.ViewModel.ServerConfig;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.ClientConnections;
-using qualelia.CaptureCAM.ViewModel.ServerConfig.ServiceConfig;
 using qualelia.View.velveNor;
 using System;
 using System.Collections.Generic;

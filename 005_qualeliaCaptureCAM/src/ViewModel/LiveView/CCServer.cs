@@ -1,5 +1,4 @@
 using DevExpress.XtraTreeList;
-using qualelia.CaptureCAM.Player;
 using qualelia.CaptureCAM.ServiceReference;
 using qualelia.CaptureCAM.Streaming;
 using qualelia.CaptureCAM.Util;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 
 using DevExpress.XtraEditors;
-using qualelia.CaptureCAM.Controller.LiveView;
 using qualelia.CaptureCAM.Data;
 using qualelia.CaptureCAM.Properties;
 using qualelia.CaptureCAM.Utility;

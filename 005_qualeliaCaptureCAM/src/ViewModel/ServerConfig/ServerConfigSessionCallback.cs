@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using System.ServiceModel;
-using qualelia.CaptureCAM.Controller.LiveView;
 using qualelia.CaptureCAM.Utility;
 
 

@@ -9,17 +9,13 @@ using System.ServiceModel;
 using System.ServiceModel.Description;
 using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.Controls;
-using qualelia.CaptureCCWCF.CaptureCAM;
 using qualelia.CaptureCAM.Controls.ServerConfig;
 using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings;
 using qualelia.CaptureCAM.Forms;
-using qualelia.CaptureCAM.ViewModel.ServerConfig.Community;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement;
-using qualelia.CaptureCAM.Controls.ServerConfig.UserManagement;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Forms;
-using qualelia.CaptureCAM.Utility.UserControls;
 using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
 using qualelia.CaptureCAM.Controls.ServerConfig.WizardPages;
@@ -27,7 +23,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes.Operations;
 using System.Xml.Serialization;
-using OnvifLib;
 using System.Reflection;
 
 

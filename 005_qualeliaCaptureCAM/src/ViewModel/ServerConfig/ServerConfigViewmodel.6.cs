@@ -19,7 +19,6 @@ using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Forms;
 using qualelia.CaptureCAM.ViewModel.LiveView;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
-using qualelia.CaptureCAM.ViewModel.ServerConfig.GeneralSettings;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.OnvifConfig;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement;
 using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using qualelia.CaptureCAM.Utility;
 using System.Net;
 using System.Net.NetworkInformation;
-using qualelia.CaptureCAM.Interface.DataTransferObjects;
 using System.Windows.Forms;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig

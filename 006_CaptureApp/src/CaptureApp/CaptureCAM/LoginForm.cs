@@ -31,6 +31,7 @@ namespace qualelia.CaptureCAM
         private TextBox tbPassword;
         private CheckBox cbSavePassword;
         private LoginData loginData;
+        private bool bWindowsAuth;
 
         public LoginForm(string serverAddress)
         {
@@ -80,10 +81,29 @@ namespace qualelia.CaptureCAM
             get { return loginData; }
         }
 
+        /// <summary>
+        /// The user name is given and can't be changed.
+        /// </summary>
+        public void ForceUserName(string userName)
+        {
+            UserName = userName;
+            tbUserName.ReadOnly = true;
+        }
+
+        /// <summary>
+        /// bWindowsAuth: the current Windows user logs in, no name or password is asked.
+        /// </summary>
+        public void SetAuthMode(bool bWindowsAuth)
+        {
+            this.bWindowsAuth = bWindowsAuth;
+            tbUserName.Enabled = tbPassword.Enabled = !bWindowsAuth;
+        }
+
         void OnOkClicked(object sender, EventArgs e)
         {
             loginData = new LoginData(UserName, Password);
             loginData.SavePwd = cbSavePassword.Checked;
+            loginData.DoWindowsAuth = bWindowsAuth;
             loginData.IsAuthenticated = true;
         }
 

@@ -3,14 +3,12 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Drawing;
 using System.Drawing.Imaging;
-using qualeliaCCVisualUtilities;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.ViewModel.LiveView;
 using qualelia.CaptureCAM.ViewModel.ServerConfig;
 using qualelia.CaptureCAM.ViewModel.LiveView.Channel;
 using DevExpress.XtraEditors;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
-using asCCDLL;
 
 namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraOverview {
 	/// <summary>

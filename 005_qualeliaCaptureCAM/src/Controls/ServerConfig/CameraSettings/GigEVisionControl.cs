@@ -6,7 +6,6 @@ using DevExpress.XtraEditors.Mask;
 using qualelia.Capture.GigE;
 using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.GigE;
 using qualelia.CaptureCAM.Controls.ServerConfig.WizardPages;
-using qualelia.CaptureCAM.Localization;
 using qualelia.CaptureCAM.Properties;
 using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.Utility;

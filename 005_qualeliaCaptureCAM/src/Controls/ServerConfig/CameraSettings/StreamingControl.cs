@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using DevExpress.XtraBars.Navigation;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
 using qualelia.CaptureCAM.Utility;
-using qualelia.CaptureCAM.Controls.General.DevExMVVMHelpers;
 
 namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using qualelia.Utility;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.OnvifConfig;
-using qualelia.CaptureCAM.ViewModel.HelperClasses;
 using qualelia.CaptureCAM.Utility;
 using DevExpress.Utils;
 

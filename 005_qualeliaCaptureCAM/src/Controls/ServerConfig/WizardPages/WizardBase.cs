@@ -5,13 +5,9 @@ using System.Windows.Forms;
 using DevExpress.XtraTreeList;
 
 using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings;
-using qualelia.CaptureCAM.Data.CameraConfig;
 using qualelia.CaptureCAM.Utility;
-using qualelia.CaptureCAM.Utility.Localization;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree;
-using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraSettings.CameraStabilizerTuner;
-using qualelia.CaptureCAM.Utility.Loggers;
 
 namespace qualelia.CaptureCAM.Controls.ServerConfig.WizardPages
 {

@@ -18,7 +18,6 @@ using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Controls;
 using qualelia.View.velveNor;
-using qualelia.CaptureCAM.Helpers;
 using qualelia.CaptureCAM.Controls.General;
 using System.Drawing;
 using System.Reflection;

@@ -4,9 +4,7 @@ using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.HMI;
 using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Onvif;
 using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.PTZ;
 using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.RTSP;
-using qualelia.CaptureCAM.Images.IconLibrary.Images;
 using qualelia.CaptureCAM.Util;
-using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig.PTZ;
 using qualelia.CaptureCAM.Utility;
 using System;
 using System.Collections.Generic;
@@ -15,8 +13,6 @@ using System.Windows.Forms;
 using System.Threading;
 using qualelia.CaptureCAM.Properties;
 using qualelia.Capture.MachineVision;
-using qualelia.ViewConnection;
-using qualelia.Capture.PTZ;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
 {

@@ -14,11 +14,8 @@ using qualelia.CaptureCAM.HMI;
 using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Controls;
-using qualelia.CaptureCAM.Utility.Converters;
-using qualelia.CaptureCAM.Utility.ViewModel;
 using qualelia.Logging;
 using qualelia.CaptureCAM.Properties;
-using qualelia.CaptureCAM.ViewModel.Util;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
 {

@@ -1,9 +1,7 @@
-using qualelia.CaptureCAM.Attributes;
 using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Onvif;
 using qualelia.CaptureCAM.Data;
 using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.Utility;
-using qualelia.CaptureCAM.Utility.Converter;
 using qualelia.CaptureCAM.Utility.Controls;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
 using qualelia.OnvifLib;

@@ -1,6 +1,4 @@
 using qualelia.Utility;
-using qualelia.Processing;
-using qualelia.Data;
 using System.Windows.Forms;
 using System.Reflection;
 using qualelia.CaptureCAM.Util;

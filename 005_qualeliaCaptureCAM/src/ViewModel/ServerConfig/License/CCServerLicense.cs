@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using qualelia.CaptureCAM.Controls.Converters;
 using qualelia.CaptureCAM.Controls.General;
-using qualelia.CaptureCAM.Dl;
 using qualelia.CaptureCAM.Properties;
 using qualelia.CaptureCAM.Utility;
 

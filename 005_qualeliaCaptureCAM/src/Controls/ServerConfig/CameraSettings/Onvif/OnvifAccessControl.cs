@@ -1,9 +1,6 @@
 namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Onvif
 {
     using DevExpress.XtraGrid.Columns;
-    using qualeliaCCPlayer.Coordinates;
-    using qualeliaLogger;
-    using qualelia.CaptureCAM.Controls.ServerConfig.ServiceDiscovery;
     using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
     using qualelia.OnvifLib;
     using qualelia.OnvifLib.Onvif;

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using qualelia.CaptureCAM.Utility;
-using qualelia.CaptureCAM.Utility.Axis;
 
 namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.RTSP
 {

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Threading;
 using qualelia.Logging;
 
-namespace qualelia.CaptureCAM.Utility.Diagnostics
+namespace qualelia.CaptureCAM.Diagnostics
 {
     /// <summary>
     /// Writes the process memory to the log once a minute while the main window is open.
