@@ -43,7 +43,41 @@ namespace DevExpress.XtraBars.Navigation
     /// <summary>The panel an accordion item shows when expanded.</summary>
     public class AccordionContentContainer : Panel
     {
-        public AccordionContentContainer() { Height = 100; }
+        public AccordionContentContainer()
+        {
+            Height = 100;
+            Appearance.Changed += (s, e) => { if (!Appearance.BackColor.IsEmpty) BackColor = Appearance.BackColor; };
+        }
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public bool AlwaysScrollActiveControlIntoView { get; set; } = true;
+    }
+
+    /// <summary>Where an accordion element's header was shown by the last layout, and its shown child elements.</summary>
+    public class AccordionElementBaseViewInfo
+    {
+        internal AccordionElementBaseViewInfo(AccordionControlElement element)
+        {
+            Element = element;
+            if (element.Expanded || !element.HeaderVisible)
+                foreach (AccordionControlElement child in element.Elements)
+                    if (child.Visible) ElementsInfo.Add(child.Style == ElementStyle.Group ? (AccordionElementBaseViewInfo)new AccordionGroupViewInfo(child) : new AccordionItemViewInfo(child));
+        }
+        public AccordionControlElement Element { get; }
+        public Rectangle HeaderBounds { get { Button header = Element.HeaderButton; return header != null && !header.IsDisposed && header.Parent != null ? header.Bounds : Rectangle.Empty; } }
+        public List<AccordionElementBaseViewInfo> ElementsInfo { get; } = new List<AccordionElementBaseViewInfo>();
+    }
+
+    public class AccordionGroupViewInfo : AccordionElementBaseViewInfo { internal AccordionGroupViewInfo(AccordionControlElement element) : base(element) { } }
+    public class AccordionItemViewInfo : AccordionElementBaseViewInfo { internal AccordionItemViewInfo(AccordionControlElement element) : base(element) { } }
+
+    public class AccordionControlViewInfo
+    {
+        internal AccordionControlViewInfo(AccordionControl control)
+        {
+            foreach (AccordionControlElement element in control.Elements)
+                if (element.Visible) ElementsInfo.Add(element.Style == ElementStyle.Group ? (AccordionElementBaseViewInfo)new AccordionGroupViewInfo(element) : new AccordionItemViewInfo(element));
+        }
+        public List<AccordionElementBaseViewInfo> ElementsInfo { get; } = new List<AccordionElementBaseViewInfo>();
     }
 
     public class AccordionElementCollection : CollectionBase, IEnumerable<AccordionControlElement>
@@ -151,6 +185,7 @@ namespace DevExpress.XtraBars.Navigation
         public void EndInit() { if (updateCount > 0 && --updateCount == 0) Rebuild(); }
         public void BeginUpdate() { BeginInit(); }
         public void EndUpdate() { EndInit(); }
+        public AccordionControlViewInfo GetViewInfo() { return new AccordionControlViewInfo(this); }
         public void ExpandAll() { foreach (AccordionControlElement e in AllElements()) e.Expanded = true; }
         public void CollapseAll() { foreach (AccordionControlElement e in AllElements()) e.Expanded = false; }
 
@@ -422,7 +457,10 @@ namespace DevExpress.XtraWizard
             return args.Valid;
         }
         internal void RaisePageInit() { PageInit?.Invoke(this, EventArgs.Empty); }
-        internal void RaisePageCommit(Direction direction) { PageCommit?.Invoke(this, new WizardPageCommitEventArgs(direction)); }
+        internal void CommitPage(Direction direction) { PageCommit?.Invoke(this, new WizardPageCommitEventArgs(direction)); }
+        /// <summary>Commits the page going forward (callers reach it by reflection before Finish).</summary>
+        private void RaisePageCommit() { CommitPage(Direction.Forward); }
+        internal void RaisePageRollback() { PageRollback?.Invoke(this, EventArgs.Empty); }
     }
 
     public class WizardPage : BaseWizardPage { }
@@ -546,6 +584,25 @@ namespace DevExpress.XtraWizard
             if (index + 1 < Pages.Count) ChangePage(Pages[index + 1], Direction.Forward);
         }
 
+        /// <summary>The pages passed on the way to the selected one (last passed on top).</summary>
+        protected Stack<BaseWizardPage> PagesStack { get; } = new Stack<BaseWizardPage>();
+
+        /// <summary>Raises FinishClick; true when no handler cancelled.</summary>
+        protected bool RaiseFinishClick() { CancelEventArgs args = new CancelEventArgs(); FinishClick?.Invoke(this, args); return !args.Cancel; }
+
+        /// <summary>Raises CancelClick; true when no handler cancelled.</summary>
+        protected bool RaiseCancelClick() { CancelEventArgs args = new CancelEventArgs(); CancelClick?.Invoke(this, args); return !args.Cancel; }
+
+        /// <summary>Raises PageRollback on the selected page and every passed page, latest first.</summary>
+        protected void ProcessRollbackAll()
+        {
+            selectedPage?.RaisePageRollback();
+            while (PagesStack.Count > 0) PagesStack.Pop().RaisePageRollback();
+        }
+
+        /// <summary>Moves to the next page as the Next button does.</summary>
+        public void SetNextPage() { SelectNextPage(); }
+
         public void SelectPrevPage()
         {
             WizardCommandButtonClickEventArgs click = new WizardCommandButtonClickEventArgs(selectedPage);
@@ -563,7 +620,8 @@ namespace DevExpress.XtraWizard
             SelectedPageChanging?.Invoke(this, changing);
             if (changing.Cancel) return;
             BaseWizardPage old = selectedPage;
-            old?.RaisePageCommit(direction);
+            old?.CommitPage(direction);
+            if (old != null) { if (direction == Direction.Forward) PagesStack.Push(old); else if (PagesStack.Count > 0) PagesStack.Pop(); }
             selectedPage = changing.Page;
             foreach (BaseWizardPage p in Pages) p.Visible = p == selectedPage;
             title.Text = selectedPage?.Text;
