@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Xml;
 using DevExpress.XtraBars.Docking;
 using qualelia.CaptureCAM.Utility;
+using qualelia.View.Utility;
 
 namespace qualelia.CaptureCAM.LayoutConfiguration
 {

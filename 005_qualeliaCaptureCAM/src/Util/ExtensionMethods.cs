@@ -82,6 +82,14 @@ namespace qualelia.CaptureCAM.Util
 
             return GetActiveControl(subcontainer);
         }
+        /// <summary>
+        /// Locks the object (see Locker); the lock is released when the result is disposed.
+        /// </summary>
+        public static Locker AcquireLock(this object locker)
+        {
+            return Locker.AcquireLock(locker);
+        }
+
         #region SafeInvoker
 
         /// <summary>

@@ -91,7 +91,7 @@ namespace qualelia.CaptureCAM.Util
         /// Bound children follow the group state and are blocked from enabling while the group is
         /// disabled. Null entries are skipped.
         /// </summary>
-        public void Add(BarButtonItemEnabledBinder[] items)
+        public void Add(params BarButtonItemEnabledBinder[] items)
         {
             if (items == null)
                 return;
@@ -110,7 +110,7 @@ namespace qualelia.CaptureCAM.Util
         /// Unbound children are only counted, so the group is never disabled as a whole while they
         /// exist. Their own state is not changed here.
         /// </summary>
-        public void AddUnbound(BarButtonItemEnabledBinder[] items)
+        public void AddUnbound(params BarButtonItemEnabledBinder[] items)
         {
             if (items == null)
                 return;

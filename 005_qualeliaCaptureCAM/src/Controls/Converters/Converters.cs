@@ -159,4 +159,55 @@ namespace qualelia.CaptureCAM.Controls.Converters
     public class PTZConverter : SingleConverter
     {
     }
+
+    /// <summary>An analog compression mode as its caption (CompressionModeCaption_ resources).</summary>
+    public class CompressionModeToCaptionConverter : OneWayConverter<string>
+    {
+        protected override string Convert(object value)
+        {
+            if (value == null)
+                return string.Empty;
+            return Properties.Resources.ResourceManager.GetString("CompressionModeCaption_" + value, Properties.Resources.Culture) ?? value.ToString();
+        }
+    }
+
+    /// <summary>The selected preset, passed to and from the preset list as it is.</summary>
+    public class PTZSelectedPresetConverter : TypeConverter
+    {
+    }
+
+    /// <summary>The selected stream of a camera as text.</summary>
+    public class SelectedStreamConverter : OneWayConverter<string>
+    {
+        protected override string Convert(object value)
+        {
+            return System.Convert.ToString(value, CultureInfo.CurrentCulture);
+        }
+    }
+
+    /// <summary>The selected ONVIF encoding, passed on as it is.</summary>
+    public class OnvifEncoderVisibleConverter : TypeConverter
+    {
+    }
+
+    /// <summary>An error feedback shows in red, other feedback in the normal text colour.</summary>
+    public class ColorConverter : OneWayConverter<System.Drawing.Color>
+    {
+        protected override System.Drawing.Color Convert(object value)
+        {
+            return value is bool && (bool)value ? FormSkinManager.QualeliaColors.Red : FormSkinManager.DefaultColors.ForeGroundDark;
+        }
+    }
+
+    /// <summary>A running capture service shows green, any other state red.</summary>
+    public class ServerStatusConverter : OneWayConverter<System.Drawing.Color>
+    {
+        public static readonly System.Drawing.Color ServiceRunningBackground = FormSkinManager.QualeliaColors.Green;
+        public static readonly System.Drawing.Color ServiceStoppedBackground = FormSkinManager.QualeliaColors.Red;
+
+        protected override System.Drawing.Color Convert(object value)
+        {
+            return value is CCServiceStatus && (CCServiceStatus)value == CCServiceStatus.Running ? ServiceRunningBackground : ServiceStoppedBackground;
+        }
+    }
 }

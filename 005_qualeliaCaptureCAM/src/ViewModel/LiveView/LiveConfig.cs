@@ -11,6 +11,7 @@ using DevExpress.XtraTreeList.Nodes;
 using qualelia.CaptureCAM.LayoutConfiguration;
 using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.Utility;
+using qualelia.View.Utility;
 using qualelia.Logging;
 using qualelia.View.velveNor;
 

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
 using qualelia.CaptureCAM.Utility;
+using qualelia.View.Utility;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
 {

@@ -129,13 +129,13 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree
             // does nothing.
             childNodes = new List<IVirtualTreeListData>
                 {
-                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.ServiceStatus, vm?.OnServerStateSelectionClicked, false),
-                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.ServiceLicense, vm?.OnLicenseSelectionClicked, false),
-                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.GeneralServerSettings, vm?.OnGeneralSettingsClicked, false),
-                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.SNMPServer, vm?.OnSNMPServerClicked, false),
-                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.RtspServerConfig, vm?.OnRtspServerClicked, false),
-                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.PDAConfig, vm?.OnPDACommClicked, false),
-                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.TimeSync, vm?.OnTimeSyncClicked, false)
+                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.ServiceStatus, vm == null ? null : new EventHandler(vm.OnServerStateSelectionClicked), false),
+                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.ServiceLicense, vm == null ? null : new EventHandler(vm.OnLicenseSelectionClicked), false),
+                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.GeneralServerSettings, vm == null ? null : new EventHandler(vm.OnGeneralSettingsClicked), false),
+                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.SNMPServer, vm == null ? null : new EventHandler(vm.OnSNMPServerClicked), false),
+                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.RtspServerConfig, vm == null ? null : new EventHandler(vm.OnRtspServerClicked), false),
+                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.PDAConfig, vm == null ? null : new EventHandler(vm.OnPDACommClicked), false),
+                    new ServerConfigTreeNode( vm, ConfigTreeNodeTypes.TimeSync, vm == null ? null : new EventHandler(vm.OnTimeSyncClicked), false)
                 };
         }
 
@@ -143,7 +143,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree
         {
             childNodes = new List<IVirtualTreeListData>
                 {
-                    new ServerConfigTreeNode(vm, ConfigTreeNodeTypes.SACLivePriorities, vm?.OnLivePrioritiesClicked, false)
+                    new ServerConfigTreeNode(vm, ConfigTreeNodeTypes.SACLivePriorities, vm == null ? null : new EventHandler(vm.OnLivePrioritiesClicked), false)
                 };
         }
 
@@ -151,7 +151,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.ConfigTree
         {
             childNodes = new List<IVirtualTreeListData>
                 {
-                    new ServerConfigTreeNode(vm, ConfigTreeNodeTypes.GeneralCameraSettings, vm?.OnGlobalCameraClicked, false)
+                    new ServerConfigTreeNode(vm, ConfigTreeNodeTypes.GeneralCameraSettings, vm == null ? null : new EventHandler(vm.OnGlobalCameraClicked), false)
                 };
         }
 

@@ -15,6 +15,15 @@ namespace qualelia.CaptureCAM.Utility
 
         public event PropertyChangedEventHandler PropertyChanged;
 
+        public BaseQualeliaDxControl()
+        {
+        }
+
+        public BaseQualeliaDxControl(string name)
+        {
+            Name = name;
+        }
+
         protected void RaisePropertyChanged(string propertyName)
         {
             PropertyChangedEventHandler handler = PropertyChanged;

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace qualelia.CaptureCAM.Utility
 {
@@ -10,7 +12,23 @@ namespace qualelia.CaptureCAM.Utility
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected void RaisePropertyChanged(string propertyName)
+        /// <summary>
+        /// Names of properties whose change is no configuration change (null: none).
+        /// </summary>
+        public virtual List<string> PropertyNamesToDiscard
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// True while property changes are not to be handled as configuration changes.
+        /// </summary>
+        public virtual bool SuppressPropertyChangedHandling
+        {
+            get { return false; }
+        }
+
+        public void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChangedEventHandler handler = PropertyChanged;
             if (handler != null)

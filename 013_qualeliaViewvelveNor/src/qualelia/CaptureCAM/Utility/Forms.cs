@@ -14,8 +14,10 @@ namespace qualelia.CaptureCAM.Utility
     /// Base of the client's dialogs: a DevExpress form that opens centred on its parent and tells
     /// its data bindings when one of its properties (or one of a child control's) changed.
     /// </summary>
-    public class BaseQualeliaDxForm : DevExpress.XtraEditors.XtraForm, INotifyPropertyChanged
+    public class BaseQualeliaDxForm : DevExpress.XtraEditors.XtraForm, INotifyPropertyChanged, IFormInvoker
     {
+        readonly object invokeLock = new object();
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         public BaseQualeliaDxForm()
@@ -23,6 +25,17 @@ namespace qualelia.CaptureCAM.Utility
             StartPosition = FormStartPosition.CenterParent;
             ShowInTaskbar = false;
         }
+
+        public BaseQualeliaDxForm(string name) : this()
+        {
+            Name = name;
+        }
+
+        public object InvokeLock { get { return invokeLock; } }
+
+        public Control FormObject { get { return this; } }
+
+        public string FormName { get { return Name; } }
 
         protected void RaisePropertyChanged(string propertyName)
         {

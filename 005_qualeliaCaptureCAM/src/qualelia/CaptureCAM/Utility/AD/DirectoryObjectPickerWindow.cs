@@ -26,7 +26,7 @@ namespace qualelia.CaptureCAM.Utility.AD
             Height = 400;
             MinimizeBox = MaximizeBox = false;
 
-            list = new ListView { View = View.Details, FullRowSelect = true, MultiSelect = true, HideSelection = false, Dock = DockStyle.Fill };
+            list = new ListView { View = System.Windows.Forms.View.Details, FullRowSelect = true, MultiSelect = true, HideSelection = false, Dock = DockStyle.Fill };
             list.Columns.Add("Name", 200);
             list.Columns.Add("Logon name", 120);
             list.Columns.Add("Domain", 120);
