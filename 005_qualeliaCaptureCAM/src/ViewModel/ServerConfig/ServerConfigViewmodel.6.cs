@@ -151,7 +151,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
         /// <param name="parent">Optional parent to add this node to. When NULL it will be added to the root node.</param>
         /// <param name="isError">Indicate if the message represents an error</param>
         /// <returns>The created <c>ValidationMessageTreeNode</c></returns>
-        public ValidationMessageTreeNode ApplyMessageToTree(string message, ValidationMessageTreeNode parent, bool isError)
+        public ValidationMessageTreeNode ApplyMessageToTree(string message, ValidationMessageTreeNode parent, bool isError = false)
         {
             // A null or empty message adds no node and returns null, so callers must allow for a
             // null parent for later children.

@@ -10,6 +10,7 @@ using qualelia.CaptureCAM.Properties;
 using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.ViewModel;
+using qualelia.CaptureCAM.ViewModel.ServerConfig;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
 using System;
 using System.Collections.Generic;

@@ -15,6 +15,7 @@ using qualelia.CaptureCAM.Util;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement
 {
+    using CameraConfig = qualelia.CaptureCAM.CameraConfig;
     /// <summary>
     /// Provides access to a Cap21 User Object, enabling design time binding.
     /// </summary>
