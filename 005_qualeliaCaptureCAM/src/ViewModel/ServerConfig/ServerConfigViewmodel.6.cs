@@ -19,7 +19,6 @@ using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Forms;
 using qualelia.CaptureCAM.ViewModel.LiveView;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
-using qualelia.CaptureCAM.ViewModel.ServerConfig.GeneralSettings;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.OnvifConfig;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement;
 using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings;
@@ -152,7 +151,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
         /// <param name="parent">Optional parent to add this node to. When NULL it will be added to the root node.</param>
         /// <param name="isError">Indicate if the message represents an error</param>
         /// <returns>The created <c>ValidationMessageTreeNode</c></returns>
-        public ValidationMessageTreeNode ApplyMessageToTree(string message, ValidationMessageTreeNode parent, bool isError)
+        public ValidationMessageTreeNode ApplyMessageToTree(string message, ValidationMessageTreeNode parent, bool isError = false)
         {
             // A null or empty message adds no node and returns null, so callers must allow for a
             // null parent for later children.
