@@ -32,6 +32,8 @@ namespace Cvb
 
         public const double FrameRate = 25;
         public readonly string MAC, IP;
+        /// <summary>Name of the network interface the camera answers on.</summary>
+        public readonly string Interface = "lo";
         public readonly SharedNodeMap NodeMap = new SharedNodeMap();
 
         TestCamera(string mac, string ip)

@@ -1,9 +1,11 @@
 // Stand-in for the CVB SDK's managed wrapper (Cvb): its version, the discovery of GigE Vision
-// devices (one camera on 127.0.0.1), the node-map access of an image and the settings files
-// loaded into it. Only the members the CVB grabber manager, the CVB grabber and their helpers call.
+// devices (one camera on 127.0.0.1, on the interface "lo"), the node-map access of an image and the
+// settings files loaded into it. Only the members the CVB grabber manager, the CVB grabber, their
+// helpers and the Manager's GigE camera settings call.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 
 namespace Cvb
 {
@@ -16,7 +18,34 @@ namespace Cvb
         }
     }
 
-    public class SharedNodeMap { internal readonly Dictionary<string, SharedNode> Nodes = new Dictionary<string, SharedNode>(); }
+    /// <summary>
+    /// A reference to a device's node map (its features). Dispose releases the reference: it is no
+    /// node map any more and its handle is zero.
+    /// </summary>
+    public class SharedNodeMap : IDisposable
+    {
+        static long nextHandle = 0;
+
+        internal readonly Dictionary<string, SharedNode> Nodes;
+        IntPtr handle;
+
+        internal SharedNodeMap() : this(new Dictionary<string, SharedNode>()) { }
+
+        SharedNodeMap(Dictionary<string, SharedNode> nodes)
+        {
+            Nodes = nodes;
+            handle = new IntPtr(Interlocked.Increment(ref nextHandle));
+        }
+
+        /// <summary>Another reference to the same features.</summary>
+        internal SharedNodeMap AddRef() { return new SharedNodeMap(Nodes); }
+
+        public IntPtr Handle { get { return handle; } }
+
+        internal bool Released { get { return handle == IntPtr.Zero; } }
+
+        public void Dispose() { handle = IntPtr.Zero; }
+    }
 
     /// <summary>
     /// One GenICam feature of the device: an integer or an enumeration (a string out of a list),
@@ -98,11 +127,11 @@ namespace Cvb
         /// </summary>
         public delegate bool TFNodeProc(IntPtr node, int result, IntPtr pPrivate);
 
-        public static bool IsNodeMap(SharedNodeMap nm) { return nm != null; }
+        public static bool IsNodeMap(SharedNodeMap nm) { return nm != null && !nm.Released; }
 
         public static int NMGetNode(SharedNodeMap nm, string name, ref SharedNode node)
         {
-            if (nm == null || !nm.Nodes.TryGetValue(name, out node))
+            if (!IsNodeMap(nm) || !nm.Nodes.TryGetValue(name, out node))
                 return -1;
             return 0;
         }
@@ -170,7 +199,7 @@ namespace Cvb
         /// </summary>
         public static int NMLoadSet(SharedNodeMap nm, string fileName, TFNodeProc callback, IntPtr pPrivate)
         {
-            if (nm == null)
+            if (!IsNodeMap(nm))
                 return Error.CVC_ERROR(Error.CVC_E_INVALIDPOINTER);
             string[] lines;
             try
@@ -202,38 +231,92 @@ namespace Cvb
 
     public static partial class Driver
     {
-        /// <summary>List of discovered devices.</summary>
+        /// <summary>
+        /// List of discovered devices: per entry its information and the features set on its
+        /// transport-layer levels ("level/feature" to value).
+        /// </summary>
         public class ATLIST
         {
             internal readonly List<Dictionary<DeviceDiscovery.InfoCommand, string>> Entries = new List<Dictionary<DeviceDiscovery.InfoCommand, string>>();
+            internal readonly List<Dictionary<string, string>> Features = new List<Dictionary<string, string>>();
         }
 
         public static class DeviceDiscovery
         {
-            public enum InfoCommand { AccessToken, DeviceMac, DeviceIP, DeviceVendor, DeviceModel, DeviceUsername, InterfaceDisplayName, InterfaceDriverType }
+            public enum InfoCommand { AccessToken, DeviceId, DeviceMac, DeviceIP, DeviceVendor, DeviceModel, DeviceUsername, TLInterface, InterfaceName, InterfaceDisplayName, InterfaceDriverType }
+
+            /// <summary>CompactDiscovery lists only what opens a device (token, id, interface).</summary>
+            [System.Flags]
+            public enum Flags { Normal = 0, CompactDiscovery = 1 }
+
+            static readonly string[] levels = { "TLSystem", "TLInterface", "TLDevice" };
 
             /// <summary>Finds the GigE Vision devices on all interfaces; 0 on success.</summary>
             public static int DiscoverDevices(out ATLIST list)
             {
-                list = new ATLIST();
-                foreach (TestCamera camera in TestCamera.All)
-                {
-                    list.Entries.Add(new Dictionary<InfoCommand, string>
-                    {
-                        { InfoCommand.DeviceMac, camera.MAC },
-                        { InfoCommand.DeviceIP, camera.IP },
-                        { InfoCommand.DeviceVendor, "Stand-in" },
-                        { InfoCommand.DeviceModel, "GEV Test Pattern" },
-                        { InfoCommand.DeviceUsername, "TestCam3" },
-                        { InfoCommand.InterfaceDisplayName, "lo " + camera.IP },
-                        { InfoCommand.InterfaceDriverType, "Socket" },
-                        { InfoCommand.AccessToken, camera.AccessToken },
-                    });
-                }
+                return Discover(Flags.Normal, out list);
+            }
+
+            /// <summary>Finds the GigE Vision devices on all interfaces; 0 on success.</summary>
+            public static int Discover(Flags flags, out ATLIST list)
+            {
+                list = List(null, flags);
                 return 0;
             }
 
+            /// <summary>
+            /// Finds the devices on the interface named by seed (an InterfaceName of an earlier
+            /// list); timeout in milliseconds, 0 the default (the devices here answer at once).
+            /// </summary>
+            public static int Discover(string seed, Flags flags, int timeout, out ATLIST list)
+            {
+                list = null;
+                if (string.IsNullOrEmpty(seed) || timeout < 0)
+                    return Error.CVC_ERROR(Error.CVC_E_PARAMETER);
+                list = List(seed, flags);
+                return 0;
+            }
+
+            static ATLIST List(string interfaceName, Flags flags)
+            {
+                ATLIST list = new ATLIST();
+                foreach (TestCamera camera in TestCamera.All)
+                {
+                    if (interfaceName != null && interfaceName != camera.Interface)
+                        continue;
+                    Dictionary<InfoCommand, string> entry = new Dictionary<InfoCommand, string>
+                    {
+                        { InfoCommand.AccessToken, camera.AccessToken },
+                        { InfoCommand.DeviceId, camera.MAC },
+                        { InfoCommand.TLInterface, "GEV" },
+                        { InfoCommand.InterfaceName, camera.Interface },
+                        { InfoCommand.InterfaceDriverType, "Socket" },
+                    };
+                    if ((flags & Flags.CompactDiscovery) == 0)
+                    {
+                        entry.Add(InfoCommand.DeviceMac, camera.MAC);
+                        entry.Add(InfoCommand.DeviceIP, camera.IP);
+                        entry.Add(InfoCommand.DeviceVendor, "Stand-in");
+                        entry.Add(InfoCommand.DeviceModel, "GEV Test Pattern");
+                        entry.Add(InfoCommand.DeviceUsername, "TestCam3");
+                        entry.Add(InfoCommand.InterfaceDisplayName, camera.Interface + " " + camera.IP);
+                    }
+                    list.Entries.Add(entry);
+                    list.Features.Add(new Dictionary<string, string>());
+                }
+                return list;
+            }
+
             public static int GetNumEntries(ATLIST list) { return list == null ? 0 : list.Entries.Count; }
+
+            public static int GetNumATEntries(ATLIST list, out int count)
+            {
+                count = 0;
+                if (list == null)
+                    return Error.CVC_ERROR(Error.CVC_E_INVALIDPOINTER);
+                count = list.Entries.Count;
+                return 0;
+            }
 
             /// <summary>Reads one field of an entry; negative when the entry or field is missing.</summary>
             public static int GetATEntryInfo(ATLIST list, int index, InfoCommand cmd, ref string info)
@@ -246,6 +329,17 @@ namespace Cvb
                 info = s;
                 return 0;
             }
+
+            /// <summary>Sets a feature of a transport-layer level (TLSystem, TLInterface, TLDevice) of an entry.</summary>
+            public static int SetATFeature(ATLIST list, int index, string level, string feature, string value)
+            {
+                if (list == null || index < 0 || index >= list.Entries.Count)
+                    return Error.CVC_ERROR(Error.CVC_E_PARAMETER);
+                if (Array.IndexOf(levels, level) < 0 || string.IsNullOrEmpty(feature))
+                    return Error.CVC_ERROR(Error.CVC_E_NOTSUPPORTED);
+                list.Features[index][level + "/" + feature] = value;
+                return 0;
+            }
         }
 
         public static class INodeMapHandle
@@ -256,7 +350,7 @@ namespace Cvb
             {
                 if (!CanNodeMapHandle(img))
                     return -1;
-                nm = img.NodeMap;
+                nm = img.NodeMap.AddRef();
                 return 0;
             }
         }

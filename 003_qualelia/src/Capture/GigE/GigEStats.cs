@@ -29,7 +29,8 @@ namespace qualelia.Capture.GigE
     }
 
     /// <summary>
-    /// A camera as the GigE manager lists it: its device number within the SDK and its data.
+    /// A camera as the GigE manager lists it: its device number within the SDK and its data; a
+    /// file grabber (frames read from a file) names its file.
     /// </summary>
     [DataContract]
     public class GigECamera
@@ -38,12 +39,14 @@ namespace qualelia.Capture.GigE
 
         public GigECamera(int deviceNumber, GigEStats deviceData)
         {
-            DeviceNumber = deviceNumber;
+            DeviceNr = deviceNumber;
             DeviceData = deviceData;
         }
 
-        [DataMember] public int DeviceNumber { get; set; }
+        [DataMember] public int DeviceNr { get; set; }
         [DataMember] public GigEStats DeviceData { get; set; }
+        [DataMember] public bool IsFileGabber { get; set; }
+        [DataMember] public string FileLocation { get; set; }
     }
 
     /// <summary>

@@ -61,6 +61,9 @@ namespace qualelia.CaptureCAM
     [KnownType(typeof(MachineVisionSourceConfig))]
     [KnownType(typeof(HMICameraConfig))]
     [KnownType(typeof(CGigECamSourceConfig))]
+    [KnownType(typeof(CCvbGigECamSourceConfig))]
+    [KnownType(typeof(CebusGigECamSourceConfig))]
+    [KnownType(typeof(CebusSlaveSourceConfig))]
     [XmlInclude(typeof(OnvifSourceConfig))]
     [XmlInclude(typeof(AxisSourceConfig))]
     [XmlInclude(typeof(UxH264SourceConfig))]
@@ -68,6 +71,9 @@ namespace qualelia.CaptureCAM
     [XmlInclude(typeof(MachineVisionSourceConfig))]
     [XmlInclude(typeof(HMICameraConfig))]
     [XmlInclude(typeof(CGigECamSourceConfig))]
+    [XmlInclude(typeof(CCvbGigECamSourceConfig))]
+    [XmlInclude(typeof(CebusGigECamSourceConfig))]
+    [XmlInclude(typeof(CebusSlaveSourceConfig))]
     public class CameraSourceConfig
     {
         [DataMember] public int Width { get; set; }

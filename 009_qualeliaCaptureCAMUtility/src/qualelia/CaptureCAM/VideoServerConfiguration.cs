@@ -81,8 +81,11 @@ namespace qualelia.CaptureCAM
                 case CameraType.VMVCam:
                     return new MachineVisionSourceConfig();
                 case CameraType.GigeESimple:
+                    return new CebusGigECamSourceConfig();
                 case CameraType.GigeESimpleSlave:
+                    return new CebusSlaveSourceConfig();
                 case CameraType.GigeE:
+                    return new CCvbGigECamSourceConfig();
                 case CameraType.GigeM:
                 case CameraType.Gige:
                     return new CGigECamSourceConfig();

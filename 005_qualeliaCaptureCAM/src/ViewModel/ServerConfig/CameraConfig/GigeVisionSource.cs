@@ -19,6 +19,7 @@ using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Controls;
 using qualelia.CaptureCAM.Utility.Forms;
 using qualelia.Logging;
+using qualelia.Utility;
 using PvDotNet;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
@@ -1563,7 +1564,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
 
 			// CVB reports failure as a negative HRESULT; the node map is only usable when the code
 			// is zero or positive.
-			int nmhErr = Cvb.Driver.INodeMapHandle.NMHGetNodeMap(img, out nodeMap);
+			int nmhErr = Cvb.Driver.INodeMapHandle.NMHGetNodeMap(img, ref nodeMap);
 			if (nmhErr < 0)
 			{
 				qualeliaLogger.LogFormat(Level.Exception, "GigeVisionSource CreateCvbImage Could not acquire the node map (error code: {0})", Error.CVC_ERROR_FROM_HRES(nmhErr));
@@ -1633,7 +1634,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
 		private string RetrieveInfo(Cvb.Driver.ATLIST discoverList, int index, Cvb.Driver.DeviceDiscovery.InfoCommand cmd)
 		{
 			string output = string.Empty;
-			Cvb.Driver.DeviceDiscovery.GetATEntryInfo(discoverList, index, cmd, out output);
+			Cvb.Driver.DeviceDiscovery.GetATEntryInfo(discoverList, index, cmd, ref output);
 			return output;
 		}
 
