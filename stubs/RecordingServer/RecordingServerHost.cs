@@ -86,7 +86,7 @@ namespace RecordingServer
                 Id = camera.Id,
                 Name = camera.Name,
                 State = camera.Enabled ? CameraState.LicenseNotAvailable : CameraState.Disabled,
-                AltLiveStreams = new string[0],
+                AltLiveStreams = new AltLiveStreamStatus[0],
             };
         }
     }

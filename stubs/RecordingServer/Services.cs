@@ -4,10 +4,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
 using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.ServiceReference;
 using qualelia.CaptureCAM.Streaming;
+using qualelia.CaptureCAM.ViewModel.LiveView;
 
 namespace RecordingServer
 {
@@ -56,7 +58,7 @@ namespace RecordingServer
         {
             lock (state.Lock)
             {
-                var status = new CCStatus { ServerMode = "Normal" };
+                var status = new CCStatus { ServerMode = 0 };
                 status.SetRunStatus(state.RunState, false);
                 status.SetRunStatus(state.RunState, true);
                 status.Cameras = state.Configuration.Cameras.Select(state.GetCameraStatus).ToArray();
@@ -111,12 +113,42 @@ namespace RecordingServer
         }
     }
 
-    /// <summary>Answers no diagnose type: every request gets no answer.</summary>
+    /// <summary>
+    /// Answers GetCaps (a bool[] by ServerCapability, binary-serialised as the client reads it);
+    /// every other diagnose type gets no answer.
+    /// </summary>
     public partial class RecordingService : ICCDiagnoseProvider
     {
         public List<byte[]> DoRequest(List<DiagnoseRequest> requests)
         {
-            return new List<byte[]>();
+            var answers = new List<byte[]>();
+            foreach (var request in requests ?? new List<DiagnoseRequest>())
+            {
+                if (request != null && request.Type == CCDiagnoseType.GetCaps)
+                {
+                    using (var stream = new MemoryStream())
+                    {
+                        new BinaryFormatter().Serialize(stream, GetCapabilities());
+                        answers.Add(stream.ToArray());
+                    }
+                }
+            }
+            return answers;
+        }
+
+        /// <summary>
+        /// What this server does: it serves files, and it keeps the settings of the pages that only
+        /// edit its configuration. It runs no SNMP agent, RTSP server or time synchronisation,
+        /// answers none of their diagnose types, and has no recording storage to delete or move.
+        /// </summary>
+        private static bool[] GetCapabilities()
+        {
+            var caps = new bool[(int)ServerCapability.Count];
+            foreach (var capability in new[] { ServerCapability.RetrieveFile, ServerCapability.CanChangeDefaultStorageDir,
+                ServerCapability.GeneralServerSettings, ServerCapability.GlobalCameraSettings, ServerCapability.LivePriority,
+                ServerCapability.AcceptingDisplaySettings, ServerCapability.SAC_IN_SIGNALS })
+                caps[(int)capability] = true;
+            return caps;
         }
     }
 

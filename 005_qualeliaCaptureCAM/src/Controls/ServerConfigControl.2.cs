@@ -312,7 +312,7 @@ namespace qualelia.CaptureCAM.Controls
                 bool deleteStorage = false;
                 // The storage question is asked only when the server reports storage capability.
                 // Otherwise the storage is kept, because deleteStorage stays false.
-                if (LiveServerVm.Capabilities != null && LiveServerVm.Capabilities[LiveServerCapabilities.CtStorage])
+                if (LiveServerVm.Capabilities != null && LiveServerVm.Capabilities[(int)ViewModel.LiveView.ServerCapability.CtStorage])
                 {
                     deleteStorage = DialogForm.ShowYesNo(this.FindForm(), Resources.ServerConfiguration_DeleteStorage, false, false) == ExtendedDialogResult.Yes;
                 }

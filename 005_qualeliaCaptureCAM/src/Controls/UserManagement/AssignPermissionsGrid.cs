@@ -58,7 +58,7 @@ namespace qualelia.CaptureCAM.Controls.UserManagement
         /// <summary>
         /// Returns null until InitData has supplied a view model.
         /// </summary>
-        public List<Data.CCUserCamerasRights> OriginalRights
+        public List<CCUserCamerasRights> OriginalRights
         {
             get
             {

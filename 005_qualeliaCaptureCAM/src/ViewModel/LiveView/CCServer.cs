@@ -300,7 +300,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
                 var caps = list[0] as bool[];
                 if (caps != null)
                 {
-                    int length = Math.Max(caps.Length, (int)RequestCapability.Count);
+                    int length = Math.Max(caps.Length, (int)ServerCapability.Count);
                     capabilities = new bool[length];
                     for (int i = 0; i < caps.Length; i++)
                         capabilities[i] = caps[i];
@@ -1440,7 +1440,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
         {
             try
             {
-                if (capabilities == null || !capabilities[(int)RequestCapability.RetrieveFile])
+                if (capabilities == null || !capabilities[(int)ServerCapability.RetrieveFile])
                 {
                     string err = "IRetrievefile ";
                     if (ServerVersionLoaded)

@@ -26,7 +26,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
         {
             get {
                 foreach (SACPriorityLicenseVM vm in PriorityClients) {
-                    if (vm.ErrorType != SACPriorityLicenseVM.ErrorTypeEnum.None)
+                    if (vm.ErrorType != SACErrorType.None)
                         return true;
                 }
                 return false;
@@ -214,7 +214,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
         /// </summary>
         public void RemoveInvalidRules()
         {
-            var invalidRules = PriorityClients.Where(x => x.ErrorType != SACPriorityLicenseVM.ErrorTypeEnum.None).ToList();
+            var invalidRules = PriorityClients.Where(x => x.ErrorType != SACErrorType.None).ToList();
             foreach (SACPriorityLicenseVM vm in invalidRules)
                 PriorityClients.Remove(vm);
         }

@@ -126,7 +126,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
             signalAssignments = new PDASignalAssignment();
             // Signal assignments are hidden unless the live server reports SAC_IN_SIGNALS; only
             // when visible do their changes mark this page as pending.
-            HideSignalAssignments = configVm.LiveServerVm.Capabilities == null || !configVm.LiveServerVm.Capabilities[(int)LiveSupportField.SAC_IN_SIGNALS];
+            HideSignalAssignments = configVm.LiveServerVm.Capabilities == null || !configVm.LiveServerVm.Capabilities[(int)LiveView.ServerCapability.SAC_IN_SIGNALS];
             if (!HideSignalAssignments)
                 signalAssignments.OnPendingChanges += OnSignalAssignmentsChanged;
 

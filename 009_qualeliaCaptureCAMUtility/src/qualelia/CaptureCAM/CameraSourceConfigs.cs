@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
+using qualelia.CaptureCAM.HMI;
 
 namespace qualelia.CaptureCAM
 {
@@ -168,24 +169,6 @@ namespace qualelia.CaptureCAM
         [DataMember] public string OfflineSyncCamId { get; set; }
         [DataMember] public string CameraName { get; set; }
         [DataMember] public int CameraID { get; set; }
-    }
-
-    /// <summary>
-    /// A screen capture of an HMI desktop: a monitor (CaptureMonitor &gt;= 0), all monitors (0 with the
-    /// virtual screen's size) or a region (-1), from CaptureOffset on, Width x Height.
-    /// </summary>
-    [DataContract]
-    public class HMICameraConfig : CameraSourceConfig
-    {
-        [DataMember] public string HMIAddress { get; set; }
-        [DataMember] public int HMIControlPort { get; set; }
-        [DataMember] public string CameraName { get; set; }
-        [DataMember] public int HmiCamId { get; set; }
-        [DataMember] public int BitDepth { get; set; }
-        [DataMember] public int LossFactor { get; set; }
-        [DataMember] public int CaptureMonitor { get; set; }
-        [DataMember] public Point CaptureOffset { get; set; }
-        [DataMember] public HMICaptureMode CaptureMode { get; set; }
     }
 
     /// <summary>The stream ports of a camera; a negative live port means the port is not fixed.</summary>

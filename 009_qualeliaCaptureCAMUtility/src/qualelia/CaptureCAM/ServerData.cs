@@ -42,7 +42,8 @@ namespace qualelia.CaptureCAM
         /// <summary>V4 server: run state in the low byte, licence bits in 0xFF00 (0 = no licence).</summary>
         [DataMember] public int ServerStateV4 { get; set; }
 
-        [DataMember] public string ServerMode { get; set; }
+        /// <summary>Bit 0: panic mode on.</summary>
+        [DataMember] public int ServerMode { get; set; }
 
         [DataMember] public CameraStatus[] Cameras { get; set; }
 
@@ -142,9 +143,10 @@ namespace qualelia.CaptureCAM
         [DataMember] public long StoredContinuousEnd { get; set; }
         [DataMember] public long ProtectedBegin { get; set; }
         [DataMember] public long ProtectedEnd { get; set; }
-        [DataMember] public bool StorageInit { get; set; }
-        [DataMember] public long StorageSize { get; set; }
-        [DataMember] public string[] AltLiveStreams { get; set; }
+        /// <summary>Part of the storage initialised so far, 0 to 1.</summary>
+        [DataMember] public float StorageInit { get; set; }
+        [DataMember] public ulong StorageSize { get; set; }
+        [DataMember] public AltLiveStreamStatus[] AltLiveStreams { get; set; }
 
         public bool IsEqualWith(CameraStatus other)
         {
@@ -152,6 +154,17 @@ namespace qualelia.CaptureCAM
                 && ContinuousBegin == other.ContinuousBegin && ContinuousEnd == other.ContinuousEnd
                 && ProtectedBegin == other.ProtectedBegin && ProtectedEnd == other.ProtectedEnd;
         }
+    }
+
+    /// <summary>Status of one alternative live stream of a camera (Id 1 or 2).</summary>
+    [DataContract]
+    public class AltLiveStreamStatus
+    {
+        [DataMember] public int Id { get; set; }
+        [DataMember] public CameraState State { get; set; }
+        [DataMember] public VideoFormat Format { get; set; }
+        [DataMember] public double ActualFps { get; set; }
+        [DataMember] public double ActualBitRate { get; set; }
     }
 
     /// <summary>Remaining licence amounts.</summary>
@@ -482,6 +495,9 @@ namespace qualelia.CaptureCAM
         [EnumMember] NewCamica,
         [EnumMember] CameraError,
         [EnumMember] RTSPServer,
+        [EnumMember] VM_WARNING,
+        [EnumMember] VM_ERROR,
+        [EnumMember] VM_PROGRESS,
     }
 
     /// <summary>A message of the server while it validates or applies a configuration.</summary>
@@ -493,6 +509,12 @@ namespace qualelia.CaptureCAM
 
         [DataMember] public ValidationMessageType MessageType { get; set; }
         [DataMember] public string Message { get; set; }
+        /// <summary>Messages of one subtree (same ParentSubTreeId and SubTreeId) nest by Level.</summary>
+        [DataMember] public int SubTreeId { get; set; }
+        [DataMember] public int ParentSubTreeId { get; set; }
+        [DataMember] public int Level { get; set; }
+        /// <summary>Token of a progress message (VM_PROGRESS).</summary>
+        [DataMember] public string Token { get; set; }
     }
 
     /// <summary>Answer to opening a configuration session.</summary>

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
+using qualelia.CaptureCAM.HMI;
 
 namespace qualelia.CaptureCAM
 {
@@ -151,6 +152,12 @@ namespace qualelia.CaptureCAM
                 serializer.Serialize(writer, this);
                 return writer.ToString();
             }
+        }
+
+        /// <summary>A deep copy (through the XML form) that shares nothing with <paramref name="configuration"/>.</summary>
+        public static VideoServerConfiguration Clone(VideoServerConfiguration configuration)
+        {
+            return DeserializeFromXml(configuration.SerializeToXml(configuration.IsV4), configuration.IsV4);
         }
 
         /// <summary>Copies the cameras that have an id, the deletion list and the server settings into <paramref name="target"/>.</summary>

@@ -259,7 +259,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             }
 
             // checks if the required server version is available
-            if (!(camVm.ServerConfigVm?.LiveServerVm?.Capabilities?[Types.ServerCapabilities.AcceptingDisplaySettings] ?? false))
+            if (!(camVm.ServerConfigVm?.LiveServerVm?.Capabilities?[(int)LiveView.ServerCapability.AcceptingDisplaySettings] ?? false))
             {
                 error = Properties.Resources.DisplaySettings_Error_ServerVersion;
                 return false;

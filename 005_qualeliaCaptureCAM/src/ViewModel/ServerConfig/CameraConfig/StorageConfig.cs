@@ -688,7 +688,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                 else
                 {
                     LoadingErrorMessage = String.Empty;
-                    values.UpdateDisplayValues(Volume, volumeStorageUnit, browser != null && browser.Capabilities != null && browser.Capabilities[ServerCapison.ServercapQuery]);
+                    values.UpdateDisplayValues(Volume, volumeStorageUnit, browser != null && browser.Capabilities != null && browser.Capabilities[(int)LiveView.ServerCapability.ServercapQuery]);
                     CounterData = values;
                 }
             }
@@ -789,7 +789,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             var data = CounterData;
 
             // ReSharper disable once PossibleNullReferenceException
-            data.UpdateDisplayValues(Volume, volumeStorageUnit, browser != null && browser.Capabilities != null && browser.Capabilities[ServerCapison.ServercapQuery]);
+            data.UpdateDisplayValues(Volume, volumeStorageUnit, browser != null && browser.Capabilities != null && browser.Capabilities[(int)LiveView.ServerCapability.ServercapQuery]);
             // The setter is bypassed because the same instance was modified in place. The change
             // event still has to be raised for the bound bars to refresh.
             RaisePropertyChanged(CounterDataPropName);

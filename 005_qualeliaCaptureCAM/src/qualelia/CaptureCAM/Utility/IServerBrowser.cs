@@ -11,7 +11,7 @@ namespace qualelia.CaptureCAM.Utility
     public interface IServerBrowser
     {
         /// <summary>
-        /// The server's capabilities (GetCaps), indexed by RequestCapability; null before they are read.
+        /// The server's capabilities (GetCaps), indexed by ServerCapability; null before they are read.
         /// </summary>
         bool[] Capabilities { get; }
         bool IsServerBrowserSupported { get; }
@@ -23,11 +23,6 @@ namespace qualelia.CaptureCAM.Utility
         void GetFilesInFolderAsync(string path, string filter, LoadFilesCallback callback);
         Stream DownloadFile(string path);
     }
-
-    /// <summary>
-    /// Positions in the capability array a server answers to GetCaps.
-    /// </summary>
-    public enum RequestCapability { CanChangeDefaultStorageDir = 0, RetrieveFile, Count }
 
     public enum ServerBrowseItemType { Drive, Directory, File }
 

@@ -13,6 +13,24 @@ namespace qualelia.CaptureCAM.HMI
         public const int HMICamMCastPort = 14821;
     }
 
+    /// <summary>
+    /// A screen capture of an HMI desktop: a monitor (CaptureMonitor &gt;= 0), all monitors (0 with the
+    /// virtual screen's size) or a region (-1), from CaptureOffset on, Width x Height.
+    /// </summary>
+    [DataContract]
+    public class HMICameraConfig : CameraSourceConfig
+    {
+        [DataMember] public string HMIAddress { get; set; }
+        [DataMember] public int HMIControlPort { get; set; }
+        [DataMember] public string CameraName { get; set; }
+        [DataMember] public int HmiCamId { get; set; }
+        [DataMember] public int BitDepth { get; set; }
+        [DataMember] public int LossFactor { get; set; }
+        [DataMember] public int CaptureMonitor { get; set; }
+        [DataMember] public Point CaptureOffset { get; set; }
+        [DataMember] public HMICaptureMode CaptureMode { get; set; }
+    }
+
     /// <summary>A monitor of an HMI desktop: its number and its place in the virtual screen.</summary>
     [DataContract]
     public class MonitorInfo

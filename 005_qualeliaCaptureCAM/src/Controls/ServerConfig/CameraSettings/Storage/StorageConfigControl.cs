@@ -52,7 +52,7 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Storage
 
             // Without the capability to change the default directory, the create-folder option is
             // hidden entirely.
-            if (browser == null || browser.Capabilities == null || !browser.Capabilities[(int)RequestCapability.CanChangeDefaultStorageDir])
+            if (browser == null || browser.Capabilities == null || !browser.Capabilities[(int)ViewModel.LiveView.ServerCapability.CanChangeDefaultStorageDir])
             {
                 layoutItemCreateDir.Visibility = LayoutVisibility.Never;
             }
@@ -436,7 +436,7 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Storage
 
         private void ReEnable(string rootPath, bool bUseDefaultDir = false)
         {
-            if (serverBrowser == null || serverBrowser.Capabilities == null || !serverBrowser.Capabilities[(int)RequestCapability.CanChangeDefaultStorageDir])
+            if (serverBrowser == null || serverBrowser.Capabilities == null || !serverBrowser.Capabilities[(int)ViewModel.LiveView.ServerCapability.CanChangeDefaultStorageDir])
             {
                 // Without the capability to change the default directory, only a non-blank root
                 // path is applied to the browser.
