@@ -54,6 +54,23 @@ namespace qualelia.Tests
         }
 
         [Fact]
+        public void Clone_CopiesCamerasAndSettingsWithoutSharingThem()
+        {
+            var configuration = VideoServerConfiguration.CreateDefaultConfiguration(true);
+            configuration.Cameras.Add(new CameraConfig(CameraType.Axis, true) { Id = "2", Name = "Hall" });
+            configuration.RtspServerConfig.SelectedCameras.Add("2");
+
+            var clone = VideoServerConfiguration.Clone(configuration);
+            configuration.Cameras[0].Name = "Renamed";
+            configuration.RtspServerConfig.SelectedCameras.Clear();
+
+            Assert.True(clone.IsV4);
+            Assert.Equal("Hall", Assert.Single(clone.Cameras).Name);
+            Assert.IsType<AxisSourceConfig>(clone.Cameras[0].Source);
+            Assert.Equal("2", Assert.Single(clone.RtspServerConfig.SelectedCameras));
+        }
+
+        [Fact]
         public void StorageUnits_PreV4OffersGigabytesOnly()
         {
             var storage = new CameraStorageConfig();
