@@ -106,7 +106,7 @@ namespace qualelia.View.velveNor
 		}
 
 		// execute the given action on the cams in a async manner
-		private void AsyncInvokeForAllCamsWithoutHandling(Action<CamControl> action, IList<CamControl> camlist, Action postAction)
+		private void AsyncInvokeForAllCamsWithoutHandling(Action<CamControl> action, IList<CamControl> camlist, Action postAction = null)
 		{
 			// With nothing to do, postAction still runs, synchronously on the calling thread, so
 			// callers can rely on it always being called once.

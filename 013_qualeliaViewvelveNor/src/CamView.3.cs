@@ -645,7 +645,7 @@ namespace qualelia.View.velveNor
 
             // Marks a switch as pending. scenarioTimerTick resets this to 0 once the new layout
             // has been applied.
-            scenarioState = 1;
+            scenarioState = ScenarioConstructionStates.AddCams;
             scenarioNoJump = new List<int>();
             scenarioRule = rule;
             GetScenarioCams(rule);

@@ -719,7 +719,7 @@ namespace qualelia.View.velveNor
         private System.Windows.Forms.Timer idleTimer;
         private System.Threading.Timer recordingModeUpdateTimer;
 
-        private int scenarioState;
+        private ScenarioConstructionStates scenarioState;
         private System.Windows.Forms.Timer scenarioTimer;
         private System.Windows.Forms.Timer backToLiveTimer;
         private List<int> backToLiveList;

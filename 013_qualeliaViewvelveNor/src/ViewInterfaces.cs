@@ -121,6 +121,7 @@ namespace qualelia.View.velveNor
         bool MouseCapture { get; set; }
         DateTime CurrentTime { get; }
         string Server { get; }
+        bool ServerVersionIsV4 { get; }
         string CameraId { get; }
         string UserName { get; }
         string Password { get; }

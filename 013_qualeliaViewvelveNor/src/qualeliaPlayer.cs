@@ -6,6 +6,7 @@ using System.Threading;
 using System.ComponentModel;
 
 using qualelia.CaptureCAM;
+using qualelia.CaptureCAM.Data;
 
 using System.Linq;
 using qualelia.View.Utility;

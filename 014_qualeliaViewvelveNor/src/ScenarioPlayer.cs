@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
+using System.Linq;
 
 using qualelia.CaptureCAM;
 using qualelia.Client.Data;
@@ -259,6 +260,28 @@ namespace qualelia.View.velveNor
             // LastFired is compared in ticks against timePrev, so timeRef is taken to be in
             // DateTime ticks.
             timePrev = timeRef;
+        }
+
+        public void AdvanceTime(qualelia.Client.View.AdvanceInfo[] advanceInfos)
+        {
+            // As above, each channel read up to the time of its own provider; the latest of those
+            // times is the one later firings are compared with.
+            var lastFiredRule = new Rule();
+            foreach (var r in rules)
+            {
+                r.AdvanceTime(advanceInfos, logger);
+                if (lastFiredRule.LastFired < r.LastFired)
+                    lastFiredRule = r;
+            }
+
+            if (enabled)
+            {
+                if (timePrev < lastFiredRule.LastFired.Ticks)
+                    view.Activate(lastFiredRule);
+            }
+
+            if (advanceInfos != null && advanceInfos.Length > 0)
+                timePrev = advanceInfos.Max(info => info.AdvanceTime);
         }
 
         public ScenarioSettings CreateSettings()

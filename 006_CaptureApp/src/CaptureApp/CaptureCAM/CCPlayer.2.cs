@@ -1026,6 +1026,10 @@ namespace qualelia.CaptureCAM
       {
         return liveStreamMode;
       }
+      set
+      {
+        liveStreamMode = value;
+      }
     }
 
     public StreamMode ActualLiveStreamMode

@@ -116,6 +116,10 @@ namespace qualelia.CaptureCAM
         [DataMember]
         public int Height { get; set; }
 
+        /// <summary>Ticks per frame; 0 when the server does not tell.</summary>
+        [DataMember]
+        public long FrameDuration { get; set; }
+
         /// <summary>The source id the server knows an alternative stream by.</summary>
         public static string CreateStreamId(string sourceId, int streamId)
         {

@@ -14,7 +14,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView.Channel
     /// Host for the CamView plugin: it supplies services and turns channel id strings into
     /// reference-counted channel objects.
     /// </summary>
-    class CamViewChannelManager : CameraChannelIdComparer, IViewHost3, IDataProvider, IChannelIdParser, IChannelPropertiesProvider
+    class CamViewChannelManager : CameraChannelIdComparer, IViewHost3, IDataProvider2, IChannelIdParser, IChannelPropertiesProvider
     {
         private string _helpNamespace;
         private Dictionary<Type, object> services = new Dictionary<Type, object>();
@@ -26,6 +26,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView.Channel
             // Plugin lookups through GetService resolve only these types; any other type gives
             // null.
             services.Add(typeof(IDataProvider), this);
+            services.Add(typeof(IDataProvider2), this);
             services.Add(typeof(IChannelIdParser), this);
             services.Add(typeof(CameraChannelIdComparer), this);
             services.Add(typeof(IChannelPropertiesProvider), this);
@@ -181,6 +182,12 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView.Channel
                 ret = null;
             }
             return ret;
+        }
+
+        public bool AddReferencesEx(string[] ids, out IChannelInfo2[] infos)
+        {
+            infos = (VideoChannelInfo[])AddReferences(ids);
+            return infos != null;
         }
 
         public bool IsDigital(string id)

@@ -7,7 +7,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView.Channel
     /// Channel object handed to the CamView plugin for one camera. Every value is read from the
     /// camera, with empty strings when none is set.
     /// </summary>
-    class VideoChannelInfo : IChannelInfo, ICameraChannel, IChannel
+    class VideoChannelInfo : IChannelInfo2, ICameraChannel, IChannel
     {
         private CCCamera camInfo;
         private string ChannelId { get { return camInfo == null ? String.Empty : camInfo.ChannelId; } }
@@ -47,6 +47,11 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView.Channel
         }
 
         public bool Valid { get; set; }
+
+        public int ProviderId
+        {
+            get { return 0; }
+        }
 
         #endregion
 

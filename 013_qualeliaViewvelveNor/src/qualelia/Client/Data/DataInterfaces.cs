@@ -56,6 +56,7 @@ namespace qualelia.Client.Data
     {
         string IdString { get; }
         string Name { get; }
+        int Timebase { get; }
     }
 
     /// <summary>
@@ -63,6 +64,7 @@ namespace qualelia.Client.Data
     /// </summary>
     public interface ICameraChannel
     {
+        string Name { get; }
         string Camera { get; }
         string VideoServer { get; }
     }
@@ -110,11 +112,28 @@ namespace qualelia.Client.Data
     }
 
     /// <summary>
+    /// Walks the texts of a time range.
+    /// </summary>
+    public interface ITextChannelDataIterator
+    {
+        long CurrentX { get; }
+        string CurrentValue { get; }
+    }
+
+    /// <summary>
+    /// The texts of a text channel.
+    /// </summary>
+    public interface ITextChannelData
+    {
+        ITextChannelDataIterator Read(TimeRange range);
+    }
+
+    /// <summary>
     /// A text channel (overlay text).
     /// </summary>
     public interface ITextChannelInfo : IChannelInfo
     {
-        string GetTextData(long timestamp);
+        ITextChannelData GetTextData();
     }
 
     /// <summary>
@@ -123,6 +142,7 @@ namespace qualelia.Client.Data
     public interface ITextChannelInfo3 : ITextChannelInfo
     {
         bool IsImage { get; }
+        int MaxLength { get; }
     }
 
     /// <summary>
@@ -139,7 +159,7 @@ namespace qualelia.Client.Data
     /// </summary>
     public interface IDataProvider2 : IDataProvider
     {
-        void AddReferencesEx(string[] ids, out IChannelInfo2[] infos);
+        bool AddReferencesEx(string[] ids, out IChannelInfo2[] infos);
     }
 
     /// <summary>
@@ -147,8 +167,8 @@ namespace qualelia.Client.Data
     /// </summary>
     public interface IChannelDataWriter
     {
-        bool WriteValue(string id, double value);
-        bool WriteValue(string id, string value);
+        void WriteChannelValue(string id, float value);
+        void WriteTextChannelValue(string id, string value);
     }
 
     /// <summary>

@@ -191,15 +191,15 @@ namespace qualelia.View.Utility
         public double DefaultValue { get; set; }
         public string DefaultText { get; set; }
 
-        public bool IsStatic
+        public bool IsStatic()
         {
-            get { return string.IsNullOrEmpty(ChannelId); }
+            return string.IsNullOrEmpty(ChannelId);
         }
 
         public void SaveToXml(XmlTextWriter xmlOut)
         {
             xmlOut.WriteStartElement("DynValueText");
-            if (!IsStatic)
+            if (!IsStatic())
                 xmlOut.WriteAttributeString("channelId", ChannelId);
             xmlOut.WriteAttributeString("value", DefaultValue.ToString(CultureInfo.InvariantCulture));
             xmlOut.WriteAttributeString("text", DefaultText ?? string.Empty);
@@ -240,7 +240,7 @@ namespace qualelia.View.Utility
             CurrentValue = settings == null ? 0 : settings.DefaultValue;
             CurrentText = settings == null ? string.Empty : settings.DefaultText;
             channelInfo = null;
-            if (settings != null && !settings.IsStatic && provider != null)
+            if (settings != null && !settings.IsStatic() && provider != null)
             {
                 IChannelInfo[] infos = provider.AddReferences(new[] { settings.ChannelId });
                 if (infos != null && infos.Length > 0)
@@ -259,7 +259,10 @@ namespace qualelia.View.Utility
             var textInfo = channelInfo as ITextChannelInfo;
             if (textInfo != null)
             {
-                CurrentText = textInfo.GetTextData(timestamp);
+                ITextChannelData textData = textInfo.GetTextData();
+                ITextChannelDataIterator it = textData == null ? null : textData.Read(new TimeRange(timestamp, timestamp + textInfo.Channel.Timebase));
+                if (it != null && it.CurrentX <= timestamp)
+                    CurrentText = it.CurrentValue;
                 return;
             }
             if (channelInfo.Data != null)
@@ -313,7 +316,7 @@ namespace qualelia.View.Utility
                 this.value = settings.DefaultValue;
                 valueText = settings.DefaultText;
                 ChannelId = settings.ChannelId;
-                if (settings.IsStatic)
+                if (settings.IsStatic())
                     text.Text = TextMode ? valueText : this.value.ToString(CultureInfo.CurrentCulture);
             }
         }

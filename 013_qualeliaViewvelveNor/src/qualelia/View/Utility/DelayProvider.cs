@@ -7,7 +7,7 @@ using qualelia.Client.View;
 
 namespace qualelia.View.Utility
 {
-    public class DelayProvider
+    public class DelayProvider : IDataProvider2
     {
         private readonly IViewHost host;
         private int removeCounter;
@@ -34,12 +34,11 @@ namespace qualelia.View.Utility
             return provider == null ? null : provider.AddReferences(ids);
         }
 
-        public void AddReferencesEx(string[] ids, out IChannelInfo2[] infos)
+        public bool AddReferencesEx(string[] ids, out IChannelInfo2[] infos)
         {
             infos = null;
             IDataProvider2 provider = Provider2;
-            if (provider != null)
-                provider.AddReferencesEx(ids, out infos);
+            return provider != null && provider.AddReferencesEx(ids, out infos);
         }
 
         public void RemoveReferences(params string[] ids)
