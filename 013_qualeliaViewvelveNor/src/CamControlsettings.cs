@@ -254,7 +254,7 @@ namespace qualelia.View.velveNor
             }
             catch (Exception e)
             {
-                this.HandleException(e, "CamControl ReorderControls");
+                e.HandleException("CamControl ReorderControls");
             }
         }
         #endregion

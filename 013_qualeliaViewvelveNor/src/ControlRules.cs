@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using qualelia.Client.Data;
 using qualelia.Client.View;
+using qualelia.View.Utility;
 using qualelia.View.velveNor.Properties;
 
 namespace qualelia.View.velveNor

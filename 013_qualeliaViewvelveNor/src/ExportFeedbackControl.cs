@@ -79,6 +79,17 @@ namespace qualelia.View.velveNor
             cancelled = true;
         }
 
+        /// <summary>
+        /// Places the control at a row's top (in its parent), in the row's colour, shown only while
+        /// it ends above bottomLimit.
+        /// </summary>
+        public void Update(int top, System.Drawing.Color backColor, int bottomLimit)
+        {
+            Top = top;
+            BackColor = backColor;
+            Visible = top + Height <= bottomLimit;
+        }
+
         public void SetCancelButtonState(bool enabled)
         {
             btnCancel.Enabled = enabled;

@@ -264,7 +264,7 @@ namespace qualelia.View.velveNor
                     }
                     catch (Exception ex)
                     {
-                        Logging.HandleSilent(ex, "ReverseMoveThumbTrackBar UpdateAfterLookAndFeel");
+                        qualelia.CaptureCAM.Utility.Logging.HandleSilent(ex, "ReverseMoveThumbTrackBar UpdateAfterLookAndFeel");
                     }
                 }
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using qualelia.Client.Data;
 using qualelia.Client.View;
+using qualelia.View.Utility;
 
 namespace qualelia.View.velveNor
 {

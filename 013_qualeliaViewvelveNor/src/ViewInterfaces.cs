@@ -49,6 +49,8 @@ namespace qualelia.View.velveNor
         bool MonitorCameraStatus { get; }
         bool MonitorCameraStatusOnly { get; }
         bool MonitorCameraStatistics { get; }
+        bool MonitorLicense { get; }
+        bool MonitorClientsInfo { get; }
         string CameraIdToMonitor { get; }
         void UpdateStatus(string servername, CCStatus status);
         void UpdateCameraStatus(string servername, CameraStatus camerastatus, bool detailsOnly);
@@ -64,6 +66,7 @@ namespace qualelia.View.velveNor
     /// </summary>
     public interface IVideoSegmentMonitor
     {
+        string Server { get; }
         string CameraId { get; }
         void UpdateVideoSegments(CCSegment[] segments);
     }
@@ -269,6 +272,19 @@ namespace qualelia.View.velveNor
         DynValueText,
     }
 
+    /// <summary>
+    /// The parameter types as stored in the view's XML ("ParType"), the numbers of
+    /// AxisButtonActionParameterTypes.
+    /// </summary>
+    internal static class PredefinedEnums
+    {
+        public enum ParType
+        {
+            NoWriterType = AxisButtonActionParameterTypes.NoWriterActionData,
+            DynamicWriterType = AxisButtonActionParameterTypes.DynValueText,
+        }
+    }
+
     public enum JogDialButton
     {
         Previous,
@@ -337,7 +353,9 @@ namespace qualelia.View.velveNor
         void SaveToXml(System.Xml.XmlTextWriter xmlOut);
         void LoadFromXml(System.Xml.XmlNode xmlIn);
         string ConfigSettingString { get; }
+        object ConfigSetting { get; }
         Type ConfigSettingType { get; }
+        AxisButtonActionParameterTypes ParType { get; }
         void Activate();
     }
 

@@ -76,6 +76,56 @@ namespace qualelia.CaptureCAM
             get { return !String.IsNullOrEmpty(Domain); }
         }
 
+        /// <summary>
+        /// A domain or Windows login that was confirmed is confirmed again when it is loaded.
+        /// </summary>
+        public bool RedoDomainAuthentication
+        {
+            get { return IsAuthenticated && (IsDomainAccount || DoWindowsAuth); }
+        }
+
+        /// <summary>
+        /// Drops the confirmation (and the groups it brought).
+        /// </summary>
+        public void RevokeAuthentication()
+        {
+            IsAuthenticated = false;
+            MappedAdGroupSids = null;
+        }
+
+        /// <summary>
+        /// Writes a "LoginData" element; the password only when it is to be saved, encrypted.
+        /// </summary>
+        public void Save(System.Xml.XmlTextWriter xmlOut)
+        {
+            xmlOut.WriteStartElement("LoginData");
+            xmlOut.WriteElementString("UserName", UserName ?? "");
+            xmlOut.WriteElementString("Password", SavePwd ? Crypt.Encrypt(Pwd ?? "") : "");
+            xmlOut.WriteElementString("Domain", Domain ?? "");
+            xmlOut.WriteElementString("DomainUserName", DomainUserName ?? "");
+            xmlOut.WriteElementString("DoWindowsAuth", DoWindowsAuth.ToString());
+            xmlOut.WriteElementString("SavePwd", SavePwd.ToString());
+            xmlOut.WriteElementString("IsAuthenticated", IsAuthenticated.ToString());
+            xmlOut.WriteEndElement();
+        }
+
+        /// <summary>
+        /// Reads what Save wrote (the children of a "LoginData" element).
+        /// </summary>
+        public void Load(System.Xml.XmlNode xmlIn)
+        {
+            Func<string, string> text = name => xmlIn[name] == null ? "" : xmlIn[name].InnerText;
+            bool flag;
+            UserName = text("UserName");
+            string password = text("Password");
+            Pwd = password.Length > 0 ? Crypt.Decrypt(password) : "";
+            Domain = text("Domain").Length > 0 ? text("Domain") : null;
+            DomainUserName = text("DomainUserName").Length > 0 ? text("DomainUserName") : null;
+            DoWindowsAuth = bool.TryParse(text("DoWindowsAuth"), out flag) && flag;
+            SavePwd = bool.TryParse(text("SavePwd"), out flag) && flag;
+            IsAuthenticated = bool.TryParse(text("IsAuthenticated"), out flag) && flag;
+        }
+
         public override string ToString()
         {
             return IsDomainAccount ? DomainUserName + "@" + Domain : UserName;

@@ -45,6 +45,14 @@ namespace qualelia.Client.View
         event EventHandler AfterSelectionChanged;
         event ChannelTreeDoubleClickHandler DoubleClick;
     }
+
+    /// <summary>
+    /// A channel tree that lists the channels of chosen data providers only.
+    /// </summary>
+    public interface IChannelTree2 : IChannelTree
+    {
+        DataProviderType Providers { get; set; }
+    }
 }
 
 namespace qualelia.View.Utility
@@ -251,11 +259,10 @@ namespace qualelia.View.Utility
         /// <summary>
         /// Reads the followed channel at the given time; a fixed value stays.
         /// </summary>
-        public void UpdateValue(DateTime time)
+        public void UpdateValue(long timestamp)
         {
             if (channelInfo == null || !channelInfo.Valid)
                 return;
-            long timestamp = time.Ticks;
             var textInfo = channelInfo as ITextChannelInfo;
             if (textInfo != null)
             {

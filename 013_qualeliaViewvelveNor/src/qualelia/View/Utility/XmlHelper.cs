@@ -82,6 +82,14 @@ namespace qualelia.View.Utility
             return s != null && bool.TryParse(s.Trim(), out value) ? value : defaultValue;
         }
 
+        /// <summary>
+        /// The element's number; throws where it is missing or no number.
+        /// </summary>
+        public static int LoadElementInt(XmlNode node, string name)
+        {
+            return int.Parse(Text(node, name), NumberStyles.Integer, NumberFormat);
+        }
+
         public static int LoadElementInt(XmlNode node, string name, int defaultValue)
         {
             int value;
