@@ -114,6 +114,7 @@ namespace DevExpress.XtraWaitForm
         public WaitingAnimatorType WaitAnimationType { get; set; }
         public int LineAnimationElementHeight { get; set; }
         public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
+        public DevExpress.XtraEditors.IStyleController StyleController { get; set; }
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel(null);
         public void BeginInit() { }
         public void EndInit() { }
@@ -141,6 +142,8 @@ namespace DevExpress.XtraSplashScreen
         private static readonly object sync = new object();
 
         public static SplashScreenManager Default { get; private set; }
+        /// <summary>True while a wait form is being started and not yet shown.</summary>
+        public static bool FormInPendingState { get; private set; }
 
         public static void ShowWaitForm() { ShowDefaultWaitForm("Please Wait", "Loading ..."); }
         public static void ShowDefaultWaitForm() { ShowDefaultWaitForm("Please Wait", "Loading ..."); }
@@ -162,12 +165,16 @@ namespace DevExpress.XtraSplashScreen
                     Application.Run(form);
                 }) { IsBackground = true, Name = "WaitForm" };
                 thread.SetApartmentState(System.Threading.ApartmentState.STA);
+                FormInPendingState = true;
                 thread.Start();
                 shown.WaitOne(5000);
+                FormInPendingState = false;
             }
         }
 
         public static void CloseDefaultWaitForm() { CloseWaitForm(); }
+        /// <summary>Closes the default form shown (the wait form: the only one this stand-in shows).</summary>
+        public static void CloseDefaultSplashScreen() { CloseWaitForm(); }
 
         public static void CloseWaitForm()
         {
