@@ -269,7 +269,7 @@ namespace qualelia.View.velveNor
         /// The id of 1000 is applied only when the component is a BarItem. Passing a parent
         /// registers this item as its child.
         /// </summary>
-        public DevExpressRibbonItem(T item, string caption, ICamViewRibbonItem parent, int barItemId)
+        public DevExpressRibbonItem(T item, string caption, ICamViewRibbonItem parent, int barItemId = 1000)
         {
             this.Item = item;
             this.Id = Guid.NewGuid();

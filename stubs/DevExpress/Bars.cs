@@ -542,6 +542,8 @@ namespace DevExpress.XtraBars
         public new BarEditItem Item { get { return (BarEditItem)base.Item; } }
         public BaseEdit ActiveEditor { get { return Item.ActiveEditor; } }
         public void ShowEditor() { Item.ActiveEditor?.Focus(); }
+        /// <summary>Takes the focus off the link's editor (closes its drop-down).</summary>
+        public void HideEditor() { BaseEdit editor = Item.ActiveEditor; if (editor != null) editor.FindForm()?.ActiveControl?.Parent?.SelectNextControl(editor, true, true, true, true); }
     }
 
     public class BarItemLinkCollectionReadOnly : IEnumerable

@@ -630,6 +630,7 @@ namespace DevExpress.XtraEditors
         protected override RepositoryItem CreateDefaultRepositoryItem() { return new RepositoryItemDateEdit(); }
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public new RepositoryItemDateEdit Properties { get { return (RepositoryItemDateEdit)base.Properties; } }
+        public event EventHandler<DevExpress.XtraEditors.Calendar.CustomDrawDayNumberCellEventArgs> DrawItem { add { Properties.DrawItem += value; } remove { Properties.DrawItem -= value; } }
         protected override bool ShowsButton(EditorButton button) { return base.ShowsButton(button) && button.Kind != ButtonPredefines.Combo && button.Kind != ButtonPredefines.DropDown; }
 
         public DateTime DateTime
@@ -977,6 +978,9 @@ namespace DevExpress.XtraEditors
         protected override RepositoryItem CreateDefaultRepositoryItem() { return new RepositoryItemTrackBar(); }
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public new RepositoryItemTrackBar Properties { get { return (RepositoryItemTrackBar)base.Properties; } }
+        public new DevExpress.XtraEditors.ViewInfo.TrackBarViewInfo ViewInfo { get { return base.ViewInfo as DevExpress.XtraEditors.ViewInfo.TrackBarViewInfo; } }
+        /// <summary>The size the track bar needs with its ticks and labels.</summary>
+        public Size CalcBestSize() { return new Size(Width, TrackBar.PreferredSize.Height + (Properties.ShowLabels && Properties.Labels.Count > 0 ? Font.Height + 4 : 0)); }
 
         public event EventHandler Scroll;
         public event EventHandler ValueChanged;

@@ -49,7 +49,7 @@ namespace DevExpress.XtraEditors.Controls
         public SuperToolTip SuperTip { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public event EventHandler Click;
-        internal void RaiseClick() { Click?.Invoke(this, EventArgs.Empty); }
+        public void RaiseClick() { Click?.Invoke(this, EventArgs.Empty); }
         public int Index { get { return Collection == null ? -1 : Collection.IndexOf(this); } }
         internal EditorButtonCollection Collection;
 
@@ -330,6 +330,7 @@ namespace DevExpress.XtraEditors.ViewInfo
         public bool Focused { get; set; }
         public DevExpress.Utils.Drawing.ObjectState State { get; set; }
         public BaseEdit OwnerEdit { get; internal set; }
+        public object Tag { get; set; }
 
         public virtual void CalcViewInfo(Graphics g) { ContentRect = Rectangle.Inflate(Bounds, -2, -2); }
     }

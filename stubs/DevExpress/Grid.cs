@@ -204,6 +204,9 @@ namespace DevExpress.XtraGrid.Columns
         public RepositoryItem ColumnEdit { get { return columnEdit; } set { columnEdit = value; View?.OnColumnsChanged(); } }
         private RepositoryItem columnEdit;
         public RepositoryItem RealColumnEdit { get { return columnEdit; } }
+        public ColumnFilterInfo FilterInfo { get; set; } = new ColumnFilterInfo();
+        public DevExpress.XtraGrid.Views.Base.ShowButtonModeEnum ShowButtonMode { get; set; }
+        protected bool IsLoading { get { return View != null && View.IsLoading; } }
         public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
         public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
         public OptionsColumn OptionsColumn { get; } = new OptionsColumn();

@@ -555,6 +555,26 @@ namespace DevExpress.XtraGrid.Views.Grid
         public event RowCellCustomDrawEventHandler CustomDrawColumnHeader;
         public event ColumnEventHandler ColumnWidthChanged;
         public event EventHandler TopRowChanged;
+        public event EventHandler LostFocus;
+        /// <summary>The images of the view's cells (kept as set).</summary>
+        public object Images { get; set; }
+        /// <summary>The top row before the last TopRowChanged.</summary>
+        public int PrevTopRowIndex { get; private set; }
+        private int lastTopRowIndex;
+
+        internal override void Attach(DevExpress.XtraGrid.GridControl grid)
+        {
+            base.Attach(grid);
+            grid.Grid.Scroll += (s, e) =>
+            {
+                int top = TopRowIndex;
+                if (top == lastTopRowIndex) return;
+                PrevTopRowIndex = lastTopRowIndex;
+                lastTopRowIndex = top;
+                TopRowChanged?.Invoke(this, EventArgs.Empty);
+            };
+            grid.Grid.LostFocus += (s, e) => LostFocus?.Invoke(this, e);
+        }
 
         public new GridViewOptionsView OptionsView { get { return gridOptionsView; } }
         private readonly GridViewOptionsView gridOptionsView = new GridViewOptionsView();
@@ -677,10 +697,8 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
         public bool InDataRow { get { return InRow; } }
     }
 
-    public class GridDataRowInfo
+    public class GridDataRowInfo : GridRowInfo
     {
-        public int RowHandle { get; internal set; }
-        public Rectangle Bounds { get; internal set; }
         public Rectangle DataBounds { get { return Bounds; } }
     }
 
@@ -695,6 +713,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
     {
         /// <summary>The rows' area (below the column headers).</summary>
         public Rectangle Scroll { get; internal set; }
+        public int ColumnPanelWidth { get; internal set; }
     }
 
     public class GridCellInfo
@@ -702,6 +721,8 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
         public int RowHandle { get; internal set; }
         public GridColumn Column { get; internal set; }
         public Rectangle Bounds { get; internal set; }
+        public GridRowInfo RowInfo { get; internal set; }
+        public object CellValue { get; internal set; }
     }
 
     /// <summary>Where the grid shows its rows and cells.</summary>
@@ -717,7 +738,9 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
                 if (grid == null) return new GridViewRects();
                 Rectangle area = grid.DisplayRectangle;
                 int top = grid.ColumnHeadersVisible ? grid.ColumnHeadersHeight : 0;
-                return new GridViewRects { Scroll = new Rectangle(area.X, area.Y + top, area.Width, Math.Max(0, area.Height - top)) };
+                int columnsWidth = 0;
+                foreach (DataGridViewColumn column in grid.Columns) if (column.Visible) columnsWidth += column.Width;
+                return new GridViewRects { Scroll = new Rectangle(area.X, area.Y + top, area.Width, Math.Max(0, area.Height - top)), ColumnPanelWidth = columnsWidth };
             }
         }
         public GridDataRowInfo GetGridRowInfo(int rowHandle)

@@ -342,7 +342,10 @@ namespace DevExpress.XtraEditors.Repository
         public bool ShowClear { get; set; } = true;
         public DevExpress.XtraEditors.Repository.VistaCalendarViewStyle VistaCalendarViewStyle { get; set; }
         public DevExpress.Utils.DefaultBoolean CalendarTimeEditing { get; set; }
-        public RepositoryItemTextEdit CalendarTimeProperties { get; } = new RepositoryItemTextEdit();
+        public RepositoryItemButtonEdit CalendarTimeProperties { get; } = new RepositoryItemButtonEdit();
+        /// <summary>The edit mask ("G": date and time, "D": date).</summary>
+        public string EditMask { get { return Mask.EditMask; } set { Mask.EditMask = value; } }
+        public DevExpress.XtraEditors.Controls.ICalendarCellStyleProvider CellStyleProvider { get; set; }
         public DevExpress.Utils.DefaultBoolean VistaDisplayMode { get; set; }
         public DevExpress.Utils.DefaultBoolean VistaEditTime { get; set; }
         public RepositoryItemTextEdit VistaTimeProperties { get; } = new RepositoryItemTextEdit();
@@ -359,6 +362,7 @@ namespace DevExpress.XtraEditors.Repository
         public override string EditorTypeName { get { return "PopupContainerEdit"; } }
         public PopupContainerControl PopupControl { get; set; }
         public bool ShowPopupCloseButton { get; set; } = true;
+        public bool PopupSizeable { get; set; } = true;
         public bool CloseOnLostFocus { get; set; } = true;
         public event QueryResultValueEventHandler QueryResultValue;
         public event QueryDisplayTextEventHandler QueryDisplayText;
@@ -479,6 +483,8 @@ namespace DevExpress.XtraEditors.Repository
         public virtual AppearanceObject LabelAppearance { get { return labelAppearance; } }
         private readonly AppearanceObject labelAppearance = new AppearanceObject();
         public TrackBarLabelCollection Labels { get; } = new TrackBarLabelCollection();
+        public DevExpress.XtraEditors.Controls.EditValueChangedFiringMode EditValueChangedFiringMode { get; set; }
+        public override DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo() { return new DevExpress.XtraEditors.ViewInfo.TrackBarViewInfo(this); }
         public event EventHandler<TrackBarValueToolTipEventArgs> BeforeShowValueToolTip;
         internal string RaiseBeforeShowValueToolTip(object sender, int value)
         {
@@ -575,5 +581,6 @@ namespace DevExpress.XtraEditors.Calendar
         public bool Selected { get; set; }
         public bool Inactive { get; set; }
         public AppearanceObject Style { get; } = new AppearanceObject();
+        public DevExpress.Utils.Drawing.ObjectState State { get; set; }
     }
 }

@@ -57,6 +57,7 @@ namespace DevExpress.XtraBars.Ribbon
         public Image Image { get; set; }
         public string KeyTip { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public List<ReduceOperation> ReduceOperations { get; } = new List<ReduceOperation>();
         internal RibbonPageCollection Collection { get; set; }
         public RibbonControl Ribbon { get { return Collection?.Ribbon; } }
         public int PageIndex { get { return Collection == null ? -1 : Collection.IndexOf(this); } }
@@ -615,8 +616,9 @@ namespace DevExpress.XtraBars.Ribbon.Gallery
         }
     }
 
-    public class GalleryItemCollection : CollectionBase
+    public class GalleryItemCollection : CollectionBase, IEnumerable<GalleryItem>
     {
+        IEnumerator<GalleryItem> IEnumerable<GalleryItem>.GetEnumerator() { foreach (GalleryItem i in List) yield return i; }
         private readonly GalleryItemGroup group;
         internal GalleryItemCollection(GalleryItemGroup group) { this.group = group; }
         public GalleryItem this[int index] { get { return (GalleryItem)List[index]; } }
@@ -715,10 +717,21 @@ namespace DevExpress.XtraBars.Ribbon.Gallery
     {
         public StateAppearances ItemCaptionAppearance { get; } = new StateAppearances();
         public StateAppearances ItemDescriptionAppearance { get; } = new StateAppearances();
+        public AppearanceObject GroupCaption { get; } = new AppearanceObject();
     }
 
 
-    public class InRibbonGallery : BaseGallery { }
+    public class InRibbonGallery : BaseGallery
+    {
+        public CheckDrawMode CheckDrawMode { get; set; }
+        public bool CheckSelectedItemViaKeyboard { get; set; }
+        public int DistanceItemImageToText { get; set; }
+        public bool DrawImageBackground { get; set; } = true;
+        public Locations ItemImageLocation { get; set; }
+        public bool ShowItemImage { get; set; } = true;
+        public DevExpress.Skins.SkinPaddingEdges ItemImagePadding { get; set; }
+        public DevExpress.Skins.SkinPaddingEdges ItemTextPadding { get; set; }
+    }
 }
 
 namespace DevExpress.XtraBars

@@ -249,6 +249,7 @@ namespace DevExpress.Utils
             owner.ImageList.Images.Clear();
             for (int i = 0; i < List.Count; i++) owner.ImageList.Images.Add(names[i], List[i]);
         }
+        public void AddRange(System.Collections.IEnumerable images) { foreach (Image image in new List<Image>(System.Linq.Enumerable.Cast<Image>(images))) Add(image); }
         public void SetKeyName(int index, string name) { while (names.Count <= index) names.Add(""); names[index] = name; }
         public void Clear() { List.Clear(); names.Clear(); owner.ImageList.Images.Clear(); }
         public System.Collections.IEnumerator GetEnumerator() { return List.GetEnumerator(); }
