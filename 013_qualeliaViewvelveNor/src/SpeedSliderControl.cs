@@ -32,7 +32,7 @@ namespace qualelia.View.velveNor
         {
             // The base constructor hosts the button, so Control holds it here. This cast only
             // fails if a base type replaces the hosted control.
-            button = Control as qualelia.View.Utility.RepeatButton;
+            button = base.Control as qualelia.View.Utility.RepeatButton;
             
             if (button == null)
             {
@@ -881,7 +881,7 @@ namespace qualelia.View.velveNor
         public SpeedSliderStrip()
             : base(new SpeedSliderControl())
         {
-            speedControl = Control as SpeedSliderControl;
+            speedControl = base.Control as SpeedSliderControl;
             // The base constructor already hosts a new slider, so this only fails if Control
             // returns something else.
             if (speedControl == null)

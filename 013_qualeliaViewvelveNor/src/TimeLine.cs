@@ -1962,7 +1962,34 @@ namespace qualelia.View.velveNor
         }
 
         private const int HWND_BROADCAST = 0xffff;
-        public static readonly int WM_QUALELIA_CC_CANCELDRAWINGRECT = RegisterWindowMessage("WM_QUALELIA_CC_CANCELDRAWINGRECT");
+        public static readonly int WM_QUALELIA_CC_CANCELDRAWINGRECT = RegisterMessage("WM_QUALELIA_CC_CANCELDRAWINGRECT");
+
+        // Where the system has no user32 (Mono on Linux) the message gets a number of the range of
+        // registered messages and is posted to this process's time lines only.
+        private static int RegisterMessage(string message)
+        {
+            try { return RegisterWindowMessage(message); }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException) { return 0xC000 + (message.GetHashCode() & 0x3FFF); }
+        }
+
+        private static void BroadcastMessage(int msg)
+        {
+            try { PostMessage((IntPtr)HWND_BROADCAST, msg, IntPtr.Zero, IntPtr.Zero); }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    form.BeginInvoke(new System.Action(() => { foreach (TimeLine line in FindTimeLines(form)) line.StopDrawingRect(true); }));
+            }
+        }
+
+        private static IEnumerable<TimeLine> FindTimeLines(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (child is TimeLine) yield return (TimeLine)child;
+                foreach (TimeLine line in FindTimeLines(child)) yield return line;
+            }
+        }
         private const int WM_RBUTTONDOWN = 0x204;
         private const int WM_RBUTTONUP = 0x205;
         private const int WM_RBUTTONDBLCLK = 0x206;
@@ -1981,7 +2008,7 @@ namespace qualelia.View.velveNor
                 {
                     qualeliaLogger.DebugFormat("GOT MESSAGE : {0}", m.Msg);
                     if (m.Msg == WM_RBUTTONUP)
-                        PostMessage((IntPtr)HWND_BROADCAST, WM_QUALELIA_CC_CANCELDRAWINGRECT, IntPtr.Zero, IntPtr.Zero);
+                        BroadcastMessage(WM_QUALELIA_CC_CANCELDRAWINGRECT);
                     return true;
                 }
             }

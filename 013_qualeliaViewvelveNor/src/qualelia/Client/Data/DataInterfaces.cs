@@ -21,7 +21,7 @@ namespace qualelia.Client.Data
         TechnologyCurve,
         VideoServer,
         Camera,
-        Video,
+        Video = Camera,
     }
 
     /// <summary>
