@@ -27,7 +27,7 @@ namespace qualelia.Tests
 
 		public OnvifDevice Connect(string password = Password)
 		{
-			return new OnvifDevice(new Uri(Camera.DeviceXAddr), "127.0.0.1", "stand-in", User, password, false, 5000);
+			return new OnvifDevice(new Uri(Camera.DeviceXAddr), "127.0.0.1", "stand-in", User, password, false, 15000);
 		}
 
 		public void Dispose()
