@@ -1,6 +1,7 @@
 using DevExpress.LookAndFeel;
 
 using qualelia.CaptureCAM.Properties;
+using qualelia.CaptureCAM.Services;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Forms;
 using qualelia.CaptureCAM.Util;

@@ -1,5 +1,6 @@
 using DevExpress.XtraTreeList;
 using qualelia.CaptureCAM.ServiceReference;
+using qualelia.CaptureCAM.Services;
 using qualelia.CaptureCAM.Streaming;
 using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.Utility;

@@ -21,6 +21,7 @@ using qualelia.CaptureCAM.ViewModel.LiveView;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.SNMPTree;
 using qualelia.View.Utility;
 using RenviMex;
+using qualelia.CaptureCAM.ServiceReference;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig
 {
@@ -30,7 +31,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
         [Obfuscation(Feature = "renaming", ApplyToMembers = false)]
         public class QualeliaSnmpDiagClientVM:BaseBindingObject
         {
-            private QualeliaSnmpDiagClient diag;
+            private CCSnmpDiagClient diag;
             private string protocol;
             private string lastMessage;
 
@@ -39,7 +40,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
             /// </summary>
             /// <param name="newDiag">The new diag.</param>
             /// <returns>true if an update happened, false if not.</returns>
-            public bool UpdateDiag(QualeliaSnmpDiagClient newDiag)
+            public bool UpdateDiag(CCSnmpDiagClient newDiag)
             {
                 // A null newDiag never takes this early return, so passing null always clears the
                 // row and raises change notifications.
@@ -170,6 +171,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
         private CCServer server;
         private SNMPControl control;
         private string destDir;
+        private string mibFolderPath;
         private string selectedOid;
         private Int32 requestId;
         private object requestLock = new object();
@@ -788,7 +790,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
                 return;
             }
 
-            SnmpOid = objectInfo?.Oid ?? "";
+            SnmpOid = objectInfo?.Oid?.ToString() ?? "";
             SnmpValue = objectInfo?.Value?.ToString() ?? "";
             MibName = objectInfo?.MibName ?? "";
             MibType = objectInfo?.MibDataType ?? "";
@@ -978,7 +980,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
                     var filter = "*-MIB" + Path.GetExtension(mibfiles.Files[0]);
                     // This is the path with the file name removed, keeping the trailing separator,
                     // for example "C:\m\A-MIB.txt" gives "C:\m\".
-                    var folderPath = mibfiles.Files[0].Substring(0, mibfiles.Files[0].Length - Path.GetFileName(mibfiles.Files[0]).Length);
+                    var folderPath = mibFolderPath = mibfiles.Files[0].Substring(0, mibfiles.Files[0].Length - Path.GetFileName(mibfiles.Files[0]).Length);
                     // The download continues asynchronously in OnFilesLoaded, which relies on
                     // destDir as set above.
                     server.GetFilesInFolderAsync(folderPath, filter, OnFilesLoaded);
@@ -1004,7 +1006,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
 
             if (files.Count > 0)
             {
-                using (FilesDownloader fd = new FilesDownloader(server, files.ToArray(), destDir))
+                using (FilesDownloader fd = new FilesDownloader(server, files.ToArray(), destDir, mibFolderPath))
                 {
                     if (fd.ShowDialog() == DialogResult.OK)
                     {

@@ -25,6 +25,7 @@ using qualelia.CaptureCAM.ViewModel.ServerConfig.License;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement;
 using qualelia.Logging;
 using qualelia.View.velveNor;
+using Server = qualelia.CaptureCAM.ViewModel.LiveView.CCServer;
 
 namespace qualelia.CaptureCAM.ViewModel.ServerConfig
 {

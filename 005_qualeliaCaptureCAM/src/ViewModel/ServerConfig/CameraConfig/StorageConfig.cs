@@ -3,6 +3,7 @@ using qualelia.CaptureCAM.Controls;
 using qualelia.CaptureCAM.Controls.Converters;
 using static qualelia.CaptureCAM.Controls.General.StackedBarsControl;
 using qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Storage;
+using qualelia.CaptureCAM.ServiceReference;
 using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.Utility;
 using qualelia.CaptureCAM.Utility.Controls;
