@@ -13,7 +13,7 @@ namespace qualelia.CaptureCAM.Forms
     /// the apply adds and its feedback. The apply task reports to it and closes it from its own
     /// thread; its members may therefore be called from any thread.
     /// </summary>
-    public class ApplyConfigurationForm : XtraForm, IFormInvoker
+    public class ApplyConfigurationForm : XtraForm, IFormInvoker, ICCVisualManagementMonitor
     {
         private readonly object invokeLock = new object();
         private readonly ServerConfigViewmodel configVm;
@@ -67,6 +67,30 @@ namespace qualelia.CaptureCAM.Forms
                 return (bool)Invoke(new Func<bool>(ContinueWithNoPendingChanges));
             return DialogForm.ShowYesNo(this, Properties.Resources.CameraConfiguration_Apply_NoChanges).HasFlag(ExtendedDialogResult.Yes);
         }
+
+        #region ICCVisualManagementMonitor
+
+        /// <summary>Messages of the server's apply go to the message tree; the last one is the step shown.</summary>
+        public void AddMessages(ValidationMessage[] messages)
+        {
+            if (messages == null || messages.Length == 0)
+                return;
+            configVm.ApplyMessageToTree(messages);
+            ValidationMessage last = messages[messages.Length - 1];
+            if (last != null)
+                SetProgressDescription(last.Message);
+        }
+
+        public void CameraFinished(string id, bool isError)
+        {
+            configVm.ApplyMessageTree.OnNodeValidationFinished(id, isError);
+        }
+
+        public void ApplyInit(int amount)
+        {
+        }
+
+        #endregion
 
         public void CloseForm(DialogResult result)
         {

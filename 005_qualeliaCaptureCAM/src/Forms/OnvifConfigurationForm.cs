@@ -88,6 +88,44 @@ namespace qualelia.CaptureCAM.Forms
             SetBody(new DeleteProfilesControl(configVm));
         }
 
+        public void InitEncoderManagement()
+        {
+            SetBody(new OnvifEncoderManagementControl(configVm));
+        }
+
+        /// <summary>The settings of the selected encoder, applied to the camera by the view model.</summary>
+        public void InitEditEncoder()
+        {
+            EditorTable table = new EditorTable();
+            table.AddText("Name", configVm, OnvifConfigViewModel.SelectedNamePropName);
+            table.AddChoice("Encoding", configVm, OnvifConfigViewModel.SelectedEncodingPropName, configVm.Encodings);
+            AddChoiceSetting(table, "Resolution", configVm.ResolutionSetting);
+            AddChoiceSetting(table, "Profile", configVm.ProfilesSetting);
+            AddSpinSetting(table, "Quality", configVm.QualitySetting);
+            AddSpinSetting(table, "FrameRate", configVm.FrameRateSetting);
+            AddSpinSetting(table, "Interval", configVm.IntervalSetting);
+            AddSpinSetting(table, "BitRate", configVm.BitRateSetting);
+            AddSpinSetting(table, "GOP", configVm.GOPSetting);
+            SimpleButton btnApply = table.AddButton("Apply", (s, e) => configVm.ApplyEncoderConfiguration());
+            btnApply.DataBindings.Add("Enabled", configVm, OnvifConfigViewModel.CanUpdateEncodingPropName, false, DataSourceUpdateMode.Never);
+            table.AddButton("Back", (s, e) => configVm.ShowEncoderManagement());
+            SetBody(table);
+        }
+
+        private static void AddChoiceSetting<T>(EditorTable table, string caption, EncoderChoiceSetting<T> setting)
+        {
+            LookUpEditEx edit = table.AddRow(caption, new LookUpEditEx());
+            setting.View = edit;
+            edit.DataBindings.Add("EditValue", setting, EncoderChoiceSetting<T>.CurrValuePropName, true, DataSourceUpdateMode.OnPropertyChanged);
+        }
+
+        private static void AddSpinSetting(EditorTable table, string caption, EncoderMinMaxSetting setting)
+        {
+            SpinEdit edit = table.AddRow(caption, new SpinEdit());
+            setting.View = edit;
+            edit.DataBindings.Add("Value", setting, EncoderMinMaxSetting.CurrValuePropName, true, DataSourceUpdateMode.OnPropertyChanged);
+        }
+
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
             configVm.DetachView();

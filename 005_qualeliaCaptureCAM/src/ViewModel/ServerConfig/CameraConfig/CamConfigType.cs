@@ -32,7 +32,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
         public bool CamTypeSupportedByServer { get; private set; }
 
         public CamConfigType(CameraType type, string description, CameraCategory cat) : this(type, description, cat, 0, 0) { }
-        public CamConfigType(CameraType type, string description, CameraCategory cat, int major, int minor)
+        public CamConfigType(CameraType type, string description, CameraCategory cat, int major, int minor = 0)
         {
             Type = type;
             CamTypeDescription = description;

@@ -726,7 +726,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                     return counterdata;
                 }
 
-                counterdata.UpdateCounters(info.FreeBytesAvailable, info.TotalBytesAvailable, info.TotalFreeBytes);
+                counterdata.UpdateCounters((ulong)info.FreeBytesAvailable, (ulong)info.TotalBytesAvailable, (ulong)info.TotalFreeBytes);
                 rootdata = counterdata;
                 // The cached instance is also the one returned and later changed below, so
                 // DirectorySize and the browse flags set for one folder stay on the shared root
@@ -741,14 +741,14 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                 rootdata.BrowseError = Properties.Resources.StorageConfig_LoadingLocationInfoFailed;
                 return rootdata;
             }
-            rootdata.DirectorySize = location_info.VideoStorageBytes;
+            rootdata.DirectorySize = (ulong)location_info.VideoStorageBytes;
 
             // When the chosen folder differs from the saved one, the size of the saved folder is
             // also fetched. A failed lookup counts as 0 bytes instead of failing the browse.
             if (!location.Equals(camStorageConfig.Directory))
             {
                 VideoStorageInfo oldval = await browser.GetVideoDiskInfoAsync(camStorageConfig.Directory);
-                rootdata.OldDirectorySize = oldval == null ? 0 : oldval.VideoStorageBytes;
+                rootdata.OldDirectorySize = oldval == null ? 0 : (ulong)oldval.VideoStorageBytes;
             }
 
             rootdata.BrowseError = String.Empty;

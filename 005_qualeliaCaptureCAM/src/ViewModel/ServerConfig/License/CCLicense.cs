@@ -839,7 +839,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.License
             }
         }
 
-        private int GetValue(byte bt, uint index)
+        private int GetValue(int bt, uint index)
         {
             // Slots 1 and 3 are flags, so their raw byte is dropped and 0 is stored.
             if (index == 1 || index == 3)
