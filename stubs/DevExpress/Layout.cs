@@ -278,8 +278,9 @@ namespace DevExpress.XtraLayout
     public class SplitterItem : BaseLayoutItem { public SplitterItem() { TextVisible = false; } }
     public class SimpleSeparator : BaseLayoutItem { public SimpleSeparator() { TextVisible = false; } }
 
-    public class LayoutGroupItemCollection : CollectionBase
+    public class LayoutGroupItemCollection : CollectionBase, IEnumerable<BaseLayoutItem>
     {
+        IEnumerator<BaseLayoutItem> IEnumerable<BaseLayoutItem>.GetEnumerator() { foreach (BaseLayoutItem item in List) yield return item; }
         private readonly LayoutControlGroup owner;
         internal LayoutGroupItemCollection(LayoutControlGroup owner) { this.owner = owner; }
         public BaseLayoutItem this[int index] { get { return (BaseLayoutItem)List[index]; } }
