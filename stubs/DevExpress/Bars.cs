@@ -418,7 +418,7 @@ namespace DevExpress.XtraBars
                 if (Equals(editValue, value)) return;
                 editValue = value;
                 settingValue = true;
-                try { foreach (BaseEdit editor in editors) editor.EditValue = value; }
+                try { foreach (BaseEdit editor in editors) editor.SetEditValueQuiet(value); }
                 finally { settingValue = false; }
                 EditValueChanged?.Invoke(this, EventArgs.Empty);
             }
@@ -435,7 +435,7 @@ namespace DevExpress.XtraBars
             BaseEdit editor = edit.CreateEditor();
             editor.Width = editWidth;
             if (EditHeight > 0) editor.Height = EditHeight;
-            editor.EditValue = editValue;
+            editor.SetEditValueQuiet(editValue);
             ItemCancelEventArgs showing = new ItemCancelEventArgs(this, link);
             ShowingEditor?.Invoke(this, showing);
             if (showing.Cancel) editor.Enabled = false;
@@ -444,7 +444,7 @@ namespace DevExpress.XtraBars
                 if (settingValue) return;
                 editValue = editor.EditValue;
                 settingValue = true;
-                try { foreach (BaseEdit other in editors) if (other != editor) other.EditValue = editValue; }
+                try { foreach (BaseEdit other in editors) if (other != editor) other.SetEditValueQuiet(editValue); }
                 finally { settingValue = false; }
                 EditValueChanged?.Invoke(this, EventArgs.Empty);
             };

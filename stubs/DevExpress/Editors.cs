@@ -150,6 +150,13 @@ namespace DevExpress.XtraEditors
             return true;
         }
 
+        /// <summary>Shows a value set from outside (a bar item's value) without raising the editor's events.</summary>
+        internal void SetEditValueQuiet(object value)
+        {
+            editValue = value;
+            UpdateInner();
+        }
+
         protected virtual void OnEditValueChanged()
         {
             EditValueChanged?.Invoke(this, EventArgs.Empty);

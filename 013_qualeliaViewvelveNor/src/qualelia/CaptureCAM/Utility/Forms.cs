@@ -214,6 +214,16 @@ namespace qualelia.CaptureCAM.Utility.Forms
             Show(owner, message, MessageBoxIcon.Error, false, false, Details(ex, detailMessage));
         }
 
+        /// <summary>An error the user can silence with "do not show anymore"; a silenced one is not shown.</summary>
+        public static void ShowException(IWin32Window owner, string message, PersistedMessage persistedMessage)
+        {
+            if (persistedMessage != null && persistedMessage.IsSuppressed)
+                return;
+            ExtendedDialogResult result = Show(owner, message, MessageBoxIcon.Error, false, persistedMessage != null, null);
+            if (persistedMessage != null && result.HasFlag(ExtendedDialogResult.DoNotShowAnymore))
+                persistedMessage.Suppress();
+        }
+
         /// <summary>
         /// Asks whether to go on after an unhandled exception; true = go on.
         /// </summary>
