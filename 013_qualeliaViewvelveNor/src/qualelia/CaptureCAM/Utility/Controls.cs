@@ -98,36 +98,6 @@ namespace qualelia.CaptureCAM.Utility
 namespace qualelia.CaptureCAM.Utility.Controls
 {
     /// <summary>
-    /// Binds a bool property inverted (e.g. one of two radio buttons).
-    /// </summary>
-    public class BoolInverter : BooleanConverter
-    {
-        public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
-        {
-            return destinationType == typeof(bool) || base.CanConvertTo(context, destinationType);
-        }
-
-        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
-        {
-            if (destinationType == typeof(bool) && value is bool)
-                return !(bool)value;
-            return base.ConvertTo(context, culture, value, destinationType);
-        }
-
-        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
-        {
-            if (value is bool)
-                return !(bool)value;
-            return base.ConvertFrom(context, culture, value);
-        }
-
-        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
-        {
-            return sourceType == typeof(bool) || base.CanConvertFrom(context, sourceType);
-        }
-    }
-
-    /// <summary>
     /// Binds a string to a visibility: visible when not empty.
     /// </summary>
     public class StringToVisibilityConverter : StringConverter
