@@ -169,8 +169,31 @@ namespace RecordingServer
 
         public void Open()
         {
+            WaitForPort(CCServiceEndpoints.PortNr);
             host.Open();
             State.Streams.Open();
+        }
+
+        /// <summary>
+        /// Mono's listeners don't reuse an address: connections of a host closed just before stay in
+        /// TIME_WAIT on the port for up to a minute, so wait until it can be bound.
+        /// </summary>
+        static void WaitForPort(int port)
+        {
+            for (int i = 0; ; i++)
+            {
+                var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, port);
+                try
+                {
+                    probe.Start();
+                    probe.Stop();
+                    return;
+                }
+                catch (System.Net.Sockets.SocketException) when (i < 90)
+                {
+                    System.Threading.Thread.Sleep(1000);
+                }
+            }
         }
 
         public void Dispose()
