@@ -310,7 +310,7 @@ namespace qualelia.View.velveNor
         {
             // A name made only of whitespace counts as empty, since it is trimmed before the
             // check.
-            get { return (HasValidExportLocation && !string.IsNullOrEmpty(txtFileName.Text.Trim())); }
+            get { return (HasValidExportLocation && !string.IsNullOrEmpty(txtFileName?.Text.Trim())); }
         }
 
         private string _lblExportFileListText = string.Empty;

@@ -218,7 +218,7 @@ namespace qualelia.View.velveNor
             _msgDispatcher = new MessageDispatcher(this);
             // Handle is created at once so the broadcast cancel message can be received even
             // before the control has a handle.
-            _msgDispatcher.CreateHandle(new CreateParams());
+            _msgDispatcher.CreateHandle(new CreateParams { Caption = string.Empty });
         }
 
         #region Time properties

@@ -13,7 +13,7 @@ using DevExpress.XtraEditors.Registrator;
 namespace DevExpress.XtraEditors.Repository
 {
     /// <summary>The settings of an editor; an editor owns one, a grid column or bar item shares one to create editors.</summary>
-    public class RepositoryItem : Component
+    public class RepositoryItem : Component, ISupportInitialize
     {
         private int updateCount;
 

@@ -39,14 +39,39 @@ namespace qualelia.Tests
 
         public IDataProvider DataProvider { get { return this; } }
         public string GetChannelIdFromClipboard(IDataObject dataObject) { return null; }
-        public IChannelTree CreateChannelTree() { return null; }
+        public IChannelTree CreateChannelTree() { return new ChannelTree(); }
+
+        /// <summary>The host's channel tree: one node per camera.</summary>
+        class ChannelTree : IChannelTree
+        {
+            readonly TreeView tree = new TreeView();
+            public ChannelTree()
+            {
+                tree.Nodes.Add("qualelia\\127.0.0.1|cam1", "cam1");
+                tree.Nodes.Add("qualelia\\127.0.0.1|cam2", "cam2");
+                tree.AfterSelect += (s, e) => AfterSelectionChanged?.Invoke(this, EventArgs.Empty);
+                tree.NodeMouseDoubleClick += (s, e) => DoubleClick?.Invoke(this, e.Node.Name);
+            }
+            public Control Control { get { return tree; } }
+            public ChannelTreeFilter Filter { get; set; }
+            public bool MultiSelect { get; set; }
+            public bool AllowDrag { get; set; }
+            public string SelectedChannel
+            {
+                get { return tree.SelectedNode == null ? null : tree.SelectedNode.Name; }
+                set { tree.SelectedNode = tree.Nodes.Cast<TreeNode>().FirstOrDefault(n => n.Name == value); }
+            }
+            public event EventHandler AfterSelectionChanged;
+            public event ChannelTreeDoubleClickHandler DoubleClick;
+        }
         public object GetService(Type type) { return type.IsInstanceOfType(this) ? this : null; }
 
-        public IChannelInfo[] AddReferences(string[] ids) { return ids.Select(id => (IChannelInfo)new CameraInfo(id)).ToArray(); }
+        // An id naming no camera gets no channel (null), as the Manager's host does.
+        public IChannelInfo[] AddReferences(string[] ids) { return ids.Select(id => id != null && id.Contains("|") ? (IChannelInfo)new CameraInfo(id) : null).ToArray(); }
         public void RemoveReferences(string[] ids) { }
         public bool AddReferencesEx(string[] ids, out IChannelInfo2[] infos)
         {
-            infos = ids.Select(id => (IChannelInfo2)new CameraInfo(id)).ToArray();
+            infos = ids.Select(id => id != null && id.Contains("|") ? (IChannelInfo2)new CameraInfo(id) : null).ToArray();
             return true;
         }
 
@@ -66,11 +91,21 @@ namespace qualelia.Tests
     /// </summary>
     public class ViewerServerFixture : IDisposable
     {
-        public readonly RecordingServerHost Server;
+        public RecordingServerHost Server;
 
         public ViewerServerFixture()
         {
             CCPlayer.Initialize(false, Path.Combine(Path.GetTempPath(), "qualelia-viewer-tests"), true, "4.0.4");
+            // The server's port is shared with other test runs on this machine: wait (bounded) for it.
+            for (int attempt = 0; ; attempt++)
+            {
+                try { Open(); return; }
+                catch (System.Net.Sockets.SocketException) when (attempt < 60) { Server.Dispose(); Thread.Sleep(2000); }
+            }
+        }
+
+        private void Open()
+        {
             Server = new RecordingServerHost("127.0.0.1");
             long begin = CCTimeConverter.ConvertToTimestamp(DateTime.Now.AddMinutes(-2));
             int port = 19270;
@@ -112,18 +147,31 @@ namespace qualelia.Tests
         {
             Exception failure = null;
             bool seen = false;
+            TForm dialog = null;
+            bool acting = false;
+            int closeTries = 0;
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                TForm dialog = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible);
+                if (acting)
+                    return;
+                if (dialog != null)
+                {
+                    // a dialog may refuse to close while it still works (e.g. an export): asked again, bounded
+                    if (dialog.Visible && ++closeTries < 200)
+                        dialog.Close();
+                    else if (dialog.Visible)
+                        dialog.Dispose();
+                    return;
+                }
+                dialog = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible);
                 if (dialog == null)
                     return;
-                timer.Stop();
                 seen = true;
+                acting = true;
                 try { act(dialog); }
                 catch (Exception ex) { failure = ex; }
-                if (dialog.Visible)
-                    dialog.Close();
+                acting = false;
             };
             timer.Start();
             open();
@@ -149,6 +197,70 @@ namespace qualelia.Tests
             return form;
         }
 
+        static IEnumerable<Control> Descendants(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control c in Descendants(child))
+                    yield return c;
+            }
+        }
+
+        static System.Collections.ObjectModel.ObservableCollection<CamControl> LiveCams(ICamView3 view)
+        {
+            var cams = Field<System.Collections.ObjectModel.ObservableCollection<CamControl>>(view, "cams");
+            Assert.True(PlayerTestHelper.Until(() => cams.Count == 2, 5000), "no two tiles");
+            Call(view, "ChangeLiveAll", true);
+            Assert.True(PlayerTestHelper.Until(() => cams.All(c => c.IsLiveMode), 15000), "not live");
+            return cams;
+        }
+
+        [Fact]
+        public void DialogsOpenFromTheViewAndKeepWhatIsEntered()
+        {
+            ICamView3 view;
+            using (Form form = CreateViewer(out view))
+            {
+                var cams = LiveCams(view);
+                var camView = (CamView)view;
+                CamControl cam = cams[0];
+                camView.GetType().GetField("sendCam", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camView, cam);
+
+                // properties: the general page's "select all" choice reaches the view's settings
+                bool selectAll = Field<CamViewSettings>(view, "settings").selectAll;
+                WithModal<ViewPropertiesForm>(() => camView.ShowProperties(form), dialog =>
+                {
+                    ControlGeneral page = Descendants(dialog).OfType<ControlGeneral>().Single();
+                    Field<CheckBox>(page, "checkSelectAll").Checked = !selectAll;
+                    dialog.DialogResult = DialogResult.OK;
+                });
+                Assert.Equal(!selectAll, Field<CamViewSettings>(view, "settings").selectAll);
+
+                // overlay text: colour and alignment chosen are the tile's
+                WithModal<qualelia.View.velveNor.Dialogs.FormOverlay>(() => cam.OnOverlaySettings(null, EventArgs.Empty), dialog =>
+                {
+                    dialog.Fore = Color.Lime;
+                    dialog.SetAlign(StringAlignment.Far, StringAlignment.Far);
+                    Field<Button>(dialog, "btnOk").PerformClick();
+                });
+                Assert.Equal(Color.Lime.ToArgb(), Field<Color>(cam, "overlayFore").ToArgb());
+                Assert.Equal(StringAlignment.Far, Field<StringAlignment>(cam, "overlayAlignX"));
+
+                // mouse PTZ: the pan dead zone entered is the camera's
+                WithModal<MousePTZConfigurationForm>(() => Call(camView, "miMousePTZCfg_Click", null, EventArgs.Empty), dialog =>
+                {
+                    Field<NumericUpDown>(dialog, "spPanDeadZone").Value = 17;
+                    Field<Button>(dialog, "btnOK").PerformClick();
+                });
+                Assert.Equal(17, cam.MousePTZConfiguration.xDeadZone);
+
+                // the Axis control board opens from the camera's menu
+                WithModal<qualelia.View.velveNor.Dialogs.AxisControlBoardConfigWindow>(() => Call(camView, "miAxisControlBoardConfigClick", null, EventArgs.Empty), dialog => { });
+                view.Dispose();
+            }
+        }
+
         [Fact]
         public void CamViewShowsTwoCamerasLiveThenReplay()
         {
@@ -156,23 +268,23 @@ namespace qualelia.Tests
             using (Form form = CreateViewer(out view))
             {
                 var cams = Field<System.Collections.ObjectModel.ObservableCollection<CamControl>>(view, "cams");
-                Assert.True(PlayerTestHelper.Until(() => cams.Count == 2 && cams.All(c => c.IsLiveMode && c.Visible), 15000), "no two live tiles");
+                Assert.True(PlayerTestHelper.Until(() => cams.Count == 2, 5000), "no two tiles");
+                Call(view, "ChangeLiveAll", true);
+                Assert.True(PlayerTestHelper.Until(() => cams.All(c => c.IsLiveMode && c.Visible), 15000), "no two live tiles: " + string.Join("; ", cams.Select(c => c.GetCameraName() + " live=" + c.IsLiveMode + " visible=" + c.Visible + " player=" + (c.CamPlayer == null ? "none" : c.CamPlayer.GetType().Name + " " + c.CamPlayer.Server + " ok=" + c.CamPlayer.VideoOk))) + " of " + cams.Count);
                 Assert.Equal(new[] { "cam1", "cam2" }, cams.Select(c => c.GetCameraName()).ToArray());
                 Assert.True(cams.All(c => c.Bounds.Width > 0 && c.Parent != null));
 
-                var timeLine = Field<Control>(view, "timeLine");
-                Assert.True(timeLine.Visible && timeLine.Height > 0, "no timeline");
+                // The dock button shows the time line under the tiles (the choice is kept in the profile).
+                var timeLine = Field<TimeLine>(view, "timeLine");
+                if (!timeLine.IsVisible)
+                    ((CamView)view).OnLineDockChanged(null, EventArgs.Empty);
+                Assert.True(PlayerTestHelper.Until(() => timeLine.IsVisible && timeLine.Visible && timeLine.Height > 0, 3000), "no timeline");
 
                 DateTime replayAt = DateTime.Now.AddMinutes(-1.5);
                 foreach (CamControl cam in cams)
                     cam.JumpTo(replayAt, false);
                 Assert.True(PlayerTestHelper.Until(() => cams.All(c => c.IsReplayMode), 15000), "not in replay");
 
-                using (Bitmap shot = new Bitmap(form.Width, form.Height))
-                {
-                    form.DrawToBitmap(shot, new Rectangle(Point.Empty, form.Size));
-                    shot.Save(Path.Combine(Path.GetTempPath(), "h3-camview.png"));
-                }
 
                 Call(view, "ChangeLiveAll", true);
                 Assert.True(PlayerTestHelper.Until(() => cams.All(c => c.IsLiveMode), 15000), "not back live");

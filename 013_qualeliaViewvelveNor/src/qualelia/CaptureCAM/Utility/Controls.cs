@@ -65,8 +65,17 @@ namespace qualelia.CaptureCAM.Utility
                     if (profiler != null && Directory.Exists(value))
                         profiler.WriteProfileString("", "saveDir", value);
                     RaisePropertyChanged("SelectedPath");
+                    RaisePropertyChanged("HasValidPath");
                 }
             }
+        }
+
+        /// <summary>
+        /// True while the selected folder exists.
+        /// </summary>
+        public bool HasValidPath
+        {
+            get { return Directory.Exists(selectedPath); }
         }
 
         /// <summary>
