@@ -161,6 +161,7 @@ namespace DevExpress.XtraEditors
         {
             EditValueChanged?.Invoke(this, EventArgs.Empty);
             properties.RaiseEditValueChanged(this);
+            OnTextChanged(EventArgs.Empty);
             if (IsModified) Modified?.Invoke(this, EventArgs.Empty);
             Invalidate();
         }

@@ -225,9 +225,9 @@ namespace DevExpress.XtraBars.Ribbon
             Toolbar = new RibbonQuickAccessToolbar(this);
             Dock = DockStyle.Top;
             itemStrip.Height = 72;
+            Height = tabStrip.Height + itemStrip.Height;
             Controls.Add(itemStrip);
             Controls.Add(tabStrip);
-            Height = tabStrip.Height + itemStrip.Height;
             itemStrip.MouseUp += OnStripMouseUp;
             tabStrip.MouseUp += OnStripMouseUp;
         }

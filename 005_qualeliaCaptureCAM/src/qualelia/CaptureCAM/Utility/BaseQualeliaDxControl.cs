@@ -9,6 +9,7 @@ namespace qualelia.CaptureCAM.Utility
     /// SafeInvoke (IFormInvoker), and it tells bindings about its own property changes.
     /// Disposing takes the invoke lock, so no call is marshalled to a control being disposed.
     /// </summary>
+    [TypeDescriptionProvider(typeof(PropertyChangedEventsProvider))]
     public class BaseQualeliaDxControl : XtraUserControl, IFormInvoker, INotifyPropertyChanged
     {
         readonly object invokeLock = new object();

@@ -8,6 +8,7 @@ namespace qualelia.CaptureCAM.Utility
     /// <summary>
     /// Base of objects that views and services bind to: raises PropertyChanged by name.
     /// </summary>
+    [TypeDescriptionProvider(typeof(PropertyChangedEventsProvider))]
     public abstract class BaseBindingObject : INotifyPropertyChanged, IDisposable
     {
         public event PropertyChangedEventHandler PropertyChanged;

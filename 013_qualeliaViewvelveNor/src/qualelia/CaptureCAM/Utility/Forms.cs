@@ -14,6 +14,7 @@ namespace qualelia.CaptureCAM.Utility
     /// Base of the client's dialogs: a DevExpress form that opens centred on its parent and tells
     /// its data bindings when one of its properties (or one of a child control's) changed.
     /// </summary>
+    [TypeDescriptionProvider(typeof(PropertyChangedEventsProvider))]
     public class BaseQualeliaDxForm : DevExpress.XtraEditors.XtraForm, INotifyPropertyChanged, IFormInvoker
     {
         readonly object invokeLock = new object();
@@ -54,6 +55,7 @@ namespace qualelia.CaptureCAM.Utility
     /// <summary>
     /// A user control whose properties can be bound: it reports their changes.
     /// </summary>
+    [TypeDescriptionProvider(typeof(PropertyChangedEventsProvider))]
     public class BaseBindingControl : UserControl, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;

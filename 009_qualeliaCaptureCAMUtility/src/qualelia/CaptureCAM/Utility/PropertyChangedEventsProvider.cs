@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+
+namespace qualelia.CaptureCAM.Utility
+{
+    /// <summary>
+    /// Mono's WinForms bindings follow a data source's "&lt;Property&gt;Changed" events only, not
+    /// INotifyPropertyChanged. For the classes that carry this provider, each property without such an
+    /// event gets one, raised by PropertyChanged for that property (or for all).
+    /// </summary>
+    public class PropertyChangedEventsProvider : TypeDescriptionProvider
+    {
+        public PropertyChangedEventsProvider()
+            : base(TypeDescriptor.GetProvider(typeof(object)))
+        {
+        }
+
+        public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, object instance)
+        {
+            return new Descriptor(base.GetTypeDescriptor(objectType, instance));
+        }
+
+        class Descriptor : CustomTypeDescriptor
+        {
+            public Descriptor(ICustomTypeDescriptor parent) : base(parent)
+            {
+            }
+
+            public override EventDescriptorCollection GetEvents()
+            {
+                return AddChangedEvents(base.GetEvents());
+            }
+
+            public override EventDescriptorCollection GetEvents(Attribute[] attributes)
+            {
+                return AddChangedEvents(base.GetEvents(attributes));
+            }
+
+            EventDescriptorCollection AddChangedEvents(EventDescriptorCollection events)
+            {
+                List<EventDescriptor> list = events.Cast<EventDescriptor>().ToList();
+                foreach (PropertyDescriptor property in GetProperties())
+                    if (events.Find(property.Name + "Changed", false) == null)
+                        list.Add(new ChangedEvent(property));
+                return new EventDescriptorCollection(list.ToArray(), true);
+            }
+        }
+
+        class ChangedEvent : EventDescriptor
+        {
+            readonly PropertyDescriptor property;
+            readonly Dictionary<Tuple<object, Delegate>, PropertyChangedEventHandler> handlers = new Dictionary<Tuple<object, Delegate>, PropertyChangedEventHandler>();
+
+            public ChangedEvent(PropertyDescriptor property) : base(property.Name + "Changed", null)
+            {
+                this.property = property;
+            }
+
+            public override Type ComponentType { get { return property.ComponentType; } }
+
+            public override Type EventType { get { return typeof(EventHandler); } }
+
+            public override bool IsMulticast { get { return true; } }
+
+            public override void AddEventHandler(object component, Delegate value)
+            {
+                INotifyPropertyChanged source = component as INotifyPropertyChanged;
+                if (source == null)
+                    return;
+                PropertyChangedEventHandler handler = (sender, e) =>
+                {
+                    if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == property.Name)
+                        ((EventHandler)value)(sender, EventArgs.Empty);
+                };
+                lock (handlers)
+                    handlers[Tuple.Create(component, value)] = handler;
+                source.PropertyChanged += handler;
+            }
+
+            public override void RemoveEventHandler(object component, Delegate value)
+            {
+                PropertyChangedEventHandler handler;
+                lock (handlers)
+                {
+                    if (!handlers.TryGetValue(Tuple.Create(component, value), out handler))
+                        return;
+                    handlers.Remove(Tuple.Create(component, value));
+                }
+                ((INotifyPropertyChanged)component).PropertyChanged -= handler;
+            }
+        }
+    }
+}
