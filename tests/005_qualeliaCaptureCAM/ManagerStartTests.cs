@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using DevExpress.XtraBars.Ribbon;
 using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.Utility;
+using qualelia.CaptureCAM.ViewModel.LiveView;
 using Xunit;
 
 namespace qualelia.Tests
@@ -52,6 +53,26 @@ namespace qualelia.Tests
                 Assert.Same(form, liveView.FindForm());
                 Assert.Contains("rpHome", ribbon.Pages.Cast<RibbonPage>().Select(p => p.Name));
                 Assert.NotEmpty(ribbon.TotalPageList.Except(ribbon.Pages.Cast<RibbonPage>()));
+
+                // the view's overlay dialog opens with the Manager as its host: its channel combo holds the Manager's channel tree
+                object liveViewModel = Field<object>(liveView, "liveViewModel");
+                Control camView = (Control)liveViewModel.GetType().GetProperty("CamViewControl").GetValue(liveViewModel);
+                using (var overlay = new qualelia.View.velveNor.Dialogs.FormOverlay(Field<qualelia.Client.View.IViewHost>(camView, "host")))
+                {
+                    overlay.Show();
+                    var combo = Field<qualelia.View.Utility.ChannelTreeCombobox>(overlay, "combo");
+                    Assert.IsType<DevExpress.XtraTreeList.TreeList>(combo.Tree.Control);
+                    Assert.Null(combo.Tree.SelectedChannel);
+                }
+
+                // full screen (the ribbon's button) moves the camera view into the view-only window and hides the form; back again returns it
+                liveView.GetType().GetMethod("bbiFullscreen_ItemClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(liveView, new object[] { null, null });
+                Form host = camView.FindForm();
+                Assert.IsType<LiveViewOnlyHost>(host);
+                Assert.True(host.Visible && !form.Visible);
+                form.SwitchScreenMode(ScreenModes.Normal);
+                Assert.True(host.IsDisposed && form.Visible);
+                Assert.Same(form, camView.FindForm());
             }
             finally
             {

@@ -90,7 +90,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView.Channel
 
         public IChannelTree CreateChannelTree()
         {
-            return null;
+            return new CamViewChannelTree();
         }
 
         public object GetService(Type type)
