@@ -121,7 +121,7 @@ namespace qualelia.Tests
             public void LeaveContext() { }
         }
 
-        static int[] GrabberProcesses(ulong macId)
+        internal static int[] GrabberProcesses(ulong macId)
         {
             var found = new List<int>();
             foreach (string dir in Directory.GetDirectories("/proc"))

@@ -51,7 +51,7 @@ namespace qualelia.Tests
             readonly int commId;
             readonly MemoryMappedFile memory;
             readonly MemoryMappedViewAccessor view;
-            readonly EventWaitHandle request, reply;
+            readonly EncSharedEvent request, reply;
             readonly Thread thread;
             volatile bool stop;
             public readonly List<Tuple<byte[], bool>> Frames = new List<Tuple<byte[], bool>>();
@@ -60,10 +60,10 @@ namespace qualelia.Tests
             public Consumer(int commId)
             {
                 this.commId = commId;
-                memory = MemoryMappedFile.CreateNew(EncSharedMemoryNames.Memory(commId), EncSharedMemoryNames.Size);
-                view = memory.CreateViewAccessor();
-                request = new EventWaitHandle(false, EventResetMode.AutoReset, EncSharedMemoryNames.RequestEvent(commId));
-                reply = new EventWaitHandle(false, EventResetMode.AutoReset, EncSharedMemoryNames.ReplyEvent(commId));
+                memory = EncSharedFiles.CreateOrOpen(EncSharedMemoryNames.Memory(commId), EncSharedMemoryNames.Size);
+                view = memory.CreateViewAccessor(0, EncSharedMemoryNames.Size);
+                request = EncSharedEvent.Create(EncSharedMemoryNames.RequestEvent(commId));
+                reply = EncSharedEvent.Create(EncSharedMemoryNames.ReplyEvent(commId));
                 thread = new Thread(Run) { IsBackground = true };
                 thread.Start();
             }
@@ -78,7 +78,7 @@ namespace qualelia.Tests
                     int message = view.ReadInt32(0);
                     int index = view.ReadInt32(8);
                     if (message == (int)MessageId.MAP_BUFFER)
-                        buffers[index] = MemoryMappedFile.OpenExisting(EncSharedBuffers.BufferName(commId, index));
+                        buffers[index] = EncSharedFiles.OpenExisting(EncSharedBuffers.BufferName(commId, index));
                     else if (message == (int)MessageId.UNMAP_BUFFER && buffers.ContainsKey(index))
                     {
                         buffers[index].Dispose();
@@ -100,6 +100,11 @@ namespace qualelia.Tests
                     }
                     reply.Set();
                 }
+                foreach (var buffer in buffers)   // the grabber process may end without closing its encoder
+                {
+                    buffer.Value.Dispose();
+                    EncSharedFiles.Delete(EncSharedBuffers.BufferName(commId, buffer.Key));
+                }
             }
 
             public void Dispose()
@@ -108,6 +113,7 @@ namespace qualelia.Tests
                 thread.Join();
                 view.Dispose();
                 memory.Dispose();
+                EncSharedFiles.Delete(EncSharedMemoryNames.Memory(commId));
                 request.Close();
                 reply.Close();
             }
@@ -137,32 +143,79 @@ namespace qualelia.Tests
             return new GigEStats { MACAddress = CameraMac, IPAddress = "127.0.0.1", CameraVendor = "Stand-in", CameraModel = "GEV Test Pattern" };
         }
 
-        [Fact]
-        public void GrabberServiceValidatesStartsAndDeliversEncodedFramesToSharedMemory()
+        sealed class ValidationMessages : IWCFValidationCallback
         {
+            public readonly List<string> Messages = new List<string>();
+            public void Report(WCFValidationMessageType level, string message) { lock (Messages) Messages.Add(message); }
+            public void EnterContext(bool bShowAlways, string msg, int imageIndex) { }
+            public void LeaveContext() { }
+        }
+
+        /// <summary>
+        /// The GigE manager (as the capture server drives it through its control service) starts
+        /// the encoder status program as the stand-in camera's grabber process, which opens the
+        /// shared memory this test made as the consumer of communication id 12, grabs, encodes and
+        /// hands the encoded frames over through the shared task buffers.
+        /// </summary>
+        [Fact]
+        public void ManagerStartsAGrabberProcessThatDeliversEncodedFramesToSharedMemory()
+        {
+            const int port = 19862;
             ulong macId = (ulong)HelperClass.MACStringToInt64(CameraMac);
-            using (var consumer = new Consumer(7))
-            using (var context = NewContext(macId))
-            using (var wrapper = new CeBUSGrabberWrapper(CameraData(), 0))
+            string exe = CGrabberWrapper.GrabberExecutable;
+            int basePort = GrabberCoreToProcessParams.GrabberC2PControlBasePort, range = GrabberCoreToProcessParams.GrabberC2PControlPortRange;
+            CGrabberWrapper.GrabberExecutable = typeof(StatusViewModel).Assembly.Location;
+            GrabberCoreToProcessParams.GrabberC2PControlBasePort = 19000;   // the grabber process's own
+            GrabberCoreToProcessParams.GrabberC2PControlPortRange = 500;
+            try
             {
-                context.Initialize(CameraData());   // as the wrapper does right after starting the process
-                var result = wrapper.Validate(CameraConfig(640), 7, null, null);
-                Assert.True(result.Success, string.Join("; ", result.Messages.Select(m => m.Item2)));
-                Assert.Equal(640, result.Config.Width);
-                Assert.Equal(480, result.Config.Height);
-
-                string err = null;
-                Assert.True(wrapper.Start(ref err), err);
-                Assert.True(consumer.ThreeFrames.WaitOne(10000), "no encoded frames arrived");
-                Assert.True(wrapper.Stop());
-
-                lock (consumer.Frames)
+                using (var consumer = new Consumer(12))
                 {
-                    Assert.True(consumer.Frames[0].Item2);                       // starts with a key frame
-                    Assert.Equal(13 + 40 * 30, consumer.Frames[0].Item1.Length);  // one value per 16x16 block of 640x480
-                    Assert.NotEqual(consumer.Frames[1].Item1.Skip(13), consumer.Frames[2].Item1.Skip(13)); // the pattern moves
+                    Assert.True(CWcfManager.Initialize(port));
+                    Assert.True(CGigEManager.Instance.LoadMILAsync().Success);
+                    Tuple<int, GigEStats> camera = null;
+                    for (int i = 0; i < 100 && camera == null; i++)
+                    {
+                        camera = (CGigEManager.Instance.GetAllGigECameras() ?? new List<Tuple<int, GigEStats>>()).FirstOrDefault(c => c.Item2.MACAddress == CameraMac);
+                        if (camera == null)
+                            Thread.Sleep(100);
+                    }
+                    Assert.NotNull(camera);
+
+                    var messages = new ValidationMessages();
+                    using (var client = new GigEClient(messages, port))
+                    {
+                        GigEValidationReply reply = client.Validate(CameraConfig(640), 12);
+                        Assert.True(reply.Status == GigEValidationStatus.Ok, reply.Status + ": " + string.Join("; ", messages.Messages));
+                        Assert.Equal(640, reply.Config.Width);
+                        Assert.Equal(480, reply.Config.Height);
+                        Assert.Single(EncoderStatusTests.GrabberProcesses(macId));
+
+                        Assert.True(client.StartAcquisition(camera.Item1));
+                        Assert.True(consumer.ThreeFrames.WaitOne(15000), "no encoded frames arrived");
+                        Assert.True(client.StopAcquisition(camera.Item1));
+                    }
+
+                    lock (consumer.Frames)
+                    {
+                        byte[] first = consumer.Frames[0].Item1;
+                        Assert.True(consumer.Frames[0].Item2);                       // starts with a key frame
+                        Assert.Equal(new byte[] { 0, 0, 0, 1, 0x65 }, first.Take(5)); // start code, key frame header
+                        Assert.Equal(13 + 40 * 30, first.Length);                      // one value per 16x16 block of 640x480
+                        Assert.NotEqual(consumer.Frames[1].Item1.Skip(13), consumer.Frames[2].Item1.Skip(13)); // the pattern moves
+                    }
+                    Assert.True(CGigEManager.Instance.UnloadMIL(false).Success);
                 }
-                Assert.True(wrapper.GetGigEStats().EncFrames >= 3);
+            }
+            finally
+            {
+                CWcfManager.Uninitialize();
+                CGigEManager.ClearManager();
+                foreach (int pid in EncoderStatusTests.GrabberProcesses(macId))
+                    try { System.Diagnostics.Process.GetProcessById(pid).Kill(); } catch (Exception) { }
+                CGrabberWrapper.GrabberExecutable = exe;
+                GrabberCoreToProcessParams.GrabberC2PControlBasePort = basePort;
+                GrabberCoreToProcessParams.GrabberC2PControlPortRange = range;
             }
         }
 

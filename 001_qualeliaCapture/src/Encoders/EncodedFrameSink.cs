@@ -62,7 +62,7 @@ namespace qualelia.Capture.Encoders
                     taskBuffers[task].Dispose();
                 }
                 size = Math.Max(data.Length, 64 * 1024);
-                taskBuffers[task] = MemoryMappedFile.CreateOrOpen(EncSharedBuffers.BufferName(rout.CommunicationID, task), size);
+                taskBuffers[task] = EncSharedFiles.CreateOrOpen(EncSharedBuffers.BufferName(rout.CommunicationID, task), size);
                 taskSizes[task] = size;
                 rout.MapBuffer(task, size);
             }
@@ -79,6 +79,8 @@ namespace qualelia.Capture.Encoders
                 if (rout != null)
                     rout.UnmapBuffer(kv.Key);
                 kv.Value.Dispose();
+                if (rout != null)
+                    EncSharedFiles.Delete(EncSharedBuffers.BufferName(rout.CommunicationID, kv.Key));
             }
             taskBuffers.Clear();
             taskSizes.Clear();

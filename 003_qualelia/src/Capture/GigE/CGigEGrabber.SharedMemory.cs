@@ -1,6 +1,7 @@
 using System;
 using System.IO.MemoryMappedFiles;
 using System.Threading;
+using qualelia.Capture.Encoders;
 using qualelia.Logging;
 
 namespace qualelia.Capture.GigE
@@ -29,14 +30,14 @@ namespace qualelia.Capture.GigE
             bool success = false;
             try
             {
-                sharedMemoryFile = MemoryMappedFile.OpenExisting(EncSharedMemoryNames.Memory(commId));
+                sharedMemoryFile = EncSharedFiles.OpenExisting(EncSharedMemoryNames.Memory(commId));
                 sharedMemoryView = sharedMemoryFile.CreateViewAccessor(0, EncSharedMemoryNames.Size);
                 byte* p = null;
                 sharedMemoryView.SafeMemoryMappedViewHandle.AcquirePointer(ref p);
                 pSharedMemory = (ENC_SHARED_MEMORY*)p;
                 sharedMemoryHandle = (void*)1;
-                requestEvent = EventWaitHandle.OpenExisting(EncSharedMemoryNames.RequestEvent(commId));
-                replyEvent = EventWaitHandle.OpenExisting(EncSharedMemoryNames.ReplyEvent(commId));
+                requestEvent = EncSharedEvent.OpenExisting(EncSharedMemoryNames.RequestEvent(commId));
+                replyEvent = EncSharedEvent.OpenExisting(EncSharedMemoryNames.ReplyEvent(commId));
                 success = true;
             }
             catch (Exception e)

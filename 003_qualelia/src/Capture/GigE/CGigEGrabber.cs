@@ -330,8 +330,8 @@ namespace qualelia.Capture.GigE
 		private ManualResetEvent evInitSharedResources;
 		private ManualResetEvent evBusySharedResources;
 		private CancellationTokenSource ctsBusySharedResources;
-		private EventWaitHandle requestEvent;
-		private EventWaitHandle replyEvent;
+		private EncSharedEvent requestEvent;
+		private EncSharedEvent replyEvent;
 		unsafe private void* sharedMemoryHandle;
 		unsafe private ENC_SHARED_MEMORY* pSharedMemory;
 	}
