@@ -78,13 +78,16 @@ namespace qualelia.Tests
                     int message = view.ReadInt32(0);
                     int index = view.ReadInt32(8);
                     if (message == (int)MessageId.MAP_BUFFER)
-                        buffers[index] = EncSharedFiles.OpenExisting(EncSharedBuffers.BufferName(commId, index));
+                    {
+                        try { buffers[index] = EncSharedFiles.OpenExisting(EncSharedBuffers.BufferName(commId, index)); }
+                        catch (IOException) { }   // a buffer this process cannot see: its frames never arrive
+                    }
                     else if (message == (int)MessageId.UNMAP_BUFFER && buffers.ContainsKey(index))
                     {
                         buffers[index].Dispose();
                         buffers.Remove(index);
                     }
-                    else if (message == (int)MessageId.ENCODED_FRAME)
+                    else if (message == (int)MessageId.ENCODED_FRAME && buffers.ContainsKey(index))
                     {
                         int size = view.ReadInt32(12);
                         bool key = view.ReadBoolean(24);
