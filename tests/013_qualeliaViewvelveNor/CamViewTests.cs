@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using qualelia.CaptureCAM;
+using qualelia.CaptureCAM.Utility;
 using qualelia.Client.Data;
 using qualelia.Client.View;
 using qualelia.View.velveNor;
@@ -258,6 +259,66 @@ namespace qualelia.Tests
                 // the Axis control board opens from the camera's menu
                 WithModal<qualelia.View.velveNor.Dialogs.AxisControlBoardConfigWindow>(() => Call(camView, "miAxisControlBoardConfigClick", null, EventArgs.Empty), dialog => { });
                 view.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The export dialog of one camera (camera menu) and of all cameras (ribbon / timeline)
+        /// export two seconds of the recording through the players into files of the chosen folder.
+        /// </summary>
+        [Fact]
+        public void ExportOfOneCameraAndOfAllCamerasWritesFiles()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "qualelia-viewer-export-" + Guid.NewGuid());
+            Directory.CreateDirectory(folder);
+            ICamView3 view;
+            try
+            {
+                using (Form form = CreateViewer(out view))
+                {
+                    var cams = LiveCams(view);
+                    var camView = (CamView)view;
+                    DateTime from = DateTime.Now.AddMinutes(-1.5), to = from.AddSeconds(2);
+
+                    // one camera: folder and name entered, Export pressed, the dialog closes once done
+                    camView.GetType().GetField("sendCam", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camView, cams[0]);
+                    WithModal<ExportForm>(() => Call(camView, "OnExportVideo", null, EventArgs.Empty), dialog =>
+                    {
+                        Field<RippleDateTimePicker>(dialog, "startPicker").Value = from;
+                        Field<RippleDateTimePicker>(dialog, "stopPicker").Value = to;
+                        Field<FolderBrowserControl>(dialog, "exportPathControl").SelectedPath = folder;
+                        Field<TextBox>(dialog, "txtFileName").Text = "single";
+                        Field<Button>(dialog, "btnOk").PerformClick();
+                        Assert.True(PlayerTestHelper.Until(() => dialog.ExportState == ExportFeedbackControl.ExportStates.FinishedSuccess
+                            || dialog.ExportState == ExportFeedbackControl.ExportStates.FinishedError, 15000), "the export did not finish: " + dialog.ExportState);
+                        Assert.Equal(ExportFeedbackControl.ExportStates.FinishedSuccess, dialog.ExportState);
+                    });
+                    Assert.True(new FileInfo(Path.Combine(folder, "single.mp4")).Length > 0, "no single export file");
+
+                    // all cameras: one folder per camera, both exported at once
+                    camView.SelectAll_Click(null, EventArgs.Empty);
+                    WithModal<MultiExportForm>(() => camView.OnExportVideoAllCams(null, EventArgs.Empty), dialog =>
+                    {
+                        Field<RippleDateTimePicker>(dialog, "dpStart").Value = from;
+                        Field<RippleDateTimePicker>(dialog, "dpStop").Value = to;
+                        Field<FolderBrowserControl>(dialog, "exportPathControl").SelectedPath = folder;
+                        dialog.CreateExportDirectoryForeachCam = true;
+                        Field<TextBox>(dialog, "txtExportFileName").Text = "all";
+                        Assert.True(dialog.CanExport, "export not enabled");
+                        Call(dialog, "btnExport_Click", null, EventArgs.Empty);
+                        var data = Field<ExportCamControlDataCollection>(dialog, "data");
+                        Assert.True(PlayerTestHelper.Until(() => data.ExportData.All(d => d.FeedbackControl.ExportState >= ExportFeedbackControl.ExportStates.FinishedSuccess), 15000),
+                            "the exports did not finish: " + string.Join(", ", data.ExportData.Select(d => d.FeedbackControl.ExportState)));
+                        Assert.All(data.ExportData, d => Assert.Equal(ExportFeedbackControl.ExportStates.FinishedSuccess, d.FeedbackControl.ExportState));
+                    });
+                    foreach (string cam in new[] { "cam1", "cam2" })
+                        Assert.True(new FileInfo(Path.Combine(folder, cam, "all.mp4")).Length > 0, "no export file of " + cam);
+                    view.Dispose();
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
 

@@ -49,6 +49,40 @@ namespace qualelia.CaptureCAM.Utility
             if (control != null)
                 control.RaisePropertyChanged(propertyName);
         }
+
+        /// <summary>
+        /// Mono's bindings read their source again only on a "(property)Changed" event, not on
+        /// PropertyChanged: the form hands each PropertyChanged of a bound source to the bindings of
+        /// that property (its own and its controls'), as .NET's bindings do.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            ReadBindingsOnPropertyChanged(this);
+        }
+
+        private void ReadBindingsOnPropertyChanged(Control control)
+        {
+            foreach (Binding binding in control.DataBindings)
+            {
+                var source = binding.DataSource as INotifyPropertyChanged;
+                if (source == null)
+                    continue;
+                Binding bound = binding;
+                source.PropertyChanged += (s, e) =>
+                {
+                    if (!IsDisposed && (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == bound.BindingMemberInfo.BindingField))
+                    {
+                        if (InvokeRequired)
+                            BeginInvoke(new MethodInvoker(bound.ReadValue));
+                        else
+                            bound.ReadValue();
+                    }
+                };
+            }
+            foreach (Control child in control.Controls)
+                ReadBindingsOnPropertyChanged(child);
+        }
     }
 
     /// <summary>
