@@ -24,6 +24,12 @@ namespace qualelia.View.velveNor
         public JoystickHotkeysForm()
         {
             InitializeComponent();
+            // Mono reads no tree node names from the resources: the action tree's root nodes get the
+            // names LoadJoystickData looks them up by, in the order it fills them.
+            string[] rootNodeNames = { "NodeNone", "NodeGotoPreset", "NodeMove", "NodeZoom", "NodeCamera" };
+            for (int n = 0; n < rootNodeNames.Length && n < treeViewButtonAction.Nodes.Count; n++)
+                if (string.IsNullOrEmpty(treeViewButtonAction.Nodes[n].Name))
+                    treeViewButtonAction.Nodes[n].Name = rootNodeNames[n];
             // The axis description is loaded as RTF from resources, so the resource text must be
             // valid RTF.
             this.richTextBox1.Rtf = global::qualelia.View.velveNor.Properties.Resources.PTZ_JoystickAxisConfigDescription;

@@ -256,6 +256,18 @@ namespace qualelia.Tests
                 });
                 Assert.Equal(17, cam.MousePTZConfiguration.xDeadZone);
 
+                // joystick hotkeys: the dead zone entered for the first axis is the camera's
+                WithModal<JoystickHotkeysForm>(() => Call(camView, "miJoystickHotKeys_Click", null, EventArgs.Empty), dialog =>
+                {
+                    var axes = Field<System.ComponentModel.BindingList<AxisConfigurationClassPresenter>>(dialog, "dataJoystickAxisCfg");
+                    Assert.NotEmpty(axes);
+                    axes[0].DeadZone = 23;
+                    var tabs = Field<TabControl>(dialog, "tabControl1");
+                    tabs.SelectedTab = Field<TabPage>(dialog, "tabPage2");
+                    Field<Button>(dialog, "btnOk1").PerformClick();
+                });
+                Assert.Equal(23, cam.JoystickAxisConfiguration[0].DeadZone);
+
                 // the Axis control board opens from the camera's menu
                 WithModal<qualelia.View.velveNor.Dialogs.AxisControlBoardConfigWindow>(() => Call(camView, "miAxisControlBoardConfigClick", null, EventArgs.Empty), dialog => { });
                 view.Dispose();
