@@ -69,7 +69,7 @@ namespace qualelia.CaptureCAM.Utility
                 if (source == null)
                     continue;
                 Binding bound = binding;
-                source.PropertyChanged += (s, e) =>
+                PropertyChangedEventHandler handler = (s, e) =>
                 {
                     if (!IsDisposed && (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == bound.BindingMemberInfo.BindingField))
                     {
@@ -79,9 +79,24 @@ namespace qualelia.CaptureCAM.Utility
                             bound.ReadValue();
                     }
                 };
+                source.PropertyChanged += handler;
+                bindingSourceUnsubscribers.Add(() => source.PropertyChanged -= handler);
             }
             foreach (Control child in control.Controls)
                 ReadBindingsOnPropertyChanged(child);
+        }
+
+        private readonly System.Collections.Generic.List<System.Action> bindingSourceUnsubscribers = new System.Collections.Generic.List<System.Action>();
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                foreach (System.Action unsubscribe in bindingSourceUnsubscribers)
+                    unsubscribe();
+                bindingSourceUnsubscribers.Clear();
+            }
+            base.Dispose(disposing);
         }
     }
 
