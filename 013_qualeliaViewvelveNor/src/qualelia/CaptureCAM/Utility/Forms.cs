@@ -50,55 +50,6 @@ namespace qualelia.CaptureCAM.Utility
             if (control != null)
                 control.RaisePropertyChanged(propertyName);
         }
-
-        /// <summary>
-        /// Mono's bindings read their source again only on a "(property)Changed" event, not on
-        /// PropertyChanged: the form hands each PropertyChanged of a bound source to the bindings of
-        /// that property (its own and its controls'), as .NET's bindings do.
-        /// </summary>
-        protected override void OnLoad(EventArgs e)
-        {
-            base.OnLoad(e);
-            ReadBindingsOnPropertyChanged(this);
-        }
-
-        private void ReadBindingsOnPropertyChanged(Control control)
-        {
-            foreach (Binding binding in control.DataBindings)
-            {
-                var source = binding.DataSource as INotifyPropertyChanged;
-                if (source == null)
-                    continue;
-                Binding bound = binding;
-                PropertyChangedEventHandler handler = (s, e) =>
-                {
-                    if (!IsDisposed && (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == bound.BindingMemberInfo.BindingField))
-                    {
-                        if (InvokeRequired)
-                            BeginInvoke(new MethodInvoker(bound.ReadValue));
-                        else
-                            bound.ReadValue();
-                    }
-                };
-                source.PropertyChanged += handler;
-                bindingSourceUnsubscribers.Add(() => source.PropertyChanged -= handler);
-            }
-            foreach (Control child in control.Controls)
-                ReadBindingsOnPropertyChanged(child);
-        }
-
-        private readonly System.Collections.Generic.List<System.Action> bindingSourceUnsubscribers = new System.Collections.Generic.List<System.Action>();
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                foreach (System.Action unsubscribe in bindingSourceUnsubscribers)
-                    unsubscribe();
-                bindingSourceUnsubscribers.Clear();
-            }
-            base.Dispose(disposing);
-        }
     }
 
     /// <summary>
