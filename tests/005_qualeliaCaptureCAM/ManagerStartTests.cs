@@ -53,6 +53,8 @@ namespace qualelia.Tests
                 Assert.Same(form, liveView.FindForm());
                 Assert.Contains("rpHome", ribbon.Pages.Cast<RibbonPage>().Select(p => p.Name));
                 Assert.NotEmpty(ribbon.TotalPageList.Except(ribbon.Pages.Cast<RibbonPage>()));
+                // the server buttons are bound to the inverse of "loading cameras" (BoolInverter): enabled while nothing loads
+                Assert.True(Field<DevExpress.XtraBars.BarButtonItem>(liveView, "bbiRefreshServer").Enabled, "refresh server disabled while no camera loads");
 
                 // the view's overlay dialog opens with the Manager as its host: its channel combo holds the Manager's channel tree
                 object liveViewModel = Field<object>(liveView, "liveViewModel");

@@ -2,13 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
 
 namespace qualelia.CaptureCAM.Utility
 {
     /// <summary>
     /// Mono's WinForms bindings follow a data source's "&lt;Property&gt;Changed" events only, not
     /// INotifyPropertyChanged. For the classes that carry this provider, each property without such an
-    /// event gets one, raised by PropertyChanged for that property (or for all).
+    /// event gets one, raised by PropertyChanged for that property (or for all). Mono's formatting bindings
+    /// also convert through the value type's converter only: a binding that hooks such an event formats and
+    /// parses through the property's own converter (e.g. BoolInverter), as .NET's do.
     /// </summary>
     public class PropertyChangedEventsProvider : TypeDescriptionProvider
     {
@@ -50,6 +54,7 @@ namespace qualelia.CaptureCAM.Utility
 
         class ChangedEvent : EventDescriptor
         {
+            static readonly ConditionalWeakTable<Binding, object> convertingBindings = new ConditionalWeakTable<Binding, object>();
             readonly PropertyDescriptor property;
             readonly Dictionary<Tuple<object, Delegate>, PropertyChangedEventHandler> handlers = new Dictionary<Tuple<object, Delegate>, PropertyChangedEventHandler>();
 
@@ -77,6 +82,28 @@ namespace qualelia.CaptureCAM.Utility
                 lock (handlers)
                     handlers[Tuple.Create(component, value)] = handler;
                 source.PropertyChanged += handler;
+                Binding binding = value.Target as Binding;
+                TypeConverter converter = property.Converter;
+                if (binding != null && binding.FormattingEnabled && converter.GetType() != TypeDescriptor.GetConverter(property.PropertyType).GetType())
+                {
+                    object added;
+                    lock (convertingBindings)
+                    {
+                        if (convertingBindings.TryGetValue(binding, out added))
+                            return;
+                        convertingBindings.Add(binding, converter);
+                    }
+                    binding.Format += (sender, e) =>
+                    {
+                        if (e.Value != null && converter.CanConvertTo(e.DesiredType))
+                            e.Value = converter.ConvertTo(e.Value, e.DesiredType);
+                    };
+                    binding.Parse += (sender, e) =>
+                    {
+                        if (e.Value != null && converter.CanConvertFrom(e.Value.GetType()))
+                            e.Value = converter.ConvertFrom(e.Value);
+                    };
+                }
             }
 
             public override void RemoveEventHandler(object component, Delegate value)
