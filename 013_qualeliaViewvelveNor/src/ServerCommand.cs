@@ -184,6 +184,12 @@ namespace qualelia.View.velveNor
                 else
                     ErrorMessage = Resources.StatusForm_Error_OldServer;
             }
+            catch (System.Net.Sockets.SocketException)
+            {
+                // Mono's net.tcp channel throws the socket error itself where .NET wraps it in an
+                // EndpointNotFoundException: the server can't be reached.
+                ErrorMessage = Resources.StatusForm_Error_NotConnected;
+            }
             catch (OperationCanceledException)
             {
                 qualeliaLogger.DebugFormat("Command with ID {0} was cancelled on server {1}", Command, ServerAddress);

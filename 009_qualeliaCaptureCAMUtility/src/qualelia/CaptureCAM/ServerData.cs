@@ -335,7 +335,7 @@ namespace qualelia.CaptureCAM
     /// <summary>Commands of <see cref="ICCCommand.DoCommand"/>.</summary>
     public enum CommandID
     {
-        Protect = 1,
+        Protect = 0,
         Unprotect,
         Lock,
         Unlock,
