@@ -985,7 +985,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
             if (IsLoading)
                 this.ctsLoadingCams.Cancel();
 
-            CamDiagnosticsHelper.GetOrCreate().RemoveMonitor(this, Name);
+            CamDiagnosticsHelper.GetOrCreate().RemoveMonitor(this, Host);
             StopServiceController();
 
             serviceMonitors.Clear();
