@@ -130,6 +130,12 @@ namespace qualelia.Tests
     {
         const string Cam1 = "qualelia\\127.0.0.1|cam1";
         const string Cam2 = "qualelia\\127.0.0.1|cam2";
+        readonly ViewerServerFixture server;
+
+        public CamViewTests(ViewerServerFixture server)
+        {
+            this.server = server;
+        }
 
         static T Field<T>(object o, string name)
         {
@@ -290,7 +296,7 @@ namespace qualelia.Tests
                 {
                     var cams = LiveCams(view);
                     var camView = (CamView)view;
-                    DateTime from = DateTime.Now.AddMinutes(-1.5), to = from.AddSeconds(2);
+                    DateTime from = CCTimeConverter.ConvertToLocal(server.Server.State.Streams.Recordings["cam1"].Begin).AddSeconds(30), to = from.AddSeconds(2);
 
                     // one camera: folder and name entered, Export pressed, the dialog closes once done
                     camView.GetType().GetField("sendCam", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camView, cams[0]);
