@@ -1,9 +1,11 @@
 // PTZ control of one camera tile (qualelia.View.velveNor, where its callers look for it): PTZ mode by the mouse wheel button, pan/tilt by
 // dragging from the tile centre, zoom by the wheel, the overlay showing the move, mouse and joystick
-// settings, joystick button actions. The Axis joystick module is a device: with none attached
-// IsJoystickAvailable is false and the joystick has no buttons. The recording server's PTZ service
-// has no client in the build yet, so moves, presets and status reach no camera (GetPresets/GetStatus
-// answer null, as for a camera that does not answer).
+// settings, joystick button actions. The Axis joystick module is a device asked through its worker
+// (AxisJoystickWorker). Home, presets, status and moves go to the PTZ service (CCPTZClient) of the
+// tile's server for its camera, with the player's login, as the PTZ configuration calls it: Goto with
+// a null token for home or the preset token, GetPresets, GetStatus, and for a mouse move an
+// AbsoluteMove one step of the speed vector from the position the status reports. A failed call is
+// logged and answers null.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -150,13 +152,16 @@ namespace qualelia.View.velveNor
 
         private const int JoystickAxisCount = 3;
         private const float ZoomStep = 0.25f;
-
         /// <summary>
-        /// No Axis joystick module is attached in this build.
+        /// Part of the speed vector a mouse move request moves the camera by.
         /// </summary>
+        private const float MoveStep = 0.1f;
+
+        private static readonly AxisJoystickWorker joystickWorker = new AxisJoystickWorker();
+
         public static bool IsJoystickAvailable
         {
-            get { return false; }
+            get { return joystickWorker.IsActivated; }
         }
 
         private static readonly Dictionary<int, KeyValuePair<JoystickButtonActions, int>> sharedButtonActions = new Dictionary<int, KeyValuePair<JoystickButtonActions, int>>();
@@ -297,6 +302,14 @@ namespace qualelia.View.velveNor
         {
             if (cam != null)
                 cam.DoDrawPTZOverlay(false, x, y, z);
+            RemoteCall((client, qp) =>
+            {
+                PTZStatus status = client.GetStatus(qp.CameraId);
+                if (status == null || status.position == null)
+                    return;
+                var position = new PanTiltZoomVector() { x = status.position.x + x * MoveStep, y = status.position.y + y * MoveStep, z = status.position.z + z * MoveStep };
+                client.AbsoluteMoveV4(qp.CameraId, position, new PanTiltZoomVector(), qp.GetLoginData());
+            });
         }
 
         private void StopMove()
@@ -311,20 +324,58 @@ namespace qualelia.View.velveNor
         #region presets
         public void GotoHome()
         {
+            RemoteCall((client, qp) => client.GotoV4(qp.CameraId, null, new PanTiltZoomVector(), qp.GetLoginData()));
         }
 
         public void GotoPreset(string presetToken)
         {
+            RemoteCall((client, qp) => client.GotoV4(qp.CameraId, presetToken, new PanTiltZoomVector(), qp.GetLoginData()));
         }
 
         public PTZPreset[] GetPresets()
         {
-            return null;
+            return RemoteCall((client, qp) => client.GetPresets(qp.CameraId));
         }
 
         public PTZStatus GetStatus()
         {
-            return null;
+            return RemoteCall((client, qp) => client.GetStatus(qp.CameraId));
+        }
+        #endregion
+
+        #region remote methods
+        private void RemoteCall(Action<CCPTZClient, qualeliaPlayer> method)
+        {
+            RemoteCall((client, qp) => { method(client, qp); return true; });
+        }
+
+        /// <summary>
+        /// Opens a PTZ client on the tile's server for the call, as the player's diagnostics calls
+        /// do; a failure is logged and gives default.
+        /// </summary>
+        private T RemoteCall<T>(Func<CCPTZClient, qualeliaPlayer, T> method)
+        {
+            var qp = player as qualeliaPlayer;
+            if (qp == null)
+                return default(T);
+
+            CCPTZClient client = null;
+            try
+            {
+                client = new CCPTZClient(qp.Server);
+                client.Open();
+                return method(client, qp);
+            }
+            catch (Exception ex)
+            {
+                ex.HandleException("PTZ of camera <<{0}>> on server <<{1}>>", qp.CameraId ?? string.Empty, qp.Server ?? string.Empty);
+                return default(T);
+            }
+            finally
+            {
+                if (client != null)
+                    client.SafeClose();
+            }
         }
         #endregion
 
@@ -341,7 +392,7 @@ namespace qualelia.View.velveNor
 
         public string[] GetJoystickButtons()
         {
-            return new string[0];
+            return joystickWorker.GetButtonNames();
         }
 
         public JoystickButtonActions[] GetJoystickButtonActions()

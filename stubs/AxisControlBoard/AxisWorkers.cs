@@ -1,6 +1,6 @@
-// Stand-in for the Axis control board's device modules (jog dial, keypad), compiled into the viewer (013).
+// Stand-in for the Axis control board's device modules (jog dial, keypad, joystick), compiled into the viewer (013).
 // The modules are hardware: these workers are plain stand-ins for "no device attached" (never activated,
-// no button events), so the view's code runs without them.
+// no button events, no buttons), so the view's code runs without them.
 using System;
 
 namespace qualelia.View.velveNor
@@ -55,6 +55,19 @@ namespace qualelia.View.velveNor
         public void Dispose()
         {
             OnKeyPadButtonUp = null;
+        }
+    }
+
+    /// <summary>
+    /// Stand-in for the Axis joystick module: no device attached.
+    /// </summary>
+    internal class AxisJoystickWorker
+    {
+        public bool IsActivated { get { return false; } }
+
+        public string[] GetButtonNames()
+        {
+            return new string[0];
         }
     }
 }

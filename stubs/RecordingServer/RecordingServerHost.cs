@@ -78,7 +78,7 @@ namespace RecordingServer
             return CheckLogin(userName, password) && (!IsUserManagementOn || FindUser(userName).IsAllowed(cameraId, right));
         }
 
-        /// <summary>Cameras can't record without a licence.</summary>
+        /// <summary>Cameras can't record without a licence; a camera whose source settings don't disable PTZ reports PTZ (bit 0).</summary>
         public CameraStatus GetCameraStatus(CameraConfig camera)
         {
             return new CameraStatus
@@ -86,6 +86,7 @@ namespace RecordingServer
                 Id = camera.Id,
                 Name = camera.Name,
                 State = camera.Enabled ? CameraState.LicenseNotAvailable : CameraState.Disabled,
+                Capabilities = camera.Source != null && !camera.Source.DisablePTZ ? 1 : 0,
                 AltLiveStreams = new AltLiveStreamStatus[0],
             };
         }
