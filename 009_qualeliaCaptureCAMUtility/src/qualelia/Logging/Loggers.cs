@@ -35,10 +35,12 @@ namespace qualelia.Logging.Loggers
 			base.Open();
 		}
 
+		// A file whose stream is closed already (its finalizer ran first, when a context is finalized
+		// at exit) has nothing left to write.
 		public override void Close()
 		{
 			base.Close();
-			if (writer != null)
+			if (writer != null && writer.BaseStream.CanWrite)
 				writer.Dispose();
 			writer = null;
 		}
@@ -64,7 +66,7 @@ namespace qualelia.Logging.Loggers
 
 		protected override void FlushWritten()
 		{
-			if (writer != null)
+			if (writer != null && writer.BaseStream.CanWrite)
 				writer.Flush();
 		}
 
