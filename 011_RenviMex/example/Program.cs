@@ -1,5 +1,5 @@
 // Example host of the RenviMex SNMP agent: listens on 127.0.0.1 with a few values and a table, and with
-// --notify <port> sends a trap and an inform to a receiver on 127.0.0.1.
+// --notify <port> sends traps (v2c, v1) and informs to a receiver on 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -61,6 +61,9 @@ namespace RenviMexExample
                     trap.ConfigV2(receiver, "public", local);
                     var trapResult = trap.SendAsync(snmp.GetFullOidForUserOidSuffix("1"), "example trap").Result;
                     Console.WriteLine($"Trap sent: {trapResult.Success} {trapResult.Exception?.Message}");
+                    trap.ConfigV1(receiver, "public", local);
+                    trapResult = trap.SendAsync(snmp.GetFullOidForUserOidSuffix("1"), "example v1 trap").Result;
+                    Console.WriteLine($"Trap v1 sent from {local.Address}: {trapResult.Success} {trapResult.Exception?.Message}");
 
                     var inform = new QualeliaSnmpInform(snmp);
                     inform.ConfigV2(receiver, "public", local);

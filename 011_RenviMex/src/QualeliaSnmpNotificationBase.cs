@@ -110,6 +110,10 @@ namespace RenviMex
             {
                 AutodetectLocalIp();
             }
+            else
+            {
+                LocalIp = localEndPoint.Address;
+            }
         }
 
         public virtual void ConfigV2(IPEndPoint destinationEndPoint, string communityString,

@@ -1,5 +1,5 @@
 // Example host of brisaRia (the recording server's part, which is not here): starts the RTSP
-// server on 127.0.0.1 with one stand-in camera and one user, until Ctrl+C.
+// server on 127.0.0.1 with one stand-in camera and one user, until Ctrl+C; prints the client connections it lists.
 //   RtspCamera.exe [port] [user] [password]
 using System;
 using System.IO;
@@ -36,7 +36,10 @@ namespace RtspCamera
 
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-            stop.WaitOne();
+            // The client connections the server lists (as the recording server shows them), when they change.
+            for (int listed = 0; !stop.WaitOne(1000);)
+                if (server.GetClientConnections().Count != listed)
+                    Console.WriteLine("{0} client connection(s)", listed = server.GetClientConnections().Count);
 
             server.Stop();
             camera.Dispose();

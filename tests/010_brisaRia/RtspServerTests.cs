@@ -169,6 +169,7 @@ namespace qualelia.Tests
 		public void LiveSetupIsRefusedWithoutALicence()
 		{
 			string auth = BasicAuthorization(RtspServerFixture.User, RtspServerFixture.Password);
+			int connections = fixture.Server.GetClientConnections().Count;
 			var replies = Exchange(
 				"DESCRIBE " + Url("/cam1/live") + " RTSP/1.0\r\nCSeq: 1\r\n" + auth + "\r\n",
 				"SETUP " + Url("/cam1/live") + " RTSP/1.0\r\nCSeq: 2\r\n" + auth +
@@ -179,6 +180,7 @@ namespace qualelia.Tests
 			Assert.Contains("sprop-parameter-sets=", replies[0]);
 			Assert.StartsWith("RTSP/1.0 503 NoLicenseAvailable\r\n", replies[1]);
 			Assert.Equal(0u, fixture.Server.LicensedSessionCount);
+			Assert.Equal(connections, fixture.Server.GetClientConnections().Count); // the refused session is not kept
 		}
 	}
 }

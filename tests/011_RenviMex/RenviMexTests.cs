@@ -190,6 +190,12 @@ namespace qualelia.Tests
 				Assert.Equal(oid.ToString(), trapMessage.Pdu.Variables[1].Data.ToString()); // snmpTrapOID.0
 				Assert.Equal("camera lost", trapMessage.Pdu.Variables[2].Data.ToString());
 
+				trap.ConfigV1(receiverEndPoint, "public", local);
+				Assert.True(trap.SendAsync(oid, "camera lost").Result.Success);
+				var trapV1 = SnmpMessage.Decode(receiver.Receive(ref remote));
+				Assert.Equal(SnmpType.TrapV1Pdu, trapV1.Pdu.Type);
+				Assert.Equal(local.Address.GetAddressBytes(), trapV1.Pdu.AgentAddress); // the given local end point
+
 				var inform = new QualeliaSnmpInform(snmp);
 				inform.ConfigV2(receiverEndPoint, "public", local);
 				var informSent = inform.SendAsync(oid, "camera back");

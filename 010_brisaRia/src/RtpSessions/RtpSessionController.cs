@@ -160,8 +160,11 @@ namespace brisaRia.RtpSessions
                     }
 
                     // The SETUP request is passed to the new session, which builds the actual
-                    // reply.
-                    return session.HandleRequest(request);
+                    // reply; a session whose first SETUP is refused is not kept.
+                    IRtspResponse setupResponse = session.HandleRequest(request);
+                    if (setupResponse is RtspErrorResponse)
+                        this.DeleteSession(session);
+                    return setupResponse;
                 }
                     
                 if (request.Method == RtspMethod.OPTIONS)
