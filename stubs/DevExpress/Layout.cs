@@ -191,6 +191,7 @@ namespace DevExpress.XtraLayout
     {
         private Control control;
         private bool contentVisible = true;
+        private bool enabled = true;
 
         public LayoutControlItem() { }
         public LayoutControlItem(LayoutControl layoutControl, Control control) { Control = control; }
@@ -202,9 +203,12 @@ namespace DevExpress.XtraLayout
             {
                 control = value;
                 if (control != null && Owner != null && control.Parent != Owner) Owner.Controls.Add(control);
+                if (control != null && !enabled) control.Enabled = false;
                 Changed();
             }
         }
+        /// <summary>Enables or disables the item's control.</summary>
+        public bool Enabled { get { return enabled; } set { enabled = value; if (control != null) control.Enabled = value; } }
         public ContentAlignment ControlAlignment { get; set; } = ContentAlignment.MiddleLeft;
         public bool ContentVisible { get { return contentVisible; } set { contentVisible = value; Changed(); } }
         public bool FillControlToClientArea { get; set; } = true;
