@@ -80,10 +80,10 @@ namespace RecordingServer
             return new LicenseInfo { HasServerLicense = false, LicenseUsage = new LicenseUsage() };
         }
 
-        /// <summary>Nothing is recorded without a licence.</summary>
+        /// <summary>The camera's recorded time ranges.</summary>
         public CCSegment[] GetCameraSegments(string cameraId)
         {
-            return new CCSegment[0];
+            return state.Streams.GetSegments(cameraId);
         }
 
         public List<ClientConnectionInfo> GetClientConnections()
@@ -114,8 +114,8 @@ namespace RecordingServer
     }
 
     /// <summary>
-    /// Answers GetCaps (a bool[] by ServerCapability, binary-serialised as the client reads it);
-    /// every other diagnose type gets no answer.
+    /// Answers GetCaps (a bool[] by ServerCapability, binary-serialised as the client reads it) and
+    /// CameraStatistics (of the camera's recording); every other diagnose type gets no answer.
     /// </summary>
     public partial class RecordingService : ICCDiagnoseProvider
     {
@@ -132,6 +132,8 @@ namespace RecordingServer
                         answers.Add(stream.ToArray());
                     }
                 }
+                else if (request != null && request.Type == CCDiagnoseType.CameraStatistics)
+                    answers.Add(state.Streams.GetCameraStatistics(request.CameraId));
             }
             return answers;
         }
@@ -259,9 +261,14 @@ namespace RecordingServer
             callback.OperationFinished(id);
         }
 
+        /// <summary>The port of the GigE manager of this machine's encoder program (its PortNr setting, 9868 when unset).</summary>
         public int GetGigEDiagnosticsPort()
         {
-            return -1;
+            using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\qualelia\garreNix-CAM\qualeliaCapEncoder"))
+            {
+                object value = key == null ? null : key.GetValue("PortNr");
+                return value != null ? Convert.ToInt32(value) : 9868;
+            }
         }
     }
 

@@ -32,7 +32,7 @@ namespace RecordingServer
     }
 
     /// <summary>The streams of the server: recordings, live sessions and the sockets they use.</summary>
-    public class RecordingStreams : IDisposable
+    public partial class RecordingStreams : IDisposable
     {
         public const int Width = 64;
         public const int Height = 48;

@@ -113,6 +113,41 @@ namespace qualelia.Tests
             });
         }
 
+        /// <summary>
+        /// The Manager's GigE page: the recording server reports the port of the encoder program's GigE
+        /// manager (its port setting), where the diagnostics service lists the GigE camera.
+        /// </summary>
+        [Fact]
+        public void RecordingServerReportsTheGigEManagersPortWhereTheCameraIsListed()
+        {
+            WithPortSetting(19867, () =>
+            {
+                var vm = new StatusViewModel();
+                using (var server = new RecordingServer.RecordingServerHost("127.0.0.1"))
+                {
+                    try
+                    {
+                        server.Open();
+                        vm.StartManager();
+                        Assert.True(PumpUntil(() => vm.Status == GlobalStatus.Ready, 10000), "not ready: " + vm.Status);
+                        Guid id = DuplexClientFactory.InitCCManagementClient("127.0.0.1", new qualelia.CaptureCAM.ViewModel.ServerConfig.EmptyServerManagementCallback());
+                        int port = CCManagementDuplexClientFactory.GetGigEDiagnosticsPort(id);
+                        DuplexClientFactory.ClearClient(id);
+                        Assert.Equal(19867, port);
+                        List<GigECamera> cams = null;
+                        using (var client = new GigEDiagClient("127.0.0.1", port))
+                            Assert.True(PumpUntil(() => (cams = client.GetGigECams()) != null && cams.Count > 0, 10000), "no camera listed");
+                        Assert.Equal(CameraMac, Assert.Single(cams).DeviceData.MACAddress);
+                    }
+                    finally
+                    {
+                        vm.ExitThread();
+                        CGigEManager.ClearManager();
+                    }
+                }
+            });
+        }
+
         sealed class ValidationMessages : IWCFValidationCallback
         {
             public readonly List<string> Messages = new List<string>();

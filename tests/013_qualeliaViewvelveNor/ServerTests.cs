@@ -23,17 +23,23 @@ namespace qualelia.Tests
             server = fixture.Server;
         }
 
-        /// <summary>A monitor of the whole server and its licence, as the Manager's server entry is.</summary>
-        class ServerMonitor : ICamDiagnosticsMonitor
+        /// <summary>
+        /// A monitor of the whole server and its licence, as the Manager's server entry is; with requests, also
+        /// of cam1's statistics and recorded segments, as the camera overview's tabs are.
+        /// </summary>
+        class ServerMonitor : ICamDiagnosticsMonitor, IVideoSegmentMonitor
         {
             public CCStatus Status;
             public LicenseInfo License;
             public readonly ManualResetEventSlim GotLicense = new ManualResetEventSlim();
+            public List<DiagnoseRequest> Requests;
+            public List<byte[]> Statistics;
+            public CCSegment[] Segments;
 
             public bool ForceUpdate { get; set; }
             public bool MonitorCameraStatus { get { return true; } }
             public bool MonitorCameraStatusOnly { get { return false; } }
-            public bool MonitorCameraStatistics { get { return false; } }
+            public bool MonitorCameraStatistics { get { return Requests != null; } }
             public bool MonitorLicense { get { return true; } }
             public bool MonitorClientsInfo { get { return false; } }
             public string CameraIdToMonitor { get { return null; } }
@@ -42,8 +48,11 @@ namespace qualelia.Tests
             public void SetLicenseInfo(string servername, LicenseInfo licenseInfo) { License = licenseInfo; GotLicense.Set(); }
             public void SetClientsInfo(string servername, List<ClientConnectionInfo> clientsInfo) { }
             public void ConnectionLost(string servername) { }
-            public List<DiagnoseRequest> GetCameraStatisticsRequests() { return null; }
-            public void UpdateCameraStatistics(List<byte[]> diagnostics) { }
+            public List<DiagnoseRequest> GetCameraStatisticsRequests() { return Requests; }
+            public void UpdateCameraStatistics(List<byte[]> diagnostics) { Statistics = diagnostics; }
+            public string Server { get { return "127.0.0.1"; } }
+            public string CameraId { get { return "cam1"; } }
+            public void UpdateVideoSegments(CCSegment[] segments) { Segments = segments; }
         }
 
         [Fact]
@@ -64,6 +73,33 @@ namespace qualelia.Tests
             }
             finally
             {
+                helper.RemoveMonitor(monitor, "127.0.0.1");
+                helper.Dispose();
+            }
+        }
+
+        [Fact]
+        public void DiagnosticsHelperHandsTheCamerasStatisticsAndRecordedRangeToTheOverview()
+        {
+            var monitor = new ServerMonitor { Requests = new List<DiagnoseRequest> { new DiagnoseRequest { Type = CCDiagnoseType.CameraStatistics, CameraId = "cam1" } } };
+            CamDiagnosticsHelper helper = CamDiagnosticsHelper.GetOrCreate();
+            helper.AddMonitor(monitor, "127.0.0.1");
+            helper.AddPlayer(monitor);
+            try
+            {
+                Assert.True(PlayerTestHelper.Until(() => monitor.Statistics != null && monitor.Segments != null, 15000), "no statistics or segments");
+                Recording recording = server.State.Streams.Recordings["cam1"];
+                CCSegment segment = Assert.Single(monitor.Segments);
+                Assert.True(segment.Used && segment.Begin == recording.Begin && segment.End == recording.End);
+                // frame rate current, average, max, min (25 fps), bit rate, then a bit rate per second
+                var reader = new System.IO.BinaryReader(new System.IO.MemoryStream(Assert.Single(monitor.Statistics)));
+                Assert.Equal(new[] { 25f, 25f, 25f, 25f }, Enumerable.Range(0, 4).Select(i => reader.ReadSingle()).ToArray());
+                Assert.True(reader.ReadSingle() > 0);
+                Assert.Equal((8 + RecordingStreams.HistorySeconds) * 4, monitor.Statistics[0].Length);
+            }
+            finally
+            {
+                helper.RemovePlayer(monitor);
                 helper.RemoveMonitor(monitor, "127.0.0.1");
                 helper.Dispose();
             }

@@ -48,11 +48,12 @@ namespace qualelia.Capture.GigE
                 {
                     CGigEManager manager = CGigEManager.Instance;
                     manager.PortNr = port;
-                    // Both services share one listener (one binding) on the port.
+                    // Both services share one listener (one binding) on the port, on every address of
+                    // the machine ("localhost" listens on all), where the recording server's clients reach it.
                     NetTcpBinding binding = CreateBinding();
                     newHost = new ServiceHost(manager, new Uri[] { });
-                    newHost.AddServiceEndpoint(typeof(IGigEWCFControlService2), binding, ServiceUri("127.0.0.1", port, ControlServicePath));
-                    newHost.AddServiceEndpoint(typeof(IGigEWCFDiagService), binding, ServiceUri("127.0.0.1", port, DiagServicePath));
+                    newHost.AddServiceEndpoint(typeof(IGigEWCFControlService2), binding, ServiceUri("localhost", port, ControlServicePath));
+                    newHost.AddServiceEndpoint(typeof(IGigEWCFDiagService), binding, ServiceUri("localhost", port, DiagServicePath));
                     newHost.Open();
                     host = newHost;
                     return true;
