@@ -1,4 +1,5 @@
 using System;
+using qualelia.CaptureCAM.Util;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
 
 namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Onvif
@@ -26,6 +27,23 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Onvif
             Table.AddSpin("FrameRate", vm, "FrameRate", 1, int.MaxValue);
             Table.AddSpin("GopSize", vm, "GopSize", 1, int.MaxValue);
             Table.BindReadOnly(vm, "ReadOnly");
+            vm.CameraSettingsLoaded += OnCameraSettingsLoaded;
+        }
+
+        /// <summary>Once the camera is reached (login), its device, profiles and transport are read into the page.</summary>
+        private void OnCameraSettingsLoaded(object sender, EventArgs e)
+        {
+            bool done;
+            this.SafeInvoke(new EventHandler(OnCameraSettingsLoaded), out done, sender, e);
+            if (done) return;
+            _config.RefreshSettings();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                _config.CameraSettingsLoaded -= OnCameraSettingsLoaded;
+            base.Dispose(disposing);
         }
 
         /// <summary>The media profile and what it streams.</summary>
