@@ -139,7 +139,8 @@ namespace DevExpress.XtraEditors
         /// <summary>Sets the value, asking EditValueChanging first; refreshes the shown value when pushValue.</summary>
         protected bool SetEditValue(object value, bool pushValue)
         {
-            if (Equals(editValue, value)) return true;
+            // null and DBNull are one empty value (Mono's bindings push DBNull for a null source value)
+            if (Equals(editValue, value) || (editValue == null || editValue is DBNull) && (value == null || value is DBNull)) return true;
             ChangingEventArgs args = new ChangingEventArgs(editValue, value);
             EditValueChanging?.Invoke(this, args);
             if (!properties.RaiseEditValueChanging(this, args)) { if (!pushValue) UpdateInner(); return false; }
@@ -774,7 +775,7 @@ namespace DevExpress.XtraEditors
         private decimal Clamp(decimal value)
         {
             RepositoryItemSpinEdit p = Properties;
-            if (p.MinValue != 0 || p.MaxValue != 0) { if (value < p.MinValue) value = p.MinValue; if (value > p.MaxValue) value = p.MaxValue; }
+            if (p.MinValue != 0 || p.MaxValue != 0) { if (value > p.MaxValue) value = p.MaxValue; if (value < p.MinValue) value = p.MinValue; }
             return value;
         }
 

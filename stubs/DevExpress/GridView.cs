@@ -145,8 +145,10 @@ namespace DevExpress.XtraGrid.Views.Base
                 CustomUnboundColumnData?.Invoke(this, args);
                 return args.Value;
             }
-            PropertyDescriptor property = FindProperty(row, column.FieldName);
-            return property?.GetValue(row);
+            // a field name may be a path through nested objects (DeviceData.MACAddress)
+            object value = row;
+            foreach (string name in column.FieldName.Split('.')) value = FindProperty(value, name)?.GetValue(value);
+            return value;
         }
 
         private static PropertyDescriptor FindProperty(object row, string fieldName)

@@ -392,8 +392,10 @@ namespace DevExpress.XtraEditors.Repository
     public class RepositoryItemSpinEdit : RepositoryItemButtonEdit
     {
         public override string EditorTypeName { get { return "SpinEdit"; } }
-        public decimal MinValue { get; set; }
-        public decimal MaxValue { get; set; }
+        private decimal minValue, maxValue;
+        /// <summary>The editor takes a new limit at once (as its value is set by bindings in between).</summary>
+        public decimal MinValue { get { return minValue; } set { minValue = value; OnPropertiesChanged(); } }
+        public decimal MaxValue { get { return maxValue; } set { maxValue = value; OnPropertiesChanged(); } }
         public decimal Increment { get; set; } = 1m;
         public bool IsFloatValue { get; set; } = true;
         public bool AllowMouseWheel { get; set; } = true;
