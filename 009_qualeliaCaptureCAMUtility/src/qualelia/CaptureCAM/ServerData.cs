@@ -366,7 +366,6 @@ namespace qualelia.CaptureCAM
         [EnumMember] GigeESimpleSlave = 9,
         [EnumMember] GigeE = 10,
         [EnumMember] GigeM = 11,
-        [EnumMember] Gige = 12,
         [EnumMember] Composite = 13,
         [EnumMember] VirtualStream = 14,
         [EnumMember] VirtualStreamCopy = 15,
@@ -386,7 +385,8 @@ namespace qualelia.CaptureCAM
         Cebus = GigeESimple,
         CebusSlave = GigeESimpleSlave,
         GigeCvb = GigeE,
-        GigE = Gige,
+        Gige = GigeM,
+        GigE = GigeM,
     }
 
     [DataContract]

@@ -88,7 +88,6 @@ namespace qualelia.CaptureCAM
                 case CameraType.GigeE:
                     return new CCvbGigECamSourceConfig();
                 case CameraType.GigeM:
-                case CameraType.Gige:
                     return new CGigECamSourceConfig();
                 default:
                     return new CameraSourceConfig();
