@@ -1,5 +1,14 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
+using qualelia.Capture.MachineVision;
 using qualelia.CaptureCAM;
+using qualelia.CaptureCAM.HMI;
+using qualelia.CaptureCAM.Properties;
+using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
 using qualelia.CaptureCAM.ViewModel.LiveView;
 using RecordingServer;
 using Xunit;
@@ -54,6 +63,126 @@ namespace qualelia.Tests
             CCCamera entry = Assert.Single(AddServer("127.0.0.1", out loaded));
             Assert.False(loaded);
             Assert.Equal(qualelia.CaptureCAM.Properties.Resources.CCServer_CannotConnectToServer, entry.ErrorMsg);
+        }
+
+        /// <summary>Runs a camera page's login check as the wizard's Next does; null when it succeeded, else its message.</summary>
+        static string Login(BaseNetworkSource source)
+        {
+            var done = new TaskCompletionSource<string>();
+            source.ChallengeLogin((ok, message) => done.TrySetResult(ok ? null : message), null, CancellationToken.None, false);
+            Assert.True(done.Task.Wait(60000), "login check did not end");
+            return done.Task.Result;
+        }
+
+        static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 300 && !condition(); i++)
+                Thread.Sleep(100);
+            return condition();
+        }
+
+        /// <summary>
+        /// The Axis access page: a wrong password is a failed login; with the right one the page reads what the
+        /// camera reports (model, firmware, resolutions, PTZ) from its parameters.
+        /// </summary>
+        [Fact]
+        public void AxisPageLogsInAndReadsTheCameraParameters()
+        {
+            using (var camera = new AxisCamera.AxisCamera(18080, "root", "pass"))
+            {
+                camera.Start();
+                var source = new AxisSource(new AxisSourceConfig());
+                source.Address.UpdateAddress("127.0.0.1:18080");
+                source.UserName = "root";
+                source.Pwd = "wrong";
+                Assert.Equal(Resources.NetworkCameraConfiguration_AccessLoginFailed, Login(source));
+
+                source.Pwd = "pass";
+                Assert.Null(Login(source));
+                var config = (AxisSourceConfig)source.CamSourceConfig;
+                Assert.Equal(camera.Parameters["root.Brand.ProdFullName"], config.CameraModel);
+                Assert.Equal(camera.Parameters["root.Properties.Firmware.Version"], config.CameraFirmware);
+                Assert.Equal(camera.Parameters["root.Properties.Image.Resolution"].Split(','), config.AvailableResolutions);
+                Assert.True(config.Capabilities.SupportsPTZ);
+            }
+        }
+
+        /// <summary>
+        /// The RTSP page against GStreamer's RTSP server (stubs/GstRtspCamera): a wrong password is a failed
+        /// login; with the right one the page plays the stream (RTP over UDP) and measures its GOP (10) and size.
+        /// </summary>
+        [Fact]
+        public void RtspPageLogsInAndMeasuresTheStream()
+        {
+            string script = Path.Combine(Path.GetDirectoryName(typeof(ManagerServerTests).Assembly.Location), "..", "stubs", "GstRtspCamera", "rtsp-camera.py");
+            using (Process camera = Process.Start(new ProcessStartInfo("/usr/bin/python3", script + " 18654 admin secret 10") { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                try
+                {
+                    Assert.StartsWith("rtsp://127.0.0.1:18654/live", camera.StandardOutput.ReadLine());
+                    var source = new RtspSource(new OnvifSourceConfig());
+                    source.Address.UpdateAddress("127.0.0.1:18654/live");
+                    source.UserName = "admin";
+                    source.Pwd = "wrong";
+                    Assert.Equal(Resources.NetworkCameraConfiguration_AccessLoginFailed, Login(source));
+
+                    source.Pwd = "secret";
+                    Assert.Null(Login(source));
+                    var device = (qualelia.OnvifLib.Rtsp.RTSPDevice)typeof(RtspSource).GetField("device", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(source);
+                    Assert.Equal(10, device.GOPSize);
+                    Assert.Equal(320, device.Width);
+                    Assert.Equal(240, device.Height);
+                }
+                finally
+                {
+                    camera.Kill();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The HMI page at a typed host and port: it lists the agent's cameras with its desktop, and the
+        /// preview is a screenshot of that desktop.
+        /// </summary>
+        [Fact]
+        public void HmiPageListsTheAgentsCamerasAndShowsItsScreen()
+        {
+            using (var agent = new HmiAgent.HmiAgent(14822, "Line 1"))
+            {
+                agent.Start();
+                var source = new HMISource(new HMICameraConfig()) { HostAddress = "127.0.0.1", PortNr = 14822 };
+                source.DiscoverCamerasOnHost();
+                Assert.True(WaitFor(() => source.DesktopInfoes.Count > 0 && !source.IsDicovering), "no HMI camera listed");
+                CameraDesktopInfoPair camera = Assert.Single(source.DesktopInfoes);
+                Assert.Equal("Line 1", camera.CameraName);
+                Assert.Equal(14822, camera.Desktop.WCFPort);
+
+                source.SelectedCamera = camera;
+                DesktopInfo desktop;
+                using (var screenshot = Image.FromStream(new MemoryStream(source.GetScreenShotOnCurrentSelection(out desktop))))
+                    Assert.Equal(desktop.VirtualScreen.Size, screenshot.Size);
+            }
+        }
+
+        /// <summary>
+        /// The machine vision page at a typed host and port: it loads the host's programs and their video
+        /// outputs.
+        /// </summary>
+        [Fact]
+        public void MachineVisionPageLoadsTheHostsPrograms()
+        {
+            using (var host = new MachineVisionHost.MachineVisionHost(14830))
+            {
+                host.LoadProgram("Inspection", 640, 480);
+                host.Start();
+                var source = new MachineVisionSource(new MachineVisionSourceConfig()) { HostName = "127.0.0.1", PortNr = 14830 };
+                source.ValidateSelectedServerLocation();
+                Assert.True(WaitFor(() => source.SelectedServer != null), "host not loaded");
+                Assert.Equal(MVGeneralStatus.Loaded, source.SelectedServer.Status);
+                var program = Assert.Single(source.ProgramList);
+                Assert.Equal("Inspection", program.Name);
+                Assert.Equal(14831, Assert.Single(program.VideoOutputs).PortNr);
+            }
         }
     }
 }
