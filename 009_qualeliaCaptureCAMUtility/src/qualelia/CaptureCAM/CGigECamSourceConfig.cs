@@ -17,6 +17,8 @@ namespace qualelia.CaptureCAM
     {
         public CGigECamSourceConfig()
         {
+            // this class as it is is the MIL camera's (CameraType.GigeM); the CVB and eBUS configs set their SDK
+            ActiveGigESDK = GigESDK.MIL;
             DeviceNumber = -1;
             EncConfig = new EncoderConfig();
             GopSize = 30;
