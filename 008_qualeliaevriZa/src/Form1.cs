@@ -8,7 +8,7 @@ using qualelia.CaptureCAM.Utility;
 namespace qualelia.evriZa
 {
 	/// <summary>
-	/// The support-file window: packs the client's log folder into a time-stamped zip file, in the folder
+	/// The support-file window: packs the Manager's log folder (below the user's application data) into a time-stamped zip file, in the folder
 	/// used last time or in one the user picks.
 	/// </summary>
 	public class Form1 : Form
@@ -45,7 +45,7 @@ namespace qualelia.evriZa
 		public string CreateSupportFile(string folder)
 		{
 			string file = Path.Combine(folder, string.Format("SupportFile_{0:yyyyMMdd_HHmmss}.zip", DateTime.Now));
-			string logFolder = CPath.GetAbsolutePath("log");
+			string logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "qualelia", "garreNix", "Manager", "log");
 			using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
 			{
 				if (Directory.Exists(logFolder))

@@ -1,5 +1,12 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using qualelia.CaptureCAM;
+using qualelia.CaptureCAM.Utility;
+using qualelia.CaptureCAM.ViewModel.LiveView.Channel;
 using qualelia.CaptureCAM.ViewModel.LiveView;
 using RecordingServer;
 using Xunit;
@@ -54,6 +61,50 @@ namespace qualelia.Tests
             CCCamera entry = Assert.Single(AddServer("127.0.0.1", out loaded));
             Assert.False(loaded);
             Assert.Equal(qualelia.CaptureCAM.Properties.Resources.CCServer_CannotConnectToServer, entry.ErrorMsg);
+        }
+
+        /// <summary>
+        /// Behind the licence check (the cameras handed to the server as its camera load does past
+        /// it): a camera dragged from the Manager's server tree and dropped into the Manager's view,
+        /// and one double-clicked (added), become tiles that play.
+        /// </summary>
+        [Fact]
+        public void CameraDroppedOrDoubleClickedIntoTheViewPlays()
+        {
+            using (new ViewerServerFixture())
+            {
+                Assert.True(LiveConfig.Instance.AddServer("127.0.0.1").Wait(30000));
+                CCServer server = LiveConfig.Instance.GetServerInfo(CCServer.QualeliaServerPrefix + "127.0.0.1");
+                server.Cameras.Clear();
+                server.Cameras.AddRange(new[] { "cam1", "cam2" }.Select(id => new CCCamera(server.Name, id, id, true, server)));
+                var views = new CamViewManager((qualelia.View.velveNor.DevExpressRibbonProvider)null);
+                var form = new Form { Size = new Size(800, 600) };
+                try
+                {
+                    views.CamViewControl.Dock = DockStyle.Fill;
+                    form.Controls.Add(views.CamViewControl);
+                    form.Show();
+                    // the drop, as LiveViewControl's drag hands it over
+                    Control tree = (Control)views.CamViewControl.GetType().GetField("aaTree", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(views.CamViewControl);
+                    var drag = new DragEventArgs(new DataObject(new DraggedTreeNode(server.Cameras[0].ChannelId, new List<IDraggableObject> { server.Cameras[0] }, Point.Empty, null)), 0, 100, 100, DragDropEffects.Copy, DragDropEffects.None);
+                    foreach (string raise in new[] { "OnDragEnter", "OnDragDrop" })
+                        tree.GetType().GetMethod(raise, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { drag });
+                    Assert.Equal(DragDropEffects.Copy, drag.Effect);
+                    var cams = (IEnumerable<qualelia.View.velveNor.CamControl>)views.CamViewControl.GetType().GetField("cams", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(views.CamViewControl);
+                    Assert.True(PlayerTestHelper.Until(() => cams.Count() == 1, 5000), "the dropped camera is no tile");
+                    // the view's Live button, then a double-click on the second camera
+                    views.CamViewControl.GetType().GetMethod("ChangeLiveAll", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(views.CamViewControl, new object[] { true });
+                    views.AddCamera(server.Cameras[1].ChannelId);
+                    Assert.True(PlayerTestHelper.Until(() => cams.Count() == 2 && cams.All(c => c.IsLiveMode && c.CamPlayer.VideoOk), 15000), "no two playing tiles");
+                    Assert.Equal(new[] { "cam1", "cam2" }, cams.Select(c => c.GetCameraName()).ToArray());
+                }
+                finally
+                {
+                    form.Close();
+                    views.Dispose();
+                    LiveConfig.Instance.RemoveServer(server);
+                }
+            }
         }
     }
 }

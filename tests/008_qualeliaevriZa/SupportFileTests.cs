@@ -10,13 +10,14 @@ namespace qualelia.Tests
 {
 	public class SupportFileTests
 	{
+		/// <summary>The support file holds the Manager's log files (the folder its logger writes to).</summary>
 		[Fact]
 		public void SupportFileGoesToTheLastFolderWithTheLogs()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Directory.CreateDirectory(folder);
-			Directory.CreateDirectory(CPath.GetAbsolutePath("log"));
-			File.WriteAllText(Path.Combine(CPath.GetAbsolutePath("log"), "support-test.txt"), "line");
+			Directory.CreateDirectory(ClientPath.GetAbsolutePath("log"));
+			File.WriteAllText(Path.Combine(ClientPath.GetAbsolutePath("log"), "support-test.txt"), "line");
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\qualelia\\garreNix-CAM\\evriZa"))
 				key.SetValue("LastPath", folder);
 

@@ -1080,7 +1080,7 @@ namespace qualelia.CaptureCAM.Controls
 			{
 				// The folder is resolved under LocalAppData. A missing folder is reported through
 				// the error form rather than opening Explorer.
-				var dir = Path.Combine(Environment.GetEnvironmentVariable("LocalAppData"), @"qualelia\garreNix\Manager\log");
+				var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "qualelia", "garreNix", "Manager", "log");
 				if (!Directory.Exists(dir)) throw new Exception($"Directory {dir} not found");
 				Process.Start(dir);
 			}
@@ -1094,7 +1094,7 @@ namespace qualelia.CaptureCAM.Controls
 		{
 			try
 			{
-				var dir = Path.Combine(Environment.GetEnvironmentVariable("LocalAppData"), @"qualelia\garreNix\log");
+				var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "qualelia", "garreNix", "Log");
 				if (!Directory.Exists(dir)) throw new Exception($"Directory {dir} not found");
 				Process.Start(dir);
 			}

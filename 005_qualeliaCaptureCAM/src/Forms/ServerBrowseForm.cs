@@ -358,14 +358,14 @@ namespace qualelia.CaptureCAM.Forms
             {
                 using (var l = this.searchServersLock.AcquireLock())
                 {
-                    // Result rethrows a faulted or cancelled search as an exception, which lands
-                    // in the catch and shows the failure message.
-                    var servers = retrieveTask.Result;
-
                     // Searching must be cleared before ShowDiscoveryInfo, which returns without
                     // doing anything while IsSearchingServers is true. Otherwise the result
                     // message would never appear.
                     this.SetIsSearchingServersSafe(false);
+                    // Result rethrows a faulted or cancelled search as an exception, which lands
+                    // in the catch and shows the failure message.
+                    var servers = retrieveTask.Result;
+
                     // append is false, so the grid holds exactly the search result and nothing
                     // discovered earlier.
                     this.LoadInGrid(servers, false);

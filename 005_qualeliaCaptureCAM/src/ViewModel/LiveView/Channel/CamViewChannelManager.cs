@@ -58,6 +58,10 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView.Channel
                     // Only the first dragged id is used; an empty drag returns null.
                     return drag.Ids.Length > 0 ? drag.Ids[0] : null;
                 }
+                // a camera dragged from the Manager's server tree
+                var node = dataObject.GetData(typeof(DraggedTreeNode)) as DraggedTreeNode;
+                if (node != null)
+                    return node.ChannelId;
 
                 return null;
             }

@@ -20,7 +20,8 @@ namespace qualelia.Client.Data
         Combi,
         TechnologyCurve,
         VideoServer,
-        Camera,
+        // a camera is the view's signal: dropped (Signal) or added (Camera) it becomes a tile
+        Camera = Signal,
         Video = Camera,
     }
 
