@@ -64,6 +64,25 @@ namespace qualelia.Tests
         }
 
         /// <summary>
+        /// A server search that fails (the Search button's search task faults) ends the search: the
+        /// failure message shows and Search can be pressed again.
+        /// </summary>
+        [Fact]
+        public void FailedServerSearchSaysSoAndCanBeRepeated()
+        {
+            using (var form = new qualelia.CaptureCAM.Forms.ServerBrowseForm())
+            {
+                form.Show();
+                form.IsSearchingServers = true;
+                var failed = Task.FromException<List<CCDiscoverdServer>>(new System.TimeoutException());
+                form.GetType().GetMethod("SearchServersFinished", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { failed });
+                Assert.False(form.IsSearchingServers);
+                Assert.Equal(qualelia.CaptureCAM.Properties.Resources.DiscoverServer_Loading_Error, form.FeedbackSearchServers);
+                Assert.True(((Control)form.GetType().GetField("btnSearch", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Enabled);
+            }
+        }
+
+        /// <summary>
         /// Behind the licence check (the cameras handed to the server as its camera load does past
         /// it): a camera dragged from the Manager's server tree and dropped into the Manager's view,
         /// and one double-clicked (added), become tiles that play.

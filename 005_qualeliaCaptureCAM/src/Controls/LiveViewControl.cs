@@ -1074,6 +1074,13 @@ namespace qualelia.CaptureCAM.Controls
 			}
 		}
 
+		// Mono's shell execute finds the desktop's opener but does not run it: there the folder goes to xdg-open itself.
+		static void OpenFolder(string dir)
+		{
+			if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", $"\"{dir}\"");
+			else Process.Start(dir);
+		}
+
 		private void bbiManagerLog_ItemClick(object sender, ItemClickEventArgs e)
 		{
 			try
@@ -1082,7 +1089,7 @@ namespace qualelia.CaptureCAM.Controls
 				// the error form rather than opening Explorer.
 				var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "qualelia", "garreNix", "Manager", "log");
 				if (!Directory.Exists(dir)) throw new Exception($"Directory {dir} not found");
-				Process.Start(dir);
+				OpenFolder(dir);
 			}
 			catch(Exception ex)
 			{
@@ -1096,7 +1103,7 @@ namespace qualelia.CaptureCAM.Controls
 			{
 				var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "qualelia", "garreNix", "Log");
 				if (!Directory.Exists(dir)) throw new Exception($"Directory {dir} not found");
-				Process.Start(dir);
+				OpenFolder(dir);
 			}
 			catch (Exception ex)
 			{
