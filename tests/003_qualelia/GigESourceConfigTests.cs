@@ -7,7 +7,7 @@ using Xunit;
 namespace qualelia.Tests
 {
     /// <summary>
-    /// The GigE source settings per SDK (CVB, eBUS, eBUS multicast slave) as the server
+    /// The GigE source settings per SDK (CVB, eBUS, eBUS multicast slave, MIL) as the server
     /// configuration carries them, and the SDK checks the Manager's GigE settings page makes.
     /// </summary>
     public class GigESourceConfigTests
@@ -20,6 +20,7 @@ namespace qualelia.Tests
             ((CGigECamSourceConfig)cvb.Source).CameraMAC = 0x00010DC00003UL;
             configuration.Cameras.Add(cvb);
             configuration.Cameras.Add(new CameraConfig(CameraType.CebusSlave, true) { Id = "2", Name = "Copy" });
+            configuration.Cameras.Add(new CameraConfig(CameraType.Gige, true) { Id = "3", Name = "Matrox" });
 
             string file = Path.GetTempFileName();
             try
@@ -33,6 +34,8 @@ namespace qualelia.Tests
                 var copy = Assert.IsType<CebusSlaveSourceConfig>(loaded.Cameras[1].Source);
                 Assert.True(copy.IsSlave);
                 Assert.Equal(GigESDK.eBUS, copy.ActiveGigESDK);
+                Assert.Equal(CameraType.GigeM, loaded.Cameras[2].CamType);   // the wizard's MIL type
+                Assert.Equal(GigESDK.MIL, Assert.IsType<CGigECamSourceConfig>(loaded.Cameras[2].Source).ActiveGigESDK);
             }
             finally
             {
