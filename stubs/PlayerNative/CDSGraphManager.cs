@@ -323,7 +323,8 @@ namespace qualelia.CaptureCAM
                 if (master != null)
                 {
                     long masterStamp = master.TimeStamp;
-                    bool bReverse = Speed < 0;
+                    // a paused reverse replay has the rate -0.0: its sign gives the direction
+                    bool bReverse = BitConverter.DoubleToInt64Bits(Speed) < 0;
                     if (masterStamp == 0 || (bReverse ? frame.Begin >= masterStamp : frame.Begin <= masterStamp))
                         return true;
                     wake.WaitOne(10);

@@ -170,6 +170,32 @@ namespace qualelia.Tests
         }
 
         [Fact]
+        public void PausedSlaveFollowsItsMastersStepBackAndStays()
+        {
+            using (Form form = new Form())
+            using (CCPlayer master = PlayerTestHelper.Open(form, "pw"))
+            using (CCPlayer slave = PlayerTestHelper.Open(form, "pw"))
+            {
+                slave.Location = new Point(320, 0);
+                master.PreferredSynchronizationMaster = master.Id;
+                slave.PreferredSynchronizationMaster = master.Id;
+                long at = server.Begin + 10 * 10000000L, back = at - RecordingStreams.FrameDuration;
+                master.ReplaySpeed = 0;
+                master.GotoTimeCode = at;
+                master.Command = CCPlayerCommand.Replay;
+                Assert.True(PlayerTestHelper.Until(() => master.IsSynchronizationMaster && master.CurrentTimeCode == at && slave.CurrentTimeCode == at, 10000), "the slave does not show its paused master's frame");
+
+                master.Seek(-1);
+                Assert.True(PlayerTestHelper.Until(() => master.CurrentTimeCode == back && slave.CurrentTimeCode == back, 5000),
+                    "a step back: master " + (master.CurrentTimeCode - at) + ", slave " + (slave.CurrentTimeCode - at));
+                PlayerTestHelper.Until(() => false, 1000);
+                Assert.Equal(back, slave.CurrentTimeCode);
+                master.PreferredSynchronizationMaster = Guid.Empty;
+                slave.PreferredSynchronizationMaster = Guid.Empty;
+            }
+        }
+
+        [Fact]
         public void ExportWritesTheTimeRangeToAFile()
         {
             string file = Path.Combine(Path.GetTempPath(), "qualelia-export-" + Guid.NewGuid() + ".mp4");
