@@ -340,6 +340,42 @@ namespace qualelia.Tests
             }
         }
 
+        /// <summary>
+        /// Tiles with no video (live refused: no licence) have no time yet: the all-cameras export
+        /// dialog lists both cameras with the last minute as its range.
+        /// </summary>
+        [Fact]
+        public void TilesWithoutVideoOpenTheAllCamerasExportOnTheLastMinute()
+        {
+            server.Server.State.Streams.LiveRegistrator = cameraId => false;
+            ICamView3 view;
+            try
+            {
+                using (Form form = CreateViewer(out view))
+                {
+                    var cams = Field<System.Collections.ObjectModel.ObservableCollection<CamControl>>(view, "cams");
+                    Assert.True(PlayerTestHelper.Until(() => cams.Count == 2, 5000), "no two tiles");
+                    Call(view, "ChangeLiveAll", true);
+                    PlayerTestHelper.Until(() => false, 1000);
+                    Assert.All(cams, c => Assert.Equal(DateTime.MinValue, c.CurrentTime));
+                    var camView = (CamView)view;
+                    camView.SelectAll_Click(null, EventArgs.Empty);
+                    WithModal<MultiExportForm>(() => camView.OnExportVideoAllCams(null, EventArgs.Empty), dialog =>
+                    {
+                        Assert.Equal(2, Field<ExportCamControlDataCollection>(dialog, "data").ExportData.Count);
+                        DateTime stop = Field<RippleDateTimePicker>(dialog, "dpStop").Value;
+                        Assert.True(Math.Abs((DateTime.Now - stop).TotalSeconds) < 60, "range ends at " + stop);
+                        Assert.Equal(stop.AddMinutes(-1), Field<RippleDateTimePicker>(dialog, "dpStart").Value);
+                    });
+                    view.Dispose();
+                }
+            }
+            finally
+            {
+                server.Server.State.Streams.LiveRegistrator = cameraId => true;
+            }
+        }
+
         [Fact]
         public void CamViewShowsTwoCamerasLiveThenReplay()
         {

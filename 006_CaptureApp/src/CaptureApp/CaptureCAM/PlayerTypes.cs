@@ -65,7 +65,8 @@ namespace qualelia.CaptureCAM
     }
 
     /// <summary>
-    /// Time codes of the server: 100 ns units since 1601-01-01 UTC (Windows file time).
+    /// Time codes of the server: 100 ns units since 1601-01-01 UTC (Windows file time); 0 is no time
+    /// (a player with no frame yet), DateTime.MinValue to the callers.
     /// </summary>
     public static class CCTimeConverter
     {
@@ -76,6 +77,8 @@ namespace qualelia.CaptureCAM
 
         public static DateTime ConvertToLocal(long timestamp)
         {
+            if (timestamp == 0)
+                return DateTime.MinValue;
             return DateTime.FromFileTimeUtc(timestamp).ToLocalTime();
         }
 
