@@ -97,6 +97,10 @@ namespace qualelia.Tests
         public ViewerServerFixture()
         {
             CCPlayer.Initialize(false, Path.Combine(Path.GetTempPath(), "qualelia-viewer-tests"), true, "4.0.4");
+            // The server runs in this process, and Mono's net.tcp holds a pool thread for each open session
+            // and each opening client; past its minimum the pool adds threads slowly, so late in a full run
+            // the players' streams and exports waited seconds for one. The run gets its threads at once.
+            ThreadPool.SetMinThreads(64, 64);
             // The server's port is shared with other test runs on this machine: wait (bounded) for it.
             for (int attempt = 0; ; attempt++)
             {
