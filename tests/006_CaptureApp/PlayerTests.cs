@@ -23,6 +23,7 @@ namespace qualelia.Tests
         public PlayerServerFixture()
         {
             CCPlayer.Initialize(false, Path.Combine(Path.GetTempPath(), "qualelia-player-tests"), true, "4.0.4");
+            ThreadPool.SetMinThreads(64, 64); // the server's sessions in this process hold pool threads (ViewerServerFixture)
             Server = new RecordingServerHost("127.0.0.1");
             Server.State.Configuration.Cameras.Add(new CameraConfig { Id = "cam1", Name = "Camera 1", Enabled = true, CamType = CameraType.Onvif });
             Server.State.Users["admin"] = "pw";
