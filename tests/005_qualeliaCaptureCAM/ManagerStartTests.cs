@@ -82,5 +82,21 @@ namespace qualelia.Tests
             }
             Assert.True(form.IsDisposed);
         }
+
+        /// <summary>
+        /// Each resource the Manager gives a file dialog as its Filter (layouts, server configuration,
+        /// users, status export, GigE settings files) is one the dialog takes.
+        /// </summary>
+        [Fact]
+        public void FileDialogsTakeTheManagersFilters()
+        {
+            using (var dialog = new OpenFileDialog())
+                foreach (string filter in new[] { qualelia.CaptureCAM.Properties.Resources.FileFilter_Load_LayoutFiles,
+                    qualelia.CaptureCAM.Properties.Resources.FileFilter_Save_LayoutFiles, qualelia.CaptureCAM.Properties.Resources.FileFilter_ServerConfig,
+                    qualelia.CaptureCAM.Properties.Resources.FileFilter_Load_UserManagementFiles, qualelia.CaptureCAM.Properties.Resources.ExportToTextFileFilter,
+                    qualelia.CaptureCAM.Properties.Resources.GigeVisionConfig_OpenFileFilter_eBUS, qualelia.CaptureCAM.Properties.Resources.GigeVisionConfig_OpenFileFilter_CVB,
+                    qualelia.CaptureCAM.Properties.Resources.GigeVisionConfig_OpenFileFilter_MIL })
+                    dialog.Filter = filter;
+        }
     }
 }
