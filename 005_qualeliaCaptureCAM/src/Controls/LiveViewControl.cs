@@ -1074,15 +1074,22 @@ namespace qualelia.CaptureCAM.Controls
 			}
 		}
 
+		// Mono's shell execute finds the desktop's opener but does not run it: there the folder goes to xdg-open itself.
+		static void OpenFolder(string dir)
+		{
+			if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", $"\"{dir}\"");
+			else Process.Start(dir);
+		}
+
 		private void bbiManagerLog_ItemClick(object sender, ItemClickEventArgs e)
 		{
 			try
 			{
 				// The folder is resolved under LocalAppData. A missing folder is reported through
 				// the error form rather than opening Explorer.
-				var dir = Path.Combine(Environment.GetEnvironmentVariable("LocalAppData"), @"qualelia\garreNix\Manager\log");
+				var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "qualelia", "garreNix", "Manager", "log");
 				if (!Directory.Exists(dir)) throw new Exception($"Directory {dir} not found");
-				Process.Start(dir);
+				OpenFolder(dir);
 			}
 			catch(Exception ex)
 			{
@@ -1094,9 +1101,9 @@ namespace qualelia.CaptureCAM.Controls
 		{
 			try
 			{
-				var dir = Path.Combine(Environment.GetEnvironmentVariable("LocalAppData"), @"qualelia\garreNix\log");
+				var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "qualelia", "garreNix", "Log");
 				if (!Directory.Exists(dir)) throw new Exception($"Directory {dir} not found");
-				Process.Start(dir);
+				OpenFolder(dir);
 			}
 			catch (Exception ex)
 			{
