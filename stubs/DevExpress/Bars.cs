@@ -276,7 +276,7 @@ namespace DevExpress.XtraBars
                 ToolStripItem item;
                 if (ActAsDropDown || inMenu)
                 {
-                    ToolStripDropDownButton dropDown = new ToolStripDropDownButton();
+                    ToolStripDropDownItem dropDown = inMenu ? (ToolStripDropDownItem)new ToolStripMenuItem() : new ToolStripDropDownButton();
                     dropDown.DropDownOpening += (s, e) => FillDropDown(dropDown.DropDown, menu);
                     dropDown.DropDown = new ToolStripDropDownMenu();
                     dropDown.DropDownItems.Add(new ToolStripMenuItem(" "));

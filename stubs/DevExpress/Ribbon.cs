@@ -253,7 +253,8 @@ namespace DevExpress.XtraBars.Ribbon
         public ShowPageHeadersMode ShowPageHeadersMode { get { return showPageHeadersMode; } set { showPageHeadersMode = value; Rebuild(); } }
         private ShowPageHeadersMode showPageHeadersMode;
         public RibbonQuickAccessToolbarLocation ToolbarLocation { get; set; }
-        public DefaultBoolean ShowApplicationButton { get; set; }
+        public DefaultBoolean ShowApplicationButton { get { return showApplicationButton; } set { showApplicationButton = value; Rebuild(); } }
+        private DefaultBoolean showApplicationButton;
         public bool ShowCategoryInCaption { get; set; } = true;
         public DefaultBoolean ShowExpandCollapseButton { get; set; }
         public bool ShowToolbarCustomizeItem { get; set; } = true;
@@ -271,7 +272,8 @@ namespace DevExpress.XtraBars.Ribbon
         public DefaultBoolean DrawGroupsBorder { get; set; }
         public BarItem ExpandCollapseItem { get; set; } = new BarButtonItem();
         public BarItem SearchEditItem { get; set; }
-        public object ApplicationButtonDropDownControl { get; set; }
+        public object ApplicationButtonDropDownControl { get { return applicationButtonDropDownControl; } set { applicationButtonDropDownControl = value; Rebuild(); } }
+        private object applicationButtonDropDownControl;
         public string ApplicationButtonText { get; set; }
         public Image ApplicationIcon { get; set; }
         public string ApplicationCaption { get; set; }
@@ -348,7 +350,7 @@ namespace DevExpress.XtraBars.Ribbon
             }
             Point inTabs = tabStrip.PointToClient(PointToScreen(point));
             ToolStripItem tab = tabStrip.GetItemAt(inTabs);
-            if (tab != null) { info.Page = tab.Tag as RibbonPage; info.HitTest = RibbonHitTest.PageHeader; }
+            if (tab != null && tab.Tag is RibbonPage) { info.Page = (RibbonPage)tab.Tag; info.HitTest = RibbonHitTest.PageHeader; }
             return info;
         }
 
@@ -397,6 +399,15 @@ namespace DevExpress.XtraBars.Ribbon
             if (selectedPage == null || !pages.Contains(selectedPage)) { selectedPage = pages.FirstOrDefault(); }
             tabStrip.SuspendLayout();
             tabStrip.Items.Clear();
+            ApplicationMenu menu = applicationButtonDropDownControl as ApplicationMenu;
+            if (menu != null && showApplicationButton != DefaultBoolean.False)
+            {
+                // the application button (its text, else "File" as the Office 2010 and later styles show it) opens the application menu
+                ToolStripDropDownButton button = new ToolStripDropDownButton(string.IsNullOrEmpty(ApplicationButtonText) ? "File" : ApplicationButtonText, ApplicationIcon) { ShowDropDownArrow = false, DropDown = new ToolStripDropDownMenu(), Margin = new Padding(0, 1, 8, 2) };
+                button.DropDownItems.Add(" ");
+                button.DropDownOpening += (s, e) => menu.FillMenu(button.DropDown);
+                tabStrip.Items.Add(button);
+            }
             foreach (RibbonPage page in pages)
             {
                 RibbonPage current = page;
@@ -492,6 +503,19 @@ namespace DevExpress.XtraBars.Ribbon
         public bool ShowRightPane { get; set; }
         public Control BottomPaneControlContainer { get; set; }
         public bool ShowBottomPane { get; set; }
+
+        /// <summary>The menu's links, and below them the bottom pane, in the application button's drop-down.</summary>
+        internal void FillMenu(ToolStripDropDown dropDown)
+        {
+            dropDown.Items.Clear();
+            if (!RaiseBeforePopup()) return;
+            Fill(dropDown.Items);
+            if (BottomPaneControlContainer == null) return;
+            BottomPaneControlContainer.Parent?.Controls.Remove(BottomPaneControlContainer);
+            BottomPaneControlContainer.Visible = true;
+            dropDown.Items.Add(new ToolStripSeparator());
+            dropDown.Items.Add(new ToolStripControlHost(BottomPaneControlContainer) { AutoSize = false, Size = BottomPaneControlContainer.Size });
+        }
     }
 
     public class BackstageViewItemEventArgs : EventArgs
