@@ -855,7 +855,8 @@ namespace DevExpress.XtraTreeList
                 case TreeViewHitTestLocations.Image: info.HitInfoType = view.ImageList != null && stateImageList != null && selectImageList == null ? HitInfoType.StateImage : HitInfoType.SelectImage; break;
                 case TreeViewHitTestLocations.StateImage: info.HitInfoType = HitInfoType.NodeCheckBox; break;
                 case TreeViewHitTestLocations.Indent: info.HitInfoType = HitInfoType.RowIndent; break;
-                case TreeViewHitTestLocations.Label: info.HitInfoType = HitInfoType.Cell; info.Column = ColumnAt(point.X) ?? VisibleColumns.FirstOrDefault(); break;
+                case TreeViewHitTestLocations.Label: // the node's cell spans its column, right of the text too
+                case TreeViewHitTestLocations.RightOfLabel: info.HitInfoType = HitInfoType.Cell; info.Column = ColumnAt(point.X) ?? VisibleColumns.FirstOrDefault(); break;
                 default: info.HitInfoType = HitInfoType.Row; info.Column = ColumnAt(point.X); break;
             }
             return info;
