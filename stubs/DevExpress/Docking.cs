@@ -21,7 +21,8 @@ namespace DevExpress.XtraBars.Docking
         public bool FloatOnDblClick { get; set; } = true;
     }
 
-    public class ControlContainer : Panel { }
+    /// <summary>The client area of a dock panel: it fills the panel below its caption.</summary>
+    public class ControlContainer : Panel { public ControlContainer() { Dock = DockStyle.Fill; } }
 
     /// <summary>The window of a floating dock panel.</summary>
     public class FloatForm : Form

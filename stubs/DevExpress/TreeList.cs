@@ -162,8 +162,9 @@ namespace DevExpress.XtraTreeList.Nodes
         public TreeListNode Add(object[] values) { return TreeList.AppendNode(values, ParentNode); }
         public void Remove(TreeListNode node) { if (nodes.Remove(node)) TreeList.OnNodesChanged(); }
         public void Clear() { nodes.Clear(); TreeList.OnNodesChanged(); }
-        public IEnumerator<TreeListNode> GetEnumerator() { return nodes.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return nodes.GetEnumerator(); }
+        // a copy: a loop over the nodes goes on when a handler reloads the tree meanwhile
+        public IEnumerator<TreeListNode> GetEnumerator() { return nodes.ToList().GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
         object IList.this[int index] { get { return nodes[index]; } set { } }
         bool IList.IsReadOnly { get { return true; } }
         bool IList.IsFixedSize { get { return false; } }
@@ -896,8 +897,18 @@ namespace DevExpress.XtraTreeList
             node.ViewNode.SelectedImageIndex = shown;
         }
 
-        /// <summary>Shows the nodes in the tree view.</summary>
+        private bool building, buildAgain;
+
+        /// <summary>Shows the nodes in the tree view (once more when the nodes are reloaded while it does).</summary>
         private void BuildView()
+        {
+            if (building) { buildAgain = true; return; }
+            building = true;
+            try { do { buildAgain = false; BuildViewOnce(); } while (buildAgain); }
+            finally { building = false; }
+        }
+
+        private void BuildViewOnce()
         {
             syncing = true;
             view.BeginUpdate();
