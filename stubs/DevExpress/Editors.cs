@@ -1349,6 +1349,16 @@ namespace DevExpress.XtraEditors
         }
 
         protected virtual void OnSetItemCheckState(ItemCheckingEventArgs e) { }
+
+        /// <summary>A box without selection (SelectionMode None) takes a data source too: Mono's list box would select its current item and throw.</summary>
+        protected override void OnDataSourceChanged(EventArgs e)
+        {
+            if (SelectionMode != SelectionMode.None) { base.OnDataSourceChanged(e); return; }
+            SelectionMode = SelectionMode.One;
+            base.OnDataSourceChanged(e);
+            ClearSelected();
+            SelectionMode = SelectionMode.None;
+        }
     }
 
     /// <summary>A horizontal or vertical line.</summary>

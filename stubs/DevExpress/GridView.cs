@@ -204,6 +204,7 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             if (updateCount > 0) return;
             object focusedRow = GetFocusedRow();
+            int oldCount = order.Count;
             object source = GridControl?.DataSource;
             IListSource listSource = source as IListSource;
             if (listSource != null) source = listSource.GetList();
@@ -219,7 +220,7 @@ namespace DevExpress.XtraGrid.Views.Base
             focusedRowHandle = InvalidRowHandle;
             FocusedRowHandle = newFocus;
             if (newFocus == previous && newFocus == InvalidRowHandle) { }
-            RowCountChanged?.Invoke(this, EventArgs.Empty);
+            if (count != oldCount) RowCountChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void Sort()
@@ -326,7 +327,9 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             DataGridView view = Grid;
             if (view == null) return;
-            if (view.RowCount != order.Count) view.RowCount = order.Count;
+            // without a visible column no row shows (Mono's grid would add a column of its own and, in virtual mode, throw)
+            int count = view.Columns.Count == 0 ? 0 : order.Count;
+            if (view.RowCount != count) view.RowCount = count;
             view.Invalidate();
         }
 
