@@ -134,11 +134,10 @@ namespace DevExpress.XtraSplashScreen
 {
     using DevExpress.XtraWaitForm;
 
-    /// <summary>Shows a wait form on its own thread while the caller works.</summary>
+    /// <summary>Shows a wait form while the caller works.</summary>
     public class SplashScreenManager : Component
     {
         private static Form waitForm;
-        private static System.Threading.Thread thread;
         private static readonly object sync = new object();
 
         public static SplashScreenManager Default { get; private set; }
@@ -149,25 +148,19 @@ namespace DevExpress.XtraSplashScreen
         public static void ShowDefaultWaitForm() { ShowDefaultWaitForm("Please Wait", "Loading ..."); }
         public static void ShowDefaultWaitForm(string description) { ShowDefaultWaitForm("Please Wait", description); }
 
+        /// <summary>Shows the wait form on the calling GUI thread (Mono's X11 driver hangs when a second thread runs a message loop).</summary>
         public static void ShowDefaultWaitForm(string caption, string description)
         {
             lock (sync)
             {
                 if (waitForm != null) return;
-                System.Threading.ManualResetEvent shown = new System.Threading.ManualResetEvent(false);
-                thread = new System.Threading.Thread(() =>
-                {
-                    Form form = new Form { FormBorderStyle = FormBorderStyle.FixedSingle, ControlBox = false, ShowInTaskbar = false, TopMost = true, StartPosition = FormStartPosition.CenterScreen, ClientSize = new Size(250, 70) };
-                    ProgressPanel panel = new ProgressPanel { Dock = DockStyle.Fill, Caption = caption, Description = description };
-                    form.Controls.Add(panel);
-                    form.Shown += (s, e) => shown.Set();
-                    waitForm = form;
-                    Application.Run(form);
-                }) { IsBackground = true, Name = "WaitForm" };
-                thread.SetApartmentState(System.Threading.ApartmentState.STA);
                 FormInPendingState = true;
-                thread.Start();
-                shown.WaitOne(5000);
+                Form form = new Form { FormBorderStyle = FormBorderStyle.FixedSingle, ControlBox = false, ShowInTaskbar = false, TopMost = true, StartPosition = FormStartPosition.CenterScreen, ClientSize = new Size(250, 70) };
+                ProgressPanel panel = new ProgressPanel { Dock = DockStyle.Fill, Caption = caption, Description = description };
+                form.Controls.Add(panel);
+                waitForm = form;
+                form.Show();
+                form.Refresh();
                 FormInPendingState = false;
             }
         }
@@ -182,7 +175,9 @@ namespace DevExpress.XtraSplashScreen
             {
                 Form form = waitForm;
                 waitForm = null;
-                if (form != null && form.IsHandleCreated) { try { form.BeginInvoke(new Action(form.Close)); } catch (InvalidOperationException) { } }
+                if (form == null) return;
+                if (!form.InvokeRequired) form.Close();
+                else if (form.IsHandleCreated) { try { form.BeginInvoke(new Action(form.Close)); } catch (InvalidOperationException) { } }
             }
         }
     }
