@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -27,7 +28,8 @@ namespace qualelia.Tests
         /// <summary>
         /// Starts the Manager as Program.Main does (logger, base window, switches, language, capture
         /// libraries, skin, main form) and shows the main form: the live view with its camera view
-        /// fills the form and the ribbon holds the Manager's page and the camera view's pages.
+        /// fills the form and the ribbon holds the Manager's page and the camera view's pages; the ribbon's
+        /// application button opens the Manager's menu and a right click on a server its context menu.
         /// </summary>
         [Fact]
         public void MainFormStartsWithLiveViewAndRibbon()
@@ -55,6 +57,29 @@ namespace qualelia.Tests
                 Assert.NotEmpty(ribbon.TotalPageList.Except(ribbon.Pages.Cast<RibbonPage>()));
                 // the server buttons are bound to the inverse of "loading cameras" (BoolInverter): enabled while nothing loads
                 Assert.True(Field<DevExpress.XtraBars.BarButtonItem>(liveView, "bbiRefreshServer").Enabled, "refresh server disabled while no camera loads");
+
+                // the application button opens the Manager's menu (refresh, servers, info, language, settings)
+                var appButton = (ToolStripDropDownButton)ribbon.Controls.OfType<ToolStrip>().Single(s => s.Dock == DockStyle.Top).Items[0];
+                appButton.ShowDropDown();
+                Assert.Contains(Field<DevExpress.XtraBars.BarButtonItem>(liveView, "bbiInfo"), appButton.DropDownItems.Cast<ToolStripItem>().Select(i => i.Tag));
+                appButton.HideDropDown();
+
+                // a right click on a server, right of its name, opens the server context menu; its remove entry removes the server
+                Assert.True(LiveConfig.Instance.AddServer("127.0.0.1").Wait(30000), "adding the server did not end");
+                ((qualelia.CaptureCAM.Controls.LiveViewControl)liveView).UpdateServerTree();
+                var tree = Field<DevExpress.XtraTreeList.TreeList>(liveView, "serverTree");
+                int servers = tree.Nodes.Count;
+                TreeView view = tree.Controls.OfType<TreeView>().Single();
+                Rectangle row = view.Nodes[0].Bounds;
+                Point at = tree.PointToClient(view.PointToScreen(new Point(row.Right + 10, row.Y + row.Height / 2)));
+                var click = new MouseEventArgs(MouseButtons.Right, 1, at.X, at.Y, 0);
+                liveView.GetType().GetMethod("serverTree_MouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(liveView, new object[] { tree, click });
+                liveView.GetType().GetMethod("serverTree_MouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(liveView, new object[] { tree, click });
+                var serverMenu = Field<DevExpress.XtraBars.PopupMenu>(liveView, "mnuServerContext");
+                Assert.True(serverMenu.Visible, "no server context menu");
+                serverMenu.HidePopup();
+                Field<DevExpress.XtraBars.BarButtonItem>(liveView, "ctxBtnRemoveServer").PerformClick();
+                Assert.Equal(servers - 1, tree.Nodes.Count);
 
                 // the view's overlay dialog opens with the Manager as its host: its channel combo holds the Manager's channel tree
                 object liveViewModel = Field<object>(liveView, "liveViewModel");

@@ -156,6 +156,7 @@ namespace qualelia.Tests
             bool seen = false;
             TForm dialog = null;
             bool acting = false;
+            var before = Application.OpenForms.Cast<Form>().ToList();
             int closeTries = 0;
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -171,7 +172,7 @@ namespace qualelia.Tests
                         dialog.Dispose();
                     return;
                 }
-                dialog = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible);
+                dialog = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible && !before.Contains(f));
                 if (dialog == null)
                     return;
                 seen = true;
@@ -273,6 +274,9 @@ namespace qualelia.Tests
                     Field<Button>(dialog, "btnOk1").PerformClick();
                 });
                 Assert.Equal(23, cam.JoystickAxisConfiguration[0].DeadZone);
+
+                // the scenario log opens with its rules and log
+                WithModal<Form>(() => Call(camView, "OnShowScenarioLog", null, EventArgs.Empty), dialog => Assert.Single(Descendants(dialog).OfType<ControlRules>()));
 
                 // the Axis control board opens from the camera's menu
                 WithModal<qualelia.View.velveNor.Dialogs.AxisControlBoardConfigWindow>(() => Call(camView, "miAxisControlBoardConfigClick", null, EventArgs.Empty), dialog => { });
