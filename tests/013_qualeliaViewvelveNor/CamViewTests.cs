@@ -156,7 +156,7 @@ namespace qualelia.Tests
             bool seen = false;
             TForm dialog = null;
             bool acting = false;
-            var before = Application.OpenForms.Cast<Form>().ToList();
+            var before = Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList();
             int closeTries = 0;
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
