@@ -160,6 +160,7 @@ namespace qualelia.Tests
             bool seen = false;
             TForm dialog = null;
             bool acting = false;
+            var before = Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList();
             int closeTries = 0;
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -175,7 +176,7 @@ namespace qualelia.Tests
                         dialog.Dispose();
                     return;
                 }
-                dialog = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible);
+                dialog = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible && !before.Contains(f));
                 if (dialog == null)
                     return;
                 seen = true;
@@ -277,6 +278,9 @@ namespace qualelia.Tests
                     Field<Button>(dialog, "btnOk1").PerformClick();
                 });
                 Assert.Equal(23, cam.JoystickAxisConfiguration[0].DeadZone);
+
+                // the scenario log opens with its rules and log
+                WithModal<Form>(() => Call(camView, "OnShowScenarioLog", null, EventArgs.Empty), dialog => Assert.Single(Descendants(dialog).OfType<ControlRules>()));
 
                 // the Axis control board opens from the camera's menu
                 WithModal<qualelia.View.velveNor.Dialogs.AxisControlBoardConfigWindow>(() => Call(camView, "miAxisControlBoardConfigClick", null, EventArgs.Empty), dialog => { });
