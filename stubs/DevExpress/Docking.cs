@@ -100,10 +100,22 @@ namespace DevExpress.XtraBars.Docking
                 return;
             }
             if (floatForm != null && Parent == floatForm) { floatForm.Hide(); DockManager?.Form?.Controls.Add(this); }
-            else if (Parent == null && DockManager?.Form != null) DockManager.Form.Controls.Add(this);
+            else if (Parent == null && DockManager?.Form != null)
+            {
+                // A form's designer code adds its panels itself, after its other controls (which places them
+                // outermost; Mono keeps a control added twice where it was), so a panel waits for the form.
+                if (DockManager.Form.IsHandleCreated) DockManager.Form.Controls.Add(this);
+                else { DockManager.Form.HandleCreated -= AddToForm; DockManager.Form.HandleCreated += AddToForm; }
+            }
             base.Dock = dock == DockingStyle.Top ? System.Windows.Forms.DockStyle.Top : dock == DockingStyle.Bottom ? System.Windows.Forms.DockStyle.Bottom
                 : dock == DockingStyle.Right ? System.Windows.Forms.DockStyle.Right : dock == DockingStyle.Fill ? System.Windows.Forms.DockStyle.Fill : System.Windows.Forms.DockStyle.Left;
             Visible = shown;
+        }
+
+        private void AddToForm(object sender, EventArgs e)
+        {
+            ((Control)sender).HandleCreated -= AddToForm;
+            if (Parent == null && dock != DockingStyle.Float) ((Control)sender).Controls.Add(this);
         }
 
         protected override void OnPaint(PaintEventArgs e)
