@@ -105,6 +105,7 @@ namespace qualelia.CaptureCAM
             loginData.SavePwd = cbSavePassword.Checked;
             loginData.DoWindowsAuth = bWindowsAuth;
             loginData.IsAuthenticated = true;
+            loginData.Succeeded = true;
         }
 
         /// <summary>

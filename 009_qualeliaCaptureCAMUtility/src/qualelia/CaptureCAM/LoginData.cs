@@ -104,7 +104,7 @@ namespace qualelia.CaptureCAM
 
         public bool SavePwd { get; set; }
 
-        /// <summary>Set once a server accepted this login.</summary>
+        /// <summary>Set once the login was given (the login dialog's OK) or a server accepted it.</summary>
         public bool Succeeded { get; set; }
 
         public bool IsDomainAccount
