@@ -11,7 +11,8 @@ namespace qualelia.CaptureCAM.Forms
     /// <summary>
     /// Shown while a server configuration is applied: the step being done, the tree of messages
     /// the apply adds and its feedback. The apply task reports to it and closes it from its own
-    /// thread; its members may therefore be called from any thread.
+    /// thread; its members may therefore be called from any thread. It closes itself once the
+    /// apply ended without an error.
     /// </summary>
     public class ApplyConfigurationForm : XtraForm, IFormInvoker, ICCVisualManagementMonitor
     {
@@ -40,6 +41,14 @@ namespace qualelia.CaptureCAM.Forms
             SimpleButton btnOk = table.AddButton(Properties.Resources.DialogForm_OK_Default, (s, e) => CloseForm(DialogResult.OK));
             AcceptButton = btnOk;
             Controls.Add(table);
+            vm.PropertyChanged += OnApplyingChanged;
+        }
+
+        /// <summary>The apply ended (IsApplying false): without an error the form closes with OK, an error stays shown.</summary>
+        private void OnApplyingChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == ServerConfigViewmodel.IsApplyingPropName && !configVm.IsApplying && !configVm.ApplyFeedbackIsError)
+                CloseForm(DialogResult.OK);
         }
 
         public object InvokeLock { get { return invokeLock; } }
@@ -113,7 +122,10 @@ namespace qualelia.CaptureCAM.Forms
             lock (invokeLock)
             {
                 if (disposing)
+                {
+                    configVm.PropertyChanged -= OnApplyingChanged;
                     treeMessages.DataContext = null;
+                }
                 base.Dispose(disposing);
             }
         }

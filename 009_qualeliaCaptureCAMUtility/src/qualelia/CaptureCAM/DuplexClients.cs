@@ -6,7 +6,9 @@ namespace qualelia.CaptureCAM
 {
     /// <summary>
     /// Keeps the duplex clients of the management and configuration session services, each under the id
-    /// it hands out. A channel that faults tells its management monitor it was forcibly closed.
+    /// it hands out. A channel that faults tells its management monitor it was forcibly closed. A client
+    /// let go is aborted: its calls have ended, and Mono's duplex channel waits out its whole close
+    /// timeout in Close (its callback loop never reports back) where Abort ends the connection at once.
     /// </summary>
     public static class DuplexClientFactory
     {
@@ -63,7 +65,7 @@ namespace qualelia.CaptureCAM
                     return;
                 clients.Remove(id);
             }
-            channel.SafeClose();
+            channel.Abort();
         }
 
         public static void Dispose()
@@ -75,7 +77,7 @@ namespace qualelia.CaptureCAM
                 clients.Clear();
             }
             foreach (var channel in all)
-                channel.SafeClose();
+                channel.Abort();
         }
     }
 
