@@ -157,10 +157,15 @@ namespace qualelia.CaptureCAM
             }
         }
 
+        /// <summary>Removes all users and groups but the local admin accounts, which can't be removed.</summary>
         public void Clear()
         {
+            List<CCUser> admins = LocalUsers.Where(u => u.IsAdmin).ToList();
             lock (users)
+            {
                 users.Clear();
+                users.AddRange(admins);
+            }
         }
 
         /// <summary>Gives <paramref name="to"/> the groups of <paramref name="from"/>; with <paramref name="move"/> <paramref name="from"/> leaves them.</summary>

@@ -50,8 +50,10 @@ namespace qualelia.CaptureCAM
         /// <summary>Ids of the groups read from XML; resolved by the security manager.</summary>
         internal List<Guid> GroupIds = new List<Guid>();
 
+        /// <summary>A new user or group holds every right, for no camera, so that each can be assigned.</summary>
         private CCUser()
         {
+            userRights = RightId.All.Select(id => new CCUserCamerasRights { RightID = id, AllowedCamerasList = new List<string>() }).ToList();
             Id = Guid.NewGuid();
             IsMapped = true;
             Password = string.Empty;
@@ -104,6 +106,7 @@ namespace qualelia.CaptureCAM
                     CamRightAppliesTo = ParseEnum(right.GetAttribute("Apply"), CCUserCamerasRights.CameraRightsApply.None),
                     AllowedCamerasList = right.SelectNodes("Camera").OfType<XmlElement>().Select(cam => cam.GetAttribute("Id")).ToList()
                 };
+                userRights.RemoveAll(known => known.RightID == r.RightID);
                 userRights.Add(r);
             }
             foreach (XmlElement grp in element.SelectNodes("Group").OfType<XmlElement>())
