@@ -33,13 +33,14 @@ namespace RecordingServer
         public ServerRunState RunState = ServerRunState.ServerRunning;
         public VideoServerConfiguration Configuration = VideoServerConfiguration.CreateDefaultConfiguration(true);
         /// <summary>The users, groups and rights of the user management; at first only admin with an empty password (management off).</summary>
-        public readonly CCSecurityManager Security = CCSecurityManager.LoadFromXml("<Users />");
+        public CCSecurityManager Security = CCSecurityManager.LoadFromXml("<Users />");
         public readonly UserPasswords Users;
         public readonly List<ReceivedCommand> Commands = new List<ReceivedCommand>();
         public readonly Dictionary<string, CameraPtzState> Ptz = new Dictionary<string, CameraPtzState>();
         public Guid ConfigSessionId = Guid.Empty;
         public string ConfigSessionUser;
         public string ConfigSessionOwner;
+        public ICCConfigSessionCallback ConfigSessionCallback;
         public RecordingStreams Streams;
 
         public RecordingServerState()

@@ -237,13 +237,17 @@ namespace RecordingServer
                     error = "No configuration session";
                     return false;
                 }
-                state.RunState = command == CaptureServiceManagementCommand.Start ? ServerRunState.ServerRunning : ServerRunState.ServerStopped;
+                // a stopped capture leaves the service running, waiting to be started again
+                state.RunState = command == CaptureServiceManagementCommand.Start ? ServerRunState.ServerRunning : ServerRunState.WaitingForTrigger;
                 error = null;
                 return true;
             }
         }
 
-        /// <summary>Stores the configuration and reports the end of the operation to the caller.</summary>
+        /// <summary>
+        /// Stores the configuration and, as a server applying it in the background, reports the end of
+        /// the operation to the caller after its answer (a client's callback loop reads the answer first).
+        /// </summary>
         public void ApplyConfiguration(Guid sessionId, string xmlConfiguration, bool isV4)
         {
             var callback = OperationContext.Current.GetCallbackChannel<ICCManagementCallback>();
@@ -256,7 +260,7 @@ namespace RecordingServer
             int id;
             lock (clientIds)
                 clientIds.TryGetValue(OperationContext.Current.SessionId ?? string.Empty, out id);
-            callback.OperationFinished(id);
+            System.Threading.Tasks.Task.Delay(200).ContinueWith(t => callback.OperationFinished(id));
         }
 
         public int GetGigEDiagnosticsPort()
@@ -265,21 +269,45 @@ namespace RecordingServer
         }
     }
 
-    /// <summary>One configuration session at a time; a second caller is refused while it is open.</summary>
+    /// <summary>
+    /// One configuration session at a time; a second caller is refused while it is open. The session
+    /// ends when its caller closes it, or once its caller no longer answers for it (channel closed or faulted).
+    /// </summary>
     public partial class RecordingService : ICCConfigSession
     {
 
         public CCConfigSessionData OpenSession(string userName)
         {
             string owner = OperationContext.Current.SessionId;
+            var callback = OperationContext.Current.GetCallbackChannel<ICCConfigSessionCallback>();
+            Guid sessionId = Guid.NewGuid();
             lock (state.Lock)
             {
-                if (state.ConfigSessionId != Guid.Empty && state.ConfigSessionOwner != owner)
+                if (state.ConfigSessionId != Guid.Empty && state.ConfigSessionOwner != owner && IsSessionAlive())
                     return new CCConfigSessionData { IsSuccess = false, Message = state.ConfigSessionUser };
-                state.ConfigSessionId = Guid.NewGuid();
+                state.ConfigSessionId = sessionId;
                 state.ConfigSessionUser = userName;
                 state.ConfigSessionOwner = owner;
-                return new CCConfigSessionData { IsSuccess = true, SessionId = state.ConfigSessionId };
+                state.ConfigSessionCallback = callback;
+            }
+            return new CCConfigSessionData { IsSuccess = true, SessionId = sessionId };
+        }
+
+        /// <summary>
+        /// The session's caller can still be reached: its channel takes the (one-way) session callback.
+        /// Once the caller's end is closed, the second message at the latest fails.
+        /// </summary>
+        private bool IsSessionAlive()
+        {
+            try
+            {
+                state.ConfigSessionCallback.RegisterSession();
+                state.ConfigSessionCallback.RegisterSession();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 
@@ -300,6 +328,7 @@ namespace RecordingServer
                 state.ConfigSessionId = Guid.Empty;
                 state.ConfigSessionUser = null;
                 state.ConfigSessionOwner = null;
+                state.ConfigSessionCallback = null;
             }
         }
     }
@@ -368,11 +397,7 @@ namespace RecordingServer
                     return new CUserOperationResult { Message = "No configuration session" };
                 if (users == null || !users.LocalUsers.Any(u => u.Name == "admin" && u.IsAdmin))
                     return new CUserOperationResult { Message = "Invalid user list" };
-                state.Security.Clear();
-                state.Security.Add(users.LocalGroups);
-                state.Security.Add(users.DomainGroups);
-                state.Security.Add(users.LocalUsers);
-                state.Security.Add(users.DomainUsers);
+                state.Security = users;
                 return new CUserOperationResult { Successful = true };
             }
         }
