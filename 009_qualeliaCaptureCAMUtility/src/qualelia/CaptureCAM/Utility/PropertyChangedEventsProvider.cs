@@ -74,15 +74,18 @@ namespace qualelia.CaptureCAM.Utility
                 INotifyPropertyChanged source = component as INotifyPropertyChanged;
                 if (source == null)
                     return;
+                Binding binding = value.Target as Binding;
                 PropertyChangedEventHandler handler = (sender, e) =>
                 {
-                    if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == property.Name)
+                    // Mono's Binding never leaves its source: one removed from its component's bindings is let go here.
+                    if (binding != null && binding.BindableComponent != null && !binding.BindableComponent.DataBindings.Cast<Binding>().Contains(binding))
+                        RemoveEventHandler(component, value);
+                    else if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == property.Name)
                         ((EventHandler)value)(sender, EventArgs.Empty);
                 };
                 lock (handlers)
                     handlers[Tuple.Create(component, value)] = handler;
                 source.PropertyChanged += handler;
-                Binding binding = value.Target as Binding;
                 TypeConverter converter = property.Converter;
                 if (binding != null && binding.FormattingEnabled && converter.GetType() != TypeDescriptor.GetConverter(property.PropertyType).GetType())
                 {
