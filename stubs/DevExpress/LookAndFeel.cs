@@ -134,11 +134,13 @@ namespace DevExpress.XtraSplashScreen
 {
     using DevExpress.XtraWaitForm;
 
-    /// <summary>Shows a wait form on its own thread while the caller works.</summary>
+    /// <summary>
+    /// Shows a wait form while the caller works, on the thread that shows it (the callers' UI thread): Mono's
+    /// X11 driver lets a second UI thread take the first one's window events.
+    /// </summary>
     public class SplashScreenManager : Component
     {
         private static Form waitForm;
-        private static System.Threading.Thread thread;
         private static readonly object sync = new object();
 
         public static SplashScreenManager Default { get; private set; }
@@ -154,21 +156,12 @@ namespace DevExpress.XtraSplashScreen
             lock (sync)
             {
                 if (waitForm != null) return;
-                System.Threading.ManualResetEvent shown = new System.Threading.ManualResetEvent(false);
-                thread = new System.Threading.Thread(() =>
-                {
-                    Form form = new Form { FormBorderStyle = FormBorderStyle.FixedSingle, ControlBox = false, ShowInTaskbar = false, TopMost = true, StartPosition = FormStartPosition.CenterScreen, ClientSize = new Size(250, 70) };
-                    ProgressPanel panel = new ProgressPanel { Dock = DockStyle.Fill, Caption = caption, Description = description };
-                    form.Controls.Add(panel);
-                    form.Shown += (s, e) => shown.Set();
-                    waitForm = form;
-                    Application.Run(form);
-                }) { IsBackground = true, Name = "WaitForm" };
-                thread.SetApartmentState(System.Threading.ApartmentState.STA);
-                FormInPendingState = true;
-                thread.Start();
-                shown.WaitOne(5000);
-                FormInPendingState = false;
+                Form form = new Form { FormBorderStyle = FormBorderStyle.FixedSingle, ControlBox = false, ShowInTaskbar = false, TopMost = true, StartPosition = FormStartPosition.CenterScreen, ClientSize = new Size(250, 70) };
+                ProgressPanel panel = new ProgressPanel { Dock = DockStyle.Fill, Caption = caption, Description = description };
+                form.Controls.Add(panel);
+                waitForm = form;
+                form.Show();
+                form.Update();
             }
         }
 
@@ -182,7 +175,9 @@ namespace DevExpress.XtraSplashScreen
             {
                 Form form = waitForm;
                 waitForm = null;
-                if (form != null && form.IsHandleCreated) { try { form.BeginInvoke(new Action(form.Close)); } catch (InvalidOperationException) { } }
+                if (form == null || form.IsDisposed) return;
+                if (form.InvokeRequired) { try { form.BeginInvoke(new Action(form.Close)); } catch (InvalidOperationException) { } }
+                else form.Close();
             }
         }
     }
