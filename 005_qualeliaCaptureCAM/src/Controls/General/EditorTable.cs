@@ -20,6 +20,16 @@ namespace qualelia.CaptureCAM.Controls.General
             AutoScroll = true;
         }
 
+        /// <summary>
+        /// Checks the editors' bindings once the table is created: a page holding a grid gets its own binding
+        /// context as it is created, and then Mono doesn't check the bindings of the editors added before.
+        /// </summary>
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            OnBindingContextChanged(EventArgs.Empty);
+        }
+
         public T AddRow<T>(string caption, T control) where T : Control
         {
             int row = RowCount++;
