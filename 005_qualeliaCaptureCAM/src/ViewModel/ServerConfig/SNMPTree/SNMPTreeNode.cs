@@ -23,9 +23,9 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.SNMPTree
             RelOid = relOid;
             Name = name;
             Type = type;
-            // Type is a flag set, so every type with the Container bit set gets a child list.
+            // Type is a flag set, so every container type (a folder, or a table of columns) gets a child list.
             // Other nodes have null Children and show no children.
-            if ((type & SNMPTreeNodeTypes.Folder) != 0)
+            if ((type & (SNMPTreeNodeTypes.Folder | SNMPTreeNodeTypes.Table)) != 0)
                 Children = new List<TreeList.IVirtualTreeListData>();
         }
         
