@@ -24,7 +24,7 @@ namespace RecordingServer
         public long End;
     }
 
-    /// <summary>The server's state: run state, configuration, users, session, received commands and PTZ of the cameras.</summary>
+    /// <summary>The server's state: run state, configuration, users, session, received commands, PTZ of the cameras and the SNMP agent.</summary>
     public class RecordingServerState
     {
         public const int ServerVersion = 0x04000000; // 4.0.0
@@ -42,6 +42,7 @@ namespace RecordingServer
         public string ConfigSessionOwner;
         public ICCConfigSessionCallback ConfigSessionCallback;
         public RecordingStreams Streams;
+        public SnmpAgent Snmp;
 
         public RecordingServerState()
         {
@@ -143,6 +144,7 @@ namespace RecordingServer
         {
             State = new RecordingServerState();
             State.Streams = new RecordingStreams(State, address);
+            State.Snmp = new SnmpAgent(address);
             // One host for all services: under Mono each host opens its own listener on the port.
             host = new ServiceHost(new RecordingService(State));
             binding.HostNameComparisonMode = HostNameComparisonMode.Exact;
@@ -201,6 +203,7 @@ namespace RecordingServer
         public void Dispose()
         {
             State.Streams.Dispose();
+            State.Snmp.Dispose();
             try
             {
                 host.Close(TimeSpan.FromSeconds(2));

@@ -114,8 +114,8 @@ namespace RecordingServer
     }
 
     /// <summary>
-    /// Answers GetCaps (a bool[] by ServerCapability, binary-serialised as the client reads it);
-    /// every other diagnose type gets no answer.
+    /// Answers GetCaps (a bool[] by ServerCapability, binary-serialised as the client reads it) and the
+    /// diagnose types of its pages (Diagnose.cs); other types get no answer.
     /// </summary>
     public partial class RecordingService : ICCDiagnoseProvider
     {
@@ -124,29 +124,30 @@ namespace RecordingServer
             var answers = new List<byte[]>();
             foreach (var request in requests ?? new List<DiagnoseRequest>())
             {
-                if (request != null && request.Type == CCDiagnoseType.GetCaps)
+                object answer = request == null ? null : request.Type == CCDiagnoseType.GetCaps ? GetCapabilities() : Diagnose(request);
+                if (answer == null)
+                    continue;
+                using (var stream = new MemoryStream())
                 {
-                    using (var stream = new MemoryStream())
-                    {
-                        new BinaryFormatter().Serialize(stream, GetCapabilities());
-                        answers.Add(stream.ToArray());
-                    }
+                    new BinaryFormatter().Serialize(stream, answer);
+                    answers.Add(stream.ToArray());
                 }
             }
             return answers;
         }
 
         /// <summary>
-        /// What this server does: it serves files, and it keeps the settings of the pages that only
-        /// edit its configuration. It runs no SNMP agent, RTSP server or time synchronisation,
-        /// answers none of their diagnose types, and has no recording storage to delete or move.
+        /// What this server does: it serves files, keeps the settings of the pages that only edit its
+        /// configuration, runs an SNMP agent and reports its RTSP server and time synchronisation. It has
+        /// no recording storage to delete or move.
         /// </summary>
         private static bool[] GetCapabilities()
         {
             var caps = new bool[(int)ServerCapability.Count];
             foreach (var capability in new[] { ServerCapability.RetrieveFile, ServerCapability.CanChangeDefaultStorageDir,
                 ServerCapability.GeneralServerSettings, ServerCapability.GlobalCameraSettings, ServerCapability.LivePriority,
-                ServerCapability.AcceptingDisplaySettings, ServerCapability.SAC_IN_SIGNALS })
+                ServerCapability.AcceptingDisplaySettings, ServerCapability.SAC_IN_SIGNALS, ServerCapability.SnmpServer,
+                ServerCapability.RtspServer, ServerCapability.TimeSync })
                 caps[(int)capability] = true;
             return caps;
         }
@@ -256,6 +257,7 @@ namespace RecordingServer
                 if (sessionId != state.ConfigSessionId || sessionId == Guid.Empty)
                     throw new FaultException<CCError>(new CCError("No configuration session"), "No configuration session");
                 state.Configuration = VideoServerConfiguration.DeserializeFromXml(xmlConfiguration, isV4);
+                state.Snmp.Apply(state.Configuration.Snmp);
             }
             int id;
             lock (clientIds)
