@@ -1,5 +1,11 @@
+using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
 using qualelia.CaptureCAM;
+using qualelia.CaptureCAM.Controls.ServerConfig;
+using qualelia.CaptureCAM.Util;
+using qualelia.CaptureCAM.ViewModel.ServerConfig;
 using qualelia.CaptureCAM.ViewModel.LiveView;
 using RecordingServer;
 using Xunit;
@@ -41,6 +47,58 @@ namespace qualelia.Tests
                 Assert.False(loaded);
                 Assert.True(entry.IsErrorCam);
                 Assert.Equal(qualelia.CaptureCAM.Properties.Resources.License_Server_None, entry.ErrorMsg);
+            }
+        }
+
+        /// <summary>The login dialog's OK gives a login that succeeded, which the user management takes as a login.</summary>
+        [Fact]
+        public void LoginFormOkGivesSucceededLogin()
+        {
+            using (var form = new LoginForm("127.0.0.1"))
+            {
+                form.Show();
+                form.UserName = "admin";
+                form.Password = "secret";
+                ((Button)form.AcceptButton).PerformClick();
+                Assert.True(form.LoginData.Succeeded);
+                Assert.Equal("secret", form.LoginData.Pwd);
+            }
+        }
+
+        /// <summary>
+        /// The live view priorities page, put in the configuration's body after another page as
+        /// ServerConfigControl does: the ticked client priorities reach its view model and are saved; a
+        /// ribbon binder let go (as on leaving the configuration) takes no more changes of the view model.
+        /// </summary>
+        [Fact]
+        public void LivePrioritiesPageTickIsSaved_BinderLetGoTakesNoChanges()
+        {
+            var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+            var vm = new LivePriorityViewModel(new SACPriorityConfig(), configVm);
+            using (var form = new Form())
+            {
+                var body = new PanelControl { Dock = DockStyle.Fill };
+                form.Controls.Add(body);
+                form.Show();
+                body.Controls.Add(new GeneralSettingsControl(new GeneralServerSettingsViewModel(null, configVm), null));
+                Application.DoEvents();
+                body.Controls.Clear();
+                var page = new LiveViewPriorityControl(configVm, vm) { Dock = DockStyle.Fill };
+                body.Controls.Add(page);
+                Application.DoEvents();
+                CheckEdit check = page.Controls[0].Controls.OfType<CheckEdit>().Single();
+                check.Checked = true;
+                var saved = new SACPriorityConfig();
+                vm.SaveSettings(saved);
+                Assert.True(saved.EnableSingleRules);
+
+                var item = new DevExpress.XtraBars.BarButtonItem();
+                var binder = new BarButtonItemEnabledBinder(item);
+                binder.DataBindings.Add("Enabled", vm, "EnableClientPriorities", false, DataSourceUpdateMode.Never);
+                Assert.True(item.Enabled);
+                binder.Dispose();
+                vm.EnableClientPriorities = false;
+                Assert.True(item.Enabled);
             }
         }
 

@@ -72,6 +72,42 @@ namespace qualelia.Tests
             }
         }
 
+        /// <summary>
+        /// A new user holds a row for every right (no camera) to assign; clearing the users keeps admin, so
+        /// the server takes the cleared list.
+        /// </summary>
+        [Fact]
+        public void NewUserHoldsEveryRight_ClearKeepsAdminAndIsApplied()
+        {
+            using (var server = new RecordingServerHost("127.0.0.1"))
+            {
+                server.Open();
+                Guid clientId = DuplexClientFactory.InitCCConfigSessionClient("127.0.0.1", new SessionCallback());
+                try
+                {
+                    Guid session = CCConfigSessionDuplexClientFactory.OpenSession(clientId, "admin").SessionId;
+                    using (var client = new CCUserManagementClient("127.0.0.1"))
+                    {
+                        CCSecurityManager users = CCSecurityManager.LoadFromXml(client.GetListOfUsers());
+                        var guard = new CCUser("guard", "pw", false);
+                        Assert.Equal(RightId.All, guard.UserRights.Select(r => r.RightID));
+                        Assert.All(guard.UserRights, r => Assert.Equal(CCUserCamerasRights.CameraRightsApply.None, r.CamRightAppliesTo));
+                        users.Add(guard);
+                        users.Add(CCUser.CreateLocalGroup("Guards"));
+                        Assert.True(client.ApplyUsers(users.SaveToXml(false), session).Successful);
+                        users.Clear();
+                        Assert.Equal("admin", Assert.Single(users.LocalUsers.Concat(users.LocalGroups)).Name);
+                        Assert.True(client.ApplyUsers(users.SaveToXml(false), session).Successful);
+                        Assert.Equal("admin", Assert.Single(server.State.Security.LocalUsers.Concat(server.State.Security.LocalGroups)).Name);
+                    }
+                }
+                finally
+                {
+                    DuplexClientFactory.ClearClient(clientId);
+                }
+            }
+        }
+
         [Fact]
         public void IsAllowed_AllRightsOfMaskNeededUnlessAny_AdminHoldsAll()
         {
