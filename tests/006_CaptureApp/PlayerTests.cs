@@ -23,6 +23,7 @@ namespace qualelia.Tests
         public PlayerServerFixture()
         {
             CCPlayer.Initialize(false, Path.Combine(Path.GetTempPath(), "qualelia-player-tests"), true, "4.0.4");
+            ThreadPool.SetMinThreads(64, 64); // the server's sessions in this process hold pool threads (ViewerServerFixture)
             Server = new RecordingServerHost("127.0.0.1");
             Server.State.Configuration.Cameras.Add(new CameraConfig { Id = "cam1", Name = "Camera 1", Enabled = true, CamType = CameraType.Onvif });
             Server.State.Users["admin"] = "pw";
@@ -164,6 +165,32 @@ namespace qualelia.Tests
                 Assert.True(PlayerTestHelper.Until(() => slave.ReplaySpeed == 200, 5000), "the slave did not take the master's speed");
                 Assert.True(PlayerTestHelper.Until(() => Math.Abs(slave.CurrentTimeCode - master.CurrentTimeCode) < 10000000L
                     && slave.CurrentTimeCode > from + 10000000L, 8000), "the slave does not follow the master's time");
+                master.PreferredSynchronizationMaster = Guid.Empty;
+                slave.PreferredSynchronizationMaster = Guid.Empty;
+            }
+        }
+
+        [Fact]
+        public void PausedSlaveFollowsItsMastersStepBackAndStays()
+        {
+            using (Form form = new Form())
+            using (CCPlayer master = PlayerTestHelper.Open(form, "pw"))
+            using (CCPlayer slave = PlayerTestHelper.Open(form, "pw"))
+            {
+                slave.Location = new Point(320, 0);
+                master.PreferredSynchronizationMaster = master.Id;
+                slave.PreferredSynchronizationMaster = master.Id;
+                long at = server.Begin + 10 * 10000000L, back = at - RecordingStreams.FrameDuration;
+                master.ReplaySpeed = 0;
+                master.GotoTimeCode = at;
+                master.Command = CCPlayerCommand.Replay;
+                Assert.True(PlayerTestHelper.Until(() => master.IsSynchronizationMaster && master.CurrentTimeCode == at && slave.CurrentTimeCode == at, 10000), "the slave does not show its paused master's frame");
+
+                master.Seek(-1);
+                Assert.True(PlayerTestHelper.Until(() => master.CurrentTimeCode == back && slave.CurrentTimeCode == back, 5000),
+                    "a step back: master " + (master.CurrentTimeCode - at) + ", slave " + (slave.CurrentTimeCode - at));
+                PlayerTestHelper.Until(() => false, 1000);
+                Assert.Equal(back, slave.CurrentTimeCode);
                 master.PreferredSynchronizationMaster = Guid.Empty;
                 slave.PreferredSynchronizationMaster = Guid.Empty;
             }
