@@ -97,6 +97,10 @@ namespace qualelia.Tests
         public ViewerServerFixture()
         {
             CCPlayer.Initialize(false, Path.Combine(Path.GetTempPath(), "qualelia-viewer-tests"), true, "4.0.4");
+            // The server runs in this process, and Mono's net.tcp holds a pool thread for each open session
+            // and each opening client; past its minimum the pool adds threads slowly, so late in a full run
+            // the players' streams and exports waited seconds for one. The run gets its threads at once.
+            ThreadPool.SetMinThreads(64, 64);
             // The server's port is shared with other test runs on this machine: wait (bounded) for it.
             for (int attempt = 0; ; attempt++)
             {
@@ -156,6 +160,7 @@ namespace qualelia.Tests
             bool seen = false;
             TForm dialog = null;
             bool acting = false;
+            var before = Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList();
             int closeTries = 0;
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -171,7 +176,7 @@ namespace qualelia.Tests
                         dialog.Dispose();
                     return;
                 }
-                dialog = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible);
+                dialog = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible && !before.Contains(f));
                 if (dialog == null)
                     return;
                 seen = true;
@@ -274,6 +279,9 @@ namespace qualelia.Tests
                 });
                 Assert.Equal(23, cam.JoystickAxisConfiguration[0].DeadZone);
 
+                // the scenario log opens with its rules and log
+                WithModal<Form>(() => Call(camView, "OnShowScenarioLog", null, EventArgs.Empty), dialog => Assert.Single(Descendants(dialog).OfType<ControlRules>()));
+
                 // the Axis control board opens from the camera's menu
                 WithModal<qualelia.View.velveNor.Dialogs.AxisControlBoardConfigWindow>(() => Call(camView, "miAxisControlBoardConfigClick", null, EventArgs.Empty), dialog => { });
                 view.Dispose();
@@ -337,6 +345,42 @@ namespace qualelia.Tests
             finally
             {
                 Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// Tiles with no video (live refused: no licence) have no time yet: the all-cameras export
+        /// dialog lists both cameras with the last minute as its range.
+        /// </summary>
+        [Fact]
+        public void TilesWithoutVideoOpenTheAllCamerasExportOnTheLastMinute()
+        {
+            server.Server.State.Streams.LiveRegistrator = cameraId => false;
+            ICamView3 view;
+            try
+            {
+                using (Form form = CreateViewer(out view))
+                {
+                    var cams = Field<System.Collections.ObjectModel.ObservableCollection<CamControl>>(view, "cams");
+                    Assert.True(PlayerTestHelper.Until(() => cams.Count == 2, 5000), "no two tiles");
+                    Call(view, "ChangeLiveAll", true);
+                    PlayerTestHelper.Until(() => false, 1000);
+                    Assert.All(cams, c => Assert.Equal(DateTime.MinValue, c.CurrentTime));
+                    var camView = (CamView)view;
+                    camView.SelectAll_Click(null, EventArgs.Empty);
+                    WithModal<MultiExportForm>(() => camView.OnExportVideoAllCams(null, EventArgs.Empty), dialog =>
+                    {
+                        Assert.Equal(2, Field<ExportCamControlDataCollection>(dialog, "data").ExportData.Count);
+                        DateTime stop = Field<RippleDateTimePicker>(dialog, "dpStop").Value;
+                        Assert.True(Math.Abs((DateTime.Now - stop).TotalSeconds) < 60, "range ends at " + stop);
+                        Assert.Equal(stop.AddMinutes(-1), Field<RippleDateTimePicker>(dialog, "dpStart").Value);
+                    });
+                    view.Dispose();
+                }
+            }
+            finally
+            {
+                server.Server.State.Streams.LiveRegistrator = cameraId => true;
             }
         }
 
