@@ -920,13 +920,28 @@ namespace DevExpress.XtraEditors
             Properties.RaiseSelectedIndexChanged(this);
         }
 
+        /// <summary>The columns of the items: Columns, all in one row when they flow, else as many as the height needs (Columns 0).</summary>
+        internal int ItemColumns
+        {
+            get
+            {
+                int count = Math.Max(1, Properties.Items.Count);
+                if (Properties.Columns > 0) return Properties.Columns;
+                if (Properties.ItemsLayout == RadioGroupItemsLayout.Flow) return count;
+                int rows = Math.Max(1, Math.Min(count, ClientSize.Height / (Font.Height + 6)));
+                return (count + rows - 1) / rows;
+            }
+        }
+
+        protected override void OnResize(EventArgs e) { base.OnResize(e); if (panel.ColumnCount != ItemColumns) BuildButtons(); }
+
         private void BuildButtons()
         {
             panel.SuspendLayout();
             panel.Controls.Clear();
             int count = Properties.Items.Count;
             bool flow = Properties.ItemsLayout == RadioGroupItemsLayout.Flow;
-            int columns = Properties.Columns > 0 ? Properties.Columns : (flow ? Math.Max(1, count) : 1);
+            int columns = ItemColumns;
             panel.ColumnCount = columns;
             panel.RowCount = Math.Max(1, (count + columns - 1) / columns);
             panel.ColumnStyles.Clear();
@@ -1089,11 +1104,17 @@ namespace DevExpress.XtraEditors
         {
             if (AutoSizeMode == LabelAutoSizeMode.None || AutoSizeMode == LabelAutoSizeMode.Vertical) return;
             if (Dock == DockStyle.Fill) return;
+            Size = ContentSize();
+        }
+
+        /// <summary>The size of the text and image with the padding.</summary>
+        internal Size ContentSize()
+        {
             Size text = TextRenderer.MeasureText(Text ?? "", DrawFont);
             Image image = Appearance.Image ?? ImageOptions.Image;
             int width = text.Width + Padding.Horizontal + (image != null ? image.Width + 4 : 0);
             int height = Math.Max(text.Height, image != null ? image.Height : 0) + Padding.Vertical;
-            Size = new Size(width, height);
+            return new Size(width, height);
         }
 
         protected override void OnPaint(PaintEventArgs e)

@@ -177,6 +177,35 @@ namespace DevExpress.XtraLayout
         /// <summary>The size the item wants when nothing gives it one (code-built layouts).</summary>
         internal virtual Size GetPreferredSize() { return new Size(Math.Max(size.Width, 10), size.Height > 0 ? size.Height : 24); }
 
+        /// <summary>The least size the layout gives the item (its MinSize where the constraints are custom).</summary>
+        internal virtual Size LeastSize() { return SizeConstraintsType == SizeConstraintsType.Custom ? MinSize : Size.Empty; }
+
+        internal bool HasCaption { get { return TextVisible && !string.IsNullOrEmpty(Text) && !(this is EmptySpaceItem); } }
+        internal Font CaptionFont { get { return AppearanceItemCaption.Options.UseFont && AppearanceItemCaption.HasFont ? AppearanceItemCaption.Font : Owner != null ? Owner.Font : Control.DefaultFont; } }
+        private string measuredText;
+        private Font measuredFont;
+        private Size measuredSize;
+
+        private Size MeasureCaption()
+        {
+            Font font = CaptionFont;
+            if (measuredText != Text || measuredFont != font) { measuredSize = TextRenderer.MeasureText(Text, font); measuredText = Text; measuredFont = font; }
+            return measuredSize;
+        }
+
+        /// <summary>The room of the caption: its text's size, as wide as the widest caption beside a control in the same column of the
+        /// group (their controls line up); the designed TextSize only where TextAlignMode is CustomSize.</summary>
+        internal Size CaptionSize()
+        {
+            if (TextAlignMode == TextAlignModeItem.CustomSize) return TextSize;
+            Size size = MeasureCaption();
+            if (Parent == null || !(this is LayoutControlItem) || TextLocation == Locations.Top || TextLocation == Locations.Bottom) return size;
+            foreach (BaseLayoutItem item in Parent.VisibleItems)
+                if (item is LayoutControlItem && item.HasCaption && item.Location.X == Location.X && item.TextLocation == TextLocation && item.TextAlignMode != TextAlignModeItem.CustomSize)
+                    size.Width = Math.Max(size.Width, item.MeasureCaption().Width);
+            return size;
+        }
+
         public ControlBindingsCollection DataBindings { get { return dataBindings ?? (dataBindings = new ControlBindingsCollection(this)); } }
         public BindingContext BindingContext
         {
@@ -219,9 +248,55 @@ namespace DevExpress.XtraLayout
         internal override Size GetPreferredSize()
         {
             int textHeight = TextVisible && TextLocation == Locations.Top ? Control.DefaultFont.Height + 4 : 0;
-            int height = control != null ? control.Height : 20;
+            int height = control != null ? (ContentSize(control).Height > 0 ? ContentSize(control).Height : control.Height) : 20;
             if (Size.Height > 0 && control == null) height = Size.Height;
-            return new Size(control != null ? control.Width : 10, height + textHeight + Padding.Height);
+            Size least = LeastSize();
+            return new Size(least.Width, Math.Max(least.Height, height + textHeight + Padding.Height));
+        }
+
+        /// <summary>The padding, the caption and the room the control's content needs.</summary>
+        internal override Size LeastSize()
+        {
+            Size content = control != null ? ContentSize(control) : Size.Empty;
+            int width = control != null ? Math.Max(content.Width, control.MinimumSize.Width) : 0, height = control != null ? Math.Max(content.Height, control.MinimumSize.Height) : 0;
+            if (HasCaption && ContentVisible)
+            {
+                Size text = CaptionSize();
+                if (TextLocation == Locations.Top || TextLocation == Locations.Bottom) { height += text.Height + TextToControlDistance; width = Math.Max(width, text.Width); }
+                else { width += text.Width + TextToControlDistance; height = Math.Max(height, text.Height); }
+            }
+            Size least = base.LeastSize();
+            return new Size(Math.Max(least.Width, width + Padding.Width), Math.Max(least.Height, height + Padding.Height));
+        }
+
+        /// <summary>The room a control's content needs (0 where it takes any): the text and image of buttons, labels and check
+        /// boxes, one text line of the one-line editors (these keep that height in their item); other controls fill their item.</summary>
+        internal static Size ContentSize(Control control)
+        {
+            Font font = control.Font;
+            int line = Math.Max(20, font.Height + 7);
+            DevExpress.XtraEditors.SimpleButton button = control as DevExpress.XtraEditors.SimpleButton;
+            if (button != null)
+            {
+                Size text = TextRenderer.MeasureText(button.Text ?? "", font);
+                Image image = button.Image;
+                return new Size(text.Width + 16 + (image != null ? image.Width + 4 : 0), Math.Max(Math.Max(22, text.Height + 10), image != null ? image.Height + 8 : 0));
+            }
+            DevExpress.XtraEditors.LabelControl label = control as DevExpress.XtraEditors.LabelControl;
+            if (label != null) return label.AutoSizeMode == DevExpress.XtraEditors.LabelAutoSizeMode.None || label.AutoSizeMode == DevExpress.XtraEditors.LabelAutoSizeMode.Vertical || label.Appearance.TextOptions.WordWrap == WordWrap.Wrap ? Size.Empty : label.ContentSize();
+            if (control is DevExpress.XtraEditors.CheckEdit) return new Size(TextRenderer.MeasureText(control.Text ?? "", font).Width + 24, Math.Max(19, font.Height + 6));
+            DevExpress.XtraEditors.RadioGroup radio = control as DevExpress.XtraEditors.RadioGroup;
+            if (radio != null)
+            {
+                int widest = 0;
+                foreach (DevExpress.XtraEditors.Controls.RadioGroupItem item in radio.Properties.Items) widest = Math.Max(widest, TextRenderer.MeasureText(item.Description ?? "", font).Width + 24);
+                return new Size(widest * radio.ItemColumns, 0);
+            }
+            if (control is DevExpress.XtraEditors.ToggleSwitch) return new Size(0, Math.Max(24, font.Height + 8));
+            if (control is DevExpress.XtraEditors.MarqueeProgressBarControl) return new Size(0, 18);
+            if (control is DevExpress.XtraEditors.TextEdit && !(control is DevExpress.XtraEditors.MemoEdit) || control is DevExpress.XtraEditors.SpinEdit
+                || control is ComboBox || control is TextBox && !((TextBox)control).Multiline) return new Size(20, line);
+            return Size.Empty;
         }
     }
 
@@ -237,6 +312,7 @@ namespace DevExpress.XtraLayout
     {
         public SimpleLabelItem() { ViewInfo = new SimpleLabelItemViewInfo(this); }
         internal override Size GetPreferredSize() { return new Size(Math.Max(Size.Width, 10), Math.Max(Size.Height, Control.DefaultFont.Height + 6)); }
+        internal override Size LeastSize() { Size least = base.LeastSize(), text = HasCaption ? CaptionSize() : Size.Empty; return new Size(Math.Max(least.Width, text.Width + Padding.Width), Math.Max(least.Height, text.Height + Padding.Height)); }
         /// <summary>Where the label's Image sits inside the item.</summary>
         public ContentAlignment ImageAlignment { get; set; } = ContentAlignment.MiddleLeft;
         public SimpleLabelItemViewInfo ViewInfo { get; }
@@ -360,6 +436,35 @@ namespace DevExpress.XtraLayout
             return new Size(Math.Max(10, Size.Width), height + (ShowsBorder ? 4 : 0) + Padding.Height);
         }
 
+        /// <summary>The frame and the least room of the items (designed bounds: the edges as they fall in no room; table: its sized rows and columns).</summary>
+        internal override Size LeastSize()
+        {
+            int width = 0, height = 0;
+            if (layoutMode == LayoutMode.Table && OptionsTableLayoutGroup.ColumnDefinitions.Count > 0 && OptionsTableLayoutGroup.RowDefinitions.Count > 0)
+            {
+                foreach (int w in ColumnWidths(0)) width += w;
+                foreach (int h in RowHeights(0)) height += h;
+            }
+            else if (HasDesignedBounds())
+            {
+                Dictionary<BaseLayoutItem, Size> least = SizedItems();
+                Point origin = DesignedOrigin();
+                List<BaseLayoutItem> sized = new List<BaseLayoutItem>(least.Keys);
+                foreach (int x in Edges(sized, item => item.Location.X - origin.X, item => item.Size.Width, item => least[item].Width, x => 0, 0).Values) width = Math.Max(width, x);
+                foreach (int y in Edges(sized, item => item.Location.Y - origin.Y, item => item.Size.Height, item => least[item].Height, y => 0, 0).Values) height = Math.Max(height, y);
+            }
+            Size constraint = base.LeastSize();
+            return new Size(Math.Max(constraint.Width, width + Padding.Width + (ShowsBorder ? 4 : 0)), Math.Max(constraint.Height, height + Padding.Height + (ShowsBorder ? 4 : 0) + (ShowsCaption ? CaptionHeight : 0)));
+        }
+
+        /// <summary>The visible items with designed bounds, with their least sizes.</summary>
+        private Dictionary<BaseLayoutItem, Size> SizedItems()
+        {
+            Dictionary<BaseLayoutItem, Size> least = new Dictionary<BaseLayoutItem, Size>();
+            foreach (BaseLayoutItem item in VisibleItems) if (!item.Size.IsEmpty) least[item] = item.LeastSize();
+            return least;
+        }
+
         private bool HasDesignedBounds() { foreach (BaseLayoutItem item in Items) if (item.Size.Width > 0 && item.Size.Height > 0) return true; return false; }
 
         private Size DesignedExtent()
@@ -393,7 +498,7 @@ namespace DevExpress.XtraLayout
                 if (defs[i].SizeType == SizeType.Absolute) heights[i] = (int)defs[i].Height;
                 else if (defs[i].SizeType == SizeType.AutoSize)
                 {
-                    int max = 0;
+                    int max = (int)defs[i].Height;
                     foreach (BaseLayoutItem item in VisibleItems)
                         if (item.OptionsTableLayoutItem.RowIndex == i && item.OptionsTableLayoutItem.RowSpan == 1) max = Math.Max(max, item.GetPreferredSize().Height);
                     heights[i] = max;
@@ -426,14 +531,11 @@ namespace DevExpress.XtraLayout
             for (int i = 0; i < defs.Count; i++)
             {
                 if (defs[i].SizeType == SizeType.Percent) { percentTotal += defs[i].Width; continue; }
-                if (defs[i].SizeType == SizeType.Absolute) widths[i] = (int)defs[i].Width;
-                else
-                {
-                    int max = (int)defs[i].Width;
-                    foreach (BaseLayoutItem item in VisibleItems)
-                        if (item.OptionsTableLayoutItem.ColumnIndex == i && item.OptionsTableLayoutItem.ColumnSpan == 1) max = Math.Max(max, Math.Max(item.Size.Width, item.GetPreferredSize().Width));
-                    widths[i] = max;
-                }
+                // Auto sized and absolute columns: their width, or what their items need.
+                int max = (int)defs[i].Width;
+                foreach (BaseLayoutItem item in VisibleItems)
+                    if (item.OptionsTableLayoutItem.ColumnIndex == i && item.OptionsTableLayoutItem.ColumnSpan == 1) max = Math.Max(max, Math.Max(item.Size.Width, item.LeastSize().Width));
+                widths[i] = max;
                 used += widths[i];
             }
             int rest = Math.Max(0, available - used);
@@ -468,24 +570,46 @@ namespace DevExpress.XtraLayout
             }
             else if (HasDesignedBounds())
             {
-                // Designed bounds: stretched across the width; items touching the bottom take the extra height.
+                // Designed bounds: stretched across the width; items touching the bottom take the extra height; each item gets its least size.
                 Size designed = DesignedExtent();
                 Point origin = DesignedOrigin();
                 double scaleX = designed.Width > 0 ? (double)content.Width / designed.Width : 1;
-                int extraHeight = content.Height - designed.Height;
-                foreach (BaseLayoutItem item in VisibleItems)
+                int extraHeight = Math.Max(0, content.Height - designed.Height);
+                Dictionary<BaseLayoutItem, Size> least = SizedItems();
+                List<BaseLayoutItem> sized = new List<BaseLayoutItem>(least.Keys);
+                Dictionary<int, int> xs = Edges(sized, item => item.Location.X - origin.X, item => item.Size.Width, item => least[item].Width, x => (int)Math.Round(x * scaleX), content.Width);
+                Dictionary<int, int> ys = Edges(sized, item => item.Location.Y - origin.Y, item => item.Size.Height, item => least[item].Height, y => y >= designed.Height ? y + extraHeight : y, content.Height);
+                foreach (BaseLayoutItem item in sized)
                 {
-                    if (item.Size.IsEmpty) continue;
-                    int left = (int)Math.Round((item.Location.X - origin.X) * scaleX);
-                    int right = (int)Math.Round((item.Location.X - origin.X + item.Size.Width) * scaleX);
-                    int top = item.Location.Y - origin.Y;
-                    int height = item.Size.Height;
-                    if (top + height >= designed.Height && extraHeight > 0) height += extraHeight;
-                    Place(item, new Rectangle(content.X + left, content.Y + top, right - left, height));
+                    int left = xs[item.Location.X - origin.X], right = xs[item.Location.X - origin.X + item.Size.Width];
+                    int top = ys[item.Location.Y - origin.Y], bottom = ys[item.Location.Y - origin.Y + item.Size.Height];
+                    Place(item, new Rectangle(content.X + left, content.Y + top, right - left, bottom - top));
                 }
                 PlaceStacked(content, true);
             }
             else PlaceStacked(content, false);
+        }
+
+        /// <summary>Where the items' edges fall along one axis (by their designed place from the group's start): where the design puts
+        /// them, pushed on where an item needs more than its designed room, then pulled back within the room as far as the items that
+        /// have more than their least size allow. Each item keeps its least size (past the room where all of them don't fit).</summary>
+        private static Dictionary<int, int> Edges(List<BaseLayoutItem> items, Func<BaseLayoutItem, int> start, Func<BaseLayoutItem, int> length, Func<BaseLayoutItem, int> least, Func<int, int> designed, int room)
+        {
+            Dictionary<int, int> wanted = new Dictionary<int, int>(), earliest = new Dictionary<int, int>(), latest = new Dictionary<int, int>(), edges = new Dictionary<int, int>();
+            foreach (BaseLayoutItem item in items)
+                foreach (int edge in new[] { start(item), start(item) + length(item) }) { wanted[edge] = designed(edge); earliest[edge] = 0; latest[edge] = room; }
+            List<BaseLayoutItem> ordered = new List<BaseLayoutItem>(items);
+            ordered.Sort((a, b) => (start(a) + length(a)).CompareTo(start(b) + length(b)));
+            foreach (BaseLayoutItem item in ordered)
+            {
+                int end = start(item) + length(item);
+                wanted[end] = Math.Max(wanted[end], wanted[start(item)] + least(item));
+                earliest[end] = Math.Max(earliest[end], earliest[start(item)] + least(item));
+            }
+            ordered.Sort((a, b) => start(b).CompareTo(start(a)));
+            foreach (BaseLayoutItem item in ordered) latest[start(item)] = Math.Min(latest[start(item)], latest[start(item) + length(item)] - least(item));
+            foreach (int edge in wanted.Keys) edges[edge] = Math.Max(earliest[edge], Math.Min(wanted[edge], latest[edge]));
+            return edges;
         }
 
         /// <summary>Stacks the items without bounds (all items, or only the ones added by code after the designed ones).</summary>
@@ -511,9 +635,9 @@ namespace DevExpress.XtraLayout
             if (controlItem == null || controlItem.Control == null) return;
             Control control = controlItem.Control;
             Rectangle area = new Rectangle(bounds.X + item.Padding.Left, bounds.Y + item.Padding.Top, Math.Max(0, bounds.Width - item.Padding.Width), Math.Max(0, bounds.Height - item.Padding.Height));
-            if (item.TextVisible && !string.IsNullOrEmpty(item.Text))
+            if (item.HasCaption)
             {
-                Size text = item.TextSize.Width > 0 ? item.TextSize : TextRenderer.MeasureText(item.Text, Owner.Font);
+                Size text = item.CaptionSize();
                 int gap = item.TextToControlDistance;
                 switch (item.TextLocation)
                 {
@@ -528,26 +652,18 @@ namespace DevExpress.XtraLayout
             if (item.SizeConstraintsType == SizeConstraintsType.Custom && item.MaxSize.Width > 0 && area.Width > item.MaxSize.Width - item.Padding.Width && item.Size.Width <= item.MaxSize.Width)
                 area.Width = Math.Max(area.Width, 0);
             Rectangle target = area;
-            if (HasFixedHeight(control) && target.Height > control.Height)
+            int height = LayoutControlItem.ContentSize(control).Height;
+            if (height > 0)
             {
-                target.Height = control.Height;
+                target.Height = height;
                 ContentAlignment align = controlItem.ControlAlignment;
-                if (align == ContentAlignment.MiddleLeft || align == ContentAlignment.MiddleCenter || align == ContentAlignment.MiddleRight) target.Y = area.Y + (area.Height - control.Height) / 2;
-                else if (align == ContentAlignment.BottomLeft || align == ContentAlignment.BottomCenter || align == ContentAlignment.BottomRight) target.Y = area.Bottom - control.Height;
+                if (align == ContentAlignment.MiddleLeft || align == ContentAlignment.MiddleCenter || align == ContentAlignment.MiddleRight) target.Y = area.Y + (area.Height - height) / 2;
+                else if (align == ContentAlignment.BottomLeft || align == ContentAlignment.BottomCenter || align == ContentAlignment.BottomRight) target.Y = area.Bottom - height;
             }
             if (control.MaximumSize.Width > 0 && target.Width > control.MaximumSize.Width) target.Width = control.MaximumSize.Width;
             if (control.Parent != Owner) Owner.Controls.Add(control);
             control.Bounds = target;
             control.Visible = !controlItem.IsHidden && controlItem.ContentVisible;
-        }
-
-        /// <summary>Editors of one text line keep their height; other controls fill their item.</summary>
-        private static bool HasFixedHeight(Control control)
-        {
-            return control is DevExpress.XtraEditors.TextEdit && !(control is DevExpress.XtraEditors.MemoEdit)
-                || control is DevExpress.XtraEditors.SpinEdit || control is DevExpress.XtraEditors.CheckEdit || control is DevExpress.XtraEditors.ToggleSwitch
-                || control is DevExpress.XtraEditors.SimpleButton || control is DevExpress.XtraEditors.LabelControl || control is ComboBox || control is TextBox
-                || control is DevExpress.XtraEditors.MarqueeProgressBarControl;
         }
 
         internal void HideControls()
@@ -588,7 +704,7 @@ namespace DevExpress.XtraLayout
                 Rectangle area = new Rectangle(item.Bounds.X + item.Padding.Left, item.Bounds.Y + item.Padding.Top, Math.Max(0, item.Bounds.Width - item.Padding.Width), Math.Max(0, item.Bounds.Height - item.Padding.Height));
                 Font itemFont = item.AppearanceItemCaption.Options.UseFont && item.AppearanceItemCaption.HasFont ? item.AppearanceItemCaption.Font : font;
                 Color color = item.AppearanceItemCaption.ForeColor.IsEmpty ? SystemColors.ControlText : item.AppearanceItemCaption.ForeColor;
-                Size text = item.TextSize.Width > 0 ? item.TextSize : TextRenderer.MeasureText(item.Text, itemFont);
+                Size text = item.CaptionSize();
                 Rectangle textBounds;
                 if (controlItem == null) textBounds = area;
                 else if (item.TextLocation == Locations.Top) textBounds = new Rectangle(area.X, area.Y, area.Width, text.Height);
