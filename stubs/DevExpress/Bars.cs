@@ -888,12 +888,16 @@ namespace DevExpress.XtraBars
                 link.ShownItem.MouseEnter += (s, e) => Manager?.SetHighlightedLink(current);
                 link.ShownItem.MouseLeave += (s, e) => { if (Manager?.HighlightedLink == current) Manager.SetHighlightedLink(null); };
             }
-            popup.Bar.ItemClicked += (s, e) =>
+            Action close = () => { if (strip == popup) HidePopup(); };
+            ToolStripItemClickedEventHandler clicked = (s, e) =>
             {
+                // hidden before the item's action runs (a dialog it opens shows without the menu over it), closed after
                 ToolStripDropDownItem dropDown = e.ClickedItem as ToolStripDropDownItem;
-                if (dropDown == null || !dropDown.HasDropDownItems) popup.BeginInvoke(new Action(HidePopup));
+                if (dropDown == null || !dropDown.HasDropDownItems) { popup.Hide(); popup.BeginInvoke(close); }
             };
-            popup.Deactivate += (s, e) => popup.BeginInvoke(new Action(HidePopup));
+            popup.Bar.ItemClicked += clicked;
+            foreach (ToolStripItem item in popup.Bar.Items) { ToolStripDropDownItem subMenu = item as ToolStripDropDownItem; if (subMenu != null) subMenu.DropDownItemClicked += clicked; }
+            popup.Deactivate += (s, e) => popup.BeginInvoke(close);
             popup.FormClosed += (s, e) => { Manager?.SetHighlightedLink(null); CloseUp?.Invoke(this, EventArgs.Empty); };
             popup.ClientSize = popup.Bar.GetPreferredSize(Size.Empty);
             popup.Location = screenPoint;
@@ -903,7 +907,7 @@ namespace DevExpress.XtraBars
         }
 
         public void ShowPopup(BarManager manager, Point screenPoint) { Manager = manager; ShowPopup(screenPoint); }
-        public void HidePopup() { PopupMenuForm popup = strip; if (popup != null && !popup.IsDisposed && popup.Visible) { strip = null; popup.Close(); } }
+        public void HidePopup() { PopupMenuForm popup = strip; if (popup != null && !popup.IsDisposed) { strip = null; popup.Close(); } }
         protected virtual void OnPopup() { Popup?.Invoke(this, EventArgs.Empty); }
 
         void IBarItemHost.OnItemChanged(BarItem item) { if (strip == null) return; foreach (BarItemLink link in ItemLinks) if (link.Item == item && link.ShownItem != null) item.ApplyTo(link.ShownItem, true); }

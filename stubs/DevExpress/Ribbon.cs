@@ -230,6 +230,12 @@ namespace DevExpress.XtraBars.Ribbon
             Controls.Add(tabStrip);
             itemStrip.MouseUp += OnStripMouseUp;
             tabStrip.MouseUp += OnStripMouseUp;
+            // an item clicked in the overflow closes it before its action runs (Mono leaves the overflow open, over the dialogs and pages the action opens)
+            itemStrip.OverflowButton.DropDown.ItemClicked += (s, e) =>
+            {
+                ToolStripDropDownItem dropDown = e.ClickedItem as ToolStripDropDownItem;
+                if (dropDown == null || !dropDown.HasDropDownItems) itemStrip.OverflowButton.DropDown.Close();
+            };
         }
 
         public event ItemClickEventHandler ItemClick;
