@@ -116,6 +116,28 @@ namespace qualelia.Tests
         }
 
         /// <summary>
+        /// A camera wizard's access page laid out first without room, as the wizard's pages are: once it has room, its
+        /// address, user and password editors take a text line and its login button shows its whole caption.
+        /// </summary>
+        [Fact]
+        public void AccessPageEditorsTakeATextLineAfterALayoutWithoutRoom()
+        {
+            using (var form = new Form { ClientSize = new Size(1, 1) })
+            {
+                var page = new qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.RTSP.RtspAccessControl(new RtspSource(new OnvifSourceConfig())) { Dock = DockStyle.Fill };
+                form.Controls.Add(page);
+                form.Show();
+                Application.DoEvents();
+                form.ClientSize = new Size(1000, 600);
+                Application.DoEvents();
+                foreach (string name in new[] { "txtAddress", "txtLoginName", "txtPwd" })
+                    Assert.True(page.Controls.Find(name, true).Single().Height > page.Font.Height, name + " has no room for a text line");
+                Control login = page.Controls.Find("btnLogin", true).Single();
+                Assert.True(login.Width > TextRenderer.MeasureText(login.Text, login.Font).Width, "the login button's caption is cut");
+            }
+        }
+
+        /// <summary>
         /// An address where no server answers gives the "cannot connect" entry.
         /// </summary>
         [Fact]
