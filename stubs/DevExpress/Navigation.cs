@@ -537,8 +537,14 @@ namespace DevExpress.XtraWizard
             Controls.Add(body); Controls.Add(title); Controls.Add(buttons);
             back.Click += (s, e) => SelectPrevPage();
             next.Click += (s, e) => SelectNextPage();
-            cancel.Click += (s, e) => { CancelEventArgs args = new CancelEventArgs(); CancelClick?.Invoke(this, args); };
-            finish.Click += (s, e) => { CancelEventArgs args = new CancelEventArgs(); if (selectedPage != null && !selectedPage.ValidatePage(Direction.Forward)) return; FinishClick?.Invoke(this, args); };
+            // on a modal form Cancel closes it (the passed pages rolled back) and Finish does unless a handler cancels
+            cancel.Click += (s, e) => { RaiseCancelClick(); Form form = FindForm(); if (form != null && form.Modal) { ProcessRollbackAll(); form.DialogResult = DialogResult.Cancel; } };
+            finish.Click += (s, e) =>
+            {
+                if (selectedPage != null && !selectedPage.ValidatePage(Direction.Forward) || !RaiseFinishClick()) return;
+                Form form = FindForm();
+                if (form != null && form.Modal) { PagesStack.Clear(); form.DialogResult = DialogResult.OK; }
+            };
             Dock = DockStyle.Fill;
         }
 
