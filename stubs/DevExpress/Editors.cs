@@ -800,7 +800,8 @@ namespace DevExpress.XtraEditors
             Spin.DecimalPlaces = decimals;
             Spin.ReadOnly = p.ReadOnly;
             Spin.Enabled = p.Enabled;
-            Spin.TextAlign = p.Appearance.TextOptions.HAlignment == HorzAlignment.Near ? HorizontalAlignment.Left : HorizontalAlignment.Right;
+            // left: Mono draws a right-aligned value under the up-down buttons
+            Spin.TextAlign = HorizontalAlignment.Left;
         }
     }
 

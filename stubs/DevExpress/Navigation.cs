@@ -167,6 +167,13 @@ namespace DevExpress.XtraBars.Navigation
 
         public AccordionControl() { Elements = new AccordionElementCollection(this, null); AutoScroll = true; }
 
+        /// <summary>Scrolls only with room for its scroll bars (Mono's scrolling at a size below its bars leaves a bar's maximum under its value, and a later resize throws).</summary>
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            AutoScroll = ClientSize.Width > 2 * SystemInformation.VerticalScrollBarWidth && ClientSize.Height > 2 * SystemInformation.HorizontalScrollBarHeight;
+            base.OnSizeChanged(e);
+        }
+
         public event ElementClickEventHandler ElementClick;
         public event ExpandStateChangedEventHandler ExpandStateChanged;
         public event EventHandler SelectedElementChanged;
