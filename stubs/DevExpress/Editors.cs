@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Controls;
@@ -550,8 +551,41 @@ namespace DevExpress.XtraEditors
         protected override void DoClosePopup(bool accept) { ComboBox.DroppedDown = false; }
     }
 
+    /// <summary>Drops down a checked list of the data source's rows; the value is the checked rows' values joined by SeparatorChar ("0, 2").</summary>
     public class CheckedComboBoxEdit : PopupBaseEdit
     {
+        private ToolStripDropDown dropDown;
+        private readonly CheckedListBox list = new CheckedListBox { CheckOnClick = true, BorderStyle = System.Windows.Forms.BorderStyle.None, FormattingEnabled = true };
+
+        public CheckedComboBoxEdit()
+        {
+            TextBox.ReadOnly = true;
+            TextBox.Click += (s, e) => { if (!IsPopupOpen) ShowPopup(); };
+            list.Format += (s, e) => { e.Value = Convert.ToString(RepositoryItemLookUpEditBase.GetMember(e.ListItem, Properties.DisplayMember)); };
+        }
+
+        public override bool IsPopupOpen { get { return dropDown != null && dropDown.Visible; } }
+
+        protected override bool DoShowPopup()
+        {
+            string separator = Properties.SeparatorChar + " ";
+            string[] values = Convert.ToString(EditValue).Split(Properties.SeparatorChar).Select(v => v.Trim()).ToArray();
+            list.Items.Clear();
+            IEnumerable rows = (Properties.DataSource as IListSource)?.GetList() ?? Properties.DataSource as IEnumerable ?? Properties.Items;
+            foreach (object row in rows) list.Items.Add(row, values.Contains(Convert.ToString(RepositoryItemLookUpEditBase.GetMember(row, Properties.ValueMember))));
+            list.Size = new Size(Math.Max(Width, 150), Math.Min((list.Font.Height + 4) * Math.Max(1, list.Items.Count) + 4, 300));
+            dropDown = new ToolStripDropDown { Padding = Padding.Empty };
+            dropDown.Items.Add(new ToolStripControlHost(list) { Margin = Padding.Empty, Padding = Padding.Empty, AutoSize = false, Size = list.Size });
+            dropDown.Closed += (s, e) =>
+            {
+                string value = string.Join(separator, list.CheckedItems.Cast<object>().Select(row => Convert.ToString(RepositoryItemLookUpEditBase.GetMember(row, Properties.ValueMember))));
+                RaiseCloseUp(e.CloseReason == ToolStripDropDownCloseReason.Keyboard ? EditValue : value, e.CloseReason != ToolStripDropDownCloseReason.Keyboard);
+            };
+            dropDown.Show(this, new Point(0, Height));
+            return true;
+        }
+
+        protected override void DoClosePopup(bool accept) { dropDown?.Close(); }
         public override string EditorTypeName { get { return "CheckedComboBoxEdit"; } }
         protected override RepositoryItem CreateDefaultRepositoryItem() { return new RepositoryItemCheckedComboBoxEdit(); }
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
@@ -561,7 +595,7 @@ namespace DevExpress.XtraEditors
     /// <summary>A drop-down list of the rows of Properties.DataSource; the value is the row's ValueMember, the text its DisplayMember.</summary>
     public class LookUpEditBase : PopupBaseEdit
     {
-        protected readonly ComboBox ComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, FlatStyle = FlatStyle.Flat };
+        protected readonly ComboBox ComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, FlatStyle = FlatStyle.Flat, FormattingEnabled = true };
         private IList rows = new ArrayList();
 
         public LookUpEditBase()

@@ -86,7 +86,8 @@ namespace DevExpress.XtraGrid.Views.Base
             }
         }
 
-        public bool IsValidRowHandle(int rowHandle) { return rowHandle >= 0 && rowHandle < order.Count; }
+        // the data source's list may have lost rows since the view read it (a list cleared and filled again before it is set anew)
+        public bool IsValidRowHandle(int rowHandle) { return rowHandle >= 0 && rowHandle < order.Count && order[rowHandle] < rows.Count; }
         public bool IsDataRow(int rowHandle) { return IsValidRowHandle(rowHandle); }
         public bool IsGroupRow(int rowHandle) { return false; }
         public bool IsNewItemRow(int rowHandle) { return false; }
@@ -184,14 +185,18 @@ namespace DevExpress.XtraGrid.Views.Base
         public string GetRowCellDisplayText(int rowHandle, GridColumn column)
         {
             object value = GetRowCellValue(rowHandle, column);
-            return GetDisplayText(column, value, GetDataSourceRowIndex(rowHandle));
+            return GetDisplayText(column, value, GetDataSourceRowIndex(rowHandle), GetCellEdit(rowHandle, column));
         }
         public string GetRowCellDisplayText(int rowHandle, string fieldName) { return GetRowCellDisplayText(rowHandle, Columns.ColumnByFieldName(fieldName)); }
 
-        internal string GetDisplayText(GridColumn column, object value, int listIndex)
+        /// <summary>The editor of a cell: its column's, or the one CustomRowCellEdit chooses for the row.</summary>
+        internal virtual RepositoryItem GetCellEdit(int rowHandle, GridColumn column) { return column?.ColumnEdit; }
+
+        internal string GetDisplayText(GridColumn column, object value, int listIndex, RepositoryItem edit = null)
         {
             if (column == null) return Convert.ToString(value);
-            string text = column.ColumnEdit != null ? column.ColumnEdit.GetDisplayText(column.DisplayFormat.FormatString.Length > 0 ? column.DisplayFormat : column.ColumnEdit.DisplayFormat, value) : column.DisplayFormat.GetDisplayText(value);
+            edit = edit ?? column.ColumnEdit;
+            string text = edit != null ? edit.GetDisplayText(column.DisplayFormat.FormatString.Length > 0 ? column.DisplayFormat : edit.DisplayFormat, value) : column.DisplayFormat.GetDisplayText(value);
             if (CustomColumnDisplayText != null)
             {
                 CustomColumnDisplayTextEventArgs args = new CustomColumnDisplayTextEventArgs(column, value, text, listIndex);
@@ -274,6 +279,7 @@ namespace DevExpress.XtraGrid.Views.Base
             view.CellPainting += OnCellPainting;
             view.SelectionChanged += OnGridSelectionChanged;
             view.CellBeginEdit += OnCellBeginEdit;
+            view.CellClick += OnCellClick;
             view.ColumnHeaderMouseClick += OnHeaderClick;
             view.MouseDown += (s, e) => { if (GridControl != null) { OnMouseDownInternal(e); MouseDown?.Invoke(this, e); } };
             view.MouseUp += (s, e) => { if (GridControl != null) { MouseUp?.Invoke(this, e); OnMouseUpInternal(e); } };
@@ -377,7 +383,7 @@ namespace DevExpress.XtraGrid.Views.Base
             object value = GetRowCellValue(e.RowIndex, column);
             if (Grid.Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn) { RepositoryItemCheckEdit check = column?.ColumnEdit as RepositoryItemCheckEdit; e.Value = check != null ? Equals(value, check.ValueChecked) : value is bool && (bool)value; }
             else if (Grid.Columns[e.ColumnIndex] is DataGridViewComboBoxColumn) e.Value = value;
-            else e.Value = GetDisplayText(column, value, GetDataSourceRowIndex(e.RowIndex));
+            else e.Value = GetDisplayText(column, value, GetDataSourceRowIndex(e.RowIndex), GetCellEdit(e.RowIndex, column));
         }
 
         private void OnCellValuePushed(object sender, DataGridViewCellValueEventArgs e)
@@ -395,6 +401,35 @@ namespace DevExpress.XtraGrid.Views.Base
             FocusedColumn = Grid.Columns[e.ColumnIndex].Tag as GridColumn;
             ShowingEditor?.Invoke(this, args);
             e.Cancel = args.Cancel;
+            RepositoryItemPopupBase popup = GetCellEdit(e.RowIndex, FocusedColumn) as RepositoryItemPopupBase;
+            if (!e.Cancel && popup != null && !(Grid.Columns[e.ColumnIndex] is DataGridViewComboBoxColumn)) { e.Cancel = true; ShowPopupEditor(e.RowIndex, e.ColumnIndex, popup); }
+        }
+
+        /// <summary>A click in an editable cell whose editor drops down opens that editor.</summary>
+        private void OnCellClick(object sender, DataGridViewCellEventArgs e)
+        {
+            GridColumn column = e.RowIndex < 0 || e.ColumnIndex < 0 ? null : Grid.Columns[e.ColumnIndex].Tag as GridColumn;
+            if (column == null || !Editable || !column.OptionsColumn.AllowEdit || column.OptionsColumn.ReadOnly) return;
+            if (GetCellEdit(e.RowIndex, column) is RepositoryItemPopupBase) OnCellBeginEdit(Grid, new DataGridViewCellCancelEventArgs(e.ColumnIndex, e.RowIndex));
+        }
+
+        /// <summary>The cell's drop-down editor over the cell, opened; the value it closes up with goes into the cell.</summary>
+        private void ShowPopupEditor(int rowHandle, int columnIndex, RepositoryItemPopupBase item)
+        {
+            DevExpress.XtraEditors.PopupBaseEdit editor = item.CreateEditor() as DevExpress.XtraEditors.PopupBaseEdit;
+            if (editor == null) return;
+            GridColumn column = Grid.Columns[columnIndex].Tag as GridColumn;
+            FocusedRowHandle = rowHandle;
+            editor.EditValue = GetRowCellValue(rowHandle, column);
+            editor.Bounds = Grid.GetCellDisplayRectangle(columnIndex, rowHandle, false);
+            editor.CloseUp += (s, e) =>
+            {
+                if (e.AcceptValue) SetRowCellValue(rowHandle, column, e.Value);
+                Grid.BeginInvoke(new Action(editor.Dispose));
+            };
+            Grid.Controls.Add(editor);
+            editor.Focus();
+            editor.ShowPopup();
         }
 
         private void OnHeaderClick(object sender, DataGridViewCellMouseEventArgs e)
@@ -626,6 +661,8 @@ namespace DevExpress.XtraGrid.Views.Grid
         public void ShowFindPanel() { }
         public void HideFindPanel() { }
         public void BestFitColumns(bool full) { BestFitColumns(); }
+        internal override RepositoryItem GetCellEdit(int rowHandle, GridColumn column) { return CustomRowCellEdit == null ? base.GetCellEdit(rowHandle, column) : GetRowCellRepositoryItem(rowHandle, column); }
+
         public RepositoryItem GetRowCellRepositoryItem(int rowHandle, GridColumn column)
         {
             CustomRowCellEditEventArgs args = new CustomRowCellEditEventArgs(rowHandle, column, column?.ColumnEdit) { CellValue = GetRowCellValue(rowHandle, column) };

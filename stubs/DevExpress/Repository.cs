@@ -1,6 +1,7 @@
 // Stand-in for DevExpress.XtraEditors.Repository (the settings objects of the editors, shared by grids, trees and bar items) of DevExpress WinForms.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -104,7 +105,7 @@ namespace DevExpress.XtraEditors.Repository
 
         public virtual string GetDisplayText(FormatInfo format, object editValue)
         {
-            string text = editValue == null || editValue is DBNull ? NullText : format.GetDisplayText(editValue);
+            string text = editValue == null || editValue is DBNull ? NullText : FormatDisplayText(format, editValue);
             if (CustomDisplayText != null)
             {
                 CustomDisplayTextEventArgs args = new CustomDisplayTextEventArgs(editValue, text);
@@ -113,6 +114,8 @@ namespace DevExpress.XtraEditors.Repository
             }
             return text;
         }
+
+        protected virtual string FormatDisplayText(FormatInfo format, object editValue) { return format.GetDisplayText(editValue); }
 
         internal void RaiseEditValueChanged(object sender) { EditValueChanged?.Invoke(sender, EventArgs.Empty); }
         internal bool RaiseEditValueChanging(object sender, ChangingEventArgs e) { EditValueChanging?.Invoke(sender, e); return !e.Cancel; }
@@ -252,6 +255,26 @@ namespace DevExpress.XtraEditors.Repository
         public string ValueMember { get; set; } = "";
         public char SeparatorChar { get; set; } = ',';
         public bool SelectAllItemVisible { get; set; } = true;
+        protected override BaseEdit CreateDefaultEditor() { return new CheckedComboBoxEdit(); }
+
+        /// <summary>The display texts of the rows whose values the value lists ("0, 2" shows "Camera 1, Camera 3").</summary>
+        protected override string FormatDisplayText(FormatInfo format, object editValue)
+        {
+            IEnumerable rows = (DataSource as IListSource)?.GetList() ?? DataSource as IEnumerable;
+            if (rows == null) return base.FormatDisplayText(format, editValue);
+            List<string> values = new List<string>(), texts = new List<string>();
+            foreach (string value in Convert.ToString(editValue).Split(SeparatorChar)) values.Add(value.Trim());
+            foreach (object row in rows) if (values.Contains(Convert.ToString(RepositoryItemLookUpEditBase.GetMember(row, ValueMember)))) texts.Add(Convert.ToString(RepositoryItemLookUpEditBase.GetMember(row, DisplayMember)));
+            return string.Join(SeparatorChar + " ", texts);
+        }
+        public override void Assign(RepositoryItem item)
+        {
+            base.Assign(item);
+            RepositoryItemCheckedComboBoxEdit source = item as RepositoryItemCheckedComboBoxEdit;
+            if (source == null) return;
+            Items.Clear(); Items.AddRange(source.Items);
+            DataSource = source.DataSource; DisplayMember = source.DisplayMember; ValueMember = source.ValueMember; SeparatorChar = source.SeparatorChar;
+        }
     }
 
     public class RepositoryItemLookUpEditBase : RepositoryItemPopupBase
@@ -293,7 +316,8 @@ namespace DevExpress.XtraEditors.Repository
 
         public object GetDataSourceRowByKeyValue(object keyValue)
         {
-            foreach (object row in GetRows()) if (Equals(GetMember(row, ValueMember), keyValue)) return row;
+            // a key given as text finds the row whose value reads as that text ("True" finds true)
+            foreach (object row in GetRows()) if (Equals(GetMember(row, ValueMember), keyValue) || keyValue is string && Equals(Convert.ToString(GetMember(row, ValueMember)), keyValue)) return row;
             return null;
         }
 

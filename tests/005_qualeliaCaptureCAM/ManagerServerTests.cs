@@ -116,6 +116,45 @@ namespace qualelia.Tests
         }
 
         /// <summary>
+        /// A new user's permissions grid with two cameras: the all-cameras right takes "granted" through its
+        /// lookup and a camera right the second camera (shown by name) through its checked list; both reach
+        /// the permissions' view model, and the grid takes the rows again after their list was cleared.
+        /// </summary>
+        [Fact]
+        public void NewUsersPermissionsAreAssignedInThePermissionsGrid()
+        {
+            var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+            var user = new qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement.UserViewModel(new CCUser("bob", "pw", false), "{0}",
+                new qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement.UserManagementViewModel(configVm), null, null, false);
+            var cams = new List<CameraConfig> { new CameraConfig(CameraType.ONVIFCam, true) { Id = "1", Name = "Camera 1" }, new CameraConfig(CameraType.ONVIFCam, true) { Id = "2", Name = "Camera 2" } };
+            var permissions = new qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement.AssignPermissionViewModel(user, cams);
+            var changes = new List<Tuple<uint, bool, List<string>>>();
+            permissions.CCPermissionChanged += (id, all, none, allowed) => changes.Add(Tuple.Create(id, all, allowed));
+            using (var form = new Form())
+            using (var grid = new qualelia.CaptureCAM.Controls.UserManagement.AssignPermissionsGrid(false))
+            {
+                form.Controls.Add(grid);
+                form.Show();
+                grid.InitData(permissions);
+                var view = (DevExpress.XtraGrid.Views.Grid.GridView)grid.MainView;
+                var assigned = view.Columns.ColumnByFieldName("AssignedValue");
+                Func<uint, int> row = id => Enumerable.Range(0, view.RowCount).Single(h => ((qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement.AssignPermissionViewModel.Permission)view.GetRow(h)).RightId == id);
+                int panic = row(RightId.Trigger_Panic), live = row(RightId.Video_Live);
+                Assert.IsType<DevExpress.XtraEditors.Repository.RepositoryItemLookUpEdit>(view.GetRowCellRepositoryItem(panic, assigned));
+                Assert.IsType<DevExpress.XtraEditors.Repository.RepositoryItemCheckedComboBoxEdit>(view.GetRowCellRepositoryItem(live, assigned));
+                view.SetRowCellValue(panic, assigned, true);
+                view.SetRowCellValue(live, assigned, "1");
+                Assert.Equal(Resources.Permissions_Granted, view.GetRowCellDisplayText(panic, assigned));
+                Assert.Equal("Camera 2", view.GetRowCellDisplayText(live, assigned));
+                Assert.Contains(changes, c => c.Item1 == RightId.Trigger_Panic && c.Item2);
+                Assert.Contains(changes, c => c.Item1 == RightId.Video_Live && !c.Item2 && c.Item3.SequenceEqual(new[] { "2" }));
+                grid.ReInitialize();
+                Application.DoEvents();
+                Assert.Equal(13, view.RowCount);
+            }
+        }
+
+        /// <summary>
         /// An address where no server answers gives the "cannot connect" entry.
         /// </summary>
         [Fact]

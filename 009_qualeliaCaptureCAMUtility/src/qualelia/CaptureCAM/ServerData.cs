@@ -396,8 +396,9 @@ namespace qualelia.CaptureCAM
         [EnumMember] ApplyAllCams,
         [EnumMember] View,
         [EnumMember] Trigger,
-        [EnumMember] Full,
         [EnumMember] SysConfig,
+        // the permissions grid's name for the rights granted or denied for all cameras at once (true/false values)
+        Full = ApplyAllCams,
     }
 
     /// <summary>Rights of a user (bit values; the player asks 65536 for export and 1048576 for PTZ, the
