@@ -137,6 +137,7 @@ namespace RecordingServer
     {
         private readonly ServiceHost host;
         private readonly System.ServiceModel.NetTcpBinding binding = CCServiceEndpoints.CreateBinding();
+        private readonly System.ServiceModel.Channels.Binding listenBinding;
 
         public RecordingServerState State { get; private set; }
 
@@ -148,6 +149,7 @@ namespace RecordingServer
             // One host for all services: under Mono each host opens its own listener on the port.
             host = new ServiceHost(new RecordingService(State));
             binding.HostNameComparisonMode = HostNameComparisonMode.Exact;
+            listenBinding = OneWriterBindingElement.Wrap(binding);
             var debug = host.Description.Behaviors.Find<ServiceDebugBehavior>();
             if (debug != null)
                 debug.IncludeExceptionDetailInFaults = true;
@@ -167,7 +169,7 @@ namespace RecordingServer
         {
             // All endpoints listen on one address (Mono opens a listener per listen address); the
             // messages find their service by the address they are sent to.
-            host.AddServiceEndpoint(typeof(TContract), binding, CCServiceEndpoints.GetUri(address, name),
+            host.AddServiceEndpoint(typeof(TContract), listenBinding, CCServiceEndpoints.GetUri(address, name),
                 new Uri(string.Format("net.tcp://{0}:{1}/", address, CCServiceEndpoints.PortNr)));
         }
 

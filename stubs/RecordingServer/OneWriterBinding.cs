@@ -1,0 +1,98 @@
+// Part of the recording-server stand-in: its net.tcp channels write their messages one at a time.
+// Mono's net.tcp listener gives all its channels one binary encoder, and that encoder takes the
+// channel's dictionary session from a field set just before each message is written; two channels
+// answering at once could write with each other's session, and the client then failed to read the
+// answer ("XmlDictionaryString ID n not defined in the XmlBinaryReaderSession").
+using System;
+using System.ServiceModel.Channels;
+
+namespace RecordingServer
+{
+    /// <summary>Placed just above the transport: the listener's channels send under one lock.</summary>
+    public class OneWriterBindingElement : BindingElement
+    {
+        public static Binding Wrap(Binding binding)
+        {
+            CustomBinding custom = new CustomBinding(binding);
+            custom.Elements.Insert(custom.Elements.Count - 1, new OneWriterBindingElement());
+            return custom;
+        }
+
+        public override BindingElement Clone() { return new OneWriterBindingElement(); }
+        public override T GetProperty<T>(BindingContext context) { return context.GetInnerProperty<T>(); }
+        public override bool CanBuildChannelListener<TChannel>(BindingContext context) { return typeof(TChannel) == typeof(IDuplexSessionChannel) && context.CanBuildInnerChannelListener<TChannel>(); }
+        public override IChannelListener<TChannel> BuildChannelListener<TChannel>(BindingContext context)
+        {
+            return (IChannelListener<TChannel>)(object)new Listener(context.BuildInnerChannelListener<IDuplexSessionChannel>());
+        }
+
+        private class Listener : ChannelListenerBase<IDuplexSessionChannel>
+        {
+            internal readonly object Writing = new object();
+            private readonly IChannelListener<IDuplexSessionChannel> inner;
+            public Listener(IChannelListener<IDuplexSessionChannel> inner) { this.inner = inner; }
+            private IDuplexSessionChannel Wrap(IDuplexSessionChannel channel) { return channel == null ? null : new Channel(this, channel); }
+            public override Uri Uri { get { return inner.Uri; } }
+            public override T GetProperty<T>() { return inner.GetProperty<T>() ?? base.GetProperty<T>(); }
+            protected override IDuplexSessionChannel OnAcceptChannel(TimeSpan timeout) { return Wrap(inner.AcceptChannel(timeout)); }
+            protected override IAsyncResult OnBeginAcceptChannel(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginAcceptChannel(timeout, callback, state); }
+            protected override IDuplexSessionChannel OnEndAcceptChannel(IAsyncResult result) { return Wrap(inner.EndAcceptChannel(result)); }
+            protected override bool OnWaitForChannel(TimeSpan timeout) { return inner.WaitForChannel(timeout); }
+            protected override IAsyncResult OnBeginWaitForChannel(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginWaitForChannel(timeout, callback, state); }
+            protected override bool OnEndWaitForChannel(IAsyncResult result) { return inner.EndWaitForChannel(result); }
+            protected override void OnOpen(TimeSpan timeout) { inner.Open(timeout); }
+            protected override IAsyncResult OnBeginOpen(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginOpen(timeout, callback, state); }
+            protected override void OnEndOpen(IAsyncResult result) { inner.EndOpen(result); }
+            protected override void OnClose(TimeSpan timeout) { inner.Close(timeout); }
+            protected override IAsyncResult OnBeginClose(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginClose(timeout, callback, state); }
+            protected override void OnEndClose(IAsyncResult result) { inner.EndClose(result); }
+            protected override void OnAbort() { inner.Abort(); }
+        }
+
+        private class Channel : ChannelBase, IDuplexSessionChannel
+        {
+            private readonly IDuplexSessionChannel inner;
+            private readonly object writing;
+            private readonly Action<Message, TimeSpan> send;
+
+            public Channel(Listener listener, IDuplexSessionChannel inner) : base(listener)
+            {
+                this.inner = inner;
+                writing = listener.Writing;
+                send = Send;
+                inner.Faulted += (s, e) => { if (State == System.ServiceModel.CommunicationState.Opened) Fault(); };
+            }
+
+            public void Send(Message message) { Send(message, DefaultSendTimeout); }
+            public void Send(Message message, TimeSpan timeout) { lock (writing) inner.Send(message, timeout); }
+            public IAsyncResult BeginSend(Message message, AsyncCallback callback, object state) { return send.BeginInvoke(message, DefaultSendTimeout, callback, state); }
+            public IAsyncResult BeginSend(Message message, TimeSpan timeout, AsyncCallback callback, object state) { return send.BeginInvoke(message, timeout, callback, state); }
+            public void EndSend(IAsyncResult result) { send.EndInvoke(result); }
+
+            public IDuplexSession Session { get { return inner.Session; } }
+            public System.ServiceModel.EndpointAddress LocalAddress { get { return inner.LocalAddress; } }
+            public System.ServiceModel.EndpointAddress RemoteAddress { get { return inner.RemoteAddress; } }
+            public Uri Via { get { return inner.Via; } }
+            public override T GetProperty<T>() { return inner.GetProperty<T>() ?? base.GetProperty<T>(); }
+            public Message Receive() { return inner.Receive(); }
+            public Message Receive(TimeSpan timeout) { return inner.Receive(timeout); }
+            public IAsyncResult BeginReceive(AsyncCallback callback, object state) { return inner.BeginReceive(callback, state); }
+            public IAsyncResult BeginReceive(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginReceive(timeout, callback, state); }
+            public Message EndReceive(IAsyncResult result) { return inner.EndReceive(result); }
+            public bool TryReceive(TimeSpan timeout, out Message message) { return inner.TryReceive(timeout, out message); }
+            public IAsyncResult BeginTryReceive(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginTryReceive(timeout, callback, state); }
+            public bool EndTryReceive(IAsyncResult result, out Message message) { return inner.EndTryReceive(result, out message); }
+            public bool WaitForMessage(TimeSpan timeout) { return inner.WaitForMessage(timeout); }
+            public IAsyncResult BeginWaitForMessage(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginWaitForMessage(timeout, callback, state); }
+            public bool EndWaitForMessage(IAsyncResult result) { return inner.EndWaitForMessage(result); }
+
+            protected override void OnOpen(TimeSpan timeout) { inner.Open(timeout); }
+            protected override IAsyncResult OnBeginOpen(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginOpen(timeout, callback, state); }
+            protected override void OnEndOpen(IAsyncResult result) { inner.EndOpen(result); }
+            protected override void OnClose(TimeSpan timeout) { inner.Close(timeout); }
+            protected override IAsyncResult OnBeginClose(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginClose(timeout, callback, state); }
+            protected override void OnEndClose(IAsyncResult result) { inner.EndClose(result); }
+            protected override void OnAbort() { inner.Abort(); }
+        }
+    }
+}
