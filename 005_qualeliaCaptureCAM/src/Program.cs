@@ -169,6 +169,8 @@ namespace qualelia.CaptureCAM
 				}
 
 				procInfo.Arguments = sb.ToString();
+				// Mono's shell execute does not run a program (it looks for the desktop's opener); started directly it runs
+				procInfo.UseShellExecute = false;
 
 				Process.Start(procInfo);
 			}
@@ -192,7 +194,11 @@ namespace qualelia.CaptureCAM
 				{
 					try
 					{
-						if (!Process.GetProcessById(procID).WaitForExit(10000))
+						// Mono's WaitForExit returns at once for a process that is not its child; HasExited is read
+						Process old = Process.GetProcessById(procID);
+						for (int wait = 0; wait < 100 && !old.HasExited; wait++)
+							Thread.Sleep(100);
+						if (!old.HasExited)
 							return true;
 					}
 					catch (Exception)

@@ -415,4 +415,34 @@ namespace qualelia.Tests
             }
         }
     }
+
+    public class DialogFormTests
+    {
+        /// <summary>A yes/no question with a short text (the language switch's restart question) shows both
+        /// its buttons inside the dialog, and its Yes answers yes.</summary>
+        [Fact]
+        public void ShortYesNoQuestionShowsItsButtonsAndYesAnswers()
+        {
+            using (var owner = new Form())
+            using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                owner.Show();
+                bool inside = false;
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.OfType<qualelia.CaptureCAM.Utility.Forms.DialogForm>().FirstOrDefault();
+                    if (dialog == null) return;
+                    timer.Stop();
+                    Func<Control, IEnumerable<Control>> all = null;
+                    all = c => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(all(k)));
+                    Button[] buttons = all(dialog).OfType<Button>().ToArray();
+                    inside = buttons.Length == 2 && buttons.All(b => dialog.ClientRectangle.Contains(dialog.RectangleToClient(b.RectangleToScreen(b.ClientRectangle))));
+                    buttons.Single(b => b.DialogResult == DialogResult.Yes).PerformClick();
+                };
+                timer.Start();
+                Assert.Equal(qualelia.CaptureCAM.Utility.Forms.ExtendedDialogResult.Yes, qualelia.CaptureCAM.Utility.Forms.DialogForm.ShowYesNo(owner, "Restart?", false));
+                Assert.True(inside);
+            }
+        }
+    }
 }

@@ -129,8 +129,9 @@ namespace qualelia.CaptureCAM.Utility.Forms
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
             Padding = new Padding(10);
 
-            var layout = new FlowLayoutPanel() { FlowDirection = FlowDirection.TopDown, AutoSize = true, Dock = DockStyle.Fill };
-            var top = new FlowLayoutPanel() { AutoSize = true };
+            // rows that don't wrap: Mono's flow put the buttons in a second column beside a short text, out of the form
+            var layout = new FlowLayoutPanel() { FlowDirection = FlowDirection.TopDown, AutoSize = true, Dock = DockStyle.Fill, WrapContents = false };
+            var top = new FlowLayoutPanel() { AutoSize = true, WrapContents = false };
             Icon sysIcon = icon == MessageBoxIcon.Error ? SystemIcons.Error : icon == MessageBoxIcon.Warning ? SystemIcons.Warning
                 : icon == MessageBoxIcon.Question ? SystemIcons.Question : SystemIcons.Information;
             top.Controls.Add(new PictureBox() { Image = sysIcon.ToBitmap(), Size = new Size(32, 32) });
@@ -141,7 +142,7 @@ namespace qualelia.CaptureCAM.Utility.Forms
             ckDoNotShow = new CheckBox() { Text = "Do not show anymore", AutoSize = true, Visible = showDoNotShowAnymore };
             layout.Controls.Add(ckDoNotShow);
 
-            var buttons = new FlowLayoutPanel() { FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Anchor = AnchorStyles.Right };
+            var buttons = new FlowLayoutPanel() { FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Anchor = AnchorStyles.Right, WrapContents = false };
             if (yesNo)
             {
                 var no = new Button() { Text = "No", DialogResult = DialogResult.No };
