@@ -1046,7 +1046,7 @@ namespace qualelia.CaptureCAM.Controls
 			{
 				// Process.Start can return null when no new process is started. That case is
 				// treated as a failure as well.
-				if (Process.Start(file) == null)
+				if (ShellOpen(file) == null)
 					throw new Exception("Process of the default browser could not be started");
 			}
 			catch (Exception ex)
@@ -1066,7 +1066,7 @@ namespace qualelia.CaptureCAM.Controls
 
 			try
 			{
-				if (Process.Start(file) == null) throw new Exception("Process of the default browser could not be started");
+				if (ShellOpen(file) == null) throw new Exception("Process of the default browser could not be started");
 			}
 			catch (Exception ex)
 			{
@@ -1074,11 +1074,10 @@ namespace qualelia.CaptureCAM.Controls
 			}
 		}
 
-		// Mono's shell execute finds the desktop's opener but does not run it: there the folder goes to xdg-open itself.
-		static void OpenFolder(string dir)
+		// Mono's shell execute finds the desktop's opener but does not run it: there the file or folder goes to xdg-open itself.
+		static Process ShellOpen(string path)
 		{
-			if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", $"\"{dir}\"");
-			else Process.Start(dir);
+			return Environment.OSVersion.Platform == PlatformID.Unix ? Process.Start("xdg-open", $"\"{path}\"") : Process.Start(path);
 		}
 
 		private void bbiManagerLog_ItemClick(object sender, ItemClickEventArgs e)
@@ -1089,7 +1088,7 @@ namespace qualelia.CaptureCAM.Controls
 				// the error form rather than opening Explorer.
 				var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "qualelia", "garreNix", "Manager", "log");
 				if (!Directory.Exists(dir)) throw new Exception($"Directory {dir} not found");
-				OpenFolder(dir);
+				ShellOpen(dir);
 			}
 			catch(Exception ex)
 			{
@@ -1103,7 +1102,7 @@ namespace qualelia.CaptureCAM.Controls
 			{
 				var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "qualelia", "garreNix", "Log");
 				if (!Directory.Exists(dir)) throw new Exception($"Directory {dir} not found");
-				OpenFolder(dir);
+				ShellOpen(dir);
 			}
 			catch (Exception ex)
 			{

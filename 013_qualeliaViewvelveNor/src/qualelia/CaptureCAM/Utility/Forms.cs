@@ -163,6 +163,15 @@ namespace qualelia.CaptureCAM.Utility.Forms
             Controls.Add(layout);
         }
 
+        /// <summary>Kept on the screen, as Windows keeps a dialog centred on its owner (Mono put one centred on the
+        /// never shown base window partly left of the screen).</summary>
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            Rectangle area = Screen.FromControl(this).WorkingArea;
+            Location = new Point(Math.Max(area.X, Math.Min(Left, area.Right - Width)), Math.Max(area.Y, Math.Min(Top, area.Bottom - Height)));
+        }
+
         /// <summary>
         /// Shows the dialog on the owner's thread and counts it while it is open.
         /// </summary>
