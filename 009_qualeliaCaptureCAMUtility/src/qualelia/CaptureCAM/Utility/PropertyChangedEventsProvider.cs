@@ -54,6 +54,9 @@ namespace qualelia.CaptureCAM.Utility
 
         class ChangedEvent : EventDescriptor
         {
+            [ThreadStatic]
+            static HashSet<Binding> pushingBindings;
+            static HashSet<Binding> pushing { get { return pushingBindings ?? (pushingBindings = new HashSet<Binding>()); } }
             static readonly ConditionalWeakTable<Binding, object> convertingBindings = new ConditionalWeakTable<Binding, object>();
             readonly PropertyDescriptor property;
             readonly Dictionary<Tuple<object, Delegate>, PropertyChangedEventHandler> handlers = new Dictionary<Tuple<object, Delegate>, PropertyChangedEventHandler>();
@@ -74,15 +77,28 @@ namespace qualelia.CaptureCAM.Utility
                 INotifyPropertyChanged source = component as INotifyPropertyChanged;
                 if (source == null)
                     return;
+                Binding binding = value.Target as Binding;
                 PropertyChangedEventHandler handler = (sender, e) =>
                 {
-                    if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == property.Name)
+                    if (!string.IsNullOrEmpty(e.PropertyName) && e.PropertyName != property.Name)
+                        return;
+                    // As .NET's, a binding does not write the control's value back while it pushes the source's value into it.
+                    if (binding == null)
                         ((EventHandler)value)(sender, EventArgs.Empty);
+                    else if (binding.DataSource != component)
+                    {
+                        if (!pushing.Contains(binding))
+                            ((EventHandler)value)(sender, EventArgs.Empty);
+                    }
+                    else if (pushing.Add(binding))
+                    {
+                        try { ((EventHandler)value)(sender, EventArgs.Empty); }
+                        finally { pushing.Remove(binding); }
+                    }
                 };
                 lock (handlers)
                     handlers[Tuple.Create(component, value)] = handler;
                 source.PropertyChanged += handler;
-                Binding binding = value.Target as Binding;
                 TypeConverter converter = property.Converter;
                 if (binding != null && binding.FormattingEnabled && converter.GetType() != TypeDescriptor.GetConverter(property.PropertyType).GetType())
                 {
