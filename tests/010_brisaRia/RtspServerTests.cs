@@ -180,5 +180,12 @@ namespace qualelia.Tests
 			Assert.StartsWith("RTSP/1.0 503 NoLicenseAvailable\r\n", replies[1]);
 			Assert.Equal(0u, fixture.Server.LicensedSessionCount);
 		}
+
+		[Fact]
+		public void StartOnAnotherPortWhileRunningIsRefusedNamingItsPort()
+		{
+			Assert.False(fixture.Server.Start(RtspServerFixture.Port + 1, new ConsoleLogger()));
+			Assert.Contains(RtspServerFixture.Port.ToString(), fixture.Server.ErrorMessage);
+		}
 	}
 }

@@ -370,5 +370,41 @@ namespace qualelia.Tests
                 view.Dispose();
             }
         }
+
+        /// <summary>Each shown control of the form's own (named) stands inside its parent and apart from its shown siblings.</summary>
+        static void AssertApart(Control parent)
+        {
+            var shown = parent.Controls.Cast<Control>().Where(c => c.Visible && !string.IsNullOrEmpty(c.Name)).ToList();
+            foreach (Control c in shown)
+            {
+                Assert.True(parent.ClientRectangle.Contains(c.Bounds), c.Name + " outside " + parent.Name + ": " + c.Bounds);
+                Control other = shown.FirstOrDefault(o => o != c && o.Bounds.IntersectsWith(c.Bounds));
+                Assert.True(other == null, c.Name + " on " + (other == null ? "" : other.Name) + " in " + parent.Name);
+                AssertApart(c);
+            }
+        }
+
+        /// <summary>The viewer's dialogs laid out by their resources show their controls apart.</summary>
+        [Fact]
+        public void DialogsLaidOutShowEachControlApart()
+        {
+            var host = new ViewerTestHost();
+            var general = new Form { ClientSize = new Size(612, 584) };
+            general.Controls.Add(new ControlGeneral(new CamViewSettings(), false, true) { Dock = DockStyle.Fill });
+            var dialogs = new Form[]
+            {
+                general, new MousePTZConfigurationForm(), new JoystickHotkeysForm(), new FormAction(host),
+                new qualelia.View.velveNor.Dialogs.FormOverlay(host),
+                new qualelia.View.velveNor.Dialogs.SwitchLayoutForm(new Dictionary<Guid, string> { { Guid.NewGuid(), "layout" } }, "device", "button"),
+                new qualelia.View.velveNor.Dialogs.ConfigureTriggerForm(null, "device", "button", null),
+            };
+            foreach (Form dialog in dialogs)
+                using (dialog)
+                {
+                    dialog.Show();
+                    Application.DoEvents();
+                    AssertApart(dialog);
+                }
+        }
     }
 }
