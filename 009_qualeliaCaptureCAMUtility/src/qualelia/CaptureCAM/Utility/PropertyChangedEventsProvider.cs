@@ -54,6 +54,9 @@ namespace qualelia.CaptureCAM.Utility
 
         class ChangedEvent : EventDescriptor
         {
+            [ThreadStatic]
+            static HashSet<Binding> pushingBindings;
+            static HashSet<Binding> pushing { get { return pushingBindings ?? (pushingBindings = new HashSet<Binding>()); } }
             static readonly ConditionalWeakTable<Binding, object> convertingBindings = new ConditionalWeakTable<Binding, object>();
             readonly PropertyDescriptor property;
             readonly Dictionary<Tuple<object, Delegate>, PropertyChangedEventHandler> handlers = new Dictionary<Tuple<object, Delegate>, PropertyChangedEventHandler>();
@@ -79,9 +82,25 @@ namespace qualelia.CaptureCAM.Utility
                 {
                     // Mono's Binding never leaves its source: one removed from its component's bindings is let go here.
                     if (binding != null && binding.BindableComponent != null && !binding.BindableComponent.DataBindings.Cast<Binding>().Contains(binding))
+                    {
                         RemoveEventHandler(component, value);
-                    else if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == property.Name)
+                        return;
+                    }
+                    if (!string.IsNullOrEmpty(e.PropertyName) && e.PropertyName != property.Name)
+                        return;
+                    // As .NET's, a binding does not write the control's value back while it pushes the source's value into it.
+                    if (binding == null)
                         ((EventHandler)value)(sender, EventArgs.Empty);
+                    else if (binding.DataSource != component)
+                    {
+                        if (!pushing.Contains(binding))
+                            ((EventHandler)value)(sender, EventArgs.Empty);
+                    }
+                    else if (pushing.Add(binding))
+                    {
+                        try { ((EventHandler)value)(sender, EventArgs.Empty); }
+                        finally { pushing.Remove(binding); }
+                    }
                 };
                 lock (handlers)
                     handlers[Tuple.Create(component, value)] = handler;
