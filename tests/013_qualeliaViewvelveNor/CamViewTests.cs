@@ -414,5 +414,71 @@ namespace qualelia.Tests
                 view.Dispose();
             }
         }
+
+        /// <summary>Each shown control of the form's own (named) stands inside its parent and apart from its shown siblings.</summary>
+        static void AssertApart(Control parent)
+        {
+            var shown = parent.Controls.Cast<Control>().Where(c => c.Visible && !string.IsNullOrEmpty(c.Name)).ToList();
+            foreach (Control c in shown)
+            {
+                Assert.True(parent.ClientRectangle.Contains(c.Bounds), c.Name + " outside " + parent.Name + ": " + c.Bounds);
+                Control other = shown.FirstOrDefault(o => o != c && o.Bounds.IntersectsWith(c.Bounds));
+                Assert.True(other == null, c.Name + " on " + (other == null ? "" : other.Name) + " in " + parent.Name);
+                AssertApart(c);
+            }
+        }
+
+        /// <summary>The viewer's dialogs laid out by their resources show their controls apart.</summary>
+        [Fact]
+        public void DialogsLaidOutShowEachControlApart()
+        {
+            var host = new ViewerTestHost();
+            var general = new Form { ClientSize = new Size(612, 584) };
+            general.Controls.Add(new ControlGeneral(new CamViewSettings(), false, true) { Dock = DockStyle.Fill });
+            var dialogs = new Form[]
+            {
+                general, new MousePTZConfigurationForm(), new JoystickHotkeysForm(), new FormAction(host),
+                new qualelia.View.velveNor.Dialogs.FormOverlay(host),
+                new qualelia.View.velveNor.Dialogs.SwitchLayoutForm(new Dictionary<Guid, string> { { Guid.NewGuid(), "layout" } }, "device", "button"),
+                new qualelia.View.velveNor.Dialogs.ConfigureTriggerForm(null, "device", "button", null),
+            };
+            foreach (Form dialog in dialogs)
+                using (dialog)
+                {
+                    dialog.Show();
+                    Application.DoEvents();
+                    AssertApart(dialog);
+                }
+        }
+    }
+
+    public class DialogFormTests
+    {
+        /// <summary>A yes/no question with a short text (the language switch's restart question) shows both
+        /// its buttons inside the dialog, and its Yes answers yes.</summary>
+        [Fact]
+        public void ShortYesNoQuestionShowsItsButtonsAndYesAnswers()
+        {
+            using (var owner = new Form())
+            using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                owner.Show();
+                bool inside = false;
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.OfType<qualelia.CaptureCAM.Utility.Forms.DialogForm>().FirstOrDefault();
+                    if (dialog == null) return;
+                    timer.Stop();
+                    Func<Control, IEnumerable<Control>> all = null;
+                    all = c => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(all(k)));
+                    Button[] buttons = all(dialog).OfType<Button>().ToArray();
+                    inside = buttons.Length == 2 && buttons.All(b => dialog.ClientRectangle.Contains(dialog.RectangleToClient(b.RectangleToScreen(b.ClientRectangle))));
+                    buttons.Single(b => b.DialogResult == DialogResult.Yes).PerformClick();
+                };
+                timer.Start();
+                Assert.Equal(qualelia.CaptureCAM.Utility.Forms.ExtendedDialogResult.Yes, qualelia.CaptureCAM.Utility.Forms.DialogForm.ShowYesNo(owner, "Restart?", false));
+                Assert.True(inside);
+            }
+        }
     }
 }
