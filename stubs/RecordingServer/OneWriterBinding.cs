@@ -3,7 +3,13 @@
 // channel's dictionary session from a field set just before each message is written; two channels
 // answering at once could write with each other's session, and the client then failed to read the
 // answer ("XmlDictionaryString ID n not defined in the XmlBinaryReaderSession").
+// Mono's listener also keeps each channel it accepted until that channel closes, and drops (unanswered,
+// unclosed) a new connection that comes from the address and port of one it keeps: a session whose client
+// went away unclosed kept its port, and a later client given that port by the system hung opening its
+// channel until the dropped connection was collected and reset. The listener here keeps none.
 using System;
+using System.Collections;
+using System.Reflection;
 using System.ServiceModel.Channels;
 
 namespace RecordingServer
@@ -31,7 +37,15 @@ namespace RecordingServer
             internal readonly object Writing = new object();
             private readonly IChannelListener<IDuplexSessionChannel> inner;
             public Listener(IChannelListener<IDuplexSessionChannel> inner) { this.inner = inner; }
-            private IDuplexSessionChannel Wrap(IDuplexSessionChannel channel) { return channel == null ? null : new Channel(this, channel); }
+            private IDuplexSessionChannel Wrap(IDuplexSessionChannel channel)
+            {
+                if (channel == null)
+                    return null;
+                var accepted = inner.GetType().GetField("accepted_channels", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(inner) as IList;
+                if (accepted != null)
+                    accepted.Remove(channel);
+                return new Channel(this, channel);
+            }
             public override Uri Uri { get { return inner.Uri; } }
             public override T GetProperty<T>() { return inner.GetProperty<T>() ?? base.GetProperty<T>(); }
             protected override IDuplexSessionChannel OnAcceptChannel(TimeSpan timeout) { return Wrap(inner.AcceptChannel(timeout)); }

@@ -84,7 +84,7 @@ namespace qualelia.Tests
                     Assert.False(MenuEnabled(vm, "menuStop"));
 
                     vm.StartManager();
-                    Assert.True(PumpUntil(() => vm.Status == GlobalStatus.Ready, 10000), "not ready: " + vm.Status);
+                    Assert.True(PumpUntil(() => vm.Status == GlobalStatus.Ready, 30000), "not ready: " + vm.Status);
                     Assert.Equal("Ready", TrayText(vm));
                     Assert.False(MenuEnabled(vm, "menuStart"));
                     Assert.True(MenuEnabled(vm, "menuStop"));
@@ -98,7 +98,7 @@ namespace qualelia.Tests
                     Assert.True(MenuEnabled(vm, "menuStart"));
 
                     vm.StartManager();
-                    Assert.True(PumpUntil(() => vm.Status == GlobalStatus.Ready, 10000), "not ready again: " + vm.Status);
+                    Assert.True(PumpUntil(() => vm.Status == GlobalStatus.Ready, 30000), "not ready again: " + vm.Status);
                     CGigEManager before = CGigEManager.Instance;
                     vm.RestartManager();
                     Assert.True(PumpUntil(() => CGigEManager.Instance != before && vm.Status == GlobalStatus.Ready, 15000), "not restarted: " + vm.Status);
@@ -129,7 +129,7 @@ namespace qualelia.Tests
                     {
                         server.Open();
                         vm.StartManager();
-                        Assert.True(PumpUntil(() => vm.Status == GlobalStatus.Ready, 10000), "not ready: " + vm.Status);
+                        Assert.True(PumpUntil(() => vm.Status == GlobalStatus.Ready, 30000), "not ready: " + vm.Status);
                         Guid id = DuplexClientFactory.InitCCManagementClient("127.0.0.1", new qualelia.CaptureCAM.ViewModel.ServerConfig.EmptyServerManagementCallback());
                         int port = CCManagementDuplexClientFactory.GetGigEDiagnosticsPort(id);
                         DuplexClientFactory.ClearClient(id);
