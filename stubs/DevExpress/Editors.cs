@@ -800,7 +800,8 @@ namespace DevExpress.XtraEditors
             Spin.DecimalPlaces = decimals;
             Spin.ReadOnly = p.ReadOnly;
             Spin.Enabled = p.Enabled;
-            Spin.TextAlign = p.Appearance.TextOptions.HAlignment == HorzAlignment.Near ? HorizontalAlignment.Left : HorizontalAlignment.Right;
+            // Mono's up-down control lays its text box under the spin buttons: right-aligned text hides there.
+            Spin.TextAlign = HorizontalAlignment.Left;
         }
     }
 

@@ -129,7 +129,8 @@ namespace DevExpress.XtraBars.Navigation
         public object Tag { get; set; }
         public string Text { get { return text; } set { text = value ?? ""; AccordionControl?.UpdateHeader(this); } }
         public string Hint { get; set; }
-        public ElementStyle Style { get; set; }
+        public ElementStyle Style { get { return style; } set { style = value; AccordionControl?.Rebuild(); } }
+        private ElementStyle style;
         public bool Expanded { get { return expanded; } set { if (expanded != value) SetExpanded(value, false); } }
         protected virtual void SetExpanded(bool value, bool shouldRunAnimation) { expanded = value; AccordionControl?.OnElementExpanded(this); }
         public bool Visible { get { return visible; } set { visible = value; AccordionControl?.Rebuild(); } }
@@ -245,7 +246,7 @@ namespace DevExpress.XtraBars.Navigation
             }
             if (element.Expanded || !element.HeaderVisible)
             {
-                if (element.ContentContainer != null)
+                if (element.ContentContainer != null && element.Style == ElementStyle.Item) // a group shows its elements only
                 {
                     AccordionContentContainer content = element.ContentContainer;
                     content.Left = 0; content.Top = y; content.Width = ClientSize.Width; content.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
