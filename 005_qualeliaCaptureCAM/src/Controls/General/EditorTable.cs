@@ -18,6 +18,9 @@ namespace qualelia.CaptureCAM.Controls.General
             ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             Dock = DockStyle.Fill;
             AutoScroll = true;
+            // An empty last row takes the height the rows leave.
+            RowCount = 1;
+            RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
         }
 
         /// <summary>
@@ -32,8 +35,8 @@ namespace qualelia.CaptureCAM.Controls.General
 
         public T AddRow<T>(string caption, T control) where T : Control
         {
-            int row = RowCount++;
-            RowStyles.Add(new RowStyle(SizeType.AutoSize));
+            int row = RowCount++ - 1;
+            RowStyles.Insert(row, new RowStyle(SizeType.AutoSize));
             if (caption != null)
                 Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left }, 0, row);
             control.Dock = DockStyle.Fill;
@@ -88,6 +91,8 @@ namespace qualelia.CaptureCAM.Controls.General
         public LabelControl AddInfo(string caption, object source, string property)
         {
             LabelControl label = AddRow(caption, new LabelControl());
+            label.Dock = DockStyle.None; // sized to its text
+            label.Anchor = AnchorStyles.Left;
             label.DataBindings.Add("Text", source, property, true, DataSourceUpdateMode.Never);
             return label;
         }

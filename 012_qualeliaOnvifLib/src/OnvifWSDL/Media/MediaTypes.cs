@@ -31,6 +31,8 @@ namespace qualelia.OnvifLib.OnvifWSDL.Media
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool fixedSpecified;
+
+        public override string ToString() { return Name; }
     }
 
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]

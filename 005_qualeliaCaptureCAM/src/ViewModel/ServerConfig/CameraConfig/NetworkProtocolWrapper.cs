@@ -19,6 +19,8 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             this.Protocol = protocol;
             this.Description = description;
         }
+
+        public override string ToString() { return Description; }
     }
 
     public class OnvifNetworkProtocolWrapper : NetworkProtocolWrapper, IComparable<string>

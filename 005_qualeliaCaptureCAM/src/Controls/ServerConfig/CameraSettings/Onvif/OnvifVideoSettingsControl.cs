@@ -11,6 +11,7 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Onvif
     public class OnvifVideoSettingsControl : PlainCameraConfigControl
     {
         protected readonly OnvifSource _config;
+        private DevExpress.XtraEditors.ComboBoxEdit profileChoice, protocolChoice;
 
         public override bool ReadOnly => _config.ConfigReadOnly;
 
@@ -22,7 +23,7 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Onvif
             Table.AddInfo("Model", vm, "Model");
             Table.AddInfo("Firmware", vm, "Firmware");
             InitProfileRows();
-            Table.AddChoice("ProtocolWrapper", vm, "ProtocolWrapper", vm.NetworkProtocols);
+            protocolChoice = Table.AddChoice("ProtocolWrapper", vm, "ProtocolWrapper", vm.NetworkProtocols);
             Table.AddCheck("UseKeepAliveTimer", vm, "UseKeepAliveTimer").DataBindings.Add("Enabled", vm, "KeepAliveTimerConfigIsSupported", false, System.Windows.Forms.DataSourceUpdateMode.Never);
             Table.AddSpin("FrameRate", vm, "FrameRate", 1, int.MaxValue);
             Table.AddSpin("GopSize", vm, "GopSize", 1, int.MaxValue);
@@ -37,6 +38,18 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Onvif
             this.SafeInvoke(new EventHandler(OnCameraSettingsLoaded), out done, sender, e);
             if (done) return;
             _config.RefreshSettings();
+            SetItems(profileChoice, _config.Profiles);
+            SetItems(protocolChoice, _config.NetworkProtocols);
+            _config.RefreshDefaultComboValues();
+        }
+
+        /// <summary>The choices that the camera offers, read at login.</summary>
+        private static void SetItems(DevExpress.XtraEditors.ComboBoxEdit choice, System.Collections.IEnumerable items)
+        {
+            if (choice == null) return;
+            choice.Properties.Items.Clear();
+            foreach (object item in items)
+                choice.Properties.Items.Add(item);
         }
 
         protected override void Dispose(bool disposing)
@@ -49,7 +62,8 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Onvif
         /// <summary>The media profile and what it streams.</summary>
         protected virtual void InitProfileRows()
         {
-            Table.AddChoice("DeviceProfile", _config, "DeviceProfile", _config.Profiles).DataBindings.Add("Enabled", _config, "DeviceProfileAllowed", false, System.Windows.Forms.DataSourceUpdateMode.Never);
+            profileChoice = Table.AddChoice("DeviceProfile", _config, "DeviceProfile", _config.Profiles);
+            profileChoice.DataBindings.Add("Enabled", _config, "DeviceProfileAllowed", false, System.Windows.Forms.DataSourceUpdateMode.Never);
             foreach (string property in new[] { "Source", "Encoding", "Resolution", "Quality", "FrameRateLimit", "BitRateLimit" })
                 Table.AddInfo(property, _config, property);
         }
