@@ -8,6 +8,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using qualelia.CaptureCAM;
+using qualelia.CaptureCAM.Data;
 using qualelia.CaptureCAM.ServiceReference;
 using qualelia.CaptureCAM.Streaming;
 
@@ -48,6 +49,8 @@ namespace RecordingServer
         {
             Users = new UserPasswords(this);
             Security.Add(new CCUser("admin", string.Empty, true));
+            // Storage is browsed on this machine: new cameras' folders go under one of its folders.
+            Configuration.GlobalCameraSettings.DefaultRootPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "VideoStorage")).FullName;
         }
 
         /// <summary>User management is on once admin has a password.</summary>
@@ -89,6 +92,7 @@ namespace RecordingServer
                 Name = camera.Name,
                 State = camera.Enabled ? CameraState.LicenseNotAvailable : CameraState.Disabled,
                 Capabilities = camera.Source != null && !camera.Source.DisablePTZ ? 1 : 0,
+                Format = new VideoFormat(), // nothing captured
                 AltLiveStreams = new AltLiveStreamStatus[0],
             };
         }
