@@ -71,6 +71,7 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.GigE
             // This two-step route (editor to this control's property to the config) lets the
             // address reach the config only after the validity check, not on every keystroke.
             bindingMacAddress = new Binding(MACAddressStringPropName, _config, "MacAddress", true, DataSourceUpdateMode.OnValidation);
+            bindingMacAddress.FormattingEnabled = true; // Mono's Binding constructor drops formattingEnabled (the address was shown and parsed as a plain number)
             this.DataBindings.Add(bindingMacAddress);
 
             txtBrowserLocal.DataBindings.Add("Text", _config, "LoadDataFormat", false, DataSourceUpdateMode.OnValidation);
