@@ -24,5 +24,17 @@ namespace qualelia.CaptureCAM.Util
         {
             return caption;
         }
+
+        /// <summary>Infos of one value are one choice (the view models make new ones for a value that the lists hold).</summary>
+        public override bool Equals(object obj)
+        {
+            EnumInfo<T> other = obj as EnumInfo<T>;
+            return other != null && Equals(Value, other.Value);
+        }
+
+        public override int GetHashCode()
+        {
+            return Value.GetHashCode();
+        }
     }
 }
