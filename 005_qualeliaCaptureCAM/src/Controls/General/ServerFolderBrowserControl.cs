@@ -84,6 +84,22 @@ namespace qualelia.CaptureCAM.Controls.General
             }
         }
 
+        /// <summary>
+        /// As in .NET, its bindings take hold once it is created: Mono's take the source's folder at once, over the
+        /// one its page set first (a new camera's own folder under the storage root became the root itself).
+        /// </summary>
+        public override BindingContext BindingContext
+        {
+            get { return Created ? base.BindingContext : null; }
+            set { base.BindingContext = value; }
+        }
+
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            OnBindingContextChanged(EventArgs.Empty);
+        }
+
         /// <summary>Takes the typed folder as the selected one and returns it.</summary>
         public string ForceUpdateSelectedPath()
         {
