@@ -574,11 +574,13 @@ namespace DevExpress.XtraLayout
                 Size designed = DesignedExtent();
                 Point origin = DesignedOrigin();
                 double scaleX = designed.Width > 0 ? (double)content.Width / designed.Width : 1;
-                int extraHeight = Math.Max(0, content.Height - designed.Height);
+                int room = content.Height; // less the items added by code, stacked below
+                foreach (BaseLayoutItem item in VisibleItems) if (item.Size.IsEmpty) room -= item.GetPreferredSize().Height;
+                int extraHeight = Math.Max(0, room - designed.Height);
                 Dictionary<BaseLayoutItem, Size> least = SizedItems();
                 List<BaseLayoutItem> sized = new List<BaseLayoutItem>(least.Keys);
                 Dictionary<int, int> xs = Edges(sized, item => item.Location.X - origin.X, item => item.Size.Width, item => least[item].Width, x => (int)Math.Round(x * scaleX), content.Width);
-                Dictionary<int, int> ys = Edges(sized, item => item.Location.Y - origin.Y, item => item.Size.Height, item => least[item].Height, y => y >= designed.Height ? y + extraHeight : y, content.Height);
+                Dictionary<int, int> ys = Edges(sized, item => item.Location.Y - origin.Y, item => item.Size.Height, item => least[item].Height, y => y >= designed.Height ? y + extraHeight : y, Math.Max(0, room));
                 foreach (BaseLayoutItem item in sized)
                 {
                     int left = xs[item.Location.X - origin.X], right = xs[item.Location.X - origin.X + item.Size.Width];
