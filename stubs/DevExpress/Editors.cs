@@ -561,7 +561,7 @@ namespace DevExpress.XtraEditors
     /// <summary>A drop-down list of the rows of Properties.DataSource; the value is the row's ValueMember, the text its DisplayMember.</summary>
     public class LookUpEditBase : PopupBaseEdit
     {
-        protected readonly ComboBox ComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, FlatStyle = FlatStyle.Flat };
+        protected readonly ComboBox ComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, FlatStyle = FlatStyle.Flat, FormattingEnabled = true };
         private IList rows = new ArrayList();
 
         public LookUpEditBase()

@@ -133,7 +133,22 @@ namespace DevExpress.XtraGrid
         public ToolTipController ToolTipController { get; set; }
         public bool UseEmbeddedNavigator { get; set; }
         public bool ShowOnlyPredefinedDetails { get; set; }
-        public object DataSource { get { return dataSource; } set { dataSource = value; mainView?.OnDataSourceChanged(); } }
+        /// <summary>A binding list's changes show once the grid's thread is free (its caller may hold locks).</summary>
+        public object DataSource
+        {
+            get { return dataSource; }
+            set
+            {
+                if (dataSource is IBindingList old) old.ListChanged -= OnListChanged;
+                dataSource = value;
+                if (value is IBindingList list) list.ListChanged += OnListChanged;
+                mainView?.OnDataSourceChanged();
+            }
+        }
+        private void OnListChanged(object sender, ListChangedEventArgs e)
+        {
+            if (IsHandleCreated) BeginInvoke(new Action(() => mainView?.RefreshData()));
+        }
         public string DataMember { get; set; }
         public BaseView FocusedView { get { return mainView; } }
         public BaseView DefaultView { get { return mainView; } }

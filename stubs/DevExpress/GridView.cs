@@ -133,7 +133,7 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             if (!IsValidRowHandle(rowHandle) || column == null) return null;
             int index = order[rowHandle];
-            return GetListValue(index, column);
+            return index < rows.Count ? GetListValue(index, column) : null;
         }
 
         private object GetListValue(int listIndex, GridColumn column)
