@@ -182,5 +182,12 @@ namespace qualelia.Tests
 			Assert.Equal(0u, fixture.Server.LicensedSessionCount);
 			Assert.Equal(connections, fixture.Server.GetClientConnections().Count); // the refused session is not kept
 		}
+
+		[Fact]
+		public void StartOnAnotherPortWhileRunningIsRefusedNamingItsPort()
+		{
+			Assert.False(fixture.Server.Start(RtspServerFixture.Port + 1, new ConsoleLogger()));
+			Assert.Contains(RtspServerFixture.Port.ToString(), fixture.Server.ErrorMessage);
+		}
 	}
 }
