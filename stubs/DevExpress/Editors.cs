@@ -1265,6 +1265,13 @@ namespace DevExpress.XtraEditors
     public class XtraScrollableControl : ScrollableControl
     {
         public XtraScrollableControl() { AutoScroll = true; }
+        /// <summary>Mono leaves a scroll bar's Maximum at -1 after a layout with no room, then throws setting its Value to 0.</summary>
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            if (HorizontalScroll.Maximum < 0) HorizontalScroll.Maximum = 0;
+            if (VerticalScroll.Maximum < 0) VerticalScroll.Maximum = 0;
+            base.OnSizeChanged(e);
+        }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel(null);
         public bool FireScrollEventOnMouseWheel { get; set; }
