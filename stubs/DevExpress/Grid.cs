@@ -118,6 +118,7 @@ namespace DevExpress.XtraGrid
         public GridControl()
         {
             Controls.Add(Grid);
+            Grid.MouseUp += (s, e) => OnMouseUp(e);
             ViewCollection = new ViewRepositoryCollection();
             Size = new Size(400, 200);
         }

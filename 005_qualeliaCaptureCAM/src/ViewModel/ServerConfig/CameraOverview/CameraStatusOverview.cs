@@ -30,10 +30,9 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraOverview
 		private float storageInit;
 		private ulong storageSize;
 		/// <summary>
-		/// Never assigned here, so the lookup in InvokeUpdateState depends on it being filled
-		/// elsewhere before CamState is set to an unchanged value.
+		/// The states whose text shows progress, rebuilt when CamState is set to an unchanged value.
 		/// </summary>
-		private static CameraState[] dynamicStates;
+		private static CameraState[] dynamicStates = { CameraState.LoadingIndex, CameraState.StorageCreatingVideo, CameraState.StorageInitializeDB };
         private SpeedCalculator speedCalc = new SpeedCalculator();
         private SpeedCalculator indexSpeedCalc = new SpeedCalculator();
 		private bool? bVideoSegmentsMonitorAttached;

@@ -86,7 +86,8 @@ namespace qualelia.CaptureCAM.Utility
                         RemoveEventHandler(component, value);
                         return;
                     }
-                    if (!string.IsNullOrEmpty(e.PropertyName) && e.PropertyName != property.Name)
+                    // As .NET's binding manager, a change of one property pushes all bindings of the source.
+                    if (!string.IsNullOrEmpty(e.PropertyName) && e.PropertyName != property.Name && (binding == null || binding.DataSource != component))
                         return;
                     // As .NET's, a binding does not write the control's value back while it pushes the source's value into it.
                     if (binding == null)
@@ -105,6 +106,13 @@ namespace qualelia.CaptureCAM.Utility
                 lock (handlers)
                     handlers[Tuple.Create(component, value)] = handler;
                 source.PropertyChanged += handler;
+                // Mono's Binding also keeps writing its control's changes into the source: a removed one writes no more.
+                if (binding != null && binding.BindableComponent != null)
+                    binding.BindableComponent.DataBindings.CollectionChanged += (sender, e) =>
+                    {
+                        if (!binding.BindableComponent.DataBindings.Cast<Binding>().Contains(binding))
+                            binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
+                    };
                 TypeConverter converter = property.Converter;
                 if (binding != null && binding.FormattingEnabled && converter.GetType() != TypeDescriptor.GetConverter(property.PropertyType).GetType())
                 {
