@@ -12,6 +12,7 @@ using DevExpress.XtraEditors;
 using qualelia.Capture.MachineVision;
 using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.Controls.ServerConfig;
+using qualelia.CaptureCAM.Controls.ServerConfig.WizardPages;
 using qualelia.CaptureCAM.HMI;
 using qualelia.CaptureCAM.Properties;
 using qualelia.CaptureCAM.Util;
@@ -112,6 +113,30 @@ namespace qualelia.Tests
                 binder.Dispose();
                 vm.EnableClientPriorities = false;
                 Assert.True(item.Enabled);
+            }
+        }
+
+        /// <summary>
+        /// The camera info page shown for one camera and then for another, as the configuration's body shows it: the
+        /// first camera keeps its name (the page's bindings of the first camera, removed, wrote the second's name into it).
+        /// </summary>
+        [Fact]
+        public void CameraInfoPageShownForAnotherCameraLeavesTheFirstCamerasName()
+        {
+            var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+            var first = new CameraConfigViewModel(configVm, new CameraConfig { Id = "1", Name = "Line 1", CamType = CameraType.HMICam });
+            var second = new CameraConfigViewModel(configVm, new CameraConfig { Id = "2", Name = "Line 2", CamType = CameraType.HMICam });
+            using (var form = new Form())
+            {
+                var page = new CameraInfoControl { Dock = DockStyle.Fill };
+                form.Controls.Add(page);
+                form.Show();
+                page.InitData(first);
+                Application.DoEvents();
+                page.InitData(second);
+                Application.DoEvents();
+                Assert.Equal("Line 1", first.CameraName);
+                Assert.Equal("Line 2", second.CameraName);
             }
         }
 
