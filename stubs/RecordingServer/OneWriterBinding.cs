@@ -7,10 +7,15 @@
 // unclosed) a new connection that comes from the address and port of one it keeps: a session whose client
 // went away unclosed kept its port, and a later client given that port by the system hung opening its
 // channel until the dropped connection was collected and reset. The listener here keeps none.
+// And it queues each accepted connection, then wakes the accept waiting for one: a connection queued
+// between the accept's look at the queue and its wait woke nobody, and its client hung opening its
+// channel until another connection came: the listener here wakes such an accept.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 using System.ServiceModel.Channels;
+using System.Threading;
 
 namespace RecordingServer
 {
@@ -36,12 +41,33 @@ namespace RecordingServer
         {
             internal readonly object Writing = new object();
             private readonly IChannelListener<IDuplexSessionChannel> inner;
-            public Listener(IChannelListener<IDuplexSessionChannel> inner) { this.inner = inner; }
+            private readonly Timer wakeAccept;
+            public Listener(IChannelListener<IDuplexSessionChannel> inner)
+            {
+                this.inner = inner;
+                wakeAccept = new Timer(WakeAccept, null, 100, 100);
+            }
+
+            private object InnerField(string name) { return inner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(inner); }
+
+            private void WakeAccept(object state)
+            {
+                var queued = InnerField("accepted_clients") as ICollection;
+                var waiting = InnerField("accept_handles") as IList<ManualResetEvent>;
+                try
+                {
+                    if (queued != null && waiting != null && queued.Count > 0 && waiting.Count > 0)
+                        waiting[0].Set();
+                }
+                catch (ArgumentOutOfRangeException) { } // the accept woke meanwhile
+            }
+
+            protected override void OnClosed() { wakeAccept.Dispose(); base.OnClosed(); }
             private IDuplexSessionChannel Wrap(IDuplexSessionChannel channel)
             {
                 if (channel == null)
                     return null;
-                var accepted = inner.GetType().GetField("accepted_channels", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(inner) as IList;
+                var accepted = InnerField("accepted_channels") as IList;
                 if (accepted != null)
                     accepted.Remove(channel);
                 return new Channel(this, channel);

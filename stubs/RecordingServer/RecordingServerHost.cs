@@ -92,7 +92,7 @@ namespace RecordingServer
                 Name = camera.Name,
                 State = camera.Enabled ? CameraState.LicenseNotAvailable : CameraState.Disabled,
                 Capabilities = camera.Source != null && !camera.Source.DisablePTZ ? 1 : 0,
-                Format = new VideoFormat(), // nothing captured
+                Format = Streams != null && Streams.Recordings.ContainsKey(camera.Id) ? Streams.Format : new VideoFormat(), // the recorded stream's, else nothing captured
                 AltLiveStreams = new AltLiveStreamStatus[0],
             };
         }
@@ -152,6 +152,8 @@ namespace RecordingServer
             State.Snmp = new SnmpAgent(address);
             // One host for all services: under Mono each host opens its own listener on the port.
             host = new ServiceHost(new RecordingService(State));
+            // A recording server serves many clients at once: Mono's default throttle accepts no more than 10 sessions an endpoint.
+            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 1000, MaxConcurrentCalls = 1000, MaxConcurrentInstances = 1000 });
             binding.HostNameComparisonMode = HostNameComparisonMode.Exact;
             listenBinding = OneWriterBindingElement.Wrap(binding);
             var debug = host.Description.Behaviors.Find<ServiceDebugBehavior>();
