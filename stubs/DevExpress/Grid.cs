@@ -19,22 +19,35 @@ namespace DevExpress.Data
     public enum UnboundColumnType { Bound, Integer, Decimal, DateTime, String, Boolean, Object }
     public enum SummaryItemType { Sum, Min, Max, Count, Average, Custom, None }
 
-    /// <summary>Hands a data source on as it is (updates are shown when the grid refreshes).</summary>
+    /// <summary>Hands its data source's rows on in a list that reports their changes: all rows when the source is set,
+    /// a row when its item raises PropertyChanged (a grid bound to it follows both).</summary>
     public class RealTimeSource : Component, IListSource
     {
+        private readonly BindingList<object> rows = new BindingList<object>();
+        private object dataSource;
         public RealTimeSource() { }
         public RealTimeSource(IContainer container) { container?.Add(this); }
-        public object DataSource { get; set; }
+        public object DataSource
+        {
+            get { return dataSource; }
+            set
+            {
+                foreach (INotifyPropertyChanged item in rows.OfType<INotifyPropertyChanged>()) item.PropertyChanged -= OnItemChanged;
+                dataSource = value;
+                rows.RaiseListChangedEvents = false;
+                rows.Clear();
+                foreach (object item in (value as IListSource)?.GetList() ?? value as IEnumerable ?? new object[0]) rows.Add(item);
+                rows.RaiseListChangedEvents = true;
+                rows.ResetBindings();
+                foreach (INotifyPropertyChanged item in rows.OfType<INotifyPropertyChanged>()) item.PropertyChanged += OnItemChanged;
+            }
+        }
+        private void OnItemChanged(object sender, PropertyChangedEventArgs e) { int i = rows.IndexOf(sender); if (i >= 0) rows.ResetItem(i); }
         public bool UseWeakEventHandler { get; set; }
         public string DisplayableProperties { get; set; }
         public bool IgnoreItemEvents { get; set; }
         public bool ContainsListCollection { get { return false; } }
-        public IList GetList()
-        {
-            IListSource source = DataSource as IListSource;
-            if (source != null) return source.GetList();
-            return DataSource as IList ?? (DataSource as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
-        }
+        public IList GetList() { return rows; }
     }
 }
 
@@ -133,21 +146,28 @@ namespace DevExpress.XtraGrid
         public ToolTipController ToolTipController { get; set; }
         public bool UseEmbeddedNavigator { get; set; }
         public bool ShowOnlyPredefinedDetails { get; set; }
-        /// <summary>A binding list's changes show once the grid's thread is free (its caller may hold locks).</summary>
+        /// <summary>A binding list's changes show once the grid's thread is free (its caller may hold locks), or as it gets its window.</summary>
         public object DataSource
         {
             get { return dataSource; }
             set
             {
-                if (dataSource is IBindingList old) old.ListChanged -= OnListChanged;
+                if ((dataSource as IBindingList ?? (dataSource as DevExpress.Data.RealTimeSource)?.GetList()) is IBindingList old) old.ListChanged -= OnListChanged;
                 dataSource = value;
-                if (value is IBindingList list) list.ListChanged += OnListChanged;
+                if ((value as IBindingList ?? (value as DevExpress.Data.RealTimeSource)?.GetList()) is IBindingList list) list.ListChanged += OnListChanged;
                 mainView?.OnDataSourceChanged();
             }
         }
         private void OnListChanged(object sender, ListChangedEventArgs e)
         {
             if (IsHandleCreated) BeginInvoke(new Action(() => mainView?.RefreshData()));
+            else listChangedUnshown = true;
+        }
+        private bool listChangedUnshown;
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            if (listChangedUnshown) { listChangedUnshown = false; mainView?.RefreshData(); }
         }
         public string DataMember { get; set; }
         public BaseView FocusedView { get { return mainView; } }
