@@ -24,6 +24,9 @@ namespace qualelia.View.velveNor
             HostType type;
             hostType = Enum.TryParse(hostName, true, out type) ? type : HostType.Qpanel;
             Profiler = new Profiler(BaseKey + hostName);
+            // The views' players need the player library set up, once a process, as the ActiveX host (004) sets it up for its own.
+            if (qualelia.CaptureCAM.CCPlayer.ServerVersionCacheLock == null)
+                qualelia.CaptureCAM.CCPlayer.Initialize(false, null, true, "");
         }
 
         public void SetHost(IViewHost host)

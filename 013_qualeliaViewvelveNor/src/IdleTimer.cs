@@ -23,6 +23,9 @@ namespace qualelia.View.velveNor
 
         public static int GetIdleSeconds()
         {
+            // Off Windows (Mono) neither user32 nor kernel32 is there: as when the call fails, idle time stays 0.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return 0;
             UInt32 ticks = 0;
             LASTINPUTINFO li = new LASTINPUTINFO();
             li.cbSize = LASTINPUTINFO.SizeOf;
