@@ -114,9 +114,10 @@ namespace RecordingServer
             DeletePreset(cameraId, presetToken);
         }
 
+        /// <summary>With user management off any login will do (the Manager then sends none).</summary>
         private void CheckPtzLogin(string userName, string password)
         {
-            if (!state.CheckLogin(userName, password))
+            if (state.IsUserManagementOn && !state.CheckLogin(userName, password))
                 throw new FaultException<CCError>(new CCError("Access denied"), "Access denied");
         }
 

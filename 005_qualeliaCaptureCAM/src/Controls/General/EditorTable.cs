@@ -119,8 +119,8 @@ namespace qualelia.CaptureCAM.Controls.General
         public void AddDialogButtons(Form form, Func<bool> accept)
         {
             FlowLayoutPanel buttons = AddRow(null, new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, AutoSize = true });
-            SimpleButton btnCancel = new SimpleButton { Text = Properties.Resources.DialogForm_Cancel_Default, DialogResult = DialogResult.Cancel };
-            SimpleButton btnOk = new SimpleButton { Text = Properties.Resources.DialogForm_OK_Default };
+            SimpleButton btnCancel = new SimpleButton { Text = Properties.Resources.DialogForm_Cancel_Default, DialogResult = DialogResult.Cancel, AutoSize = true };
+            SimpleButton btnOk = new SimpleButton { Text = Properties.Resources.DialogForm_OK_Default, AutoSize = true };
             btnOk.Click += (s, e) =>
             {
                 if (accept == null || accept())

@@ -42,11 +42,11 @@ namespace qualelia.CaptureCAM
             MappedAdGroupSids = mappedAdGroupSids;
         }
 
-        /// <summary>The login of a user of the server's user management.</summary>
+        /// <summary>The login of a user of the server's user management; none (user management off) gives an empty login.</summary>
         public LoginData(CCUser user)
-            : this(user.SecurityScope == Scope.Domain ? user.NameInScope : user.Name, user.Password, user.SecurityScope == Scope.Domain ? user.Domain : null, null)
+            : this(user == null ? "" : user.SecurityScope == Scope.Domain ? user.NameInScope : user.Name, user?.Password, user != null && user.SecurityScope == Scope.Domain ? user.Domain : null, null)
         {
-            Succeeded = true;
+            Succeeded = user != null;
         }
 
         /// <summary>Sets the account: domain\user, "user@domain" or a plain name.</summary>
