@@ -294,6 +294,28 @@ namespace qualelia.Tests
         }
 
         /// <summary>
+        /// The ONVIF access page against the ONVIF camera stand-in (address and port typed): a wrong password says the
+        /// credentials are wrong; with the right one the page reads the camera's profiles.
+        /// </summary>
+        [Fact]
+        public void OnvifPageLogsInAndReadsTheCameraProfiles()
+        {
+            using (var camera = new OnvifCamera.OnvifCamera(17190, 17191, "admin", "admin"))
+            {
+                camera.Start();
+                var source = new OnvifSource(new OnvifSourceConfig());
+                source.Address.UpdateAddress("127.0.0.1", 17190);
+                source.UserName = "admin";
+                source.Pwd = "wrong";
+                Assert.Equal(Resources.OnvifConfiguration_CredentialsError, Login(source));
+
+                source.Pwd = "admin";
+                Assert.Null(Login(source));
+                Assert.True(WaitFor(() => source.Profiles.Any(p => p.Name == "mainStream")), "the camera's profiles were not read");
+            }
+        }
+
+        /// <summary>
         /// The RTSP page against GStreamer's RTSP server (stubs/GstRtspCamera): a wrong password is a failed
         /// login; with the right one the page plays the stream (RTP over UDP) and measures its GOP (10) and size.
         /// </summary>
