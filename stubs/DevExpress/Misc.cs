@@ -195,7 +195,22 @@ namespace DevExpress.XtraEditors.DXErrorProvider
         public void BeginInit() { }
         public void EndInit() { }
         public ContainerControl ContainerControl { get { return provider.ContainerControl; } set { provider.ContainerControl = value; } }
-        public object DataSource { get { return provider.DataSource; } set { provider.DataSource = value; } }
+        private object dataSource;
+        /// <summary>An IDXDataErrorInfo source: its errors show beside the controls bound to it (refreshed after each change).</summary>
+        public object DataSource
+        {
+            get { return dataSource; }
+            set
+            {
+                if (dataSource is INotifyPropertyChanged old) old.PropertyChanged -= OnSourceChanged;
+                dataSource = value;
+                if (value is INotifyPropertyChanged changed) changed.PropertyChanged += OnSourceChanged;
+            }
+        }
+        private void OnSourceChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (ContainerControl != null && ContainerControl.IsHandleCreated) ContainerControl.BeginInvoke((Action)UpdateBinding);
+        }
         public string DataMember { get; set; }
         public bool HasErrors { get { return errors.Values.Any(e => !string.IsNullOrEmpty(e)); } }
         public void SetError(Control control, string errorText) { SetError(control, errorText, ErrorType.Default); }
@@ -203,7 +218,24 @@ namespace DevExpress.XtraEditors.DXErrorProvider
         public string GetError(Control control) { string text; return errors.TryGetValue(control, out text) ? text : ""; }
         public void SetIconAlignment(Control control, ErrorIconAlignment alignment) { provider.SetIconAlignment(control, alignment); }
         public void ClearErrors() { foreach (Control control in errors.Keys.ToList()) provider.SetError(control, ""); errors.Clear(); }
-        public void UpdateBinding() { provider.UpdateBinding(); }
+        public void UpdateBinding()
+        {
+            var source = dataSource as IDXDataErrorInfo;
+            if (source == null || ContainerControl == null) return;
+            var controls = new Stack<Control>(new Control[] { ContainerControl });
+            while (controls.Count > 0)
+            {
+                Control control = controls.Pop();
+                foreach (Control child in control.Controls) controls.Push(child);
+                foreach (Binding binding in control.DataBindings)
+                    if (binding.DataSource == dataSource && binding.DataSourceUpdateMode != DataSourceUpdateMode.Never)
+                    {
+                        var info = new ErrorInfo();
+                        source.GetPropertyError(binding.BindingMemberInfo.BindingField, info);
+                        SetError(control, info.ErrorText, info.ErrorType);
+                    }
+            }
+        }
         protected override void Dispose(bool disposing) { if (disposing) provider.Dispose(); base.Dispose(disposing); }
     }
 }
