@@ -294,6 +294,9 @@ namespace DevExpress.XtraLayout
             }
             if (control is DevExpress.XtraEditors.ToggleSwitch) return new Size(0, Math.Max(24, font.Height + 8));
             if (control is DevExpress.XtraEditors.MarqueeProgressBarControl) return new Size(0, 18);
+            // a control filled by a layout (a settings page in an item) needs its layout's least width
+            LayoutControl layout = control as LayoutControl ?? (control.Controls.Count == 1 && control.Controls[0].Dock == DockStyle.Fill ? control.Controls[0] as LayoutControl : null);
+            if (layout != null && layout.Root != null) return new Size(layout.Root.LeastSize().Width, 0);
             if (control is DevExpress.XtraEditors.TextEdit && !(control is DevExpress.XtraEditors.MemoEdit) || control is DevExpress.XtraEditors.SpinEdit
                 || control is ComboBox || control is TextBox && !((TextBox)control).Multiline) return new Size(20, line);
             return Size.Empty;
