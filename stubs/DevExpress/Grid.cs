@@ -19,22 +19,31 @@ namespace DevExpress.Data
     public enum UnboundColumnType { Bound, Integer, Decimal, DateTime, String, Boolean, Object }
     public enum SummaryItemType { Sum, Min, Max, Count, Average, Custom, None }
 
-    /// <summary>Hands a data source on as it is (updates are shown when the grid refreshes).</summary>
+    /// <summary>Hands the items of a data source on as a list that tells of their property changes (the grid follows them).</summary>
     public class RealTimeSource : Component, IListSource
     {
+        private readonly BindingList<object> items = new BindingList<object>();
+        private object dataSource;
         public RealTimeSource() { }
         public RealTimeSource(IContainer container) { container?.Add(this); }
-        public object DataSource { get; set; }
+        public object DataSource
+        {
+            get { return dataSource; }
+            set
+            {
+                foreach (INotifyPropertyChanged item in items.OfType<INotifyPropertyChanged>()) item.PropertyChanged -= OnItemChanged;
+                dataSource = value;
+                items.Clear();
+                IList list = (value as IListSource)?.GetList() ?? value as IList ?? (value as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
+                foreach (object item in list) { items.Add(item); if (item is INotifyPropertyChanged changing) changing.PropertyChanged += OnItemChanged; }
+            }
+        }
+        private void OnItemChanged(object sender, PropertyChangedEventArgs e) { int index = items.IndexOf(sender); if (index >= 0) items.ResetItem(index); }
         public bool UseWeakEventHandler { get; set; }
         public string DisplayableProperties { get; set; }
         public bool IgnoreItemEvents { get; set; }
         public bool ContainsListCollection { get { return false; } }
-        public IList GetList()
-        {
-            IListSource source = DataSource as IListSource;
-            if (source != null) return source.GetList();
-            return DataSource as IList ?? (DataSource as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
-        }
+        public IList GetList() { return items; }
     }
 }
 
@@ -133,21 +142,24 @@ namespace DevExpress.XtraGrid
         public ToolTipController ToolTipController { get; set; }
         public bool UseEmbeddedNavigator { get; set; }
         public bool ShowOnlyPredefinedDetails { get; set; }
-        /// <summary>A binding list's changes show once the grid's thread is free (its caller may hold locks).</summary>
+        /// <summary>A binding list's (or a real-time source's) changes show once the grid's thread is free (its caller may hold locks).</summary>
         public object DataSource
         {
             get { return dataSource; }
             set
             {
-                if (dataSource is IBindingList old) old.ListChanged -= OnListChanged;
+                IBindingList old = dataSource as IBindingList ?? (dataSource as DevExpress.Data.RealTimeSource)?.GetList() as IBindingList;
+                if (old != null) old.ListChanged -= OnListChanged;
                 dataSource = value;
-                if (value is IBindingList list) list.ListChanged += OnListChanged;
+                IBindingList list = value as IBindingList ?? (value as DevExpress.Data.RealTimeSource)?.GetList() as IBindingList;
+                if (list != null) list.ListChanged += OnListChanged;
                 mainView?.OnDataSourceChanged();
             }
         }
         private void OnListChanged(object sender, ListChangedEventArgs e)
         {
             if (IsHandleCreated) BeginInvoke(new Action(() => mainView?.RefreshData()));
+            else mainView?.RefreshData(); // a grid not shown yet takes the rows at once
         }
         public string DataMember { get; set; }
         public BaseView FocusedView { get { return mainView; } }
