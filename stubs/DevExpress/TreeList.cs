@@ -824,7 +824,15 @@ namespace DevExpress.XtraTreeList
         public void CloseEditor() { }
         public void ShowEditor() { }
         public void HideEditor() { }
-        public void BestFitColumns() { }
+        /// <summary>Widens each visible column to its widest text (the first column with the node's indent and image).</summary>
+        public void BestFitColumns()
+        {
+            List<TreeListColumn> columns = VisibleColumns;
+            for (int i = 0; i < columns.Count; i++)
+                foreach (TreeListNode node in TreeListNodesIterator.All(Nodes))
+                    columns[i].Width = Math.Max(columns[i].Width, TextRenderer.MeasureText(columns[i].Format.GetDisplayText(GetNodeValue(node, columns[i])) ?? "", Font).Width + 8 + (i == 0 ? (node.Level + 2) * TreeLevelWidth : 0));
+            LayoutChanged();
+        }
         public void LayoutChanged() { view.Invalidate(); header.Invalidate(); }
         public new void Refresh() { RefreshDataSourceView(); base.Refresh(); }
         private void RefreshDataSourceView() { foreach (TreeListNode node in TreeListNodesIterator.All(Nodes)) if (node.ViewNode != null) { node.ViewNode.Text = NodeText(node); ApplyImages(node); } view.Invalidate(); }
