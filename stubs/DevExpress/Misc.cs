@@ -236,7 +236,7 @@ namespace DevExpress.XtraEditors.DXErrorProvider
                     }
             }
         }
-        protected override void Dispose(bool disposing) { if (disposing) provider.Dispose(); base.Dispose(disposing); }
+        protected override void Dispose(bool disposing) { if (disposing) { DataSource = null; provider.Dispose(); } base.Dispose(disposing); }
     }
 }
 
