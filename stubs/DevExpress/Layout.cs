@@ -529,6 +529,7 @@ namespace DevExpress.XtraLayout
         {
             ColumnDefinitions defs = OptionsTableLayoutGroup.ColumnDefinitions;
             int[] widths = new int[defs.Count];
+            int[] least = new int[defs.Count];
             double percentTotal = 0;
             int used = 0;
             for (int i = 0; i < defs.Count; i++)
@@ -537,10 +538,13 @@ namespace DevExpress.XtraLayout
                 // Auto sized and absolute columns: their width, or what their items need.
                 int max = (int)defs[i].Width;
                 foreach (BaseLayoutItem item in VisibleItems)
-                    if (item.OptionsTableLayoutItem.ColumnIndex == i && item.OptionsTableLayoutItem.ColumnSpan == 1) max = Math.Max(max, Math.Max(item.Size.Width, item.LeastSize().Width));
+                    if (item.OptionsTableLayoutItem.ColumnIndex == i && item.OptionsTableLayoutItem.ColumnSpan == 1) { least[i] = Math.Max(least[i], item.LeastSize().Width); max = Math.Max(max, Math.Max(item.Size.Width, least[i])); }
                 widths[i] = max;
                 used += widths[i];
             }
+            // where the room is less than that, auto sized columns give up their width down to their items' needs
+            for (int i = 0; i < defs.Count && available > 0 && used > available; i++)
+                if (defs[i].SizeType == SizeType.AutoSize) { int cut = Math.Min(used - available, widths[i] - least[i]); widths[i] -= cut; used -= cut; }
             int rest = Math.Max(0, available - used);
             for (int i = 0; i < defs.Count; i++)
                 if (defs[i].SizeType == SizeType.Percent) widths[i] = percentTotal > 0 ? (int)(rest * defs[i].Width / percentTotal) : 0;
