@@ -19,10 +19,11 @@ namespace DevExpress.Data
     public enum UnboundColumnType { Bound, Integer, Decimal, DateTime, String, Boolean, Object }
     public enum SummaryItemType { Sum, Min, Max, Count, Average, Custom, None }
 
-    /// <summary>Hands the items of a data source on as a list that tells of their property changes (the grid follows them).</summary>
+    /// <summary>Hands its data source's rows on in a list that reports their changes: all rows when the source is set,
+    /// a row when its item raises PropertyChanged (a grid bound to it follows both).</summary>
     public class RealTimeSource : Component, IListSource
     {
-        private readonly BindingList<object> items = new BindingList<object>();
+        private readonly BindingList<object> rows = new BindingList<object>();
         private object dataSource;
         public RealTimeSource() { }
         public RealTimeSource(IContainer container) { container?.Add(this); }
@@ -31,19 +32,22 @@ namespace DevExpress.Data
             get { return dataSource; }
             set
             {
-                foreach (INotifyPropertyChanged item in items.OfType<INotifyPropertyChanged>()) item.PropertyChanged -= OnItemChanged;
+                foreach (INotifyPropertyChanged item in rows.OfType<INotifyPropertyChanged>()) item.PropertyChanged -= OnItemChanged;
                 dataSource = value;
-                items.Clear();
-                IList list = (value as IListSource)?.GetList() ?? value as IList ?? (value as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
-                foreach (object item in list) { items.Add(item); if (item is INotifyPropertyChanged changing) changing.PropertyChanged += OnItemChanged; }
+                rows.RaiseListChangedEvents = false;
+                rows.Clear();
+                foreach (object item in (value as IListSource)?.GetList() ?? value as IEnumerable ?? new object[0]) rows.Add(item);
+                rows.RaiseListChangedEvents = true;
+                rows.ResetBindings();
+                foreach (INotifyPropertyChanged item in rows.OfType<INotifyPropertyChanged>()) item.PropertyChanged += OnItemChanged;
             }
         }
-        private void OnItemChanged(object sender, PropertyChangedEventArgs e) { int index = items.IndexOf(sender); if (index >= 0) items.ResetItem(index); }
+        private void OnItemChanged(object sender, PropertyChangedEventArgs e) { int i = rows.IndexOf(sender); if (i >= 0) rows.ResetItem(i); }
         public bool UseWeakEventHandler { get; set; }
         public string DisplayableProperties { get; set; }
         public bool IgnoreItemEvents { get; set; }
         public bool ContainsListCollection { get { return false; } }
-        public IList GetList() { return items; }
+        public IList GetList() { return rows; }
     }
 }
 
@@ -127,6 +131,7 @@ namespace DevExpress.XtraGrid
         public GridControl()
         {
             Controls.Add(Grid);
+            Grid.MouseUp += (s, e) => OnMouseUp(e);
             ViewCollection = new ViewRepositoryCollection();
             Size = new Size(400, 200);
         }
@@ -142,24 +147,28 @@ namespace DevExpress.XtraGrid
         public ToolTipController ToolTipController { get; set; }
         public bool UseEmbeddedNavigator { get; set; }
         public bool ShowOnlyPredefinedDetails { get; set; }
-        /// <summary>A binding list's (or a real-time source's) changes show once the grid's thread is free (its caller may hold locks).</summary>
+        /// <summary>A binding list's changes show once the grid's thread is free (its caller may hold locks), or as it gets its window.</summary>
         public object DataSource
         {
             get { return dataSource; }
             set
             {
-                IBindingList old = dataSource as IBindingList ?? (dataSource as DevExpress.Data.RealTimeSource)?.GetList() as IBindingList;
-                if (old != null) old.ListChanged -= OnListChanged;
+                if ((dataSource as IBindingList ?? (dataSource as DevExpress.Data.RealTimeSource)?.GetList()) is IBindingList old) old.ListChanged -= OnListChanged;
                 dataSource = value;
-                IBindingList list = value as IBindingList ?? (value as DevExpress.Data.RealTimeSource)?.GetList() as IBindingList;
-                if (list != null) list.ListChanged += OnListChanged;
+                if ((value as IBindingList ?? (value as DevExpress.Data.RealTimeSource)?.GetList()) is IBindingList list) list.ListChanged += OnListChanged;
                 mainView?.OnDataSourceChanged();
             }
         }
         private void OnListChanged(object sender, ListChangedEventArgs e)
         {
             if (IsHandleCreated) BeginInvoke(new Action(() => mainView?.RefreshData()));
-            else mainView?.RefreshData(); // a grid not shown yet takes the rows at once
+            else listChangedUnshown = true;
+        }
+        private bool listChangedUnshown;
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            if (listChangedUnshown) { listChangedUnshown = false; mainView?.RefreshData(); }
         }
         public string DataMember { get; set; }
         public BaseView FocusedView { get { return mainView; } }

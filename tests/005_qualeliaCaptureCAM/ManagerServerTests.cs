@@ -12,6 +12,7 @@ using DevExpress.XtraEditors;
 using qualelia.Capture.MachineVision;
 using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.Controls.ServerConfig;
+using qualelia.CaptureCAM.Controls.ServerConfig.WizardPages;
 using qualelia.CaptureCAM.HMI;
 using qualelia.CaptureCAM.Properties;
 using qualelia.CaptureCAM.Util;
@@ -112,6 +113,30 @@ namespace qualelia.Tests
                 binder.Dispose();
                 vm.EnableClientPriorities = false;
                 Assert.True(item.Enabled);
+            }
+        }
+
+        /// <summary>
+        /// The camera info page shown for one camera and then for another, as the configuration's body shows it: the
+        /// first camera keeps its name (the page's bindings of the first camera, removed, wrote the second's name into it).
+        /// </summary>
+        [Fact]
+        public void CameraInfoPageShownForAnotherCameraLeavesTheFirstCamerasName()
+        {
+            var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+            var first = new CameraConfigViewModel(configVm, new CameraConfig { Id = "1", Name = "Line 1", CamType = CameraType.HMICam });
+            var second = new CameraConfigViewModel(configVm, new CameraConfig { Id = "2", Name = "Line 2", CamType = CameraType.HMICam });
+            using (var form = new Form())
+            {
+                var page = new CameraInfoControl { Dock = DockStyle.Fill };
+                form.Controls.Add(page);
+                form.Show();
+                page.InitData(first);
+                Application.DoEvents();
+                page.InitData(second);
+                Application.DoEvents();
+                Assert.Equal("Line 1", first.CameraName);
+                Assert.Equal("Line 2", second.CameraName);
             }
         }
 
@@ -290,6 +315,28 @@ namespace qualelia.Tests
                 Assert.Equal(camera.Parameters["root.Properties.Firmware.Version"], config.CameraFirmware);
                 Assert.Equal(camera.Parameters["root.Properties.Image.Resolution"].Split(','), config.AvailableResolutions);
                 Assert.True(config.Capabilities.SupportsPTZ);
+            }
+        }
+
+        /// <summary>
+        /// The ONVIF access page against the ONVIF camera stand-in (address and port typed): a wrong password says the
+        /// credentials are wrong; with the right one the page reads the camera's profiles.
+        /// </summary>
+        [Fact]
+        public void OnvifPageLogsInAndReadsTheCameraProfiles()
+        {
+            using (var camera = new OnvifCamera.OnvifCamera(17190, 17191, "admin", "admin"))
+            {
+                camera.Start();
+                var source = new OnvifSource(new OnvifSourceConfig());
+                source.Address.UpdateAddress("127.0.0.1", 17190);
+                source.UserName = "admin";
+                source.Pwd = "wrong";
+                Assert.Equal(Resources.OnvifConfiguration_CredentialsError, Login(source));
+
+                source.Pwd = "admin";
+                Assert.Null(Login(source));
+                Assert.True(WaitFor(() => source.Profiles.Any(p => p.Name == "mainStream")), "the camera's profiles were not read");
             }
         }
 
