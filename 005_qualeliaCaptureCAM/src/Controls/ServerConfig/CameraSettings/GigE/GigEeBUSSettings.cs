@@ -135,7 +135,6 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.GigE
                     // config.
                     suppressMacAddressBinding = false;
                     _macAddressString = value;
-                    RaisePropertyChanged(MACAddressStringPropName); // the editor shows an address the config's binding sets (Mono's descriptors tell no binding of a set)
                     RaisePropertyChanged("IsValid");
                 }
             }
