@@ -40,7 +40,9 @@ namespace HmiAgent
         public void Start()
         {
             host = new ServiceHost(this, CCHMIClient.GetUri("127.0.0.1", WcfPort));
-            host.AddServiceEndpoint(typeof(IHMIService), CCServiceEndpoints.CreateBinding(), string.Empty);
+            // as the recording-server stand-in listens: Mono's listener and throttle otherwise leave a later client hanging
+            host.Description.Behaviors.Add(new System.ServiceModel.Description.ServiceThrottlingBehavior { MaxConcurrentSessions = 1000, MaxConcurrentCalls = 1000, MaxConcurrentInstances = 1000 });
+            host.AddServiceEndpoint(typeof(IHMIService), RecordingServer.OneWriterBindingElement.Wrap(CCServiceEndpoints.CreateBinding()), string.Empty);
             host.Open();
             try
             {

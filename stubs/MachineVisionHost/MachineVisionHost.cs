@@ -46,7 +46,9 @@ namespace MachineVisionHost
         public void Start()
         {
             host = new ServiceHost(this, new Uri(string.Format(MVisionWCFParams.InfoURI, "127.0.0.1", Port)));
-            host.AddServiceEndpoint(typeof(IMVisionWCFInfoService), CCServiceEndpoints.CreateBinding(), string.Empty);
+            // as the recording-server stand-in listens: Mono's listener and throttle otherwise leave a later client hanging
+            host.Description.Behaviors.Add(new System.ServiceModel.Description.ServiceThrottlingBehavior { MaxConcurrentSessions = 1000, MaxConcurrentCalls = 1000, MaxConcurrentInstances = 1000 });
+            host.AddServiceEndpoint(typeof(IMVisionWCFInfoService), RecordingServer.OneWriterBindingElement.Wrap(CCServiceEndpoints.CreateBinding()), string.Empty);
             host.Open();
         }
 

@@ -1,4 +1,5 @@
-// Part of the recording-server stand-in: its net.tcp channels write their messages one at a time.
+// Part of the recording-server stand-in (also compiled into the HMI agent and machine vision host stand-ins):
+// its net.tcp channels write their messages one at a time.
 // Mono's net.tcp listener gives all its channels one binary encoder, and that encoder takes the
 // channel's dictionary session from a field set just before each message is written; two channels
 // answering at once could write with each other's session, and the client then failed to read the
