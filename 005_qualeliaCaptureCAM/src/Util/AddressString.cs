@@ -40,6 +40,14 @@ namespace qualelia.CaptureCAM.Util
                     _relativeAddress = newValue;
                     RebuildUri(false);
                     Notify("RelativeAddress");
+                    // A port typed after the host is taken over as the port setting.
+                    string typedPort = newValue.Substring(HostName.Length).Split('/', '?')[0];
+                    int port;
+                    if (typedPort.StartsWith(":") && int.TryParse(typedPort.Substring(1), out port) && port > 0)
+                    {
+                        Port = port;
+                        UsePort = true;
+                    }
                 }
             }
         }

@@ -57,6 +57,12 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.WizardPages
                 {
                     foreach (IBindableComponent ctrl in ctrls)
                     {
+                        // Mono's removed bindings stay hooked to their control (and would write into the previous model): they stop updating first.
+                        foreach (Binding binding in ctrl.DataBindings)
+                        {
+                            binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
+                            binding.ControlUpdateMode = ControlUpdateMode.Never;
+                        }
                         ctrl.DataBindings.Clear();
                     }
                 }

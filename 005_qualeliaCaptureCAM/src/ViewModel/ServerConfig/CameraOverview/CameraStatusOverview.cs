@@ -30,10 +30,11 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraOverview
 		private float storageInit;
 		private ulong storageSize;
 		/// <summary>
-		/// Never assigned here, so the lookup in InvokeUpdateState depends on it being filled
-		/// elsewhere before CamState is set to an unchanged value.
+		/// States whose text is computed from the status (times, progress, the server's message),
+		/// rebuilt when CamState is set to an unchanged value.
 		/// </summary>
-		private static CameraState[] dynamicStates;
+		private static CameraState[] dynamicStates = { CameraState.Normal, CameraState.LoadingIndex, CameraState.StorageCreatingVideo, CameraState.ConfigError,
+			CameraState.FileError, CameraState.RecordError, CameraState.LicenseNotApplicable, CameraState.LicenseNotConfigured };
         private SpeedCalculator speedCalc = new SpeedCalculator();
         private SpeedCalculator indexSpeedCalc = new SpeedCalculator();
 		private bool? bVideoSegmentsMonitorAttached;
