@@ -278,7 +278,7 @@ namespace qualelia.Tests
             {
                 camera.Start();
                 var source = new AxisSource(new AxisSourceConfig());
-                source.Address.UpdateAddress("127.0.0.1:18080");
+                source.Address.RelativeAddress = "127.0.0.1:18080"; // as typed into the page's address box
                 source.UserName = "root";
                 source.Pwd = "wrong";
                 Assert.Equal(Resources.NetworkCameraConfiguration_AccessLoginFailed, Login(source));
@@ -290,6 +290,29 @@ namespace qualelia.Tests
                 Assert.Equal(camera.Parameters["root.Properties.Firmware.Version"], config.CameraFirmware);
                 Assert.Equal(camera.Parameters["root.Properties.Image.Resolution"].Split(','), config.AvailableResolutions);
                 Assert.True(config.Capabilities.SupportsPTZ);
+            }
+        }
+
+        /// <summary>
+        /// The camera info page switched from one camera to another, as the configuration's body is when another
+        /// camera is chosen: the name typed then is the second camera's, and the first keeps its own.
+        /// </summary>
+        [Fact]
+        public void CameraPageSwitchedToAnotherCameraEditsThatCameraOnly()
+        {
+            var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+            var first = new CameraConfigViewModel(configVm, new CameraConfig(CameraType.Axis, true) { Id = "1", Name = "Gate" });
+            var second = new CameraConfigViewModel(configVm, new CameraConfig(CameraType.Axis, true) { Id = "2", Name = "Hall" });
+            using (var form = new Form())
+            {
+                var page = new qualelia.CaptureCAM.Controls.ServerConfig.WizardPages.CameraInfoControl { Dock = DockStyle.Fill };
+                form.Controls.Add(page);
+                form.Show();
+                page.InitData(first);
+                page.InitData(second);
+                page.Controls.Find("txtCamName", true).Single().Text = "Yard";
+                Assert.Equal("Yard", second.CameraName);
+                Assert.Equal("Gate", first.CameraName);
             }
         }
 

@@ -644,6 +644,8 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
         /// </summary>
         private void AddDuplicate(ref Dictionary<string, List<string>> duplicates, string key, string cam1, string cam2)
         {
+            // Cameras without a storage folder (null, as equal to each other) share the empty one.
+            key = key ?? string.Empty;
             if (duplicates == null)
             {
                 duplicates = new Dictionary<string, List<string>>();
