@@ -824,7 +824,15 @@ namespace DevExpress.XtraTreeList
         public void CloseEditor() { }
         public void ShowEditor() { }
         public void HideEditor() { }
-        public void BestFitColumns() { }
+        /// <summary>Widens each visible column to its widest cell (the first column's cells from their node's indent).</summary>
+        public void BestFitColumns()
+        {
+            List<TreeListColumn> columns = VisibleColumns;
+            foreach (TreeListColumn column in columns)
+                column.Width = Math.Max(column.MinWidth, TreeListNodesIterator.All(Nodes).Select(node => (column == columns[0] && node.ViewNode != null ? node.ViewNode.Bounds.X : 0)
+                    + TextRenderer.MeasureText(column.Format.GetDisplayText(GetNodeValue(node, column)), Font).Width + 8).DefaultIfEmpty(0).Max());
+            LayoutChanged();
+        }
         public void LayoutChanged() { view.Invalidate(); header.Invalidate(); }
         public new void Refresh() { RefreshDataSourceView(); base.Refresh(); }
         private void RefreshDataSourceView() { foreach (TreeListNode node in TreeListNodesIterator.All(Nodes)) if (node.ViewNode != null) { node.ViewNode.Text = NodeText(node); ApplyImages(node); } view.Invalidate(); }

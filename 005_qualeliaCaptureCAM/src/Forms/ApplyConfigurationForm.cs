@@ -18,6 +18,7 @@ namespace qualelia.CaptureCAM.Forms
     {
         private readonly object invokeLock = new object();
         private readonly ServerConfigViewmodel configVm;
+        private bool errorReported;
         private LabelControl lblProgress;
         private ApplyConfigurationTree treeMessages;
 
@@ -44,10 +45,12 @@ namespace qualelia.CaptureCAM.Forms
             vm.PropertyChanged += OnApplyingChanged;
         }
 
-        /// <summary>The apply ended (IsApplying false): without an error the form closes with OK, an error stays shown.</summary>
+        /// <summary>The apply ended (IsApplying false): without an error the form closes with OK, an error stays shown
+        /// (the end of the apply clears the feedback, so an error reported before it is remembered).</summary>
         private void OnApplyingChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == ServerConfigViewmodel.IsApplyingPropName && !configVm.IsApplying && !configVm.ApplyFeedbackIsError)
+            errorReported |= e.PropertyName == ServerConfigViewmodel.ApplyFeedbackIsErrorPropName && configVm.ApplyFeedbackIsError;
+            if (e.PropertyName == ServerConfigViewmodel.IsApplyingPropName && !configVm.IsApplying && !configVm.ApplyFeedbackIsError && !errorReported)
                 CloseForm(DialogResult.OK);
         }
 
