@@ -41,8 +41,8 @@ namespace qualelia.CaptureCAM
     [XmlInclude(typeof(CameraStorageConfigV4))]
     public class CameraStorageConfig : ICameraStorageConfig
     {
-        /// <summary>Default size of a storage file in KB.</summary>
-        public const int DefaultFileSize = 256 * 1024;
+        /// <summary>Default size of a storage file in KB (512 MB, the least the storage page allows; the wizard doubles it for wide cameras).</summary>
+        public const int DefaultFileSize = 512 * 1024;
 
         public CameraStorageConfig()
         {
