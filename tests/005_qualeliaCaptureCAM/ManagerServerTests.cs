@@ -12,6 +12,7 @@ using DevExpress.XtraEditors;
 using qualelia.Capture.MachineVision;
 using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.Controls.ServerConfig;
+using qualelia.CaptureCAM.Controls.ServerConfig.WizardPages;
 using qualelia.CaptureCAM.HMI;
 using qualelia.CaptureCAM.Properties;
 using qualelia.CaptureCAM.Util;
@@ -112,6 +113,30 @@ namespace qualelia.Tests
                 binder.Dispose();
                 vm.EnableClientPriorities = false;
                 Assert.True(item.Enabled);
+            }
+        }
+
+        /// <summary>
+        /// The camera info page shown for one camera and then for another, as the configuration's body shows it: the
+        /// first camera keeps its name (the page's bindings of the first camera, removed, wrote the second's name into it).
+        /// </summary>
+        [Fact]
+        public void CameraInfoPageShownForAnotherCameraLeavesTheFirstCamerasName()
+        {
+            var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+            var first = new CameraConfigViewModel(configVm, new CameraConfig { Id = "1", Name = "Line 1", CamType = CameraType.HMICam });
+            var second = new CameraConfigViewModel(configVm, new CameraConfig { Id = "2", Name = "Line 2", CamType = CameraType.HMICam });
+            using (var form = new Form())
+            {
+                var page = new CameraInfoControl { Dock = DockStyle.Fill };
+                form.Controls.Add(page);
+                form.Show();
+                page.InitData(first);
+                Application.DoEvents();
+                page.InitData(second);
+                Application.DoEvents();
+                Assert.Equal("Line 1", first.CameraName);
+                Assert.Equal("Line 2", second.CameraName);
             }
         }
 
@@ -294,25 +319,24 @@ namespace qualelia.Tests
         }
 
         /// <summary>
-        /// The camera info page switched from one camera to another, as the configuration's body is when another
-        /// camera is chosen: the name typed then is the second camera's, and the first keeps its own.
+        /// The ONVIF access page against the ONVIF camera stand-in (address and port typed): a wrong password says the
+        /// credentials are wrong; with the right one the page reads the camera's profiles.
         /// </summary>
         [Fact]
-        public void CameraPageSwitchedToAnotherCameraEditsThatCameraOnly()
+        public void OnvifPageLogsInAndReadsTheCameraProfiles()
         {
-            var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
-            var first = new CameraConfigViewModel(configVm, new CameraConfig(CameraType.Axis, true) { Id = "1", Name = "Gate" });
-            var second = new CameraConfigViewModel(configVm, new CameraConfig(CameraType.Axis, true) { Id = "2", Name = "Hall" });
-            using (var form = new Form())
+            using (var camera = new OnvifCamera.OnvifCamera(17190, 17191, "admin", "admin"))
             {
-                var page = new qualelia.CaptureCAM.Controls.ServerConfig.WizardPages.CameraInfoControl { Dock = DockStyle.Fill };
-                form.Controls.Add(page);
-                form.Show();
-                page.InitData(first);
-                page.InitData(second);
-                page.Controls.Find("txtCamName", true).Single().Text = "Yard";
-                Assert.Equal("Yard", second.CameraName);
-                Assert.Equal("Gate", first.CameraName);
+                camera.Start();
+                var source = new OnvifSource(new OnvifSourceConfig());
+                source.Address.UpdateAddress("127.0.0.1", 17190);
+                source.UserName = "admin";
+                source.Pwd = "wrong";
+                Assert.Equal(Resources.OnvifConfiguration_CredentialsError, Login(source));
+
+                source.Pwd = "admin";
+                Assert.Null(Login(source));
+                Assert.True(WaitFor(() => source.Profiles.Any(p => p.Name == "mainStream")), "the camera's profiles were not read");
             }
         }
 

@@ -30,11 +30,9 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraOverview
 		private float storageInit;
 		private ulong storageSize;
 		/// <summary>
-		/// States whose text is computed from the status (times, progress, the server's message),
-		/// rebuilt when CamState is set to an unchanged value.
+		/// The states whose text shows progress, rebuilt when CamState is set to an unchanged value.
 		/// </summary>
-		private static CameraState[] dynamicStates = { CameraState.Normal, CameraState.LoadingIndex, CameraState.StorageCreatingVideo, CameraState.ConfigError,
-			CameraState.FileError, CameraState.RecordError, CameraState.LicenseNotApplicable, CameraState.LicenseNotConfigured };
+		private static CameraState[] dynamicStates = { CameraState.LoadingIndex, CameraState.StorageCreatingVideo, CameraState.StorageInitializeDB };
         private SpeedCalculator speedCalc = new SpeedCalculator();
         private SpeedCalculator indexSpeedCalc = new SpeedCalculator();
 		private bool? bVideoSegmentsMonitorAttached;
