@@ -303,7 +303,7 @@ namespace qualelia.Tests
             {
                 camera.Start();
                 var source = new AxisSource(new AxisSourceConfig());
-                source.Address.UpdateAddress("127.0.0.1:18080");
+                source.Address.RelativeAddress = "127.0.0.1:18080"; // as typed into the page's address box
                 source.UserName = "root";
                 source.Pwd = "wrong";
                 Assert.Equal(Resources.NetworkCameraConfiguration_AccessLoginFailed, Login(source));
