@@ -418,7 +418,8 @@ namespace DevExpress.XtraBars.Ribbon
             {
                 RibbonPage current = page;
                 ToolStripButton tab = new ToolStripButton(page.Text) { Checked = page == selectedPage, Tag = page, DisplayStyle = ToolStripItemDisplayStyle.Text };
-                if (page.Category != null && !page.Category.Color.IsEmpty) tab.BackColor = page.Category.Color;
+                // a category's colour marks its tabs but the selected one, which shows as selected (a back colour hides the checked look)
+                if (page.Category != null && !page.Category.Color.IsEmpty && page != selectedPage) tab.BackColor = page.Category.Color;
                 tab.Click += (s, e) => { SelectedPage = current; if (minimized) Minimized = false; };
                 tab.DoubleClick += (s, e) => { if (AllowMinimizeRibbon) Minimized = !minimized; };
                 tabStrip.Items.Add(tab);
