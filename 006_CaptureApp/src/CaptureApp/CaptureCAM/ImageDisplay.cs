@@ -58,10 +58,11 @@ namespace qualelia.CaptureCAM
         {
             this.player = player;
             this.graph = graph;
-            Brightness = new CImageAdjustmentProperty(this, -100f, 100f, 0f);
-            Contrast = new CImageAdjustmentProperty(this, 0f, 10f, 1f);
-            Saturation = new CImageAdjustmentProperty(this, 0f, 10f, 1f);
-            Hue = new CImageAdjustmentProperty(this, -180f, 180f, 0f);
+            // the viewer's scale: its sliders (-80..80) show a value times 100, and its Default buttons set 0
+            Brightness = new CImageAdjustmentProperty(this, -0.8f, 0.8f, 0f);
+            Contrast = new CImageAdjustmentProperty(this, -0.8f, 0.8f, 0f);
+            Saturation = new CImageAdjustmentProperty(this, -0.8f, 0.8f, 0f);
+            Hue = new CImageAdjustmentProperty(this, -0.8f, 0.8f, 0f);
         }
 
         public CImageAdjustmentProperty Brightness { get; private set; }

@@ -194,8 +194,8 @@ namespace qualelia.CaptureCAM
     public class CameraDisplayConfig
     {
         [DataMember] public double Brightness { get; set; }
-        [DataMember] public double Contrast { get; set; } = 1.0;
-        [DataMember] public double Saturation { get; set; } = 1.0;
+        [DataMember] public double Contrast { get; set; }
+        [DataMember] public double Saturation { get; set; }
         [DataMember] public double Hue { get; set; }
         [DataMember] public int Rotation { get; set; }
         [DataMember] public bool Flip { get; set; }
