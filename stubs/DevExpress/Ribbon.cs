@@ -153,6 +153,8 @@ namespace DevExpress.XtraBars.Ribbon
         public void AddRange(RibbonPageCategory[] categories) { foreach (RibbonPageCategory c in categories) List.Add(c); }
         public void Remove(RibbonPageCategory category) { List.Remove(category); }
         public bool Contains(RibbonPageCategory category) { return List.Contains(category); }
+        // a category belongs to one ribbon: added to this one, it leaves the one that held it
+        protected override void OnInsert(int index, object value) { RibbonControl owner = ((RibbonPageCategory)value).Ribbon; if (owner != null && owner != ribbon && owner.PageCategories.Contains((RibbonPageCategory)value)) owner.PageCategories.Remove((RibbonPageCategory)value); }
         protected override void OnInsertComplete(int index, object value) { ((RibbonPageCategory)value).Ribbon = ribbon; ribbon.OnStructureChanged(); }
         protected override void OnRemoveComplete(int index, object value) { ((RibbonPageCategory)value).Ribbon = null; ribbon.OnStructureChanged(); }
     }

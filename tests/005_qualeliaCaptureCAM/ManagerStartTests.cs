@@ -100,6 +100,8 @@ namespace qualelia.Tests
                 form.SwitchScreenMode(ScreenModes.Normal);
                 Assert.True(host.IsDisposed && form.Visible);
                 Assert.Same(form, camView.FindForm());
+                // the view's pages went to the view-only window's ribbon and came back once
+                Assert.Equal(ribbon.TotalPageList.Distinct().Count(), ribbon.TotalPageList.Count());
             }
             finally
             {
