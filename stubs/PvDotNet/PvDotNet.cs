@@ -15,7 +15,7 @@ namespace PvDotNet
 {
     public static class PvVersion
     {
-        public const int MAJOR = 6, MINOR = 2, SUB = 0, BUILD = 0;
+        public static readonly int MAJOR = 6, MINOR = 2, SUB = 0, BUILD = 0;
     }
 
     public enum PvResultCode
