@@ -290,6 +290,33 @@ namespace qualelia.Tests
             }
         }
 
+        /// <summary>
+        /// Without the eBUS runtime (the program's assemblies less PvDotNet.dll, in a domain of
+        /// their own) the GigE manager's SDK choice falls through to the next installed one, CVB.
+        /// </summary>
+        [Fact]
+        public void PreferredModeFallsThroughToCVBWithoutTheEBUSRuntime()
+        {
+            string bin = Path.GetDirectoryName(typeof(CGigEManager).Assembly.Location);
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            AppDomain domain = null;
+            try
+            {
+                foreach (string file in Directory.GetFiles(bin, "*.dll").Where(f => Path.GetFileName(f) != "PvDotNet.dll"))
+                    File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+                domain = AppDomain.CreateDomain("no eBUS", null, new AppDomainSetup { ApplicationBase = dir });
+                domain.DoCallBack(() => AppDomain.CurrentDomain.SetData("mode", CGigEManager.PreferredMode()));
+                Assert.Equal(GigESDK.CVB, domain.GetData("mode"));
+            }
+            finally
+            {
+                if (domain != null)
+                    AppDomain.Unload(domain);
+                Directory.Delete(dir, true);
+            }
+        }
+
         [Fact]
         public void GigEManagerServiceListsTheCamerasAndAnswersPing()
         {
