@@ -354,7 +354,7 @@ namespace qualelia.Tests
                 {
                     Assert.StartsWith("rtsp://127.0.0.1:18654/live", camera.StandardOutput.ReadLine());
                     var source = new RtspSource(new OnvifSourceConfig());
-                    source.Address.UpdateAddress("127.0.0.1:18654/live");
+                    source.Address.RelativeAddress = "rtsp://127.0.0.1:18654/live"; // as typed into the page's address box
                     source.UserName = "admin";
                     source.Pwd = "wrong";
                     Assert.Equal(Resources.NetworkCameraConfiguration_AccessLoginFailed, Login(source));

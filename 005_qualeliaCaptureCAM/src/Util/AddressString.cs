@@ -35,6 +35,10 @@ namespace qualelia.CaptureCAM.Util
             set
             {
                 string newValue = (value ?? string.Empty).Trim();
+                // A scheme typed before the host is taken off, as SetFromText does.
+                int schemeEnd = newValue.IndexOf("://", StringComparison.Ordinal);
+                if (schemeEnd >= 0)
+                    newValue = newValue.Substring(schemeEnd + 3);
                 if (_relativeAddress != newValue)
                 {
                     _relativeAddress = newValue;
