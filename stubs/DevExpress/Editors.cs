@@ -607,7 +607,8 @@ namespace DevExpress.XtraEditors
                 object row = index >= 0 && index < rows.Count ? rows[index] : null;
                 TakeValue(row == null ? null : RepositoryItemLookUpEditBase.GetMember(row, Properties.ValueMember));
             };
-            ComboBox.Format += (s, e) => { e.Value = Convert.ToString(RepositoryItemLookUpEditBase.GetMember(e.ListItem, Properties.DisplayMember)); };
+            // without a display member a row reads as its first column shows it
+            ComboBox.Format += (s, e) => { e.Value = Convert.ToString(RepositoryItemLookUpEditBase.GetMember(e.ListItem, string.IsNullOrEmpty(Properties.DisplayMember) && Properties.Columns.Count > 0 ? Properties.Columns[0].FieldName : Properties.DisplayMember)); };
             ComboBox.DropDown += (s, e) => RaisePopup();
             ComboBox.DropDownClosed += (s, e) => RaiseCloseUp(EditValue, true);
             base.Properties.PropertiesChanged += (s, e) => FillRows();
