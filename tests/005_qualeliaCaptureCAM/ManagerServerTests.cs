@@ -163,6 +163,26 @@ namespace qualelia.Tests
         }
 
         /// <summary>
+        /// The NVIDIA encoder page of a GigE camera lists the server's graphics cards by name.
+        /// </summary>
+        [Fact]
+        public void NvidiaEncoderPageListsTheDevicesByName()
+        {
+            var source = new GigeVisionSource(new CGigECamSourceConfig()) { NvidiaPreset = new PresetInfo(qualelia.Capture.Encoders.NvPreset.Default) };
+            source.NvDevices.Add(new qualelia.Capture.Encoders.NvDevice { ID = 0, Name = "GPU 0" });
+            using (var form = new Form())
+            {
+                var page = new qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.GigE.EncNvidiaSettings(source) { Dock = DockStyle.Fill };
+                form.Controls.Add(page);
+                form.Show();
+                Application.DoEvents();
+                var devices = (LookUpEdit)page.Controls.Find("luDevice", true).Single();
+                devices.ItemIndex = 0;
+                Assert.Equal("GPU 0", devices.Text);
+            }
+        }
+
+        /// <summary>
         /// A new user's permissions grid with two cameras: the all-cameras right takes "granted" through its
         /// lookup and a camera right the second camera (shown by name) through its checked list; both reach
         /// the permissions' view model, and the grid takes the rows again after their list was cleared.
