@@ -11,6 +11,7 @@
 // And it queues each accepted connection, then wakes the accept waiting for one: a connection queued
 // between the accept's look at the queue and its wait woke nobody, and its client hung opening its
 // channel until another connection came: the listener here wakes such an accept.
+// Nor does it tell a message the address of its client: the channels here add it (RemoteEndpointMessageProperty).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -95,10 +96,15 @@ namespace RecordingServer
             private readonly IDuplexSessionChannel inner;
             private readonly object writing;
             private readonly Action<Message, TimeSpan> send;
+            private readonly RemoteEndpointMessageProperty remote;
 
             public Channel(Listener listener, IDuplexSessionChannel inner) : base(listener)
             {
                 this.inner = inner;
+                var client = inner.GetType().GetField("client", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(inner) as System.Net.Sockets.TcpClient;
+                var endPoint = client?.Client?.RemoteEndPoint as System.Net.IPEndPoint;
+                if (endPoint != null)
+                    remote = new RemoteEndpointMessageProperty(endPoint.Address.ToString(), endPoint.Port);
                 writing = listener.Writing;
                 send = Send;
                 inner.Faulted += (s, e) => { if (State == System.ServiceModel.CommunicationState.Opened) Fault(); };
@@ -115,14 +121,20 @@ namespace RecordingServer
             public System.ServiceModel.EndpointAddress RemoteAddress { get { return inner.RemoteAddress; } }
             public Uri Via { get { return inner.Via; } }
             public override T GetProperty<T>() { return inner.GetProperty<T>() ?? base.GetProperty<T>(); }
-            public Message Receive() { return inner.Receive(); }
-            public Message Receive(TimeSpan timeout) { return inner.Receive(timeout); }
+            private Message Tell(Message message)
+            {
+                if (message != null && remote != null)
+                    message.Properties[RemoteEndpointMessageProperty.Name] = remote;
+                return message;
+            }
+            public Message Receive() { return Tell(inner.Receive()); }
+            public Message Receive(TimeSpan timeout) { return Tell(inner.Receive(timeout)); }
             public IAsyncResult BeginReceive(AsyncCallback callback, object state) { return inner.BeginReceive(callback, state); }
             public IAsyncResult BeginReceive(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginReceive(timeout, callback, state); }
-            public Message EndReceive(IAsyncResult result) { return inner.EndReceive(result); }
-            public bool TryReceive(TimeSpan timeout, out Message message) { return inner.TryReceive(timeout, out message); }
+            public Message EndReceive(IAsyncResult result) { return Tell(inner.EndReceive(result)); }
+            public bool TryReceive(TimeSpan timeout, out Message message) { bool received = inner.TryReceive(timeout, out message); Tell(message); return received; }
             public IAsyncResult BeginTryReceive(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginTryReceive(timeout, callback, state); }
-            public bool EndTryReceive(IAsyncResult result, out Message message) { return inner.EndTryReceive(result, out message); }
+            public bool EndTryReceive(IAsyncResult result, out Message message) { bool received = inner.EndTryReceive(result, out message); Tell(message); return received; }
             public bool WaitForMessage(TimeSpan timeout) { return inner.WaitForMessage(timeout); }
             public IAsyncResult BeginWaitForMessage(TimeSpan timeout, AsyncCallback callback, object state) { return inner.BeginWaitForMessage(timeout, callback, state); }
             public bool EndWaitForMessage(IAsyncResult result) { return inner.EndWaitForMessage(result); }

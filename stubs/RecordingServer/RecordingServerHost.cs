@@ -39,7 +39,10 @@ namespace RecordingServer
         public readonly List<ReceivedCommand> Commands = new List<ReceivedCommand>();
         public readonly Dictionary<string, CameraPtzState> Ptz = new Dictionary<string, CameraPtzState>();
         public Guid ConfigSessionId = Guid.Empty;
+        /// <summary>The client holding the configuration session, as it names itself (MACHINE\user), its address and port, and since when.</summary>
         public string ConfigSessionUser;
+        public string ConfigSessionAddress;
+        public DateTime ConfigSessionStart;
         public string ConfigSessionOwner;
         public ICCConfigSessionCallback ConfigSessionCallback;
         public RecordingStreams Streams;

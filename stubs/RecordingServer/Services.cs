@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.ServiceReference;
 using qualelia.CaptureCAM.Streaming;
@@ -86,9 +87,22 @@ namespace RecordingServer
             return state.Streams.GetSegments(cameraId);
         }
 
+        /// <summary>The clients connected: the Manager holding the configuration session (no live sessions get past the licence).</summary>
         public List<ClientConnectionInfo> GetClientConnections()
         {
-            return new List<ClientConnectionInfo>();
+            var connections = new List<ClientConnectionInfo>();
+            lock (state.Lock)
+                if (state.ConfigSessionId != Guid.Empty && IsSessionAlive())
+                    connections.Add(new ClientConnectionInfo
+                    {
+                        Address = state.ConfigSessionAddress,
+                        ClientName = state.ConfigSessionUser,
+                        Username = state.ConfigSessionUser.Substring(state.ConfigSessionUser.IndexOf('\\') + 1),
+                        Type = "CONFIGURATION",
+                        StartTime = state.ConfigSessionStart,
+                        Source = "Configuration",
+                    });
+            return connections;
         }
 
         public string GetConfiguration()
@@ -293,6 +307,8 @@ namespace RecordingServer
         {
             string owner = OperationContext.Current.SessionId;
             var callback = OperationContext.Current.GetCallbackChannel<ICCConfigSessionCallback>();
+            object remote;
+            OperationContext.Current.IncomingMessageProperties.TryGetValue(RemoteEndpointMessageProperty.Name, out remote);
             Guid sessionId = Guid.NewGuid();
             lock (state.Lock)
             {
@@ -300,6 +316,8 @@ namespace RecordingServer
                     return new CCConfigSessionData { IsSuccess = false, Message = state.ConfigSessionUser };
                 state.ConfigSessionId = sessionId;
                 state.ConfigSessionUser = userName;
+                state.ConfigSessionAddress = remote is RemoteEndpointMessageProperty ? ((RemoteEndpointMessageProperty)remote).Address + ":" + ((RemoteEndpointMessageProperty)remote).Port : null;
+                state.ConfigSessionStart = DateTime.Now;
                 state.ConfigSessionOwner = owner;
                 state.ConfigSessionCallback = callback;
             }
@@ -324,11 +342,12 @@ namespace RecordingServer
             }
         }
 
+        /// <summary>The Manager sends the user alone; its machine stays.</summary>
         public void ChangeUserName(Guid sessionId, string userName)
         {
             lock (state.Lock)
                 if (sessionId == state.ConfigSessionId)
-                    state.ConfigSessionUser = userName;
+                    state.ConfigSessionUser = state.ConfigSessionUser.Substring(0, state.ConfigSessionUser.IndexOf('\\') + 1) + userName;
         }
 
         public void CloseSession()

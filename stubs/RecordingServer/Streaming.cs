@@ -331,7 +331,7 @@ namespace RecordingServer
             if (!state.Streams.LiveRegistrator(cameraId))
                 return new CCLiveStreamInfo { SessionId = 0, ErrorCode = 1, ErrorMessage = "No licence for live streams" };
 
-            // the player listens on the address it calls from (Mono's net.tcp doesn't tell it: the server's own then)
+            // the player listens on the address it calls from (told by the channel, OneWriterBinding.cs; else the server's own)
             object remote;
             OperationContext.Current.IncomingMessageProperties.TryGetValue(RemoteEndpointMessageProperty.Name, out remote);
             return new CCLiveStreamInfo { SessionId = state.Streams.StartLive(remote is RemoteEndpointMessageProperty ? ((RemoteEndpointMessageProperty)remote).Address : null, destPortNr) };

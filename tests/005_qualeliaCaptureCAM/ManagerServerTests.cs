@@ -83,6 +83,7 @@ namespace qualelia.Tests
         /// The live view priorities page, put in the configuration's body after another page as
         /// ServerConfigControl does: the ticked client priorities reach its view model and are saved; a
         /// ribbon binder let go (as on leaving the configuration) takes no more changes of the view model.
+        /// Of two rules added, the first is named after the client connected (MACHINE\user), the second typed in the grid.
         /// </summary>
         [Fact]
         public void LivePrioritiesPageTickIsSaved_BinderLetGoTakesNoChanges()
@@ -105,6 +106,14 @@ namespace qualelia.Tests
                 var saved = new SACPriorityConfig();
                 vm.SaveSettings(saved);
                 Assert.True(saved.EnableSingleRules);
+                configVm.UpdateClientConnection(new List<ClientConnectionInfo> { new ClientConnectionInfo { ClientName = @"DESK1\admin", Type = "CONFIGURATION", Source = "Configuration" } });
+                configVm.IsEditMode = true;
+                SimpleButton create = page.Controls[0].Controls.OfType<SimpleButton>().First(b => b.Text == "CreateClientRule");
+                create.PerformClick();
+                create.PerformClick();
+                page.Controls[0].Controls.OfType<DataGridView>().Single().Rows[1].Cells["Name"].Value = "Desk";
+                vm.SaveSettings(saved);
+                Assert.Equal(new[] { "DESK1", "Desk" }, saved.Licenses.Select(l => l.Name));
 
                 var item = new DevExpress.XtraBars.BarButtonItem();
                 var binder = new BarButtonItemEnabledBinder(item);
@@ -159,6 +168,24 @@ namespace qualelia.Tests
                     Assert.True(page.Controls.Find(name, true).Single().Height > page.Font.Height, name + " has no room for a text line");
                 Control login = page.Controls.Find("btnLogin", true).Single();
                 Assert.True(login.Width > TextRenderer.MeasureText(login.Text, login.Font).Width, "the login button's caption is cut");
+            }
+        }
+
+        /// <summary>A fiche's member list (a group's members, a user's groups) shows each by name.</summary>
+        [Fact]
+        public void UserFicheListsMembershipsByName()
+        {
+            var mgmtVm = new qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement.UserManagementViewModel(new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true)));
+            var bob = new CCUser("bob", "pw", false);
+            CCUser.CreateLocalGroup("Operators").AssignUsers(new List<CCUser> { bob });
+            using (var form = new Form())
+            using (var fiche = new qualelia.CaptureCAM.Controls.UserManagement.UserFicheControl(mgmtVm))
+            {
+                form.Controls.Add(fiche);
+                form.Show();
+                fiche.InitData(new qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement.UserViewModel(bob, "{0}", mgmtVm, null, null, false));
+                CheckedListBox members = fiche.Controls[0].Controls.OfType<CheckedListBox>().Single();
+                Assert.Equal("Operators", members.GetItemText(members.Items[0]));
             }
         }
 

@@ -26,7 +26,7 @@ namespace qualelia.CaptureCAM.Controls.UserManagement
             Name = GetType().Name;
             table = new EditorTable();
             lblTitle = table.AddRow("Title", new Label { AutoSize = true });
-            lstMembers = table.AddRow("MemberUserList", new CheckedListBox { Height = 150, CheckOnClick = true });
+            lstMembers = table.AddRow("MemberUserList", new CheckedListBox { Height = 150, CheckOnClick = true, DisplayMember = SelectableCCUser.NamePropName });
             lstMembers.ItemCheck += LstMembers_ItemCheck;
             table.AddButton("RemoveSelectedMembers", (s, e) =>
             {

@@ -169,6 +169,8 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
         /// </summary>
         public SACPriorityLicenseVM CreateClientRule()
         {
+            // The clients connected now: the page may have loaded before the server first listed them.
+            InitClientNames();
             var priorityLicense = new SACPriorityLicense();
             foreach (string name in ClientNames)
             {

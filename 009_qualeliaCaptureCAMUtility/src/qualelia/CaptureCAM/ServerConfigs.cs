@@ -202,6 +202,11 @@ namespace qualelia.CaptureCAM
     [XmlInclude(typeof(SACNetworkRange))]
     public class SACLicense
     {
+        public SACLicense()
+        {
+            Name = string.Empty;
+        }
+
         [DataMember] public string Name { get; set; }
 
         public virtual object Clone()
