@@ -487,7 +487,7 @@ namespace DevExpress.XtraEditors
 
         public ComboBoxEdit()
         {
-            ComboBox.SelectedIndexChanged += (s, e) => { if (!Updating) { selectedIndex = ComboBox.SelectedIndex; TakeValue(ComboBox.SelectedItem); OnSelectedIndexChanged(); } };
+            ComboBox.SelectedIndexChanged += (s, e) => { if (!Updating) TakeValue(ComboBox.SelectedItem); };
             ComboBox.TextChanged += (s, e) => { if (!Updating && ComboBox.DropDownStyle == ComboBoxStyle.DropDown && ComboBox.SelectedIndex < 0) TakeValue(ComboBox.Text); };
             ComboBox.DropDown += (s, e) => RaisePopup();
             ComboBox.DropDownClosed += (s, e) => RaiseCloseUp(EditValue, true);
@@ -510,6 +510,14 @@ namespace DevExpress.XtraEditors
             SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
             SelectedValueChanged?.Invoke(this, EventArgs.Empty);
             Properties.RaiseSelectedIndexChanged(this);
+        }
+
+        /// <summary>After EditValueChanged (so a binding has written the value): SelectedIndexChanged when the item is another.</summary>
+        protected override void OnEditValueChanged()
+        {
+            base.OnEditValueChanged();
+            int index = SelectedIndex;
+            if (index != selectedIndex) { selectedIndex = index; OnSelectedIndexChanged(); }
         }
 
         public int SelectedIndex
@@ -536,7 +544,6 @@ namespace DevExpress.XtraEditors
             if (ComboBox.Items.Count != Properties.Items.Count) { ComboBox.Items.Clear(); foreach (object item in Properties.Items) ComboBox.Items.Add(item); }
             ComboBox.SelectedIndex = index;
             if (index < 0) ComboBox.Text = EditValue == null ? "" : Properties.GetDisplayText(EditValue);
-            if (index != selectedIndex) { selectedIndex = index; OnSelectedIndexChanged(); }
         }
 
         protected override void ApplyProperties()
@@ -600,17 +607,12 @@ namespace DevExpress.XtraEditors
 
         public LookUpEditBase()
         {
-            ComboBox.SelectedIndexChanged += (s, e) =>
-            {
-                if (Updating) return;
-                int index = ComboBox.SelectedIndex;
-                object row = index >= 0 && index < rows.Count ? rows[index] : null;
-                TakeValue(row == null ? null : RepositoryItemLookUpEditBase.GetMember(row, Properties.ValueMember));
-            };
+            // a row picked in the open list is the editor's value only once CloseUp accepts it
+            ComboBox.SelectedIndexChanged += (s, e) => { if (!Updating && !ComboBox.DroppedDown) TakeValue(SelectedRowValue()); };
             // without a display member a row reads as its first column shows it
             ComboBox.Format += (s, e) => { e.Value = Convert.ToString(RepositoryItemLookUpEditBase.GetMember(e.ListItem, string.IsNullOrEmpty(Properties.DisplayMember) && Properties.Columns.Count > 0 ? Properties.Columns[0].FieldName : Properties.DisplayMember)); };
             ComboBox.DropDown += (s, e) => RaisePopup();
-            ComboBox.DropDownClosed += (s, e) => RaiseCloseUp(EditValue, true);
+            ComboBox.DropDownClosed += (s, e) => { RaiseCloseUp(SelectedRowValue(), true); RefreshEditValue(); };
             base.Properties.PropertiesChanged += (s, e) => FillRows();
             InnerControl = ComboBox;
         }
@@ -639,6 +641,12 @@ namespace DevExpress.XtraEditors
         }
 
         protected override void ApplyProperties() { base.ApplyProperties(); ComboBox.Enabled = Properties.Enabled && !Properties.ReadOnly; }
+
+        private object SelectedRowValue()
+        {
+            int index = ComboBox.SelectedIndex;
+            return index >= 0 && index < rows.Count ? RepositoryItemLookUpEditBase.GetMember(rows[index], Properties.ValueMember) : null;
+        }
 
         public int ItemIndex { get { return ComboBox.SelectedIndex; } set { EditValue = value >= 0 && value < rows.Count ? RepositoryItemLookUpEditBase.GetMember(rows[value], Properties.ValueMember) : null; } }
         public object GetSelectedDataRow() { return Properties.GetDataSourceRowByKeyValue(EditValue); }

@@ -190,13 +190,16 @@ namespace qualelia.Tests
         }
 
         /// <summary>
-        /// The NVIDIA encoder page of a GigE camera lists the server's graphics cards by name.
+        /// The NVIDIA encoder page of a GigE camera lists the server's graphics cards by name; a device picked in the
+        /// open list reaches the camera (CloseUp comes with the picked row), closing on the same row changes nothing;
+        /// the customisation row follows the preset at once.
         /// </summary>
         [Fact]
         public void NvidiaEncoderPageListsTheDevicesByName()
         {
             var source = new GigeVisionSource(new CGigECamSourceConfig()) { NvidiaPreset = new PresetInfo(qualelia.Capture.Encoders.NvPreset.Default) };
             source.NvDevices.Add(new qualelia.Capture.Encoders.NvDevice { ID = 0, Name = "GPU 0" });
+            source.NvDevices.Add(new qualelia.Capture.Encoders.NvDevice { ID = 1, Name = "GPU 1" });
             using (var form = new Form())
             {
                 var page = new qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.GigE.EncNvidiaSettings(source) { Dock = DockStyle.Fill };
@@ -206,6 +209,18 @@ namespace qualelia.Tests
                 var devices = (LookUpEdit)page.Controls.Find("luDevice", true).Single();
                 devices.ItemIndex = 0;
                 Assert.Equal("GPU 0", devices.Text);
+                Action<int> pick = row => { devices.ShowPopup(); devices.Controls.OfType<ComboBox>().Single().SelectedIndex = row; devices.ClosePopup(); Application.DoEvents(); };
+                pick(1);
+                Assert.Equal(1, source.NvidiaDeviceIdx);
+                devices.IsModified = false;
+                pick(1);
+                Assert.False(devices.IsModified);
+                var preset = (ComboBoxEdit)page.Controls.Find("cbPreset", true).Single();
+                var customisation = (DevExpress.XtraLayout.LayoutControlItem)page.GetType().GetField("layoutAllowCustomization", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+                preset.SelectedItem = new PresetInfo(qualelia.Capture.Encoders.NvPreset.HQ);
+                Assert.Equal(DevExpress.XtraLayout.Utils.LayoutVisibility.Always, customisation.Visibility);
+                preset.SelectedItem = new PresetInfo(qualelia.Capture.Encoders.NvPreset.Default);
+                Assert.Equal(DevExpress.XtraLayout.Utils.LayoutVisibility.Never, customisation.Visibility);
             }
         }
 
