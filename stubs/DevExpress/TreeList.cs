@@ -521,6 +521,8 @@ namespace DevExpress.XtraTreeList
             view.NodeMouseClick += (s, e) => { if (e.Button == MouseButtons.Right && OptionsSelection.SelectNodesOnRightClick) view.SelectedNode = e.Node; };
             foreach (string name in new[] { "MouseDown", "MouseUp", "MouseMove", "MouseClick", "MouseDoubleClick", "DoubleClick", "Click", "KeyDown", "KeyUp", "MouseLeave", "DragEnter", "DragOver", "DragDrop", "DragLeave" }) ForwardEvent(name);
             view.MouseUp += (s, e) => { if (e.Button == MouseButtons.Right) ShowPopupMenu(e.Location); };
+            // a left press on a row (not its expand button) focuses and selects it, after the MouseDown handlers and before a drag starts
+            view.MouseDown += (s, e) => { TreeListHitInfo hit = CalcHitInfo(Translate(e).Location); if (e.Button == MouseButtons.Left && hit.Node != null && hit.HitInfoType != HitInfoType.Button) FocusedNode = hit.Node; };
             Size = new Size(200, 200);
         }
 
@@ -539,7 +541,7 @@ namespace DevExpress.XtraTreeList
                 case "KeyUp": view.KeyUp += (s, e) => OnKeyUp(e); break;
                 case "MouseLeave": view.MouseLeave += (s, e) => OnMouseLeave(e); break;
                 case "DragEnter": view.DragEnter += (s, e) => OnDragEnter(e); break;
-                case "DragOver": view.DragOver += (s, e) => OnDragOver(e); break;
+                case "DragOver": view.DragOver += (s, e) => { Point at = PointToClient(new Point(e.X, e.Y)); RaiseCalcNodeDragImageIndex(CalcHitInfo(at).Node, at, e); OnDragOver(e); }; break;
                 case "DragDrop": view.DragDrop += (s, e) => OnDragDrop(e); break;
                 case "DragLeave": view.DragLeave += (s, e) => OnDragLeave(e); break;
             }

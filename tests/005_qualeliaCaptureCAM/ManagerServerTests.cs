@@ -13,6 +13,7 @@ using qualelia.Capture.MachineVision;
 using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.Controls.ServerConfig;
 using qualelia.CaptureCAM.Controls.ServerConfig.WizardPages;
+using qualelia.CaptureCAM.Controls.UserManagement;
 using qualelia.CaptureCAM.HMI;
 using qualelia.CaptureCAM.Properties;
 using qualelia.CaptureCAM.Util;
@@ -21,6 +22,7 @@ using qualelia.CaptureCAM.ViewModel.LiveView;
 using qualelia.CaptureCAM.ViewModel.LiveView.Channel;
 using qualelia.CaptureCAM.ViewModel.ServerConfig;
 using qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig;
+using qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement;
 using RecordingServer;
 using Xunit;
 
@@ -171,21 +173,46 @@ namespace qualelia.Tests
             }
         }
 
-        /// <summary>A fiche's member list (a group's members, a user's groups) shows each by name.</summary>
+        /// <summary>
+        /// A fiche's member list (a group's members, a user's groups) shows each by name. With the group
+        /// focused in a tree (its fiche open), a left press on the user's row focuses and selects it, so a
+        /// drag built from the selection, as the configuration tree builds it, carries the user, and the
+        /// group's fiche takes it with the drag's effect and lists it.
+        /// </summary>
         [Fact]
         public void UserFicheListsMembershipsByName()
         {
-            var mgmtVm = new qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement.UserManagementViewModel(new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true)));
+            var mgmtVm = new UserManagementViewModel(new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true)));
             var bob = new CCUser("bob", "pw", false);
-            CCUser.CreateLocalGroup("Operators").AssignUsers(new List<CCUser> { bob });
+            CCUser operators = CCUser.CreateLocalGroup("Operators");
+            operators.AssignUsers(new List<CCUser> { bob });
+            var users = new UserFactory(() => { }, mgmtVm);
+            var groups = new UserGroupFactory(() => { }, mgmtVm);
             using (var form = new Form())
-            using (var fiche = new qualelia.CaptureCAM.Controls.UserManagement.UserFicheControl(mgmtVm))
+            using (var fiche = new UserFicheControl(mgmtVm))
+            using (var groupFiche = new UserGroupFicheControl(mgmtVm))
+            using (var tree = new DevExpress.XtraTreeList.TreeList())
             {
-                form.Controls.Add(fiche);
+                form.Controls.AddRange(new Control[] { fiche, groupFiche, tree });
                 form.Show();
-                fiche.InitData(new qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement.UserViewModel(bob, "{0}", mgmtVm, null, null, false));
+                fiche.InitData(new UserViewModel(bob, "{0}", mgmtVm, null, null, false));
                 CheckedListBox members = fiche.Controls[0].Controls.OfType<CheckedListBox>().Single();
                 Assert.Equal("Operators", members.GetItemText(members.Items[0]));
+
+                var group = new UserViewModel(operators, "{0}", mgmtVm, groups, users, false);
+                groupFiche.InitData(group);
+                tree.FocusedNode = tree.AppendNode(group, null);
+                tree.AppendNode(new UserViewModel(new CCUser("alice", "pw", false), "{0}", mgmtVm, users, groups, false), null);
+                TreeView view = tree.Controls.OfType<TreeView>().Single();
+                Rectangle row = view.Nodes[1].Bounds;
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, row.X + 2, row.Y + row.Height / 2, 0) });
+                var drag = new DraggedTreeNode(tree.Selection.Select(n => (IDraggableObject)tree.GetDataRecordByNode(n)).ToList(), Point.Empty, tree);
+                var drop = new DragEventArgs(new DataObject(drag), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+                foreach (string step in new[] { "OnDragOver", "OnDragDrop" })
+                    typeof(Control).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(groupFiche, new object[] { drop });
+                Assert.Equal(DragDropEffects.Copy, drop.Effect);
+                members = groupFiche.Controls[0].Controls.OfType<CheckedListBox>().Single();
+                Assert.Equal(new[] { "bob", "alice" }, members.Items.Cast<object>().Select(members.GetItemText));
             }
         }
 

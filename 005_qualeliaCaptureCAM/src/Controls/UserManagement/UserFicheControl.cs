@@ -92,7 +92,7 @@ namespace qualelia.CaptureCAM.Controls.UserManagement
         private void UserFicheControl_DragOver(object sender, DragEventArgs e)
         {
             List<UserViewModel> userObjects;
-            e.Effect = DataContext != null && CanDrop(e.Data, out userObjects) ? DragDropEffects.Link : DragDropEffects.None;
+            e.Effect = DataContext != null && CanDrop(e.Data, out userObjects) ? e.AllowedEffect : DragDropEffects.None;
         }
 
         private void UserFicheControl_DragDrop(object sender, DragEventArgs e)
