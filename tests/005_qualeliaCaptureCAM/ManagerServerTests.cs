@@ -219,12 +219,13 @@ namespace qualelia.Tests
         /// <summary>
         /// The NVIDIA encoder page of a GigE camera lists the server's graphics cards by name; a device picked in the
         /// open list reaches the camera (CloseUp comes with the picked row), closing on the same row changes nothing;
-        /// the customisation row follows the preset at once.
+        /// the customisation row follows the preset at once; a customised preset stays customised when the page opens.
         /// </summary>
         [Fact]
         public void NvidiaEncoderPageListsTheDevicesByName()
         {
-            var source = new GigeVisionSource(new CGigECamSourceConfig()) { NvidiaPreset = new PresetInfo(qualelia.Capture.Encoders.NvPreset.Default) };
+            var source = new GigeVisionSource(new CGigECamSourceConfig()) { NvidiaPreset = new PresetInfo(qualelia.Capture.Encoders.NvPreset.HQ), NvidiaCustomizedPreset = true,
+                NvidiaBitrateControl = new BitrateControlTypeInfo(qualelia.Capture.Encoders.BitrateControlType.ConstBitrate) };
             source.NvDevices.Add(new qualelia.Capture.Encoders.NvDevice { ID = 0, Name = "GPU 0" });
             source.NvDevices.Add(new qualelia.Capture.Encoders.NvDevice { ID = 1, Name = "GPU 1" });
             using (var form = new Form())
@@ -234,6 +235,7 @@ namespace qualelia.Tests
                 form.Show();
                 Application.DoEvents();
                 var devices = (LookUpEdit)page.Controls.Find("luDevice", true).Single();
+                Assert.True(source.NvidiaCustomizedPreset);
                 devices.ItemIndex = 0;
                 Assert.Equal("GPU 0", devices.Text);
                 Action<int> pick = row => { devices.ShowPopup(); devices.Controls.OfType<ComboBox>().Single().SelectedIndex = row; devices.ClosePopup(); Application.DoEvents(); };
@@ -244,10 +246,10 @@ namespace qualelia.Tests
                 Assert.False(devices.IsModified);
                 var preset = (ComboBoxEdit)page.Controls.Find("cbPreset", true).Single();
                 var customisation = (DevExpress.XtraLayout.LayoutControlItem)page.GetType().GetField("layoutAllowCustomization", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
-                preset.SelectedItem = new PresetInfo(qualelia.Capture.Encoders.NvPreset.HQ);
-                Assert.Equal(DevExpress.XtraLayout.Utils.LayoutVisibility.Always, customisation.Visibility);
                 preset.SelectedItem = new PresetInfo(qualelia.Capture.Encoders.NvPreset.Default);
                 Assert.Equal(DevExpress.XtraLayout.Utils.LayoutVisibility.Never, customisation.Visibility);
+                preset.SelectedItem = new PresetInfo(qualelia.Capture.Encoders.NvPreset.HQ);
+                Assert.Equal(DevExpress.XtraLayout.Utils.LayoutVisibility.Always, customisation.Visibility);
             }
         }
 

@@ -72,6 +72,7 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.GigE
             // Initial values are set before the handlers are attached below. This keeps the preset
             // handler from clearing the customisation flag during setup, and keeps the checkbox
             // handler from reloading preset values.
+            cbPreset.SelectedItem = _config.NvidiaPreset;
             cbBitrateControl.SelectedItem = _config.NvidiaBitrateControl;
             seBitRate.EditValue = _config.NvidiaBitrate;
             seMaxBitrate.EditValue = _config.NvidiaMaxBitrate;
