@@ -166,6 +166,7 @@ namespace DevExpress.XtraBars
         internal virtual void PerformClick(BarItemLink link)
         {
             if (!enabled) return;
+            PopupMenu.HideMenuOf(link?.ShownItem);
             OnPress(link);
             OnClick(link);
         }
@@ -908,6 +909,19 @@ namespace DevExpress.XtraBars
 
         public void ShowPopup(BarManager manager, Point screenPoint) { Manager = manager; ShowPopup(screenPoint); }
         public void HidePopup() { PopupMenuForm popup = strip; if (popup != null && !popup.IsDisposed) { strip = null; popup.Close(); } }
+
+        /// <summary>Closes the drop-downs and hides the menu window an item was picked from before the item's action runs (a dialog it
+        /// opens shows without them), the window closed after (Mono's menu items run their click before the strip's ItemClicked).</summary>
+        internal static void HideMenuOf(ToolStripItem item)
+        {
+            ToolStrip owner = item?.GetCurrentParent() ?? item?.Owner;
+            for (ToolStripDropDown dropDown; (dropDown = owner as ToolStripDropDown) != null && dropDown.OwnerItem != null; owner = dropDown.OwnerItem.Owner)
+                dropDown.Close(ToolStripDropDownCloseReason.ItemClicked);
+            PopupMenuForm popup = owner?.Parent as PopupMenuForm;
+            if (popup == null || popup.IsDisposed || !popup.Visible) return;
+            popup.Hide();
+            popup.BeginInvoke(new Action(popup.Close));
+        }
         protected virtual void OnPopup() { Popup?.Invoke(this, EventArgs.Empty); }
 
         void IBarItemHost.OnItemChanged(BarItem item) { if (strip == null) return; foreach (BarItemLink link in ItemLinks) if (link.Item == item && link.ShownItem != null) item.ApplyTo(link.ShownItem, true); }
