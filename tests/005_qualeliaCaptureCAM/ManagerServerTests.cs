@@ -177,7 +177,7 @@ namespace qualelia.Tests
         /// A fiche's member list (a group's members, a user's groups) shows each by name. With the group
         /// focused in a tree (its fiche open), a left press on the user's row focuses and selects it, so a
         /// drag built from the selection, as the configuration tree builds it, carries the user, and the
-        /// group's fiche takes it with the drag's effect and lists it.
+        /// group's fiche takes it with the drag's effect and lists it, also when the drag was disposed before the drop.
         /// </summary>
         [Fact]
         public void UserFicheListsMembershipsByName()
@@ -208,8 +208,10 @@ namespace qualelia.Tests
                 typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, row.X + 2, row.Y + row.Height / 2, 0) });
                 var drag = new DraggedTreeNode(tree.Selection.Select(n => (IDraggableObject)tree.GetDataRecordByNode(n)).ToList(), Point.Empty, tree);
                 var drop = new DragEventArgs(new DataObject(drag), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
-                foreach (string step in new[] { "OnDragOver", "OnDragDrop" })
-                    typeof(Control).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(groupFiche, new object[] { drop });
+                // The source's DoDragDrop may return, and dispose the drag, before the drop comes.
+                typeof(Control).GetMethod("OnDragOver", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(groupFiche, new object[] { drop });
+                drag.Dispose();
+                typeof(Control).GetMethod("OnDragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(groupFiche, new object[] { drop });
                 Assert.Equal(DragDropEffects.Copy, drop.Effect);
                 members = groupFiche.Controls[0].Controls.OfType<CheckedListBox>().Single();
                 Assert.Equal(new[] { "bob", "alice" }, members.Items.Cast<object>().Select(members.GetItemText));
@@ -295,6 +297,31 @@ namespace qualelia.Tests
         /// <summary>
         /// An address where no server answers gives the "cannot connect" entry.
         /// </summary>
+        /// <summary>
+        /// The storage page asks for a folder's video size and whether it exists at once: both calls share the
+        /// server's cached browse client, and in each round both answer.
+        /// </summary>
+        [Fact]
+        public void BrowseCallsMadeAtOnceAllAnswer()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            using (var host = new RecordingServerHost("127.0.0.1"))
+            {
+                host.Open();
+                using (var server = new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1"))
+                {
+                    Assert.True(SpinWait.SpinUntil(() => server.IsInitialized, 30000));
+                    for (int round = 0; round < 30; round++)
+                    {
+                        Task<qualelia.CaptureCAM.ServiceReference.VideoStorageInfo> info = server.GetVideoDiskInfoAsync(folder);
+                        Assert.True(server.DirectoryExists(folder), "the folder was refused in round " + round);
+                        Assert.NotNull(info.Result);
+                    }
+                }
+            }
+            Directory.Delete(folder);
+        }
+
         [Fact]
         public void AddedServerThatDoesNotAnswerShowsCannotConnectEntry()
         {

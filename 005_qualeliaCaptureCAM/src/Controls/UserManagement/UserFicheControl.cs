@@ -18,6 +18,9 @@ namespace qualelia.CaptureCAM.Controls.UserManagement
         private Label lblTitle;
         private CheckedListBox lstMembers;
         private bool bFilling;
+        // The users found while the drag was over the fiche: under Mono the source's DoDragDrop can return, and
+        // empty the dragged node, before the drop comes (the configuration tree keeps its copy the same way).
+        private List<UserViewModel> draggingUserObjects;
 
         public UserFicheControl(UserManagementViewModel mgmtVm)
         {
@@ -91,14 +94,18 @@ namespace qualelia.CaptureCAM.Controls.UserManagement
 
         private void UserFicheControl_DragOver(object sender, DragEventArgs e)
         {
-            List<UserViewModel> userObjects;
+            List<UserViewModel> userObjects = null;
             e.Effect = DataContext != null && CanDrop(e.Data, out userObjects) ? e.AllowedEffect : DragDropEffects.None;
+            draggingUserObjects = e.Effect != DragDropEffects.None ? userObjects : null;
         }
 
         private void UserFicheControl_DragDrop(object sender, DragEventArgs e)
         {
             List<UserViewModel> userObjects;
             if (DataContext == null || !CanDrop(e.Data, out userObjects))
+                userObjects = draggingUserObjects;
+            draggingUserObjects = null;
+            if (DataContext == null || userObjects == null)
                 return;
             foreach (UserViewModel userObject in userObjects)
             {

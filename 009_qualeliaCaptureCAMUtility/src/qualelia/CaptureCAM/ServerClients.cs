@@ -54,52 +54,52 @@ namespace qualelia.CaptureCAM
 
         public CCStatus GetStatus()
         {
-            return Channel.GetStatus();
+            lock (this) return Channel.GetStatus();
         }
 
         public CameraStatus GetCameraStatus(string cameraId)
         {
-            return Channel.GetCameraStatus(cameraId);
+            lock (this) return Channel.GetCameraStatus(cameraId);
         }
 
         public LicenseInfo GetLicenseInfo()
         {
-            return Channel.GetLicenseInfo();
+            lock (this) return Channel.GetLicenseInfo();
         }
 
         public CCSegment[] GetCameraSegments(string cameraId)
         {
-            return Channel.GetCameraSegments(cameraId);
+            lock (this) return Channel.GetCameraSegments(cameraId);
         }
 
         public List<ClientConnectionInfo> GetClientConnections()
         {
-            return Channel.GetClientConnections();
+            lock (this) return Channel.GetClientConnections();
         }
 
         public string GetConfiguration()
         {
-            return Channel.GetConfiguration();
+            lock (this) return Channel.GetConfiguration();
         }
 
         public List<CCSequence> GetSequences(string cameraId, string nameFilter, long beginFilter, long endFilter)
         {
-            return Channel.GetSequences(cameraId, nameFilter, beginFilter, endFilter);
+            lock (this) return Channel.GetSequences(cameraId, nameFilter, beginFilter, endFilter);
         }
 
         public bool HasRight(string userName, string password, string cameraId, uint right)
         {
-            return Channel.HasRight(userName, password, cameraId, right);
+            lock (this) return Channel.HasRight(userName, password, cameraId, right);
         }
 
         public bool HasRightV4(LoginData login, string cameraId, uint right)
         {
-            return Channel.HasRightV4(login, cameraId, right);
+            lock (this) return Channel.HasRightV4(login, cameraId, right);
         }
 
         public void CloseChannel()
         {
-            this.SafeClose();
+            CachedClientFactory.CloseChannel(this);
         }
 
         public void Dispose()
@@ -118,7 +118,7 @@ namespace qualelia.CaptureCAM
 
         public List<byte[]> DoRequest(List<DiagnoseRequest> requests)
         {
-            return Channel.DoRequest(requests);
+            lock (this) return Channel.DoRequest(requests);
         }
 
         public Task<List<byte[]>> DoRequestAsync(List<DiagnoseRequest> requests)
@@ -128,7 +128,7 @@ namespace qualelia.CaptureCAM
 
         public void CloseChannel()
         {
-            this.SafeClose();
+            CachedClientFactory.CloseChannel(this);
         }
     }
 
@@ -142,37 +142,37 @@ namespace qualelia.CaptureCAM
 
         public List<ServerDriveInfo> GetDrives()
         {
-            return Channel.GetDrives();
+            lock (this) return Channel.GetDrives();
         }
 
         public List<string> GetDirectories(string path)
         {
-            return Channel.GetDirectories(path);
+            lock (this) return Channel.GetDirectories(path);
         }
 
         public bool DirExists(string path)
         {
-            return Channel.DirExists(path);
+            lock (this) return Channel.DirExists(path);
         }
 
         public ServerStorageInfo GetStorageInfo(string location)
         {
-            return Channel.GetStorageInfo(location);
+            lock (this) return Channel.GetStorageInfo(location);
         }
 
         public VideoStorageInfo GetVideoStorageInfo(string location)
         {
-            return Channel.GetVideoStorageInfo(location);
+            lock (this) return Channel.GetVideoStorageInfo(location);
         }
 
         public List<ServerFileInfo> GetFilesInFolder(string path, string filter)
         {
-            return Channel.GetFilesInFolder(path, filter);
+            lock (this) return Channel.GetFilesInFolder(path, filter);
         }
 
         public void CloseChannel()
         {
-            this.SafeClose();
+            CachedClientFactory.CloseChannel(this);
         }
     }
 
@@ -187,7 +187,7 @@ namespace qualelia.CaptureCAM
         /// <summary>The file's content, read in full before the channel is closed.</summary>
         public Stream RetrieveFile(string path)
         {
-            using (Stream stream = Channel.RetrieveFile(path))
+            lock (this) using (Stream stream = Channel.RetrieveFile(path))
             {
                 if (stream == null)
                     return null;
@@ -200,7 +200,7 @@ namespace qualelia.CaptureCAM
 
         public void CloseChannel()
         {
-            this.SafeClose();
+            CachedClientFactory.CloseChannel(this);
         }
     }
 
@@ -268,7 +268,9 @@ namespace qualelia.CaptureCAM
 
     /// <summary>
     /// Keeps one client per contract and id: the same client comes back while it is usable; a
-    /// closed or faulted one is replaced by a new one to the given server.
+    /// closed or faulted one is replaced by a new one to the given server. Calls made at once share
+    /// the client: it is opened here, and a caller's CloseChannel leaves it open while it is kept.
+    /// Its calls are made one at a time, as Mono's net.tcp channel takes the next answer for a call.
     /// </summary>
     public static class CachedClientFactory
     {
@@ -278,18 +280,39 @@ namespace qualelia.CaptureCAM
         public static T CreateCachedClient<T>(Guid id, string server) where T : class
         {
             var key = Tuple.Create(typeof(T), id);
+            ICommunicationObject client;
             lock (cache)
             {
-                ICommunicationObject client;
                 string host;
-                if (cache.TryGetValue(key, out client) && hosts.TryGetValue(key, out host) && host == server &&
-                    (client.State == CommunicationState.Created || client.State == CommunicationState.Opened))
-                    return (T)client;
-                client = CreateClient(typeof(T), server);
-                cache[key] = client;
-                hosts[key] = server;
-                return (T)client;
+                if (!cache.TryGetValue(key, out client) || !hosts.TryGetValue(key, out host) || host != server ||
+                    (client.State != CommunicationState.Created && client.State != CommunicationState.Opened))
+                {
+                    client = CreateClient(typeof(T), server);
+                    cache[key] = client;
+                    hosts[key] = server;
+                }
             }
+            // Mono opens a client on its first call, with no lock. When the server can't be reached the client
+            // stays created, and the caller's call fails as it did before.
+            try
+            {
+                lock (client)
+                    if (client.State == CommunicationState.Created)
+                        client.Open();
+            }
+            catch (Exception)
+            {
+            }
+            return (T)client;
+        }
+
+        /// <summary>Ends one caller's use of a cached client: it is closed only when faulted or no longer kept.</summary>
+        public static void CloseChannel(ICommunicationObject client)
+        {
+            lock (cache)
+                if (client.State != CommunicationState.Faulted && cache.ContainsValue(client))
+                    return;
+            client.SafeClose();
         }
 
         public static void ClearCache<T>(Guid id) where T : class
