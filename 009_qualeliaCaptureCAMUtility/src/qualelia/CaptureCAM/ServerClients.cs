@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Threading.Tasks;
@@ -269,13 +270,14 @@ namespace qualelia.CaptureCAM
     /// <summary>
     /// Keeps one client per contract and id: the same client comes back while it is usable; a
     /// closed or faulted one is replaced by a new one to the given server. Calls made at once share
-    /// the client: it is opened here, and a caller's CloseChannel leaves it open while it is kept.
+    /// the client: it is opened here, and closed when the last of them ends (or when it faults).
     /// Its calls are made one at a time, as Mono's net.tcp channel takes the next answer for a call.
     /// </summary>
     public static class CachedClientFactory
     {
         private static readonly Dictionary<Tuple<Type, Guid>, ICommunicationObject> cache = new Dictionary<Tuple<Type, Guid>, ICommunicationObject>();
         private static readonly Dictionary<Tuple<Type, Guid>, string> hosts = new Dictionary<Tuple<Type, Guid>, string>();
+        private static readonly Dictionary<ICommunicationObject, int> users = new Dictionary<ICommunicationObject, int>();
 
         public static T CreateCachedClient<T>(Guid id, string server) where T : class
         {
@@ -284,13 +286,17 @@ namespace qualelia.CaptureCAM
             lock (cache)
             {
                 string host;
+                // A client being opened for another caller is shared too; a closing, closed or faulted one is replaced.
                 if (!cache.TryGetValue(key, out client) || !hosts.TryGetValue(key, out host) || host != server ||
-                    (client.State != CommunicationState.Created && client.State != CommunicationState.Opened))
+                    client.State > CommunicationState.Opened)
                 {
                     client = CreateClient(typeof(T), server);
                     cache[key] = client;
                     hosts[key] = server;
                 }
+                int count;
+                users.TryGetValue(client, out count);
+                users[client] = count + 1;
             }
             // Mono opens a client on its first call, with no lock. When the server can't be reached the client
             // stays created, and the caller's call fails as it did before.
@@ -306,12 +312,24 @@ namespace qualelia.CaptureCAM
             return (T)client;
         }
 
-        /// <summary>Ends one caller's use of a cached client: it is closed only when faulted or no longer kept.</summary>
+        /// <summary>Ends one caller's use of a cached client: the last user, or a fault, closes it and the cache lets it go.</summary>
         public static void CloseChannel(ICommunicationObject client)
         {
             lock (cache)
-                if (client.State != CommunicationState.Faulted && cache.ContainsValue(client))
+            {
+                int count;
+                if (users.TryGetValue(client, out count) && count > 1 && client.State != CommunicationState.Faulted)
+                {
+                    users[client] = count - 1;
                     return;
+                }
+                users.Remove(client);
+                foreach (var key in cache.Keys.Where(key => cache[key] == client).ToList())
+                {
+                    cache.Remove(key);
+                    hosts.Remove(key);
+                }
+            }
             client.SafeClose();
         }
 
@@ -325,6 +343,7 @@ namespace qualelia.CaptureCAM
                     return;
                 cache.Remove(key);
                 hosts.Remove(key);
+                users.Remove(client);
             }
             client.SafeClose();
         }
