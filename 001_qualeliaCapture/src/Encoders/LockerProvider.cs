@@ -60,6 +60,7 @@ namespace qualelia.Capture.Encoders
         #region Singleton
 
         static LockerProvider singleton;
+        static readonly object singletonLock = new object();
         /// <summary>
         /// Created lazily on first use.
         /// </summary>
@@ -67,11 +68,14 @@ namespace qualelia.Capture.Encoders
         {
             get
             {
-                if (singleton == null)
+                lock (singletonLock)
                 {
-                    singleton = new LockerProvider();
+                    if (singleton == null)
+                    {
+                        singleton = new LockerProvider();
+                    }
+                    return singleton;
                 }
-                return singleton;
             }
         }
 
