@@ -378,7 +378,7 @@ namespace qualelia.Capture.GigE
                 var cfg = runningConfig;
                 // One byte per pixel for Bayer data of 8 bits or less and for mono (BandSize 0),
                 // otherwise two: 1920 x 1080 Bayer12 gives 4,147,200 bytes.
-                int pixSize = (cfg.BandSize <= 1) ? 1 : 2;
+                int pixSize = (cfg.BandSize <= 8) ? 1 : 2;
                 this.inputImageSize = cfg.Width * cfg.Height * pixSize;
             }
 
