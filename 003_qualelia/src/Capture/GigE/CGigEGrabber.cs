@@ -55,6 +55,8 @@ namespace qualelia.Capture.GigE
 				evBusySharedResources.Reset();
 				try
 				{
+					if (Interlocked.CompareExchange(ref nCommState, (int)CommStates.Busy, (int)CommStates.Busy) != (int)CommStates.Busy)
+						return;
 					unsafe
 					{
 						((ENC_SHARED_MEMORY*)pSharedMemory)->messageId = (int)MessageId.MAP_BUFFER;
@@ -83,6 +85,8 @@ namespace qualelia.Capture.GigE
 				evBusySharedResources.Reset();
 				try
 				{
+					if (Interlocked.CompareExchange(ref nCommState, (int)CommStates.Busy, (int)CommStates.Busy) != (int)CommStates.Busy)
+						return;
 					unsafe
 					{
 						((ENC_SHARED_MEMORY*)pSharedMemory)->messageId = (int)MessageId.UNMAP_BUFFER;
@@ -107,6 +111,8 @@ namespace qualelia.Capture.GigE
 				evBusySharedResources.Reset();
 				try
 				{
+					if (Interlocked.CompareExchange(ref nCommState, (int)CommStates.Busy, (int)CommStates.Busy) != (int)CommStates.Busy)
+						return;
 					// uint counters wrap silently on overflow, and they are not updated
 					// atomically.
 					EncFrames++;
