@@ -548,18 +548,20 @@ namespace qualelia.Capture.GigE
 		private void HandleStatusChange(object sender, CGigEStatusEventArgs args)
 		{
 			// Subscribers are called asynchronously through BeginInvoke so that the vendor
-			// manager's thread is not blocked. On a multicast delegate this throws, so only a
-			// single subscriber works.
+			// manager's thread is not blocked. BeginInvoke needs a single target, so each
+			// subscriber is invoked on its own.
 			EventHandler<CGigEStatusEventArgs> h = statusChangedHandler;
 			if (h != null)
-				h.BeginInvoke(sender, args, null, null);
+				foreach (EventHandler<CGigEStatusEventArgs> d in h.GetInvocationList())
+					d.BeginInvoke(sender, args, null, null);
 		}
 
 		private void HandleFatalError(object sender, EventArgs args)
 		{
 			EventHandler h = fatalErrorHandler;
 			if (h != null)
-				h.BeginInvoke(sender, args, null, null); 
+				foreach (EventHandler d in h.GetInvocationList())
+					d.BeginInvoke(sender, args, null, null);
 		}
 
 		private void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
