@@ -133,6 +133,7 @@ namespace qualelia.Capture.GigE
 			
 			if (mainJob == null) {
 				status = ManagerStatus.Error;
+				loadCompleted.Set();
 				return new MILLoadReply(false, string.Format(Localizer.GetString("Gige_Error_ManagerInitFailed"), GetTypeString()));
 			}
 
@@ -235,6 +236,8 @@ namespace qualelia.Capture.GigE
 				return false;
 			}
 			using (CLock dummyLock = new CLock(grabbersLock)) {
+				if (grabbers == null)
+					return false;
 				sError = "";
 				bool success = false;
 				foreach (var obj in grabbers.Values) {
@@ -269,14 +272,16 @@ namespace qualelia.Capture.GigE
 		}
 
 		/// <summary>
-		/// grabbers is checked outside the lock, so an unload between the check and the loop can
-		/// still null it.
+		/// grabbers is checked again inside the lock, since an unload between the first check and
+		/// the loop can null it.
 		/// </summary>
 		public virtual GigEStats GetGigEStats(int deviceNr) {
 			if (grabbers == null)
 				return null;
 			else {
 				using (CLock dummyLock = new CLock(grabbersLock)) {
+					if (grabbers == null)
+						return null;
 					foreach (var obj in grabbers.Values) {
 						if (obj.DeviceNumber == deviceNr)
 							return obj.GetGigEStats();
@@ -289,6 +294,8 @@ namespace qualelia.Capture.GigE
 		public virtual void ResetGigEStats(int deviceNr) {
 			if (grabbers != null) {
 				using (CLock dummyLock = new CLock(grabbersLock)) {
+					if (grabbers == null)
+						return;
 					foreach (var obj in grabbers.Values) {
 						if (obj.DeviceNumber == deviceNr) {
 							obj.ResetGigEStats();
