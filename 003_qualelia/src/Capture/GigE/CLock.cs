@@ -43,6 +43,7 @@ namespace qualelia.Capture.GigE
             if (this.bLocked)
             {
                 System.Threading.Monitor.Exit(lockObj);
+                this.bLocked = false;
             }
 
             GC.SuppressFinalize(this);
