@@ -51,11 +51,12 @@ namespace qualelia.Capture.GigE
                         // directly instead.
                         if (milState == ManagerStatus.Loading)
                         {
+                            milUnloadComplete.Reset();
+                            milState = ManagerStatus.Unloading;
                             milThreadWakeup.Set();
-                            // Auto-reset means this wait can consume the Set just made and return
-                            // at once, so the thread may still be running when the handles below
-                            // are disposed.
-                            milThreadWakeup.WaitOne();
+                            // Waits up to 20 s for the MIL thread to free the library and signal
+                            // completion before the handles below are disposed.
+                            milUnloadComplete.WaitOne(20000);
                         }
                         else
                         {
@@ -489,13 +490,15 @@ namespace qualelia.Capture.GigE
 
         /// <summary>
         /// BeginInvoke returns at once, so the caller is not blocked by subscribers; on .NET
-        /// Framework this runs on a pool thread and works only with a single subscriber.
+        /// Framework each subscriber runs on a pool thread.
         /// </summary>
         public void RaiseMilFatalError()
         {
-            if (milFatalErrorHandler != null)
+            EventHandler handler = milFatalErrorHandler;
+            if (handler != null)
             {
-                milFatalErrorHandler.BeginInvoke(this, EventArgs.Empty, null, null);
+                foreach (EventHandler h in handler.GetInvocationList())
+                    h.BeginInvoke(this, EventArgs.Empty, null, null);
             }
         }
 
@@ -563,7 +566,7 @@ namespace qualelia.Capture.GigE
 
                     // Error is reported only on the first miss; later polls stay silent while the
                     // service is still missing.
-                    if (milState == ManagerStatus.Loading)
+                    if (milState == ManagerStatus.Loading || milState == ManagerStatus.Loaded)
                     {
                         //that means it is the first time mtxGigeService is missing
                         milState = ManagerStatus.Error;
@@ -580,7 +583,8 @@ namespace qualelia.Capture.GigE
                 // A failed allocation leaves the state at Error and the thread waiting;
                 // LoadMILAsync wakes it for a retry, and UnloadMIL wakes it to finish.
                 ManagerStatus newStatus = AllocMILApplicationAndSystem(ref errorMsg) ? ManagerStatus.Loaded : ManagerStatus.Error;
-                milState = newStatus;
+                if (milState != ManagerStatus.Unloading)
+                    milState = newStatus;
                 GigEStatusChanged?.Invoke(this, new CGigEStatusEventArgs(newStatus, true, errorMsg));
                 // Blocks until any wakeup (unload, retry or service exit); resources are always
                 // freed before the loop checks the state again.
