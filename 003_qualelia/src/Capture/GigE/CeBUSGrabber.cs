@@ -1394,7 +1394,7 @@ namespace qualelia.Capture.GigE
                 // others.
                 try
                 {
-                    if (device != null)
+                    if (device != null && !bIsSlave)
                     {
                         device.Parameters.GetCommand("AcquisitionStop").Execute();
                     }
@@ -1402,7 +1402,7 @@ namespace qualelia.Capture.GigE
                 catch (Exception) { }
                 try
                 {
-                    if (device != null)
+                    if (device != null && !bIsSlave)
                     {
                         res2 = device.StreamDisable();
                     }
