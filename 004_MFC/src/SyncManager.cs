@@ -165,6 +165,7 @@ internal class SyncManager : IDisposable
             return;
 
         playerW = null;
+        using (new CLock(playersLock))
         if (players.TryGetValue(player.Id, out playerW))
         {
             AddToGroup(playerW, groupId);
@@ -234,6 +235,7 @@ internal class SyncManager : IDisposable
             return;
 
         playerW = null;
+        using (new CLock(playersLock))
         if (players.TryGetValue(player.Id, out playerW))
         {
             RemoveFromGroup(playerW, groupId);
@@ -244,7 +246,8 @@ internal class SyncManager : IDisposable
     {
         CCPlayerWrapper playerW = null;
         // Unregistered players report Guid.Empty, like players outside any group.
-        return players.TryGetValue(player.Id, out playerW) ? playerW.Master : Guid.Empty;
+        using (new CLock(playersLock))
+            return players.TryGetValue(player.Id, out playerW) ? playerW.Master : Guid.Empty;
     }
 
     internal void ExecSynchronizedCommand(Guid masterId, SynchronizedCommands cmd, Object[] @params)
