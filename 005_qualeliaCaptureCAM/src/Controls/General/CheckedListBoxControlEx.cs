@@ -41,7 +41,9 @@ namespace qualelia.CaptureCAM.Controls.General
                     _checkedItem = newValueItem;
                     // All entries are unchecked first, so no check from the previous item
                     // survives.
-                    UnCheckAll();
+                    bForceSetChecked = true;
+                    try { UnCheckAll(); }
+                    finally { bForceSetChecked = false; }
                     if (_checkedItem != null)
                     {
                         int[] checkedIndices = _checkedItem.GetCheckedIndices();
