@@ -127,34 +127,34 @@ namespace qualelia.CaptureCAM.Controls.General
             var bEnabled = this.IsEnabled;
             var ptzState = this.CurrentValue;
 
-            // The frame and zones are sized from ClipRectangle, so they match the control only
-            // when the whole control is being repainted.
+            // The frame and zones are sized from ClientRectangle, so they match the control
+            // even when only part of it is being repainted.
             e.Graphics.FillRectangle(bEnabled ? EnabledBrush : DisabledBrush, e.ClipRectangle);
-            e.Graphics.DrawRectangle(Pens.Black, 0, 0, e.ClipRectangle.Width - 1, e.ClipRectangle.Height - 1);
+            e.Graphics.DrawRectangle(Pens.Black, 0, 0, this.ClientRectangle.Width - 1, this.ClientRectangle.Height - 1);
 
             // check if it's enabled as we might have dragged outside of it
             if (bEnabled)
             {
-                int height = e.ClipRectangle.Height - 2;
-                int middle = (e.ClipRectangle.Width - 2) / 2;
+                int height = this.ClientRectangle.Height - 2;
+                int middle = (this.ClientRectangle.Width - 2) / 2;
                 e.Graphics.FillRectangle(LeftZoneBrush, 1, 1, middle, height);
-                e.Graphics.FillRectangle(RightZoneBrush, middle + 1, 1, e.ClipRectangle.Width - 2 - middle, height);
+                e.Graphics.FillRectangle(RightZoneBrush, middle + 1, 1, this.ClientRectangle.Width - 2 - middle, height);
             }
 
             int tickAmount = DefaultTickAmount;
-            float spacing = ((float)e.ClipRectangle.Width / (float)(tickAmount + 1));
+            float spacing = ((float)this.ClientRectangle.Width / (float)(tickAmount + 1));
             // Ticks are removed two at a time, which keeps the count odd so that a centre tick
             // remains. Width 50 gives 5 ticks 10 pixels apart.
             while (spacing < MarkerWidth && tickAmount > 0)
             {
                 tickAmount -= 2;
                 if(tickAmount > 0)
-                   spacing = ((float)e.ClipRectangle.Width / (float)(tickAmount));
+                   spacing = ((float)this.ClientRectangle.Width / (float)(tickAmount));
             }
 
             if (tickAmount > 0)
             {
-                float horHeight = (e.ClipRectangle.Height - 2) * 0.4f;
+                float horHeight = (this.ClientRectangle.Height - 2) * 0.4f;
                 float currXPos = spacing;
                 int middleItem = (tickAmount - 1) / 2;
                 for (int i = 0; i < tickAmount; i++)
@@ -171,13 +171,13 @@ namespace qualelia.CaptureCAM.Controls.General
             {
                 // For example, with range -1..1, width 200 and value 0, xPos is 100. The value is
                 // clamped so the 6-pixel marker stays inside the control.
-                float xPos = ((e.ClipRectangle.Width) / (maximum - minimum)) * (ptzState - minimum);
+                float xPos = ((this.ClientRectangle.Width) / (maximum - minimum)) * (ptzState - minimum);
                 if (xPos < 0)
                     xPos = 0;
-                else if (xPos > e.ClipRectangle.Width - MarkerWidth)
-                    xPos = e.ClipRectangle.Width - MarkerWidth;
+                else if (xPos > this.ClientRectangle.Width - MarkerWidth)
+                    xPos = this.ClientRectangle.Width - MarkerWidth;
 
-                rMarker = new Rectangle((int)xPos, 1, MarkerWidth, e.ClipRectangle.Height - 1);
+                rMarker = new Rectangle((int)xPos, 1, MarkerWidth, this.ClientRectangle.Height - 1);
                 e.Graphics.FillRectangle(bEnabled ? EnabledMarkerBrush : DisabledMarkerBrush, rMarker);
             }
         }
@@ -234,10 +234,10 @@ namespace qualelia.CaptureCAM.Controls.General
                 {
                     bMoveMarker = false;
                 }
-                else
+                else if (IsEnabled)
                 {
                     // A left click that was not a drag jumps the value to the clicked position,
-                    // even if the slider is disabled.
+                    // only while the slider is enabled.
                     MoveToX(e.X);
                 }
             }
