@@ -24,6 +24,8 @@ namespace qualelia.CaptureCAM.Controls.General
 
         protected override void Dispose(bool disposing)
         {
+            if (this.Manager != null)
+                this.Manager.HighlightedLinkChanged -= new HighlightedLinkChangedEventHandler(this.Manager_HighlightedLinkChanged);
             if (this.tmrAutoClose != null)
             {
                 this.tmrAutoClose.Enabled = false;
