@@ -295,10 +295,12 @@ namespace qualelia.CaptureCAM.Controls.General
             // image. The Bitmap constructor throws ArgumentException for a zero width or height.
             item.CustomControl.Bounds = info.Bounds;
             item.CustomControl.BackColor = item.Background;
-            Bitmap b = new Bitmap(info.Bounds.Width, info.Bounds.Height);
-            item.CustomControl.DrawToBitmap(b, new System.Drawing.Rectangle(0, 0, b.Width, b.Height));
+            using (Bitmap b = new Bitmap(info.Bounds.Width, info.Bounds.Height))
+            {
+                item.CustomControl.DrawToBitmap(b, new System.Drawing.Rectangle(0, 0, b.Width, b.Height));
 
-            info.Graphics.DrawImage(b, info.Bounds.Location);
+                info.Graphics.DrawImage(b, info.Bounds.Location);
+            }
         }
     }
     #endregion
