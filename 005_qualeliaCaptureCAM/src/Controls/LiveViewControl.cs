@@ -933,14 +933,20 @@ namespace qualelia.CaptureCAM.Controls
 		{
 			liveViewModel.LoadLayout(fileName);
 			// While the cam view is torn down and rebuilt, ribbon page changes are cancelled. The
-			// handler is detached again afterwards, but if InitCamView throws it stays attached.
+			// handler is detached again afterwards, even if InitCamView throws.
 			actRibbon.SelectedPageChanging += RibbonPageChangedDuringLoad;
-			liveViewModel.ClearCamView();
-			// The old cam view control is removed from the panel before InitCamView adds the newly
-			// created one, so only one view is hosted at a time.
-			this.pnlBody.Controls.Clear();
-			InitCamView();
-			actRibbon.SelectedPageChanging -= RibbonPageChangedDuringLoad;
+			try
+			{
+				liveViewModel.ClearCamView();
+				// The old cam view control is removed from the panel before InitCamView adds the newly
+				// created one, so only one view is hosted at a time.
+				this.pnlBody.Controls.Clear();
+				InitCamView();
+			}
+			finally
+			{
+				actRibbon.SelectedPageChanging -= RibbonPageChangedDuringLoad;
+			}
 			// The file enters the history only after a successful load. A throwing load skips this
 			// line.
 			liveViewModel.AddLayoutToFileHistory(fileName);
