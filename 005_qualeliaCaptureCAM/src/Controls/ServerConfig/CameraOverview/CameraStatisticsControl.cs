@@ -309,9 +309,9 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraOverview
                 var added = 0;
                 for (var j = 0; j < visiblePoints.Count; j++)
                 {
-                    // Samples older than the last plotted point are skipped, so each tick appends
+                    // Samples up to and including the last plotted point are skipped, so each tick appends
                     // only what arrived since the previous tick.
-                    if (visiblePoints[j].X < maximum)
+                    if (visiblePoints[j].X <= maximum)
                         continue;
 
                     // The array is sized for every sample from the first new one onward. Only its
