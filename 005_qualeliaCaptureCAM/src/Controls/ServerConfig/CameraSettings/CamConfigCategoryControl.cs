@@ -265,7 +265,7 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings
                 // ShowNextCategory.
                 for (int iIdx = navigationControl.SelectedTabIndex + 1; iIdx < items.Length; iIdx++)
                 {
-                    items[iIdx].Enabled = false;
+                    if (items[iIdx] != null) items[iIdx].Enabled = false;
                 }
             }
             else
