@@ -97,7 +97,9 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.GigE
 
             luDevice.Properties.DataSource = _config.NvDevices;
 
+            cbPreset.SelectedValueChanged -= cbPreset_SelectedValueChanged;
             cbPreset.DataBindings.Add("EditValue", _config, "NvidiaPreset", false, DataSourceUpdateMode.OnPropertyChanged);
+            cbPreset.SelectedValueChanged += cbPreset_SelectedValueChanged;
             luDevice.DataBindings.Add("ItemIndex", _config, "NvidiaDeviceIdx", false, DataSourceUpdateMode.OnPropertyChanged);
             ckEnableCustomization.DataBindings.Add("EditValue", _config, "NvidiaCustomizedPreset", false, DataSourceUpdateMode.OnPropertyChanged);
             cbBitrateControl.DataBindings.Add("EditValue", _config, "NvidiaBitrateControl", false, DataSourceUpdateMode.OnPropertyChanged);
