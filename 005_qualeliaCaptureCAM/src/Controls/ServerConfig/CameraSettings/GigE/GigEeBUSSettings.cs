@@ -209,11 +209,20 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.GigE
             }
             catch (Exception exc)
             {
-                // The handler leaves the button disabled after an error.
+                // The handler reloads the encoder and turns the button back on after an error.
                 if (props != null)
                     props.Dispose();
                 _config.DisposeeBUSGenICamProps();
                 exc.HandleWithErrorForm(Resources.GigeVisionConfig_GenICamPropsNotOpened, "GigEeBUSSettings btnOpenSettings_Click");
+                try
+                {
+                    _serverVm.ReloadEncoder();
+                }
+                catch (Exception reloadExc)
+                {
+                    Logging.HandleSilent(reloadExc, "GigEeBUSSettings btnOpenSettings_Click reload");
+                }
+                btnOpenSettings.Enabled = true;
             }
         }
 
