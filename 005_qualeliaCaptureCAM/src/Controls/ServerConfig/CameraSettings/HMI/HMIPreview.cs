@@ -203,7 +203,7 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.HMI
 
                 // The 1 px is subtracted because DrawRectangle paints one pixel past width and
                 // height, and a full-size region would otherwise fall outside the client.
-                e.Graphics.DrawRectangle(System.Drawing.Pens.Red, selectRect.X * xFactor, selectRect.Y * yFactor, selectRect.Width * xFactor - 1, selectRect.Height * yFactor - 1);
+                e.Graphics.DrawRectangle(System.Drawing.Pens.Red, (selectRect.X - currentVirtualScreen.X) * xFactor, (selectRect.Y - currentVirtualScreen.Y) * yFactor, selectRect.Width * xFactor - 1, selectRect.Height * yFactor - 1);
             }
         }
 
@@ -390,6 +390,7 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.HMI
             // result.
             SelectedRegion = fullscreenPreview.SelectedRegion;
             fullscreenForm.Close();
+            fullscreenPreview.currentImage = null; //the image is still shown by this preview
             fullscreenPreview.Dispose();
             fullscreenForm.Dispose();
             fullscreenPreview = null;
