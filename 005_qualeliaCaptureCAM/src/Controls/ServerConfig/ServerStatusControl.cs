@@ -276,7 +276,7 @@ namespace qualelia.CaptureCAM.Controls.ServerConfig
 
         private void viewConnections_CustomColumnDisplayText(object sender, CustomColumnDisplayTextEventArgs e)
         {
-            if (e.IsForGroupRow)
+            if (e.IsForGroupRow && e.Value is ClientInfoSource)
             {
                 e.DisplayText = GetGroupRowText(e.GroupRowHandle, e.Value as ClientInfoSource);
             }
