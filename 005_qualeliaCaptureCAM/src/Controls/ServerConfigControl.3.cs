@@ -48,8 +48,8 @@ namespace qualelia.CaptureCAM.Controls
                     foreach (KeyValuePair<TreeListNode, IConfigTreeNode> tln in this.loadingTreeNodes)
                     {
                         // A node whose view model is null or no longer loading leaves the loading
-                        // set and gets its final image in UpdateNodes. Every other node keeps the
-                        // animated frame.
+                        // set; one with a view model gets its final image in UpdateNodes. Every
+                        // other node keeps the animated frame.
                         if (tln.Value == null || !tln.Value.IsLoading)
                         {
                             notLoadingNodes.Add(tln.Key, tln.Value);
@@ -87,6 +87,7 @@ namespace qualelia.CaptureCAM.Controls
 
             foreach (KeyValuePair<TreeListNode, IConfigTreeNode> tln in notLoadingNodes)
             {
+                if (tln.Value == null) { continue; }
                 tln.Key.StateImageIndex = tln.Value.GetImageIndex();
             }
 
