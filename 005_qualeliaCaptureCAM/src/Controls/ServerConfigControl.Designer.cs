@@ -26,8 +26,8 @@ namespace qualelia.CaptureCAM.Controls
             Util.BarButtonItemEnabledBinder btnStopCaptureBinder = new Util.BarButtonItemEnabledBinder(bbiStopCapture);
 
             Util.RibbonPageGroupBinder rpgCamConfigBinder = new Util.RibbonPageGroupBinder(rpgCamConfig);
-            rpgCamConfigBinder.Add(btnAddCamBinder, btnApplyConfigBinder, btnRemoveCamBinder, btnUndoChangesBinder, btnStopCaptureBinder);
-            rpgCamConfigBinder.AddUnbound(btnLoadConfigBinder, btnCleanConfigBinder, btnSaveConfigBinder, btnStartCaptureBinder);
+            rpgCamConfigBinder.Add(btnAddCamBinder, btnApplyConfigBinder, btnRemoveCamBinder, btnUndoChangesBinder);
+            rpgCamConfigBinder.AddUnbound(btnLoadConfigBinder, btnCleanConfigBinder, btnSaveConfigBinder, btnStartCaptureBinder, btnStopCaptureBinder);
 
             btnStartCaptureBinder.DataBindings.Add("Enabled", this.configVm, "CanStartCapture", false, System.Windows.Forms.DataSourceUpdateMode.Never);
             btnStopCaptureBinder.DataBindings.Add("Enabled", this.configVm, "CanStopCapture", false, System.Windows.Forms.DataSourceUpdateMode.Never);
