@@ -74,7 +74,8 @@ namespace qualelia.CaptureCAM.Controls.UserManagement
                     // An administrator's grid is forced read-only and its binding is removed, so
                     // CanEdit cannot turn editing back on. The previous value is kept in
                     // bCanDoUsrMgmtCached so a later non-admin user can get it back.
-                    bCanDoUsrMgmtCached = grid.CanDoUserManagement;
+                    if (grid.DataBindings.Count > 0)
+                        bCanDoUsrMgmtCached = grid.CanDoUserManagement;
                     grid.DataBindings.Clear();
                     grid.CanDoUserManagement = false;
                 }
