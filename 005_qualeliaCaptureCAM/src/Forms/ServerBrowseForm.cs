@@ -113,6 +113,7 @@ namespace qualelia.CaptureCAM.Forms
                     errServerAddress.SetError(txtAddress, string.Empty);
                     _serverAddress = address;
                     FeedbackAddressValidation = string.Empty;
+                    RaisePropertyChanged(ServerAddressPropName);
                     RaisePropertyChanged(ShowOkButtonPropName);
                 } 
             }
