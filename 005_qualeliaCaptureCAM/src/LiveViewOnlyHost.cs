@@ -393,7 +393,7 @@ namespace qualelia.CaptureCAM
 
             // Start is never called on a running timer, so moving below the ribbon does not push
             // the 2-second hide further back.
-            if (clPoint.Y < ribbonFullScreen.Height && hideRibbonTimer.Enabled)
+            if (clPoint.Y < ribbonFullScreen.Height)
             {
                 hideRibbonTimer.Stop();
             }
