@@ -85,6 +85,7 @@ namespace qualelia.CaptureCAM
             {
                 Visible = false;
             }
+            base.OnVisibleChanged(e);
         }
 
         /// <summary>
@@ -261,7 +262,7 @@ namespace qualelia.CaptureCAM
             catch (Exception ex)
             {
                 ex.HandleWithErrorForm(Resources.ErrorMsg_SwitchAppMode, "MainForm SetAppMode");
-				currAppMode = mode;
+				currAppMode = AppMode.None;
 				return false;
 			}
 			return true;
