@@ -930,7 +930,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
             {
                 using (Locker locker = Locker.AcquireLock(LoadingCamsLock, 0))
                 {
-                    if (locker.LockAcquired)
+                    if (!locker.LockAcquired)
                         return true;
                     
                     LoadErrorMsg = Properties.Resources.CCServer_ServiceStopped;
@@ -1200,7 +1200,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
                         bLoadingDrives = 0;
                         var cb = callback;
                         if (cb != null)
-                            LoadRootsAsync(cb);
+                            LoadRootsAsync(cb, false);
                     });
             }
         }
@@ -1228,6 +1228,11 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
 
         public void LoadRootsAsync(LoadRootsCallback callback)
         {
+            LoadRootsAsync(callback, true);
+        }
+
+        private void LoadRootsAsync(LoadRootsCallback callback, bool reloadIfEmpty)
+        {
             if (!IsServerBrowserSupported)
                 throw new Exception(string.Format("IServerBrowser functionality is only available for a server version {0} or higher", MinServerVersionForServerBrowser));
 
@@ -1244,7 +1249,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
                     else
                     {
                         var roots = task.Result;
-                        if (roots == null || roots.Count == 0)
+                        if (roots == null || (reloadIfEmpty && roots.Count == 0))
                         {
                             PreloadDrives(cb);
                             return;
@@ -1606,14 +1611,19 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
                 if (IsV4 && capabilities == null)
                     InitCapabilities();
             }    
-            foreach (var camstatus in status.Cameras)
+            using (Locker locker = Locker.AcquireLock(LoadingCamsLock, 0))
             {
-                foreach (var cam in cameras)
+                if (!locker.LockAcquired)
+                    return;
+                foreach (var camstatus in status.Cameras)
                 {
-                    if(cam.Id==camstatus.Id)
+                    foreach (var cam in cameras)
                     {
-                        cam.Name = camstatus.Name;
-                        break;
+                        if(cam.Id==camstatus.Id)
+                        {
+                            cam.Name = camstatus.Name;
+                            break;
+                        }
                     }
                 }
             }
