@@ -315,6 +315,7 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
         /// </summary>
         public void SaveManagerConfiguration()
         {
+            System.Xml.XmlTextWriter writer = null;
             try
             {
                 //create a writer inside a file
@@ -322,9 +323,10 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
                 string path = Path.GetDirectoryName(fileName);
                 if (!Directory.Exists(path))
                     Directory.CreateDirectory(path);
-                // The file is overwritten in place and only closed on success. If an exception is
-                // thrown partway, the writer is never closed and the file may be left truncated.
-                var writer = new System.Xml.XmlTextWriter(fileName, Encoding.UTF8);
+                // The config is written to a temporary file that replaces the target only on
+                // success. The writer is always closed.
+                string tempFileName = fileName + ".tmp";
+                writer = new System.Xml.XmlTextWriter(tempFileName, Encoding.UTF8);
 
                 writer.Indentation = 1;
                 writer.IndentChar = '\t';
@@ -392,10 +394,17 @@ namespace qualelia.CaptureCAM.ViewModel.LiveView
                 writer.WriteEndElement();//Config
                 writer.WriteEndDocument();
                 writer.Close();
+                File.Copy(tempFileName, fileName, true);
+                File.Delete(tempFileName);
             }
             catch (Exception ex)
             {
                 Utility.Logging.HandleSilent(ex, "Save manager configuration file {0}", loadedManagerConfig);
+            }
+            finally
+            {
+                if (writer != null)
+                    writer.Close();
             }
         }
 
