@@ -435,7 +435,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                         var lineParts = line.Split(new string[] { ": "}, StringSplitOptions.None);
                         if (lineParts.Length >= 2)
                         {
-                            result.Add(lineParts[0].ToLower(), lineParts[1]);
+                            result.Add(lineParts[0].ToLowerInvariant(), lineParts[1]);
                         }
                     }
                 }
