@@ -336,8 +336,8 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                 return true;
             bool bUpdated = false;
             string address = IPAdress;
-            // User name and password below are also compared ignoring case, so a change that only
-            // differs in case is not written back.
+            // User name below is also compared ignoring case, so a change that only differs in case
+            // is not written back; the password is compared exactly.
             if (string.Compare(camConfig.Address, address, StringComparison.OrdinalIgnoreCase) != 0)
             {
                 camConfig.Address = address;
@@ -361,7 +361,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                 camConfig.UserName = UserName;
                 bUpdated = true;
             }
-            if (string.Compare(camConfig.Password, Pwd, StringComparison.OrdinalIgnoreCase) != 0)
+            if (string.Compare(camConfig.Password, Pwd, StringComparison.Ordinal) != 0)
             {
                 camConfig.Password = Pwd;
                 bUpdated = true;
@@ -459,7 +459,13 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                 }, localToken, localToken)
                     .ContinueWith(t =>
                     {
-                        var result = t.Result;
+                        string result;
+                        if (t.IsFaulted)
+                            result = t.Exception.GetBaseException().Message;
+                        else if (t.IsCanceled)
+                            result = new OperationCanceledException().Message;
+                        else
+                            result = t.Result;
                         // An empty result or the access-OK text counts as success, which also
                         // covers returning the unchanged old message.
                         var bSuccess = string.IsNullOrEmpty(result) || result == Resources.AxisConfiguration_AccessOK;
