@@ -90,8 +90,8 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             /// </summary>
             public void ChangeCategory(bool isForward, int index, ShowCategoryDelegate delShowCategory, out bool switchToNextWizardPage)
             {
-                // Control is dereferenced here, before the null check on the next line.
-                Func<int, ShowCategoryDelegate, bool> showNextFunc = isForward ? Control.ShowNextCategory : (Func<int, ShowCategoryDelegate, bool>)Control.ShowPrevCategory;
+                // The delegate is built only when Control is set.
+                Func<int, ShowCategoryDelegate, bool> showNextFunc = Control == null ? null : (isForward ? Control.ShowNextCategory : (Func<int, ShowCategoryDelegate, bool>)Control.ShowPrevCategory);
                 if (Control == null || Control.Categories == null ||
                     !(showNextFunc(index, delShowCategory)))
                 {
