@@ -173,18 +173,18 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             {
                 if (!lck.LockAcquired)
                     return;
-                // Only root nodes are searched; a progress token on a child node is never matched
-                // here. The first root with that token is stopped and the rest are left alone.
-                if (_children != null)
+                // All message nodes, roots and children alike, are searched. The first node with
+                // that token is stopped and the rest are left alone.
+                if (_fullList != null)
                 {
-                    for (Int32 i = 0; i < _children.Count; i++)
+                    for (Int32 i = 0; i < _fullList.Count; i++)
                     {
-                        String nodeToken = _children[i].NodeToken;
+                        String nodeToken = _fullList[i].NodeToken;
                         if (!String.IsNullOrEmpty(nodeToken))
                         {
                             if (nodeToken == token)
                             {
-                                _children[i].StopProgressMonitor(isError);
+                                _fullList[i].StopProgressMonitor(isError);
                                 return;
                             }
                         }
