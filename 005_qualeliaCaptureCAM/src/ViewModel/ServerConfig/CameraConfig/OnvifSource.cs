@@ -454,9 +454,10 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                 {
                     if (l.LockAcquired && loaderMonitor != null)
                     {
+                        var monitor = loaderMonitor;
                         ThreadPool.QueueUserWorkItem((state) =>
                         {
-                            loaderMonitor.StartOnvifLoading();
+                            monitor.StartOnvifLoading();
                         });
                     }
                 }
@@ -514,9 +515,10 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                     {
                         if (l.LockAcquired && loaderMonitor != null)
                         {
+                            var monitor = loaderMonitor;
                             ThreadPool.QueueUserWorkItem((state) =>
                             {
-                                loaderMonitor.StopOnvifLoading();
+                                monitor.StopOnvifLoading();
                             });
                         }
                     }
