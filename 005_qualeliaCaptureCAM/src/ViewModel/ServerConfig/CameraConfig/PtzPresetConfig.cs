@@ -119,10 +119,11 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
         /// </summary>
         public async Task<PtzInitData> InitAsync()
         {
+            int res = 1;
             try
             {
                 // accept only one init
-                var res = Interlocked.Exchange(ref iPtzState, 1);
+                res = Interlocked.Exchange(ref iPtzState, 1);
                 // Only a state of 1 (busy) is rejected, so re-initializing after a finished init
                 // (state 2) is allowed.
                 if (res == 1)
@@ -223,7 +224,10 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
             finally
             {
                 // release busy lock
-                Interlocked.CompareExchange(ref iPtzState, 0, 1);
+                if (res != 1)
+                {
+                    Interlocked.CompareExchange(ref iPtzState, 0, 1);
+                }
             }
         }
 
@@ -245,13 +249,13 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
 
                 // get capabilities
                 this.capabilities =
-                    RemoteCall(client => client.GetCapabilities(this.cameraVm.CameraId));
+                    this.ptzClient.GetCapabilities(this.cameraVm.CameraId);
                 if (this.capabilities == null)
                 {
                     throw new Exception("Capabilities not loaded");
                 }
 
-                PTZStatus status = RemoteCall(client => client.GetStatus(this.cameraVm.CameraId));
+                PTZStatus status = this.ptzClient.GetStatus(this.cameraVm.CameraId);
                 if (status == null)
                 {
                     throw new Exception("Status not loaded");
@@ -524,8 +528,8 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                 Utility.Logging.HandleSilent(ex, "PtzPresetConfig RemoteCall Reinitialize client");
 
                 string error = string.Empty;
-                // InitPtzClient itself calls RemoteCall for capabilities and status. A failure
-                // there can therefore reconnect recursively before this retry runs.
+                // InitPtzClient calls the client directly for capabilities and status, so a
+                // failure there does not start another reconnect.
                 if (!this.InitPtzClient())
                 {
                     error = Properties.Resources.PTZConfig_NoServerConnection;
