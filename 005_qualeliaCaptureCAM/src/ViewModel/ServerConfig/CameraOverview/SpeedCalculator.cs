@@ -36,7 +36,10 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraOverview
         {
             // The first call only starts timing; the finally block starts the watch on every call.
             if (sw == null)
+            {
                 sw = new Stopwatch();
+                prevBytes = (double) (perc * totalBytes);
+            }
             else
                 sw.Stop();
 
