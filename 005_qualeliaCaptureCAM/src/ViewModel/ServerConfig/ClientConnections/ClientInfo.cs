@@ -176,7 +176,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.ClientConnections
         public ClientInfo(ClientConnectionInfo info, ClientInfoSourceFactory sourceFactory)
         {
             // A null info leaves every field at its default, including a null Source. UpdateList
-            // then reaches Source.CompareTo and that call needs a non-null Source.
+            // skips rows with a null Source when matching.
             if (info == null)
                 return;       
             UpdateInfo(info, sourceFactory);
@@ -242,7 +242,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.ClientConnections
                     if (newConnectionInfo == null) continue;
                     // Matching compares the camera sequence prefix of the source, not the full
                     // source string, so two sources with the same number count as the same row.
-                    var conn = clientInfoList.FirstOrDefault(inf => inf.Source.CompareTo(newConnectionInfo.Source) == 0);
+                    var conn = clientInfoList.FirstOrDefault(inf => inf.Source != null && inf.Source.CompareTo(newConnectionInfo.Source) == 0);
                     if (conn == null)
                         Add(new ClientInfo(newConnectionInfo, sourceFactory));
                     else
@@ -329,8 +329,8 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.ClientConnections
             base.UpdateList(connections);
             // Assumes every connection has a non-null Type, since Contains on a null Type throws.
             // A type containing both markers lands in both lists.
-            LiveConnections.UpdateList(connections?.Where(x => x.Type.Contains("LIVE")).ToList());
-            RTSPConnections.UpdateList(connections?.Where(x => x.Type.Contains("RTSP")).ToList());
+            LiveConnections.UpdateList(connections?.Where(x => x != null && x.Type.Contains("LIVE")).ToList());
+            RTSPConnections.UpdateList(connections?.Where(x => x != null && x.Type.Contains("RTSP")).ToList());
         }
 
         public override void Dispose()
