@@ -501,7 +501,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig
             {
                 // Find returns the first camera whose directory matches and is not blank. A camera
                 // may be compared with itself, which always counts as compatible.
-                CamConfig sameStorageCam = serverConfiguration.Cameras.Find(c => string.Compare(c.Storage.Directory, cam.Storage.Directory, true) == 0 && ! string.IsNullOrWhiteSpace(c.Storage.Directory));
+                CamConfig sameStorageCam = cam.Storage == null ? null : serverConfiguration.Cameras.Find(c => c.Storage != null && string.Compare(c.Storage.Directory, cam.Storage.Directory, true) == 0 && ! string.IsNullOrWhiteSpace(c.Storage.Directory));
                 if (sameStorageCam != null)
                 {
                     if (cam.Source.Width != sameStorageCam.Source.Width || cam.Source.Height != sameStorageCam.Source.Height || cam.Source.GetColorFormat() != sameStorageCam.Source.GetColorFormat())
