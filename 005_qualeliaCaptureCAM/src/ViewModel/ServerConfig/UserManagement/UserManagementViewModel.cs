@@ -477,7 +477,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement
 					}
 				}
 				domainUser.IsMapped = false;
-				userFactory.Add(serverConfigVm, domainUser, false, userFactory);
+				userFactory.Add(serverConfigVm, domainUser, false, userGroupFactory);
 				ccUser = domainUser;
 			}
 			// True only if at least one group matched, which tells the caller to refresh
@@ -644,9 +644,9 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement
 					}
 					else
 					{
-						// If the new login fails while no one was logged in, the user from init is
+						// If the new login fails while a user was logged in, the user from init is
 						// logged in again, so the earlier login is not lost.
-						if (bWasNoLogin && loginUserAtInit != null)
+						if (!bWasNoLogin && loginUserAtInit != null)
 						{
 							LoginData initLoginData = new LoginData(loginUserAtInit);
 							PerformLogin(initLoginData, out ccUser);
@@ -1942,6 +1942,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement
 					throw new Exception(string.Format("User factory not yet loaded for type <<{0}>>", bIsUserGroup ? "USER-GROUP" : "USER"));
 				}
 				UserViewModel addedVm = null;
+				List<CCUser> addedUsers = new List<CCUser>();
 				using (Locker locker = Locker.AcquireLock(applyLock))
 				{
 					if (!locker.LockAcquired)
@@ -1952,6 +1953,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement
 					{
 						if (newUser != null && securityMgr.Add(newUser))
 						{
+							addedUsers.Add(newUser);
 							// Only the view model of the last user actually added is kept, and
 							// that is the node selected afterwards.
 							addedVm = factory.Add(serverConfigVm, newUser, bIsLocal, factoryMember);
@@ -1960,10 +1962,9 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.UserManagement
 				}
 				RegisterApplyUsers(() =>
 				{
-					// Rolls back every user in the list, including any that securityMgr.Add
-					// refused as already present.
-					securityMgr.Remove(newUsers, false);
-					factory.Remove(newUsers, bIsLocal);
+					// Rolls back only the users that securityMgr.Add actually added.
+					securityMgr.Remove(addedUsers, false);
+					factory.Remove(addedUsers, bIsLocal);
 				});
 				WaitForApplyFinished();
 				serverConfigVm.UpdateConfigTree();
