@@ -50,6 +50,11 @@ namespace qualelia.CaptureCAM
         /// </summary>
         public void SetErrorText(string text, int imageIndex, bool bShowLogin)
         {
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new MethodInvoker(() => SetErrorText(text, imageIndex, bShowLogin)));
+                return;
+            }
             bShowUserButtons = bShowLogin;
             ShowHideUserButtons();
             // The !Visible test makes a hidden control with unchanged text show itself again.
@@ -267,8 +272,9 @@ namespace qualelia.CaptureCAM
                     g.DrawString(text, textFont, Brushes.Yellow, textRectF, format);
                 }
 
-                // The earlier image is overwritten without Dispose here, so its GDI+ memory waits
-                // for finalization.
+                // The earlier image is disposed before it is replaced.
+                if (image != null)
+                    image.Dispose();
                 image = img;
             }
         }
