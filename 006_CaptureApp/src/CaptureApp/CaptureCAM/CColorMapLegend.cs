@@ -134,7 +134,7 @@ namespace qualelia.CaptureCAM
 			#region draw legend scale
 
 			// Maps a key to 0..1 along the scale: with keys 20..120, key 70 gives 70/100 - 20/100
-			// = 0.5, so ColorBlend positions run from 0 at the lowest key to 1 at the highest.
+			// = 0.5, so the fraction runs from 0 at the lowest key to 1 at the highest.
 			double pixelsPerMeasureValue = 1.0 / (maxVal - minVal);
 			double pixelOffset = minVal / (minVal - maxVal);
 
@@ -206,9 +206,9 @@ namespace qualelia.CaptureCAM
 			for (int i = 0; i < iCountOfMappings; i++)
 			{
 				Color c = Color.FromArgb(gradients[i].ColorCodeRgb);
-				colors[i] = c;
+				colors[iCountOfMappings - 1 - i] = c;
 				float p = (float)(gradients[i].Key * pixelsPerMeasureValue + pixelOffset);
-				positions[i] = p;
+				positions[iCountOfMappings - 1 - i] = 1f - p;
 			}
 			// Vertical mode places colour position 0 at the top of the rectangle.
 			LinearGradientBrush b1 = new LinearGradientBrush(scaleRect, colors[iCountOfMappings - 1], colors[0], LinearGradientMode.Vertical);
