@@ -288,9 +288,9 @@ namespace qualelia.CaptureCAM.Streaming
 
                 string NewStreamToWaitFor = CCLiveStreamData.CreateStreamId(player.SourceName, streamId);
 
-                // When the same stream is requested again, the timer already running keeps
-                // polling. It is not restarted here, only the current readiness is returned.
-                if (NewStreamToWaitFor == streamToWaitFor)
+                // When the same stream is requested again while its wait is still running, that
+                // timer keeps polling. It is not restarted here, only the current readiness is returned.
+                if ((NewStreamToWaitFor == streamToWaitFor) && !bStopTimer && (this.timer != null))
                 {
                     // It's the same stream as we were using already.
                     return player.StreamingClient.IsAlternativeLiveStreamReady(NewStreamToWaitFor);
@@ -370,6 +370,7 @@ namespace qualelia.CaptureCAM.Streaming
                 // most once per wait.
                 if ((client != null) && (client.IsAlternativeLiveStreamReady(streamToWaitFor)))
                 {
+                    bStopTimer = true;
                     EventHandler handler = StreamReady;
                     if (handler != null)
                         handler(this, EventArgs.Empty);
