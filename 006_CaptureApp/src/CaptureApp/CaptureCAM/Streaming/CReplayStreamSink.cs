@@ -325,7 +325,7 @@ namespace qualelia.CaptureCAM.Streaming
 
         private void OnMessageReceived(object sender, SocketAsyncEventArgs e)
         {
-            if (e.SocketError == SocketError.Success)
+            while (e.SocketError == SocketError.Success)
             {
                 if (e.BytesTransferred == 0)
                 {
@@ -344,15 +344,17 @@ namespace qualelia.CaptureCAM.Streaming
                 {
                     Socket socket = e.UserToken as Socket;
                     asyncSocket.SetBuffer(recvBuffer, recvOffset, recvBuffer.Length - recvOffset);
-                    if (!socket.ReceiveAsync(asyncSocket))
-                        OnMessageReceived(socket, asyncSocket);
+                    if (socket.ReceiveAsync(asyncSocket))
+                        return;
+                    e = asyncSocket;
                 }
                 catch (Exception ex)
                 {
                     CCLogger.DebugFormat("Error in ReceiveAsync in replay stream sink of {0}: {1}", player, ex.Message);
                     Disconnect();
+                    return;
                 }
-                return;
+                continue;
             }
 
             if (bWithStreamDebugLog)
