@@ -440,9 +440,12 @@ namespace qualelia.CaptureCAM.Synchronization
         {
             // The timer is one-shot (period Infinite), so a null timer means no update is
             // scheduled; repeated requests within 200 ms merge into one update.
-            if (tmrUpdate == null)
+            using (CLock l = new CLock(membersLock))
             {
-                tmrUpdate = new Timer(Update, null, timeoutUpdate, Timeout.Infinite);
+                if (tmrUpdate == null)
+                {
+                    tmrUpdate = new Timer(Update, null, timeoutUpdate, Timeout.Infinite);
+                }
             }
         }
 
@@ -466,7 +469,7 @@ namespace qualelia.CaptureCAM.Synchronization
                 }
 
                 //check synchronization condition changed
-                if (ConditionChanged() || (bCondition && (master == null || !master.CanBeSynchronizationMaster)))
+                if (ConditionChanged() || forceUpdateCached || (bCondition && (master == null || !master.CanBeSynchronizationMaster)))
                 {
                     //clear replay master & slaves (if there are)
                     ClearReplayMaster();
