@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -78,10 +79,9 @@ namespace qualelia.CaptureCAM.StreamUtilities.Tcp
                 // close the write stream
                 metaData.Stream.EndWrite(ar);
 
-                byte[] buffer = new byte[1024];
-                // One blocking read of at most 1024 bytes; a longer reply is cut off and the rest
-                // stays in the stream.
-                var byNr = metaData.Stream.Read(buffer, 0, buffer.Length);
+                // Blocking reads until the header and the Content-Length body have arrived.
+                byte[] buffer = ReadResponse(metaData.Stream);
+                var byNr = buffer.Length;
                 // Freed before the callback runs, so the callback can send the next request on the
                 // same client.
                 Interlocked.Exchange(ref bIsFree, 1);
@@ -105,6 +105,42 @@ namespace qualelia.CaptureCAM.StreamUtilities.Tcp
             {
                 // If the write or the read fails, bIsFree stays 0 and every later send throws.
                 e.HandleSilent("qualeliaTcpClient SendRequestFinished");
+            }
+        }
+
+        private static byte[] ReadResponse(NetworkStream stream)
+        {
+            using (var received = new MemoryStream())
+            {
+                byte[] buffer = new byte[1024];
+                long expected = -1;
+                while (expected < 0 || received.Length < expected)
+                {
+                    var byNr = stream.Read(buffer, 0, buffer.Length);
+                    if (byNr <= 0)
+                    {
+                        break;
+                    }
+                    received.Write(buffer, 0, byNr);
+                    if (expected < 0)
+                    {
+                        string text = Encoding.ASCII.GetString(received.GetBuffer(), 0, (int)received.Length);
+                        int headerEnd = text.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+                        if (headerEnd >= 0)
+                        {
+                            long bodyLength = 0;
+                            foreach (var line in text.Substring(0, headerEnd).Split(new[] { "\r\n" }, StringSplitOptions.None))
+                            {
+                                if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+                                {
+                                    long.TryParse(line.Substring(15).Trim(), out bodyLength);
+                                }
+                            }
+                            expected = headerEnd + 4 + bodyLength;
+                        }
+                    }
+                }
+                return received.ToArray();
             }
         }
 
