@@ -51,8 +51,8 @@ namespace qualelia.CaptureCAM.StreamUtilities
         protected qualeliaUriBuilder(string hostname, int portNr, string uriQuery)
         {
             // Set before BuildUri so an explicit port wins over one found in the hostname; zero or
-            // negative falls back to DefaultPort.
-            PortNr = portNr > 0 ? portNr : DefaultPort;
+            // negative lets a port in the hostname apply, else DefaultPort is used.
+            PortNr = portNr > 0 ? portNr : 0;
 
             // Any failure inside is logged and leaves the builder invalid instead of throwing.
             BuildUri(hostname, uriQuery);
