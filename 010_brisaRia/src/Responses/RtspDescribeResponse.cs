@@ -68,7 +68,7 @@ namespace brisaRia.Responses
             sb.Append(string.Format("m=video 0 RTP/AVP {0}\n", (int)mediaSource?.MediaType));
             // The control attribute is the requested path with the camera segment removed; if
             // nothing is left it defaults to "live".
-            string liveControl = ParentRequest.RequestedUri.PathAndQuery.ToLower().Replace("/"+Uri.EscapeDataString(ParentRequest.MediaSource.Name), string.Empty);
+            string liveControl = ParentRequest.RequestedUri.PathAndQuery.ToLower().Replace("/"+Uri.EscapeDataString(ParentRequest.MediaSource.Name).ToLower(), string.Empty);
             if (liveControl != null && liveControl.StartsWith("/")) liveControl = liveControl.Substring(1);
             liveControl = string.IsNullOrEmpty(liveControl) ? "live" : liveControl;
             sb.Append("a=control:"+liveControl+"\n");
