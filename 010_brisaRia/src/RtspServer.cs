@@ -273,7 +273,7 @@ namespace brisaRia
                             foreach (var l in req)
                                 sb.AppendLine(l);
 
-                            RtspLogger.Log(Level.Debug, sb.ToString());
+                            RtspLogger.Log(Level.Debug, "{0}", sb.ToString());
 
                             IRtspRequest request = _requestParser.TryParseRequest(client, req.ToArray());
                             req.Clear();
