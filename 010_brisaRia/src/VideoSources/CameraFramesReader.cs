@@ -143,10 +143,13 @@ namespace brisaRia.VideoSources
 
                     if (newFrames == null 
                         || newFrames.Count <= 0)
-                        continue;
+                    {
+                        if (!eos)
+                            continue;
+                    }
                         
-                    if (eos)
-                        break;
+                    if (newFrames == null)
+                        newFrames = new List<CVideoFrame>();
 
                     buff.AddRange(newFrames);
 
@@ -209,7 +212,7 @@ namespace brisaRia.VideoSources
 
                     buff.Clear();
                     
-                    if (shouldStop)
+                    if (shouldStop || eos)
                         break;
                 }
             }
