@@ -59,7 +59,7 @@ namespace brisaRia.VideoSources
                         i++;
                     }
                 }
-                while (found);
+                while (!found);
             }
 
             return newHash;
