@@ -170,9 +170,12 @@ namespace Costura
         /// </summary>
         public static Assembly ResolveAssembly(string assemblyName)
         {
-            if (nullCache.ContainsKey(assemblyName))
+            lock (nullCache)
             {
-                return null;
+                if (nullCache.ContainsKey(assemblyName))
+                {
+                    return null;
+                }
             }
 
             var requestedAssemblyName = new AssemblyName(assemblyName);
@@ -186,7 +189,10 @@ namespace Costura
             var assembly = ReadFromEmbeddedResources(assemblyNames, symbolNames, requestedAssemblyName);
             if (assembly == null)
             {
-                nullCache.Add(assemblyName, true);
+                lock (nullCache)
+                {
+                    nullCache[assemblyName] = true;
+                }
 
                 if (requestedAssemblyName.Flags == AssemblyNameFlags.Retargetable)
                 {
