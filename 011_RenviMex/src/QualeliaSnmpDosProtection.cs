@@ -160,7 +160,7 @@ namespace RenviMex
         {
             // The monitoring timer stops so that counting stays frozen until the ban timer
             // restarts it.
-            if (Enabled && (_counter > _maxActionsPerPeriod))
+            if (Enabled && (IsBanned || _counter > _maxActionsPerPeriod))
             {
                 IsBanned = true;
                 _monitoringTimer.Stop();
