@@ -466,7 +466,9 @@ namespace RenviMex
                     md.MibName = $"{_qualeliaSnmp.GetMibName(_qualeliaSnmp.OidQualeliaProductSpecific)}-{expectedObjName}";
                 }
 
-                AddObject(obj, md);
+                AddObject(obj.Oid, md.MibName, obj.GetMibSyntaxString(), md.MibDescription ?? "",
+                    _processedOids[obj.Oid.GetParent()],
+                    obj.Oid.GetLeastSignificantSubId());
             }
         }
 
