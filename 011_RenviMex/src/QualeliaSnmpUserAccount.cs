@@ -66,7 +66,16 @@ namespace RenviMex
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (Username != null ? Username.GetHashCode() : 0);
+                hash = hash * 31 + (Password != null ? Password.GetHashCode() : 0);
+                hash = hash * 31 + (EncryptionKey != null ? EncryptionKey.GetHashCode() : 0);
+                hash = hash * 31 + AuthAlgorithm.GetHashCode();
+                hash = hash * 31 + EncrAlgorithm.GetHashCode();
+                return hash;
+            }
         }
     }
 }
