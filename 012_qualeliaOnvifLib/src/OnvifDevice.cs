@@ -154,6 +154,7 @@ namespace qualelia.OnvifLib
                 catch (ProtocolException ex)
                 {
                     qualeliaLogger.DebugFormat("Protocol exception: {0}", ex.Message);
+                    systemDateTime = System.DateTime.Now;
                 }
                 catch (System.ServiceModel.Security.MessageSecurityException mess2)
                 {
@@ -462,6 +463,11 @@ namespace qualelia.OnvifLib
         /// <returns>Converted DateTime.</returns>
         private DateTime ConvertOnvifSystemDateTimeToDateTime()
         {
+            if (onvifDeviceDateTime == null)
+            {
+                return System.DateTime.UtcNow;
+            }
+
             return new DateTime(
                 onvifDeviceDateTime.UTCDateTime.Date.Year,
                 onvifDeviceDateTime.UTCDateTime.Date.Month,
