@@ -118,10 +118,12 @@ namespace qualelia.OnvifLib
             {
                 qualeliaLogger.DebugFormat("Cannot start asynchronous Find: {0}. Error code: {1}. Socket error code: {2}",
                     e.Message, e.ErrorCode, e.SocketErrorCode);
+                Interlocked.Exchange(ref bDiscoveryStarted, 0);
             }
             catch (Exception e)
             {
                 qualeliaLogger.DebugFormat("Cannot start asynchronous Find: {0}.", e.Message);
+                Interlocked.Exchange(ref bDiscoveryStarted, 0);
             }
         }
 
@@ -477,7 +479,7 @@ namespace qualelia.OnvifLib
                 }
                 // Also starts after a previous round has completed, so a finished round never
                 // stops a new one.
-                if (!DiscoveryFinished)
+                if (!DiscoveryStarted)
                 {// start discovery unless it is already running
                     StartDiscovery();
                 }
