@@ -2,6 +2,7 @@ using System;
 using System.ServiceModel.Channels;
 using System.Xml;
 using System.Security.Cryptography;
+using System.Globalization;
 using qualelia.CaptureCAM.Utility;
 
 namespace qualelia.OnvifLib
@@ -65,7 +66,7 @@ namespace qualelia.OnvifLib
             // The time is shifted to the device clock and stamped with Z as if UTC, while the
             // underlying value comes from DateTime.Now. Devices check the digest against this
             // exact string, so the format must stay byte-identical to what is hashed.
-            string createdTime = devDateTimeUtility.CreatedDateTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+            string createdTime = devDateTimeUtility.CreatedDateTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
 
             writer.WriteStartElement("", "UsernameToken", null);
             writer.WriteStartElement("", "Username", null);
