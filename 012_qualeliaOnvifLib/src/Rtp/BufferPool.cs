@@ -39,6 +39,7 @@ namespace qualelia.OnvifLib.Rtp
         private List<byte[]> blocks;
         private int minNrOfAllocatedBlocks = 0;
         private Timer cleanupTimer;
+        private readonly object syncRoot = new object();
         private ConcurrentQueue<SegmentItem> free_segments;
         private ConcurrentQueue<SegmentItem> free_segments_inLastBlock;
         private bool bPrepareLastBlockToRemove = false;
@@ -95,6 +96,8 @@ namespace qualelia.OnvifLib.Rtp
 
         internal ArraySegment<byte> Allocate(int size)
         {
+            lock (syncRoot)
+            {
             SegmentItem segmentItem;
             if (size > segmentSize)
             {
@@ -127,6 +130,7 @@ namespace qualelia.OnvifLib.Rtp
 
             qualeliaLogger.DebugFormat("{0}. RTP buffer pool. There is no free memory!", logPrefix);
             AllocateNewBlock();
+            }
             OnNewBlockAllocated?.Invoke();
             // Recurses once; the new block's 512 segments are now queued, so the retry is served
             // from them.
@@ -135,6 +139,8 @@ namespace qualelia.OnvifLib.Rtp
 
         internal void Free(ArraySegment<byte> buffer)
         {
+            lock (syncRoot)
+            {
             // Contains and IndexOf compare array references, so this costs a linear scan over the
             // blocks on every free.
             if (!blocks.Contains(buffer.Array))   // this packet did not fit in a normal segment
@@ -161,6 +167,7 @@ namespace qualelia.OnvifLib.Rtp
             {
                 free_segments.Enqueue(segmentItem);
             }
+            }
         }
 
         internal void Clear()
@@ -176,6 +183,8 @@ namespace qualelia.OnvifLib.Rtp
         /// <param name="state"></param>
         private void CleanupTimerCallback(object state)
         {
+            lock (syncRoot)
+            {
             // For example, with two blocks the total is 1024 segments, and removal starts once
             // more than 576 are free.
             int iFree = free_segments.Count + free_segments_inLastBlock.Count;
@@ -247,6 +256,7 @@ namespace qualelia.OnvifLib.Rtp
                         qualeliaLogger.DebugFormat("{0}. RTP buffer pool: one memory block removed. Remains {1} memory block(s) with {2} segments.", logPrefix, nrOfBlocks, nrOfTotalSegments);
                     }
                 }
+            }
             }
         }
     }
