@@ -9,6 +9,7 @@ namespace qualelia.OnvifLib.Rtp
         #region Private members
         int transit;                        // difference between sender and receiver
         int previousTransit;                // previous difference
+        bool hasPreviousTransit;            // previous difference is known
         double jitter;                      // result
         #endregion
 
@@ -31,6 +32,11 @@ namespace qualelia.OnvifLib.Rtp
             // Both timestamps must be in the same clock units. The result is cast to int, so only
             // differences are meaningful.
             transit = (int)(nowTimestamp - packetTimestamp);
+            if (!hasPreviousTransit)
+            {
+                previousTransit = transit;
+                hasPreviousTransit = true;
+            }
             Int32 difference = transit - previousTransit;
             previousTransit = transit;
 
