@@ -170,7 +170,7 @@ namespace qualelia.OnvifLib.Rtp
 
             Int32 version = (packet[offset] >> 6) & 0x03;
             if (version != 2)
-                new System.Exception("Not RTCP packet");
+                return;
 
             // Every received packet feeds the average RTCP size used for the transmission
             // interval.
