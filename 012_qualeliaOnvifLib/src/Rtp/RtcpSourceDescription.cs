@@ -29,7 +29,7 @@ namespace qualelia.OnvifLib.Rtp
         public RtcpSourceDescription(uint ssrcReceiver, string cname)
         {
             uint sdes_length = 1;
-            uint actual_length = 0;
+            uint actual_length = 1; // null item that ends the list
 
             if (!string.IsNullOrEmpty(cname))
             {
@@ -37,9 +37,9 @@ namespace qualelia.OnvifLib.Rtp
                 actual_length += cnameLength;
             }
 
-            // The word count covers the SSRC word plus the items rounded up. Example: a 10-byte
-            // CNAME takes 12 bytes, which gives 3 words, so sdes_length is 4 and the buffer is 20
-            // bytes.
+            // The word count covers the SSRC word plus the items and the null terminator rounded
+            // up. Example: a 10-byte CNAME takes 12 bytes plus 1 terminator byte, which gives 4
+            // words, so sdes_length is 5 and the buffer is 24 bytes.
             sdes_length += (actual_length / 4);
             if ((actual_length % 4) > 0)
                 sdes_length++;
@@ -88,14 +88,14 @@ namespace qualelia.OnvifLib.Rtp
             sdesList = new Dictionary<uint, string[]>();
 
             uint offset_sdes = offset + 4;
-            for (int i = 0; (i < actualCount) && (offset_sdes < length * 4) && ((long)offset_sdes + 4 <= packet.Length); i++)
+            for (int i = 0; (i < actualCount) && (offset_sdes < (long)offset + length * 4) && ((long)offset_sdes + 4 <= packet.Length); i++)
             {
                 uint ssrc = Utilities.ConvertBytesToUInt32(packet, offset_sdes);
 
                 List<string> arr = new List<string>();
+                offset_sdes += 4;
                 while ((offset_sdes < packet.Length) && (packet[offset_sdes] != 0))
                 {
-                    offset_sdes += 4;
                     if ((long)offset_sdes + 2 > packet.Length)
                     {
                         offset_sdes = (uint)packet.Length;
@@ -115,7 +115,7 @@ namespace qualelia.OnvifLib.Rtp
                     offset_sdes += len;
                 }
 
-                while ((offset_sdes < packet.Length) && (packet[offset_sdes] == 0) && (offset_sdes < length * 4))
+                while ((offset_sdes < packet.Length) && (packet[offset_sdes] == 0) && (offset_sdes < (long)offset + length * 4))
                 {
                     offset_sdes++;
                 }
