@@ -161,11 +161,17 @@ namespace qualelia.OnvifLib.Rtp
                              bool bitStreamWithStartCode) //The first 4 bytes are not needed for ffmpeg to decode a frame.
         {
             // Start of Wraparound calculation
-            if (sequenceNumber == 0) WrapAroundCounter++;
+            uint highestLowSeqNr = this.extendedHighestSeqNr & 0xFFFF;
+            int wrapCount = WrapAroundCounter;
+            if (sequenceNumber < highestLowSeqNr && highestLowSeqNr - sequenceNumber > 0x8000)
+                wrapCount = ++WrapAroundCounter;
+            else if (sequenceNumber > highestLowSeqNr && sequenceNumber - highestLowSeqNr > 0x8000 && WrapAroundCounter > 0)
+                wrapCount--;
             // Sequence numbers are 16 bits, so the wrap count goes into the upper half. Example:
-            // after one wrap, sequence 5 gives (1 << 16) + 5 = 65541. A wrap is only counted when
-            // a packet with sequence 0 arrives, so if that packet is lost the wrap is missed.
-            uint ui32ExtendedSeqNrOfLastPacket = ((uint)(WrapAroundCounter << 16)) + sequenceNumber;
+            // after one wrap, sequence 5 gives (1 << 16) + 5 = 65541. A wrap is counted when the
+            // sequence number jumps back by more than half the range from the highest one seen,
+            // and a late packet from before the wrap keeps the previous wrap count.
+            uint ui32ExtendedSeqNrOfLastPacket = ((uint)(wrapCount << 16)) + sequenceNumber;
             if (this.extendedHighestSeqNr < ui32ExtendedSeqNrOfLastPacket)
                 this.extendedHighestSeqNr = ui32ExtendedSeqNrOfLastPacket;
             // End of Wraparound calculation
