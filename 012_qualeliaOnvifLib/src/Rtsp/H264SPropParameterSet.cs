@@ -353,7 +353,7 @@ namespace qualelia.OnvifLib.Rtsp
             if (frame_cropping_flag)
             {
                 this.display_width = this.sample_width = sample_width - (Int32)(this.frame_crop_left_offset * subWidthC[chroma_format_idc] + this.frame_crop_right_offset * subWidthC[chroma_format_idc]);
-                this.display_height = this.sample_height = sample_height - (Int32)(this.frame_crop_top_offset * subHeightC[chroma_format_idc] + this.frame_crop_bottom_offset * subHeightC[chroma_format_idc]);
+                this.display_height = this.sample_height = sample_height - (Int32)((this.frame_crop_top_offset * subHeightC[chroma_format_idc] + this.frame_crop_bottom_offset * subHeightC[chroma_format_idc]) * (2 - frame_mbs_only_flag));
                 qualelia.Logging.qualeliaLogger.DebugFormat("SPS> Sample size after cropping: {0}x{1}", sample_width, sample_height);
             }
             if (sar_height != 0 && sar_width != 0 && sar_height != sar_width)
