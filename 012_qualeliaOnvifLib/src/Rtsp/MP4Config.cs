@@ -244,12 +244,21 @@ namespace qualelia.OnvifLib.Rtsp
             }
             bsr.SkipBits(1);
 
-            bsr.GetBits(16);
+            Int32 vop_time_increment_resolution = bsr.GetBits(16);
 
             bsr.SkipBits(1);
 
             Int32 fixed_vop_rate = bsr.GetBits(1);
             bitsRead += 19;
+
+            if (fixed_vop_rate == 1)
+            {
+                Int32 increment_bits = 1;
+                while ((1 << increment_bits) < vop_time_increment_resolution)
+                    increment_bits++;
+                bsr.GetBits(increment_bits); // fixed_vop_time_increment
+                bitsRead += increment_bits;
+            }
 
             if (video_object_layer_shape != 0x02)//BINARY_ONLY
             {
