@@ -302,6 +302,8 @@ namespace qualelia.OnvifLib.Rtsp
 				this.authScheme = AuthenticationScheme.Digest;
 				data = data.Remove(data.IndexOf("Digest", StringComparison.InvariantCultureIgnoreCase), "Digest".Length).Trim();
 				string[] lines = data.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+				// Reset once per challenge, so a stale flag survives wherever "stale=" is listed.
+				this.authStale = false;
 				foreach (string str2 in lines)
 				{
 					string d = str2.Trim();
@@ -313,9 +315,6 @@ namespace qualelia.OnvifLib.Rtsp
 					{
 						this.nonce = d.Substring("nonce=".Length).Trim(new char[] { ' ', '"' });
 					}
-					// Reset on every parameter, so a stale flag survives only when "stale=" is the
-					// last parameter listed.
-					this.authStale = false;
 					if (d.StartsWith("stale=", StringComparison.InvariantCultureIgnoreCase) && !bool.TryParse(d.Substring("stale=".Length).Trim(), out this.authStale))
 					{
 						this.authStale = false;
@@ -472,10 +471,17 @@ namespace qualelia.OnvifLib.Rtsp
 						if (str2.StartsWith("server_port=", StringComparison.InvariantCultureIgnoreCase))
 						{
 							string[] strArray3 = str2.Substring("server_port=".Length).Trim().Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
-							// Expects "server_port=a-b"; a single port or non-numeric value throws
-							// out of Parse.
-							this.rtpRemotePort = int.Parse(strArray3[0]);
-							this.rtcpRemotePort = int.Parse(strArray3[1]);
+							// Expects "server_port=a-b"; a single port sets only the RTP port and
+							// non-numeric values are ignored.
+							int port = 0;
+							if (strArray3.Length > 0 && int.TryParse(strArray3[0], out port))
+							{
+								this.rtpRemotePort = port;
+							}
+							if (strArray3.Length > 1 && int.TryParse(strArray3[1], out port))
+							{
+								this.rtcpRemotePort = port;
+							}
 							continue;
 						}
 						else if (str2.StartsWith("ssrc=", StringComparison.InvariantCultureIgnoreCase))
