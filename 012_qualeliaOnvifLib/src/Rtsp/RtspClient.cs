@@ -59,7 +59,7 @@ namespace qualelia.OnvifLib.Rtsp
             {
                 if (!uri.IsDefaultPort)
                     port = uri.Port;
-                sourceAddress = string.Format("{0}{1}{2}{3}{4}", uri.Scheme, Uri.SchemeDelimiter, uri.DnsSafeHost, string.Empty, uri.PathAndQuery);
+                sourceAddress = string.Format("{0}{1}{2}{3}{4}", uri.Scheme, Uri.SchemeDelimiter, uri.DnsSafeHost, transportProtocol == OnvifWSDL.Media.TransportProtocol.HTTP ? ":" + port : string.Empty, uri.PathAndQuery);
 
                 qualeliaLogger.DebugFormat(logRtspClient, logPrefix, string.Format("URI: {0} ; transport protocol: {1}", sourceAddress, transportProtocol));
 
@@ -461,6 +461,7 @@ namespace qualelia.OnvifLib.Rtsp
             catch (Exception e)
             {
                 qualeliaLogger.DebugFormat(logRtspClient, logPrefix, string.Format("Error sending RTSP request. {0}", e.Message));
+                waitingForResponseOfTheCommand = RTSPCommand.None;
             }
         }
 
@@ -1212,8 +1213,9 @@ namespace qualelia.OnvifLib.Rtsp
                         {
                             int packetWriteIndex = readBufferReadIndex + 4;
 
-                            if (ItsRTSPpacket(readbuffer, readBufferReadIndex))
-                            {//RTSP message (interleaved)
+                            if (ItsRTSPpacket(readbuffer, readBufferReadIndex) || (sbResponse.Length > 0 && readbuffer[readBufferReadIndex] != '$'))
+                            {//RTSP message (interleaved) or continuation of a pending one
+                                packetWriteIndex = Math.Min(packetWriteIndex, readBufferEnd);
                                 for (; packetWriteIndex < readBufferEnd; packetWriteIndex++)
                                 {
                                     if (readbuffer[packetWriteIndex] == '$' && readbuffer[packetWriteIndex - 2] == '\r' && readbuffer[packetWriteIndex - 1] == '\n')
