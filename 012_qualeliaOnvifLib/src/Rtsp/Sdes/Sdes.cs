@@ -244,7 +244,14 @@ namespace qualelia.OnvifLib.Rtsp.Sdes
                 int slashIndex = this.encName.IndexOf('/');
                 if(slashIndex != -1)
                 {
-                    int.TryParse(this.encName.Substring(slashIndex + 1), out this.clockRate);
+                    var strRate = this.encName.Substring(slashIndex + 1);
+                    int paramIndex = strRate.IndexOf('/');
+                    if(paramIndex != -1)
+                    {
+                        this.encParams = strRate.Substring(paramIndex + 1);
+                        strRate = strRate.Substring(0, paramIndex);
+                    }
+                    int.TryParse(strRate, out this.clockRate);
                     this.encName = this.encName.Substring(0, slashIndex);
                 }
                 if(tokens.Length == 3)
