@@ -310,6 +310,18 @@ namespace qualelia.View.velveNor
                     if (g.nodes.Count == 0)
                     {
                         nodes.Remove(node);
+
+                        if (separators.Count > 0)
+                        {
+                            separators.RemoveAt(separators.Count - 1);
+                        }
+
+                        for (int i = 0; i < separators.Count; i++)
+                        {
+                            separators[i].Percentage = (1f + i) / (separators.Count + 1);
+                        }
+
+                        DoLayout();
                     }
                     else
                     {
