@@ -842,6 +842,8 @@ namespace qualelia.View.velveNor
 		public void UnSelectAll()
 		{
 			forcedSelectAll = false;
+			foreach (AALeaf l in selectedLeafs)
+				l.Selected = false;
 			selectedLeafs.Clear();
 			selectedControls.Clear();
 			lastSelectedIndex = -1;
@@ -891,9 +893,8 @@ namespace qualelia.View.velveNor
 				{
 					selectedLeafs.Remove(leaf);
 					selectedControls.Remove(leaf.Child);
-					// On deselect the index becomes a count of remaining selections, not a
-					// position in leafs.
-					lastSelectedIndex = selectedLeafs.Count - 1;
+					// On deselect the index moves to the most recent remaining selection, or -1.
+					lastSelectedIndex = selectedLeafs.Count > 0 ? leafs.IndexOf(selectedLeafs[selectedLeafs.Count - 1]) : -1;
 				}
 				else
 				{
@@ -942,12 +943,14 @@ namespace qualelia.View.velveNor
 
 		public void MoveSelection(bool bForward)
 		{
+			if (leafs.Count == 0)
+				return;
 			if (bForward)
 				lastSelectedIndex++;
 			else
 				lastSelectedIndex--;
 			// Wraps around: stepping forward from the last leaf returns to 0, back from 0 goes to
-			// the last. With no leafs the index stays out of range and the lookup throws.
+			// the last. With no leafs nothing happens.
 			if (lastSelectedIndex >= leafs.Count)
 				lastSelectedIndex = 0;
 			else if (lastSelectedIndex < 0)
@@ -1049,8 +1052,10 @@ namespace qualelia.View.velveNor
 		{
 			this.forcedSelectAll = forcedSelectAll;
 			// Rebuilds the selection lists from the leafs' own Selected flags, as after loading;
-			// entries are appended without clearing, so calling this twice duplicates them. The
-			// final index is then the count minus one, overriding the index set inside the loop.
+			// the lists are cleared first. The final index is the position of the last selected
+			// leaf, or -1.
+			selectedLeafs.Clear();
+			selectedControls.Clear();
 			foreach (AALeaf leaf in leafs.FindAll(l => l.Selected))
 			{
 				selectedLeafs.Add(leaf);
@@ -1058,7 +1063,7 @@ namespace qualelia.View.velveNor
 				if (leafs != null)
 					lastSelectedIndex = leafs.IndexOf(leaf);
 			}
-			lastSelectedIndex = selectedLeafs.Count - 1;
+			lastSelectedIndex = selectedLeafs.Count > 0 ? leafs.IndexOf(selectedLeafs[selectedLeafs.Count - 1]) : -1;
 			FireSelectionChanged();
 		}
 
