@@ -468,11 +468,11 @@ namespace qualelia.View.velveNor
             XmlHelper.AddElement(xmlOut, "state", (int)this.state);
 
             int playerMode = 0;
-            if (player.IsLiveMode)
+            if (player != null && player.IsLiveMode)
             {
                 playerMode = 1;
             }
-            else if (player.IsReplayMode || state == CamState.Paused)
+            else if ((player != null && player.IsReplayMode) || state == CamState.Paused)
             {
                 playerMode = 2;
             }
@@ -696,7 +696,8 @@ namespace qualelia.View.velveNor
             {
                 qualeliaLogger.DebugFormat("Set zoom: {0}, {1}; {2}", zoom.Center.X, zoom.Center.Y, zoom.Factor);
                 // sets absolute zoom
-                view2.player.SetZoom(zoom);
+                if (view2.player != null)
+                    view2.player.SetZoom(zoom);
 
                 if (view2.zoomStack.Count == 0)
                 {
