@@ -462,7 +462,15 @@ namespace qualelia.View.velveNor
             // A null status means the server could not be reached, so it always counts as a change
             // to broadcast.
             if (status == null)
+            {
+                lock (serverLock)
+                {
+                    var lostSrv = servers.Find(_srv => _srv.Id == id);
+                    if (lostSrv != null)
+                        lostSrv.Status = null;
+                }
                 return true; // communication has changed.
+            }
 
             // else warrant that server is of a recent version
             // else return false.
@@ -597,7 +605,9 @@ namespace qualelia.View.velveNor
             {
                 srv.ResetMonitoring();
 
-                var monitors = srv.Monitors;
+                List<ICamDiagnosticsMonitor> monitors;
+                lock (serverLock)
+                    monitors = srv.Monitors != null ? new List<ICamDiagnosticsMonitor>(srv.Monitors) : null;
                 string serverName = srv.HostName;
                 if (monitors != null)
                 {
