@@ -659,7 +659,7 @@ namespace qualelia.View.velveNor
             // current stream until the scenario timer tick. The loop bound is the shortest of the
             // four arrays, so a short reply from AddReferencesEx skips the remaining slots instead
             // of throwing.
-            for (int i = 0; i < scenarioNewCams.Length && i < data.Length && i < channelIds.Length && i < scenarioAtTimer.Length; i++)
+            for (int i = 0; i < scenarioNewCams.Length && (data == null || i < data.Length) && i < channelIds.Length && i < scenarioAtTimer.Length; i++)
             {
                 if (channelIds[i] != "NOT_USED")
                     scenarioNewCams[i].SetCamInfo(data != null ? data[i] : null, channelIds[i], true);
@@ -749,7 +749,7 @@ namespace qualelia.View.velveNor
             for (int i = 0; i < scenarioRule.Commands.Count - numAdd; i++)
                 backToLiveList.Add(0);
 
-            for (int i = 0; i < scenarioRule.Commands.Count; i++)
+            for (int i = 0; i < scenarioRule.Commands.Count && i < scenarioAtTimer.Length && i < scenarioNewCams.Length; i++)
             {
                 // Called with atTimerTick true from the scenario tick, this runs only the
                 // reused-cam slots. Slots with a fresh cam are handled when it is false.
