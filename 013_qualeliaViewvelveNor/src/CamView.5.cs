@@ -363,8 +363,8 @@ namespace qualelia.View.velveNor
             string name = string.Empty;
             // TryGetValue sets name to null when the id is missing, so it is reset to empty just
             // below.
-            if (layouts != null)
-                layouts.TryGetValue(id, out name);
+            if (layouts != null && !layouts.TryGetValue(id, out name))
+                name = string.Empty;
             return name;
         }
         #endregion
