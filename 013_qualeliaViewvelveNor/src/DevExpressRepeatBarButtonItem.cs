@@ -98,6 +98,12 @@ namespace qualelia.View.velveNor
         /// <param name="e">Eventargs.</param>
         private void tmrRepeater_Tick(object sender, EventArgs e)
         {
+            if (System.Windows.Forms.Control.MouseButtons == System.Windows.Forms.MouseButtons.None)
+            {
+                tmrRepeater.Stop();
+                return;
+            }
+
             RaiseClickEvent();
         }
 
