@@ -118,7 +118,7 @@ namespace qualelia.View.velveNor
             // With no collection or no bounds, any fraction resets the speed to zero.
             if (fraction == 0 || speedCollection == null || Double.IsNaN(minSpeed) || Double.IsNaN(maxSpeed))
             {
-                SetSpeed(0);
+                SetSpeed(0.0);
                 Item.EditValue = currSliderValue;
             }
             else
