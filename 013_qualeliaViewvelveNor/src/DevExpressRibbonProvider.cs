@@ -30,6 +30,7 @@ namespace qualelia.View.velveNor
 		private const int CheckImageIndex = 1;
 
         private static ImageCollection icCheckImages;
+        private static int liveProviders;
         static DevExpressRibbonProvider() 
         {
             icCheckImages = new ImageCollection();
@@ -115,12 +116,22 @@ namespace qualelia.View.velveNor
         private object orgLargeImages;
         private System.Drawing.Font galleryCaptionFont = new System.Drawing.Font("Tahoma", 7, System.Drawing.FontStyle.Bold);
         private int imageIndexOffset = 0;
+        private int largeImageIndexOffset = 0;
+        private bool checkImagesReleased = false;
         #endregion
 
         #region constructor/init
         public DevExpressRibbonProvider(RibbonControl camviewRibbon)
         {
             this.ribbon = camviewRibbon;
+            if (icCheckImages == null)
+            {
+                icCheckImages = new ImageCollection();
+                icCheckImages.ImageSize = new Size(16, 16);
+                icCheckImages.AddImage(Properties.Resources.UnCheckButtons_16x16);
+                icCheckImages.AddImage(Properties.Resources.CheckButtons_16x16);
+            }
+            liveProviders++;
         }
 
         /// <summary>
@@ -223,12 +234,16 @@ namespace qualelia.View.velveNor
             object newSmallImgs = null;
             bool bSmallInitiated = InitImages(this.ribbon.Images, ilSmallImages, out newSmallImgs);
             if (bSmallInitiated) this.ribbon.Images = newSmallImgs;
+            int smallImageIndexOffset = this.imageIndexOffset;
+            this.imageIndexOffset = 0;
 
             // init large images
             this.orgLargeImages = this.ribbon.LargeImages;
             object newLargeImgs = null;
             bool bLargeInitiated = InitImages(this.ribbon.LargeImages, ilLargeImages, out newLargeImgs);
             if (bLargeInitiated) this.ribbon.LargeImages = newLargeImgs;
+            this.largeImageIndexOffset = this.imageIndexOffset;
+            this.imageIndexOffset = smallImageIndexOffset;
         }
         #endregion
 
@@ -974,8 +989,15 @@ namespace qualelia.View.velveNor
                 // place before LoadImages.
                 galleryCaptionFont.Dispose();
 
-                icCheckImages.Dispose();
-                icCheckImages = null;
+                if (!checkImagesReleased)
+                {
+                    checkImagesReleased = true;
+                    if (--liveProviders == 0 && icCheckImages != null)
+                    {
+                        icCheckImages.Dispose();
+                        icCheckImages = null;
+                    }
+                }
 
                 // call dispose on all contexts explicitly to clean up unused resources
                 foreach (DevExpressRibbonContext ctx in contexts)
@@ -1078,7 +1100,7 @@ namespace qualelia.View.velveNor
 
             // The offset maps the camview image index into the merged list built by InitImages.
             barItem.ImageIndex = props.ImageIndex + this.imageIndexOffset;
-            barItem.LargeImageIndex = props.ImageIndex + this.imageIndexOffset;
+            barItem.LargeImageIndex = props.ImageIndex + this.largeImageIndexOffset;
 
             if (!props.IsLarge)
             {
