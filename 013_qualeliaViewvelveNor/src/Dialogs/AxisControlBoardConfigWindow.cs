@@ -1285,6 +1285,7 @@ namespace qualelia.View.velveNor.Dialogs
 
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
+            base.OnFormClosing(e);
             try
             {
                 // Parameter sets built during this session reach ApplyConfig only through
