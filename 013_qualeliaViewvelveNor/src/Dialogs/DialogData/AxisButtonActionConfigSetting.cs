@@ -75,9 +75,9 @@ namespace qualelia.View.velveNor.Dialogs.DialogData
             }
 
             /// <summary>
-            /// Copy constructor. Only the unordered list is copied, so ParValues and GetPars stay
-            /// null until AddPar is called on the copy. A null source leaves all members at their
-            /// defaults.
+            /// Copy constructor. The parameters are copied and sorted again, so ParValues and
+            /// GetPars stay null only when the source had none. A null source leaves all members at
+            /// their defaults.
             /// </summary>
             public AxisButtonActionConfigSettingParPerButton(AxisButtonActionConfigSettingParPerButton source, IDataProvider dataProvider)
             {
@@ -91,6 +91,9 @@ namespace qualelia.View.velveNor.Dialogs.DialogData
                 unorderedPars = source.unorderedPars != null
                     ? source.unorderedPars.Select(par => new AxisButtonActionConfigSettingPar(par, dataProvider)).ToList()
                     : new List<AxisButtonActionConfigSettingPar>();
+                orderedPars = source.orderedPars != null
+                    ? unorderedPars.OrderBy(par => par.ParIndex).ToArray()
+                    : null;
             }
 
             #endregion
