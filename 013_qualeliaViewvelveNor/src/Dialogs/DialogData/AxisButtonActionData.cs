@@ -176,6 +176,7 @@ namespace qualelia.View.velveNor.Dialogs.DialogData
 				}
 				//Adjust length of button related par values
 				Array.Resize<IAxisButtonActionParameter>(ref existingpars, array);
+				pars[button] = existingpars;
 			}
 			else
 			{
