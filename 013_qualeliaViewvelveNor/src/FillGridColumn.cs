@@ -6,6 +6,7 @@ namespace qualelia.View.velveNor
     internal class FillGridColumn : GridColumn
     {
         private bool fillEmptySpace;
+        private bool layoutPending;
 
         public FillGridColumn()
         { }
@@ -19,7 +20,12 @@ namespace qualelia.View.velveNor
             fillEmptySpace = value;
             // The flag is stored even while loading or before the column has a view, but no layout
             // is done until it is set again later.
-            if (IsLoading || View == null) return;
+            if (IsLoading || View == null)
+            {
+                layoutPending = true;
+                return;
+            }
+            layoutPending = false;
             if (fillEmptySpace)
             {
                 // Changing the width by one pixel nudges the grid into laying out the columns
@@ -49,7 +55,7 @@ namespace qualelia.View.velveNor
             get { return fillEmptySpace; }
             set
             {
-                if (fillEmptySpace == value) return;
+                if (fillEmptySpace == value && !layoutPending) return;
                 SetFillEmptySpace(value);
             }
         }
