@@ -247,6 +247,8 @@ namespace qualelia.View.velveNor
             // Sorting by Begin and then End lets a single pass merge the ranges. Only range.Begin
             // > tempEnd starts a new section, so ranges that touch are joined.
             LineRange[] allRangesArr = allRanges.OrderBy(range => range.Begin).ThenBy(range => range.End).ToArray();
+            if (allRangesArr.Length == 0)
+                return new List<LineRange>(); //only empty lists given -> empty list
             List<LineRange> unionRanges = new List<LineRange>();
 
 
