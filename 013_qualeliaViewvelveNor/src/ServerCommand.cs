@@ -155,7 +155,7 @@ namespace qualelia.View.velveNor
                                 int j = (int)state;
                                 Execute(Cameras[j], ct, j);
                                 return j;
-                            }, i, ct
+                            }, i, CancellationToken.None
                         );
                         // The callback gets server and camera index; faulted tasks are not
                         // reported through it.
