@@ -376,7 +376,8 @@ namespace qualelia.View.velveNor
                 order = value;
                 UpdateLines();
                 UpdateLineVerticales();
-                Invalidate(WithoutHeaderFullRectangle);
+                CalcHeaderVisuals();
+                Invalidate(FullLineRectangle);
             }
         }
 
@@ -559,7 +560,9 @@ namespace qualelia.View.velveNor
         {
             SetTicks(ref maxTicks, max, "LoadTicks-Maxticks");
             SetTicks(ref spanTicks, span, "LoadTicks-Spanticks");
+            UpdateRatio();
             CalcTicks();
+            CalcLines(false);
         }
 
         public void CalcTicks()
