@@ -175,9 +175,9 @@ namespace qualelia.View.velveNor
         /// </summary>
         public bool Equals(TriggerSettings s)
         {
-            // Two digital triggers compare equal since NaN == NaN is false; both must be analog to
-            // match by value.
-            return ((Flank == s.Flank) && (Value == s.Value) && (Id == s.Id));
+            // Two digital triggers compare equal since double.Equals treats NaN as equal to NaN;
+            // analog triggers match by value.
+            return ((Flank == s.Flank) && Value.Equals(s.Value) && (Id == s.Id));
         }
 
         public override string ToString()
