@@ -13,6 +13,7 @@ namespace qualelia.View.velveNor
         /// Keys are server names in lower case, so lookups ignore case.
         /// </summary>
         private static Dictionary<string, UserCacheEntry> usersCache;
+        private static readonly object cacheLock = new object();
         public static bool AllowLoadSave = true;
 
         public static event EventHandler<CCLoginEventArgs> UsersCacheUpdated;
@@ -29,8 +30,9 @@ namespace qualelia.View.velveNor
 
             server = server.ToLower();
             UserCacheEntry uce;
-            if (usersCache.TryGetValue(server, out uce))
-                return uce;
+            lock (cacheLock)
+                if (usersCache.TryGetValue(server, out uce))
+                    return uce;
             return null;
         }
 
@@ -40,6 +42,7 @@ namespace qualelia.View.velveNor
                 return;
 
             xmlOut.WriteStartElement("UsersCache");
+            lock (cacheLock)
             foreach (var kvp in usersCache)
             {
                 xmlOut.WriteStartElement("Server");
@@ -87,6 +90,7 @@ namespace qualelia.View.velveNor
                     string username = XmlHelper.LoadElementString((XmlNode)n, "UserName", "");
                     string password = Crypt.Decrypt(XmlHelper.LoadElementString((XmlNode)n, "Password", ""));
 
+                    lock (cacheLock)
                     if (!string.IsNullOrEmpty(server) &&
                         !string.IsNullOrEmpty(username) &&
                         !usersCache.ContainsKey(server))
@@ -101,6 +105,7 @@ namespace qualelia.View.velveNor
                     ld.Load(loginDataNode);
 
                     // The first entry for a server wins; duplicates in the file are ignored.
+                    lock (cacheLock)
                     if (!usersCache.ContainsKey(server))
                     {
                         usersCache.Add(server, new UserCacheEntryEx(ld, server));
@@ -126,7 +131,9 @@ namespace qualelia.View.velveNor
             if (servers == null)
                 return;
 
-            List<string> keys = new List<string>(usersCache.Keys);
+            List<string> keys;
+            lock (cacheLock)
+                keys = new List<string>(usersCache.Keys);
 
             foreach (string s in servers)
             {
@@ -171,13 +178,15 @@ namespace qualelia.View.velveNor
         private static void UpdateCacheInternal(string server, string username, string pwd, bool bSavePwd)
         {
             UserCacheEntry entry = new UserCacheEntry(username, pwd, bSavePwd);
-            usersCache[server.ToLower()] = entry;
+            lock (cacheLock)
+                usersCache[server.ToLower()] = entry;
         }
 
         private static void UpdateCacheInternal(string server, CCLoginEventArgs e)
         {
             UserCacheEntry entry = new UserCacheEntryEx(e.LoginData);
-            usersCache[server.ToLower()] = entry;
+            lock (cacheLock)
+                usersCache[server.ToLower()] = entry;
         }
 
 
