@@ -337,6 +337,7 @@ namespace qualelia.View.velveNor
             }
             long[] newSegmentRange = null;
             int oldestIndex = -1;
+            var mergedIndices = new List<int>();
             for (int nCr = 0; nCr < segments.Length; nCr++)
             {
                 if (selections[nCr] == isSelected)
@@ -362,11 +363,16 @@ namespace qualelia.View.velveNor
                         {
                             if (oldestIndex > -1)
                                 offsets[oldestIndex]--;
+                            foreach (int idx in mergedIndices)
+                                offsets[idx]--;
+                            mergedIndices.Clear();
                             oldestIndex = nCr;
                             newSegmentRange[0] = oldestSegment.Begin;
                             newSegmentRange[1] = oldestSegment.End;
                         }
                     }
+                    else if (oldestIndex != nCr)
+                        mergedIndices.Add(nCr);
                 }
             }
             if (newSegmentRange != null)
@@ -431,9 +437,9 @@ namespace qualelia.View.velveNor
             while (iMin <= iMax)
             {
                 iPos = (iMin + iMax) / 2;
-                // Rounds the midpoint up, so that iMin always changes when the loop continues and
-                // the search cannot stall.
-                if (iMin == iPos) //for phrase range up
+                // Rounds the midpoint up past an unused slot at iMin, so that iMin always changes
+                // when the loop continues and the search cannot stall.
+                if (iMin == iPos && iMin < iMax && !segments[iMin].Used) //for phrase range up
                     iPos++;
                 if (iPos > iMax)
                     break;
