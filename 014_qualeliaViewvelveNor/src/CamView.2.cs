@@ -367,7 +367,7 @@ namespace qualelia.View.velveNor
             IList<CamControl> camList = null;
             if (ids == null)
             {
-                camList = this.cams;
+                camList = new List<CamControl>(this.cams);
             }
             else if (ids.Length != 0)
             {
