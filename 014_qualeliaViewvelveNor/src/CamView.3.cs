@@ -691,7 +691,7 @@ namespace qualelia.View.velveNor
 			int addFillers = backToLiveList.Count;
 			for (int i = 0; i < scenarioRule.Commands.Count - addFillers; i++)
 				backToLiveList.Add(0);
-			for (int i = 0; i < scenarioRule.Commands.Count; i++)
+			for (int i = 0; i < scenarioRule.Commands.Count && i < scenarioAtTimer.Length; i++)
 				if (scenarioAtTimer[i] == atTimerTick)
 				{
 					CamControl cam = scenarioNewCams[i];
