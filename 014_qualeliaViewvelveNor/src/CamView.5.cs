@@ -928,8 +928,7 @@ namespace qualelia.View.velveNor {
             if (formats != null && formats.Length > 0)
             {
                 object data = dataObject.GetData(formats[0]);
-                Type dataType = data.GetType();
-                if (typeof(ChannelDragObject).IsAssignableFrom(dataType))
+                if (data != null && typeof(ChannelDragObject).IsAssignableFrom(data.GetType()))
                 {
                     dragObject = (ChannelDragObject)data;
                 }
