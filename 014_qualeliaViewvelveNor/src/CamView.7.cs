@@ -600,6 +600,12 @@ namespace qualelia.View.velveNor
                     tasks.Add(cmd.ExecuteAsync(ctsPanicOnSilent.Token, seed++, null));
                 }
             }
+            if (tasks.Count == 0)
+            {
+                ctsPanicOnSilent.Dispose();
+                ctsPanicOnSilent = null;
+                return;
+            }
 
             // The continuation runs off the UI thread, so the cleanup and error dialog are
             // marshalled with Invoke. Clearing ctsPanicOnSilent re-enables the handler.
