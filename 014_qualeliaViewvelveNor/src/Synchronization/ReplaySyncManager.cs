@@ -169,26 +169,29 @@ namespace qualelia.View.velveNor.Synchronization
                             qualeliaLogger.Log(Level.Debug, "ReplaySyncManager Notify Invalid replay synchronization call: cannot release a player if synchronization is not active");
                             break;
                         }
-                        // Release from the master stops the whole group and forces a new master to
-                        // be chosen on the next pass.
-                        if (!bDisposed && replayMaster != null && player.Id == replayMaster.Id)
+                        lock (playersLock)
                         {
-                            ClearReplayMaster();
-                            bForceUpdate = bForceUpdateView = true;
-                            StartUpdateTimer();
-                            break;
-                        }
-                        if (!bDisposed && players.ContainsKey(player.Id))
-                        {
-                            if (DetachSlave(player))
+                            // Release from the master stops the whole group and forces a new master to
+                            // be chosen on the next pass.
+                            if (!bDisposed && replayMaster != null && player.Id == replayMaster.Id)
                             {
-                                // The view is updated straight away from the caller's thread, not
-                                // from the timer, so the lone detached follower disappears without
-                                // delay.
-                                view.UpdateReplaySync(replayMaster != null ? selectedMaster : Guid.Empty, slaves);
-                                view.UpdateMasterSelector();
+                                ClearReplayMaster();
+                                bForceUpdate = bForceUpdateView = true;
+                                StartUpdateTimer();
+                                break;
                             }
-                            break;
+                            if (!bDisposed && players.ContainsKey(player.Id))
+                            {
+                                if (DetachSlave(player))
+                                {
+                                    // The view is updated straight away from the caller's thread, not
+                                    // from the timer, so the lone detached follower disappears without
+                                    // delay.
+                                    view.UpdateReplaySync(replayMaster != null ? selectedMaster : Guid.Empty, slaves);
+                                    view.UpdateMasterSelector();
+                                }
+                                break;
+                            }
                         }
                     }
                     break;
@@ -198,11 +201,11 @@ namespace qualelia.View.velveNor.Synchronization
 
         private bool ClearReplayMaster()
         {
-            if (replayMaster == null)
-                return false;
-
             lock(playersLock)
             {
+                if (replayMaster == null)
+                    return false;
+
                 // Every follower is detached while replayMaster is still set, because DetachSlave
                 // does nothing once it is null.
                 foreach (qualeliaPlayer player in players.Values)
