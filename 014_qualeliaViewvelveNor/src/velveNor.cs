@@ -525,7 +525,10 @@ namespace qualelia.View.velveNor
             // Any dynamic offset channel already held is released first. A new one is requested
             // only when the static offset is off.
             if (info != null)
+            {
                 provider.RemoveReference(info.Id);
+                info = null;
+            }
             if (!bUseStaticOffset)
                 provider.AddReference(s.OffsetID, this);
         }
@@ -775,8 +778,14 @@ namespace qualelia.View.velveNor
                         // The callback is skipped for faulted tasks, because reading Result would
                         // rethrow the fault. The per-camera Execute catches every exception, so a
                         // task only faults from outside it.
+                        int camIndex = (int)ta.AsyncState;
+                        if (ta.IsCanceled)
+                        {
+                            Cameras[camIndex].ErrorMessage = Properties.Resources.StatusForm_Error_Cancelled;
+                            Cameras[camIndex].Finished = true;
+                        }
                         if (!ta.IsFaulted && cameraExectionFinishedCallback != null)
-                            cameraExectionFinishedCallback(serverIndex, ta.Result);
+                            cameraExectionFinishedCallback(serverIndex, ta.IsCanceled ? camIndex : ta.Result);
                     });
                     tasks[i] = t;
                 }
