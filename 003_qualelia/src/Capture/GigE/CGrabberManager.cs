@@ -261,6 +261,8 @@ namespace qualelia.Capture.GigE
 				return false;
 			}
 			using (CLock dummyLock = new CLock(grabbersLock)) {
+				if (grabbers == null)
+					return false;
 				foreach (var obj in grabbers.Values) {
 					if (obj.DeviceNumber == id) {
 						obj.Stop();
@@ -315,6 +317,8 @@ namespace qualelia.Capture.GigE
 			GigECamera device;
 			CGrabberWrapper wrapper;
 			using (CLock dummyLock = new CLock(grabbersLock)) {
+				if (grabbers == null)
+					return null;
 				List<GigECamera> retval = new List<GigECamera>();
 				foreach (var cvbWrapper in grabbers.Values) {
 					wrapper = cvbWrapper;
