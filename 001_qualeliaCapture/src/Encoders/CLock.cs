@@ -48,6 +48,7 @@ namespace qualelia.Capture.Encoders
                 // Releases only if still held, so an explicit Unlock before Dispose does not cause
                 // a second Exit.
                 Monitor.Exit(o);
+                bLocked = false;
             }
             GC.SuppressFinalize(this);
         }
