@@ -114,8 +114,10 @@ namespace qualelia.CaptureCAM.Synchronization
         {
             CCPlayerWrapper p = null;
 
-            // Reads the dictionary without taking playersLock.
-            return players.TryGetValue(player.Id, out p) ? p.Master : Guid.Empty;
+            using (CLock l = new CLock(playersLock))
+            {
+                return players.TryGetValue(player.Id, out p) ? p.Master : Guid.Empty;
+            }
         }
 
         /// <summary>
@@ -130,8 +132,14 @@ namespace qualelia.CaptureCAM.Synchronization
                 if (player != null)
                 {
                     CCPlayerWrapper p = null;
+                    bool bFound;
 
-                    if (players.TryGetValue(player.Id, out p))
+                    using (CLock l = new CLock(playersLock))
+                    {
+                        bFound = players.TryGetValue(player.Id, out p);
+                    }
+
+                    if (bFound)
                     {
                         // Clearing a master that was never set does nothing.
                         if (masterId == Guid.Empty)
