@@ -317,6 +317,68 @@ namespace qualelia.Tests
             }
         }
 
+        /// <summary>
+        /// Every subscriber to the GigE manager's status changes (the status program and others)
+        /// hears the vendor manager's load.
+        /// </summary>
+        [Fact]
+        public void EveryStatusSubscriberHearsTheManagerLoad()
+        {
+            var first = new ManualResetEvent(false);
+            var second = new ManualResetEvent(false);
+            EventHandler<CGigEStatusEventArgs> a = (s, e) => { if (e.State == ManagerStatus.Loaded) first.Set(); };
+            EventHandler<CGigEStatusEventArgs> b = (s, e) => { if (e.State == ManagerStatus.Loaded) second.Set(); };
+            CGigEManager.Instance.GigEStatusChanged += a;
+            CGigEManager.Instance.GigEStatusChanged += b;
+            try
+            {
+                Assert.True(CGigEManager.Instance.LoadMILAsync().Success);
+                Assert.True(first.WaitOne(5000));
+                Assert.True(second.WaitOne(5000));
+            }
+            finally
+            {
+                CGigEManager.Instance.GigEStatusChanged -= a;
+                CGigEManager.Instance.GigEStatusChanged -= b;
+                CGigEManager.ClearManager();
+            }
+        }
+
+        /// <summary>
+        /// The MIL manager loads while the vendor's GigE service (a process of its name) runs; when
+        /// the service exits, the manager frees the library and reports an error.
+        /// </summary>
+        [Fact]
+        public void MILManagerReportsAnErrorWhenTheVendorServiceExits()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            string exe = Path.Combine(dir, "MtxGigeService");
+            File.Copy("/bin/sleep", exe);
+            var service = System.Diagnostics.Process.Start(exe, "infinity");
+            var loaded = new ManualResetEvent(false);
+            var error = new ManualResetEvent(false);
+            try
+            {
+                using (var manager = new CMILManager())
+                {
+                    manager.GigEStatusChanged += (s, e) => { if (e.State == ManagerStatus.Loaded) loaded.Set(); else if (e.State == ManagerStatus.Error) error.Set(); };
+                    Assert.True(manager.LoadMILAsync().Success);
+                    Assert.True(loaded.WaitOne(15000), "not loaded");
+                    service.Kill();
+                    service.WaitForExit();
+                    Assert.True(error.WaitOne(15000), "no error after the service exited");
+                    Assert.Equal(ManagerStatus.Error, manager.Status);
+                }
+            }
+            finally
+            {
+                if (!service.HasExited)
+                    service.Kill();
+                Directory.Delete(dir, true);
+            }
+        }
+
         [Fact]
         public void GigEManagerServiceListsTheCamerasAndAnswersPing()
         {
