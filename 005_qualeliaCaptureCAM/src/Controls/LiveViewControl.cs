@@ -1023,10 +1023,16 @@ namespace qualelia.CaptureCAM.Controls
 				// This follows the same page-lock and rebuild sequence as LoadLayout. It runs only
 				// when the view model reports a previous layout was loaded.
 				actRibbon.SelectedPageChanging += RibbonPageChangedDuringLoad;
-				liveViewModel.ClearCamView();
-				this.pnlBody.Controls.Clear();
-				InitCamView();
-				actRibbon.SelectedPageChanging -= RibbonPageChangedDuringLoad;
+				try
+				{
+					liveViewModel.ClearCamView();
+					this.pnlBody.Controls.Clear();
+					InitCamView();
+				}
+				finally
+				{
+					actRibbon.SelectedPageChanging -= RibbonPageChangedDuringLoad;
+				}
 			}
 		}
 
