@@ -111,6 +111,45 @@ namespace qualelia.Tests
         }
 
         /// <summary>
+        /// The camera statistics page after one statistics packet of the camera: the chart's timer ticks plot
+        /// the packet's sample once.
+        /// </summary>
+        [Fact]
+        public void StatisticsChartPlotsEachSampleOnce()
+        {
+            var configVm = new qualelia.CaptureCAM.ViewModel.ServerConfig.ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+            var camVm = new qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig.CameraConfigViewModel(configVm, new CameraConfig { Id = "1", Name = "Line 1", CamType = CameraType.HMICam });
+            var stats = new qualelia.CaptureCAM.ViewModel.ServerConfig.CameraOverview.CameraStatisticsViewModel("1", camVm);
+            stats.UpdateStats(new System.Collections.Generic.List<byte[]> { new byte[9 * sizeof(float)] }); // current values and one history value
+            using (var page = new qualelia.CaptureCAM.Controls.ServerConfig.CameraOverview.CameraStatisticsControl(stats))
+            {
+                MethodInfo tick = page.GetType().GetMethod("TmrChart_Tick", BindingFlags.Instance | BindingFlags.NonPublic);
+                for (int i = 0; i < 3; i++)
+                    tick.Invoke(page, new object[] { null, EventArgs.Empty });
+                Assert.Single(Field<DevExpress.XtraCharts.ChartControl>(page, "chart").Series[0].Points);
+            }
+        }
+
+        /// <summary>
+        /// The server licence list (read-only, as the licence page shows it) checks the server's licence
+        /// tier; when the server's licence becomes another tier only the new one stays checked.
+        /// </summary>
+        [Fact]
+        public void LicenceListChecksOnlyTheCurrentTier()
+        {
+            var licence = new qualelia.CaptureCAM.ViewModel.ServerConfig.License.CCLicense();
+            using (var form = new Form())
+            {
+                var list = new qualelia.CaptureCAM.Controls.General.CheckedListBoxControlEx { DataSource = licence.ServerLicenses, DisplayMember = "Name", ReadOnly = true };
+                form.Controls.Add(list);
+                form.Show();
+                list.CheckedItem = licence.ServerLicenses[0];
+                list.CheckedItem = licence.ServerLicenses[2];
+                Assert.Equal(new[] { 2 }, list.CheckedIndices.Cast<int>());
+            }
+        }
+
+        /// <summary>
         /// Each resource the Manager gives a file dialog as its Filter (layouts, server configuration,
         /// users, status export, GigE settings files) is one the dialog takes.
         /// </summary>
