@@ -1458,7 +1458,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                 {
                     ThreadPool.QueueUserWorkItem((state) =>
                     {
-                        loaderMonitor.StartOnvifLoading();
+                        monitor.StartOnvifLoading();
                     });
                 }
             }
