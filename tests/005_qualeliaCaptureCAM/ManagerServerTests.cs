@@ -535,5 +535,133 @@ namespace qualelia.Tests
                 Assert.Equal(14831, Assert.Single(program.VideoOutputs).PortNr);
             }
         }
+
+        /// <summary>
+        /// An added server whose service stops (the state change the Manager gets from it) shows the "service stopped" entry.
+        /// </summary>
+        [Fact]
+        public void ServerWhoseServiceStopsShowsServiceStoppedEntry()
+        {
+            using (var host = new RecordingServerHost("127.0.0.1"))
+            {
+                host.Open();
+                Assert.True(LiveConfig.Instance.AddServer("127.0.0.1").Wait(30000), "loading the server's cameras did not end");
+                CCServer server = LiveConfig.Instance.GetServerInfo(CCServer.QualeliaServerPrefix + "127.0.0.1");
+                try
+                {
+                    Task<bool> load;
+                    LiveConfig.Instance.OnServerStateChanged("127.0.0.1", new CCStatus { ServerStateV4 = 0x100 | (int)ServerRunState.CCServiceStopped }, out load);
+                    Assert.Equal(Resources.CCServer_ServiceStopped, Assert.Single(server.Cameras).ErrorMsg);
+                }
+                finally
+                {
+                    LiveConfig.Instance.RemoveServer(server);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A camera's storage being created, as the server reports it (part of the size done, growing): the camera
+        /// overview never shows zero seconds left.
+        /// </summary>
+        [Fact]
+        public void StorageBeingCreatedNeverShowsZeroSecondsLeft()
+        {
+            var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+            var overview = new qualelia.CaptureCAM.ViewModel.ServerConfig.CameraOverview.CameraStatusOverview("1", "127.0.0.1", new CameraConfigViewModel(configVm, new CameraConfig { Id = "1", Name = "Line 1", CamType = CameraType.HMICam }));
+            for (int i = 1; i <= 6; i++)
+            {
+                overview.UpdateStatus(new qualelia.CaptureCAM.CameraStatus { Id = "1", Name = "Line 1", State = qualelia.CaptureCAM.CameraState.StorageCreatingVideo, StorageInit = 0.1f * i, StorageSize = 1UL << 33, Format = new qualelia.CaptureCAM.Data.VideoFormat() });
+                Assert.DoesNotContain(string.Format(Resources.CameraStatus_StorageInitEstimatedTimeSeconds, 0) + ")", overview.StatusTextSummary);
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
+        /// The client connections page: a connection without a camera source is listed, and the next update still
+        /// takes the connections that came since.
+        /// </summary>
+        [Fact]
+        public void ClientConnectionWithoutSourceLeavesTheListUpdating()
+        {
+            var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+            var configuration = new ClientConnectionInfo { ClientName = @"DESK1\admin", Type = "CONFIGURATION", Source = "" };
+            configVm.UpdateClientConnection(new List<ClientConnectionInfo> { configuration });
+            configVm.UpdateClientConnection(new List<ClientConnectionInfo> { configuration, new ClientConnectionInfo { ClientName = @"DESK2\op", Type = "LIVE", Source = "1" } });
+            Assert.Equal(2, configVm.ClientConnections.Count);
+            Assert.Single(configVm.ClientConnections.LiveConnections);
+        }
+
+        /// <summary>
+        /// Saving the Manager's configuration while its server list stays busy fails and leaves the saved file as it was.
+        /// </summary>
+        [Fact]
+        public void FailedConfigurationSaveLeavesTheSavedFile()
+        {
+            string file = ClientPath.GetAbsolutePath("ManagerConfig.xml");
+            string before = File.Exists(file) ? File.ReadAllText(file) : null;
+            const string saved = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Config><Servers><Server Name=\"qualelia\\127.0.0.2\" /></Servers></Config>";
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, saved);
+            object serversLock = typeof(LiveConfig).GetField("_serversLock", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(LiveConfig.Instance);
+            using (var held = new ManualResetEventSlim())
+            using (var release = new ManualResetEventSlim())
+            {
+                var holder = new Thread(() => { lock (serversLock) { held.Set(); release.Wait(); } });
+                holder.Start();
+                held.Wait();
+                try
+                {
+                    LiveConfig.Instance.SaveManagerConfiguration();
+                    Assert.Equal(saved, File.ReadAllText(file));
+                }
+                finally
+                {
+                    release.Set();
+                    holder.Join();
+                    if (before != null)
+                        File.WriteAllText(file, before);
+                    else
+                        File.Delete(file);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The ONVIF access page: a password corrected only in letter case logs in, and the camera's configuration
+        /// (what the server gets) takes the corrected password.
+        /// </summary>
+        [Fact]
+        public void OnvifPagePasswordCorrectedInCaseReachesTheConfiguration()
+        {
+            using (var camera = new OnvifCamera.OnvifCamera(17192, 17193, "admin", "admin"))
+            {
+                camera.Start();
+                var source = new OnvifSource(new OnvifSourceConfig());
+                using (var form = new Form())
+                {
+                    var page = new qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Onvif.OnvifAccessControl(source) { Dock = DockStyle.Fill };
+                    form.Controls.Add(page);
+                    form.Show();
+                    source.Init(page, true); // as the wizard's category factory gives a source its page
+                    source.Address.UpdateAddress("127.0.0.1", 17192);
+                    source.UserName = "admin";
+                    // the login check reports to the page on its thread, so the wait lets the page take it
+                    Func<string> login = () =>
+                    {
+                        var done = new TaskCompletionSource<string>();
+                        source.ChallengeLogin((ok, message) => done.TrySetResult(ok ? null : message), null, CancellationToken.None, false);
+                        Assert.True(PlayerTestHelper.Until(() => done.Task.IsCompleted, 60000), "login check did not end");
+                        return done.Task.Result;
+                    };
+                    source.Pwd = "ADMIN";
+                    Assert.Equal(Resources.OnvifConfiguration_CredentialsError, login());
+
+                    source.Pwd = "admin";
+                    Assert.Null(login());
+                    Assert.Equal("admin", ((OnvifSourceConfig)source.CamSourceConfig).Password);
+                }
+            }
+        }
     }
 }
