@@ -261,6 +261,13 @@ namespace qualelia.CaptureCAM.Streaming
 
         void OnMessageReceived(object sender, SocketAsyncEventArgs e)
         {
+            // A receive that finished at once is handled in this loop, not by recursion.
+            while (e != null)
+                e = ReceiveMessage(e);
+        }
+
+        SocketAsyncEventArgs ReceiveMessage(SocketAsyncEventArgs e)
+        {
             if (e.SocketError == SocketError.Success)
             {
                 // BytesTransferred == 0 means close
@@ -286,7 +293,7 @@ namespace qualelia.CaptureCAM.Streaming
                             asyncSocket.SetBuffer(buffer, offset, buffer.Length - offset);
                             if (!s.ReceiveAsync(asyncSocket))
                             {
-                                OnMessageReceived(s, asyncSocket);
+                                return asyncSocket;
                             }
                         }
                         catch (Exception ex)
@@ -308,6 +315,7 @@ namespace qualelia.CaptureCAM.Streaming
                 else
                     CCLogger.DebugFormat("What is happening: {0}", e.SocketError);
             }
+            return null;
         }
 
         /// <summary>
