@@ -338,13 +338,13 @@ namespace brisaRia
                 sb.AppendLine();
                 sb.Append(response.GetMessage());
 
-                RtspLogger.Log(Level.Debug, sb.ToString());
+                RtspLogger.Log(Level.Debug, "{0}", sb.ToString());
 
                 writer.Write(response.GetMessage());
 
                 if (response.GetDataChars().Length != 0)
                 {
-                    RtspLogger.Log(Level.Debug, new string(response.GetDataChars()));
+                    RtspLogger.Log(Level.Debug, "{0}", new string(response.GetDataChars()));
                     writer.Write(response.GetDataChars(), 0, response.GetDataChars().Length);
                 }
             }
