@@ -30,7 +30,7 @@ namespace brisaRia.VideoSources
 
             if (_videoRepository.GetCameraByName(cameraName) == null)
             {
-                RtspLogger.Log(Level.Debug, "RTSP URI parser: camera name <<" + cameraName + ">> not found in the camera collection");
+                RtspLogger.Log(Level.Debug, "RTSP URI parser: camera name <<{0}>> not found in the camera collection", cameraName);
                     
                 return null;
             }
