@@ -116,5 +116,32 @@ namespace qualelia.Tests
 				replay.Dispose();
 			}
 		}
+
+		[Fact]
+		public void ReplayToTheEndOfTheRecordingSendsItsLastFrameAndEnds()
+		{
+			// from 2 s before the end, the last read brings frames with the end of stream; from 0.4 s
+			// before, the first read (Goto) brings them all and the next one none
+			foreach (double secondsBeforeEnd in new[] { 2.0, 0.4 })
+			{
+				using (var camera = NewCamera())
+				{
+					var reader = camera.GetCameraReader();
+					reader.SetRights(7);
+					var replay = new CameraFramesReader(reader);
+					var frames = new List<CVideoFrame>();
+					var endOfStream = new ManualResetEvent(false);
+					replay.OnFrameGenerated += (s, e) => frames.Add(e.Frame);
+					replay.OnEOS += (s, e) => endOfStream.Set();
+
+					replay.Start(new PlaybackParams { Mode = PlaybackMode.Replay, BeginTime = camera.RecordingEnd.AddSeconds(-secondsBeforeEnd), Speed = 4 });
+
+					bool ended = endOfStream.WaitOne(5000);
+					replay.Dispose();
+					Assert.True(ended, "no end of stream " + secondsBeforeEnd + " s before the end");
+					Assert.Equal(camera.RecordingEnd.Ticks - camera.Format.FrameDuration, frames.Last().Begin);
+				}
+			}
+		}
 	}
 }

@@ -184,6 +184,18 @@ namespace qualelia.Tests
 		}
 
 		[Fact]
+		public void RequestsWithBracesInTheirTextAreAnswered()
+		{
+			string auth = BasicAuthorization(RtspServerFixture.User, RtspServerFixture.Password);
+			var replies = Exchange(
+				"DESCRIBE " + Url("/cam1/live") + " RTSP/1.0\r\nCSeq: 1\r\nUser-Agent: probe {build 7}\r\n" + auth + "\r\n",
+				"DESCRIBE " + Url("/cam{2}/live") + " RTSP/1.0\r\nCSeq: 2\r\n" + auth + "\r\n");
+
+			Assert.StartsWith("RTSP/1.0 200 OK\r\n", replies[0]);
+			Assert.StartsWith("RTSP/1.0 404 NotFound\r\n", replies[1]);
+		}
+
+		[Fact]
 		public void StartOnAnotherPortWhileRunningIsRefusedNamingItsPort()
 		{
 			Assert.False(fixture.Server.Start(RtspServerFixture.Port + 1, new ConsoleLogger()));
