@@ -245,6 +245,23 @@ namespace qualelia.Tests
 		}
 
 		[Fact]
+		public void MibGeneratorWritesAnObjectCreatedWithoutDescription()
+		{
+			using (var snmp = new QualeliaSnmp(QualeliaSnmpProductId.GarreNix))
+			{
+				snmp.CreateUserValue("4", 7, "doorCount");
+
+				var generator = new QualeliaSnmpMibGenerator(snmp);
+				generator.Generate();
+				var dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+				generator.SaveToFile(dir);
+
+				Assert.Contains("doorCount OBJECT-TYPE", File.ReadAllText(Path.Combine(dir, generator.ProductMibFilename)));
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
 		public void FloodBansTheAgentUntilTheBanEnds()
 		{
 			const int port = 16117;

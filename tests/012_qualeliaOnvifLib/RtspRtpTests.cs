@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using qualelia.OnvifLib.Rtp;
 using qualelia.OnvifLib.Rtsp;
@@ -188,6 +191,99 @@ namespace qualelia.Tests
 
 			Assert.True(keyFrame);
 			Assert.Equal(ExpectedAccessUnit(idrHeader, slice), frame);
+		}
+
+		[Fact]
+		public void FrameSpanningTheSequenceWrapIsCompiledWhenItsPacketsAreReordered()
+		{
+			const byte idrHeader = 0x65;
+			var slice = SliceData();
+			// Sequence numbers 65535, 0 and 1; the packet with 0 comes last.
+			var packets = FuAPackets(idrHeader, slice, 65535, 90000);
+			packets = new List<byte[]> { packets[0], packets[2], packets[1] };
+
+			bool keyFrame;
+			var frame = CompileFrame(packets, out keyFrame);
+
+			Assert.True(keyFrame);
+			Assert.Equal(ExpectedAccessUnit(idrHeader, slice), frame);
+		}
+
+		[Fact]
+		public void SetupReplyWithASingleServerPortIsParsed()
+		{
+			var response = new RTSPResponse();
+
+			Assert.True(response.Parse("RTSP/1.0 200 OK\r\nCSeq: 3\r\nSession: 12345678\r\n" +
+				"Transport: RTP/AVP;unicast;client_port=5000-5001;server_port=6970\r\n\r\n"));
+			Assert.Equal(6970, response.RTPRemotePort);
+		}
+
+		[Fact]
+		public void DescribeReplySplitAcrossTwoReadsIsAnsweredWithSetup()
+		{
+			const int port = 17185;
+			var listener = new TcpListener(IPAddress.Loopback, port);
+			listener.Start();
+			var requests = new List<string>();
+			var server = new Thread(() =>
+			{
+				try
+				{
+					using (var tcp = listener.AcceptTcpClient())
+					{
+						var stream = tcp.GetStream();
+						var buffer = new byte[4096];
+						string pending = string.Empty;
+						int read;
+						while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
+						{
+							// The client ends its lines with the platform's new line.
+							pending = (pending + Encoding.ASCII.GetString(buffer, 0, read)).Replace("\r\n", "\n");
+							int end;
+							while ((end = pending.IndexOf("\n\n", StringComparison.Ordinal)) >= 0)
+							{
+								string request = pending.Substring(0, end);
+								pending = pending.Substring(end + 2);
+								lock (requests) requests.Add(request.Split('\n')[0]);
+								string cseq = request.Split('\n').First(l => l.StartsWith("CSeq:")).Substring(5).Trim();
+								string reply = request.StartsWith("DESCRIBE")
+									? DescribeReply().Replace("CSeq: 2", "CSeq: " + cseq)
+									: "RTSP/1.0 200 OK\r\nCSeq: " + cseq + "\r\nPublic: OPTIONS, DESCRIBE, SETUP, PLAY, TEARDOWN\r\n\r\n";
+								var bytes = Encoding.ASCII.GetBytes(reply);
+								// The DESCRIBE reply comes in two TCP segments, split inside the session description.
+								int half = request.StartsWith("DESCRIBE") ? reply.IndexOf("\r\n\r\n") + 24 : bytes.Length;
+								stream.Write(bytes, 0, half);
+								if (half < bytes.Length)
+								{
+									Thread.Sleep(300);
+									stream.Write(bytes, half, bytes.Length - half);
+								}
+							}
+						}
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}) { IsBackground = true };
+			server.Start();
+
+			var client = new RtspClient("rtsp://127.0.0.1:" + port + "/cam1/live", port, new AutoResetEvent(false), new AutoResetEvent(false),
+				qualelia.OnvifLib.OnvifWSDL.Media.TransportProtocol.RTSP, "test", "H264", false, null, null, false, true);
+			try
+			{
+				client.Options();
+				client.Start();
+
+				Assert.True(SpinWait.SpinUntil(() => { lock (requests) return requests.Any(r => r.StartsWith("SETUP ")); }, 5000),
+					string.Join(" | ", requests));
+			}
+			finally
+			{
+				client.Close();
+				listener.Stop();
+			}
 		}
 	}
 }
