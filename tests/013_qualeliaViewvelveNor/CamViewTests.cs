@@ -450,6 +450,71 @@ namespace qualelia.Tests
                     AssertApart(dialog);
                 }
         }
+
+        // g6: mends of the viewer (tree selection, recorded ranges)
+
+        /// <summary>
+        /// Clearing the selection (as the scenario's start does) clears it on the tiles too; with no tile
+        /// the next-camera command does nothing.
+        /// </summary>
+        [Fact]
+        public void SelectionClearedOnTheTilesAndNextCameraWithoutTiles()
+        {
+            ICamView3 view;
+            using (Form form = CreateViewer(out view))
+            {
+                LiveCams(view);
+                var tree = Field<AATreeControl>(view, "aaTree");
+                tree.SelectAll();
+                tree.UnSelectAll();
+                Assert.All(Field<List<AALeaf>>(tree, "leafs"), leaf => Assert.False(leaf.Selected));
+                view.Dispose();
+            }
+            var plugin = new CamViewPlugin("MANAGER");
+            plugin.SetHost(new ViewerTestHost());
+            var empty = (CamView)plugin.CreateView("CamView");
+            using (var form = new Form { Size = new Size(800, 600) })
+            {
+                empty.MainControl.Dock = DockStyle.Fill;
+                form.Controls.Add(empty.MainControl);
+                form.Show();
+                Assert.Empty(Field<List<AALeaf>>(Field<AATreeControl>(empty, "aaTree"), "leafs"));
+                empty.SelectNextCameraHandler();
+                empty.SelectPrevCameraHandler();
+                empty.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Three tiles' recordings grouped into the time line's ranges: the second tile's recording, overlapping
+        /// the first's, is kept whole also when the third tile's recording is older.
+        /// </summary>
+        [Fact]
+        public void GroupedRecordingsKeepAMergedTilesRecording()
+        {
+            ICamView3 view;
+            using (Form form = CreateViewer(out view))
+            {
+                view.AddChannel(Cam1);
+                var cams = Field<System.Collections.ObjectModel.ObservableCollection<CamControl>>(view, "cams");
+                Assert.True(PlayerTestHelper.Until(() => cams.Count == 3, 5000), "no three tiles");
+                Field<AATreeControl>(view, "aaTree").SelectAll();
+                DateTime t0 = DateTime.Now.AddHours(-1);
+                Func<double, double, CCSegment[]> recorded = (from, to) => new[] { new CCSegment { Used = true,
+                    Begin = CCTimeConverter.ConvertToTimestamp(t0.AddMinutes(from)), End = CCTimeConverter.ConvertToTimestamp(t0.AddMinutes(to)) } };
+                var helper = new VideoSegmentsHelper((CamView)view);
+                helper.UpdateVideoSegments(cams[0].CamPlayer, recorded(2, 3), true);
+                helper.UpdateVideoSegments(cams[1].CamPlayer, recorded(2.5, 4), true);
+                helper.UpdateVideoSegments(cams[2].CamPlayer, recorded(0, 1), true);
+                var grouped = new ManualResetEventSlim();
+                helper.UpdateSelections(() => grouped.Set());
+                Assert.True(grouped.Wait(5000), "not grouped");
+                GroupedLineData selected, unselected;
+                helper.GetGroupedVideoSegments(out selected, out unselected);
+                Assert.Equal(new[] { t0.AddMinutes(4) }, selected.Ranges.Select(r => r.End).Where(end => end > t0.AddMinutes(1)).ToArray());
+                view.Dispose();
+            }
+        }
     }
 
     public class DialogFormTests
