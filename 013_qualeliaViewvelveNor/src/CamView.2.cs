@@ -325,7 +325,7 @@ namespace qualelia.View.velveNor
 			// A null id array removes every camera; an empty array removes none.
 			if (ids == null)
 			{
-				camlist = cams;
+				camlist = new List<CamControl>(cams);
 			}
 			else if (ids.Length != 0)
 			{
