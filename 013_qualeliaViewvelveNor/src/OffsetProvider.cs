@@ -27,6 +27,7 @@ namespace qualelia.View.velveNor
             if (info != null)
             {
                 provider.RemoveReference(info.Id);
+                info = null;
             }
 
             if (!this.bUseStaticOffset)
