@@ -451,8 +451,6 @@ namespace qualelia.Tests
                 }
         }
 
-        // g6: mends of the viewer (tree selection, recorded ranges)
-
         /// <summary>
         /// Clearing the selection (as the scenario's start does) clears it on the tiles too; with no tile
         /// the next-camera command does nothing.
@@ -513,6 +511,40 @@ namespace qualelia.Tests
                 helper.GetGroupedVideoSegments(out selected, out unselected);
                 Assert.Equal(new[] { t0.AddMinutes(4) }, selected.Ranges.Select(r => r.End).Where(end => end > t0.AddMinutes(1)).ToArray());
                 view.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Panic (control board button) pressed while the view holds no camera does nothing, and a
+        /// later press with a camera reaches its server.
+        /// </summary>
+        [Fact]
+        public void PanicWithoutCamerasLeavesLaterPanicWorking()
+        {
+            var plugin = new CamViewPlugin("MANAGER");
+            plugin.SetHost(new ViewerTestHost());
+            var view = (CamView)plugin.CreateView("CamView");
+            using (var form = new Form { Size = new Size(800, 600) })
+            {
+                try
+                {
+                    view.MainControl.Dock = DockStyle.Fill;
+                    form.Controls.Add(view.MainControl);
+                    form.Show();
+                    view.PanicModeOnHandler();
+
+                    view.AddChannel(Cam1);
+                    var cams = Field<System.Collections.ObjectModel.ObservableCollection<CamControl>>(view, "cams");
+                    Assert.True(PlayerTestHelper.Until(() => cams.Count == 1, 5000), "no tile");
+                    lock (server.Server.State.Lock)
+                        server.Server.State.Commands.Clear();
+                    view.PanicModeOnHandler();
+                    Assert.True(PlayerTestHelper.Until(() => { lock (server.Server.State.Lock) return server.Server.State.Commands.Any(c => c.CommandId == (int)CommandID.PanicMode); }, 15000), "no panic command reached the server");
+                }
+                finally
+                {
+                    view.Dispose();
+                }
             }
         }
     }
