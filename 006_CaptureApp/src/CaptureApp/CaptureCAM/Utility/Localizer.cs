@@ -166,7 +166,10 @@ namespace qualelia.CaptureCAM.Utility
 			// Exits only when this instance still holds the monitor, so a prior Unlock followed by
 			// Dispose does not exit twice.
 			if (bLocked)
+			{
 				System.Threading.Monitor.Exit(o);
+				bLocked = false;
+			}
 		}
 		public void Unlock()
 		{
