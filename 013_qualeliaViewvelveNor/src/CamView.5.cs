@@ -870,7 +870,7 @@ namespace qualelia.View.velveNor
             {
                 // Only the first offered data format is checked for a ChannelDragObject.
                 var item = dataObject.GetData(formats[0]);
-                if (typeof(ChannelDragObject).IsAssignableFrom(item.GetType()))
+                if (item != null && typeof(ChannelDragObject).IsAssignableFrom(item.GetType()))
                 {
                     cdrag = (ChannelDragObject) item;
                 }
