@@ -366,10 +366,9 @@ namespace qualelia.View.velveNor
 
         public bool Equals(TriggerSettings s)
         {
-            // Only the channel id, the flank and the value take part. Because Value is compared
-            // with ==, a NaN value is never equal, so two digital settings always count as
-            // different.
-            return Flank == s.Flank && Value == s.Value && Id == s.Id;
+            // Only the channel id, the flank and the value take part. double.Equals treats NaN as
+            // equal to NaN, so two digital settings with the same flank and id are equal.
+            return Flank == s.Flank && Value.Equals(s.Value) && Id == s.Id;
         }
         
         //used for display only!
