@@ -549,9 +549,9 @@ namespace qualelia.View.velveNor {
             string name = string.Empty;
             if (layouts != null)
             {
-                // TryGetValue sets name to null for an unknown id. So an unknown id returns null
-                // when layouts exist, and an empty string only when there is no layout list.
-                layouts.TryGetValue(id, out name);
+                // TryGetValue sets name to null for an unknown id, so it is reset to empty.
+                if (!layouts.TryGetValue(id, out name))
+                    name = string.Empty;
             }
             return name;
         }
