@@ -610,7 +610,7 @@ namespace qualelia.View.velveNor
 			// The bound covers all four arrays, so a layout and a command list of different
 			// lengths cannot index past any of them. Slots marked "NOT_USED" keep an existing cam
 			// and its current source.
-			for (int i = 0; i < scenarioNewCams.Length && i < channels.Length && i < ids.Length && i < scenarioAtTimer.Length; i++)
+			for (int i = 0; i < scenarioNewCams.Length && (channels == null || i < channels.Length) && i < ids.Length && i < scenarioAtTimer.Length; i++)
 			{
 				if (ids[i] != "NOT_USED")
 					scenarioNewCams[i].SetCamInfo(channels != null ? channels[i] : null, ids[i], true);
