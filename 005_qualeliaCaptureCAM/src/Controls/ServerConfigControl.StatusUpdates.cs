@@ -139,7 +139,7 @@ namespace qualelia.CaptureCAM.Controls
 	        // A form still being created counts as shown, so a second one is not started on top of
 	        // it.
 	        if (SplashScreenManager.FormInPendingState)
-	            return;//issue 4537 don't show another waitform
+	            return;// don't show another waitform
 	        SplashScreenManager.ShowDefaultWaitForm(Resources.Progress_PleaseWait, message);
 	    }
 
