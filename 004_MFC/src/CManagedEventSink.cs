@@ -15,12 +15,12 @@ internal class CManagedEventSink : ICCExportProgress
 
     unsafe void OnStatusChanged(object sender, EventArgs e)
     {
-        Module1.FireStatusChanged(pActiveX);
+        GlobalFunctions.FireStatusChanged(pActiveX);
     }
 
     unsafe void OnStatusChangedEx(object sender, CCStatusChangedEventArgs e)
     {
-        Module1.FireStatusChangedEx(pActiveX);
+        GlobalFunctions.FireStatusChangedEx(pActiveX);
     }
 
     unsafe void OnMouseDown(object sender, MouseEventArgs e)
@@ -29,11 +29,11 @@ internal class CManagedEventSink : ICCExportProgress
         // left-button events.
         if ((e.Button & MouseButtons.Right) != 0)
         {
-            Module1.FireMouseRDown(pActiveX, e.X, e.Y);
+            GlobalFunctions.FireMouseRDown(pActiveX, e.X, e.Y);
         }
         else
         {
-            Module1.FireMouseLDown(pActiveX, e.X, e.Y);
+            GlobalFunctions.FireMouseLDown(pActiveX, e.X, e.Y);
         }
     }
 
@@ -41,32 +41,32 @@ internal class CManagedEventSink : ICCExportProgress
     {
         if ((e.Button & MouseButtons.Right) != 0)
         {
-            Module1.FireMouseRUp(pActiveX, e.X, e.Y);
+            GlobalFunctions.FireMouseRUp(pActiveX, e.X, e.Y);
         }
         else
         {
-            Module1.FireMouseLUp(pActiveX, e.X, e.Y);
+            GlobalFunctions.FireMouseLUp(pActiveX, e.X, e.Y);
         }
     }
 
     unsafe void OnMouseMove(object sender, MouseEventArgs e)
     {
         // Moves are forwarded whatever buttons are held.
-        Module1.FireMouseMove(pActiveX, e.X, e.Y);
+        GlobalFunctions.FireMouseMove(pActiveX, e.X, e.Y);
     }
 
     unsafe void OnCommandCompleted(object sender, EventArgs e)
     {
-        Module1.FireCommandCompleted(pActiveX);
+        GlobalFunctions.FireCommandCompleted(pActiveX);
     }
 
     unsafe void OnRedrawOverlay(object sender, EventArgs e)
     {
-        Module1.FireRedrawOverlay(pActiveX);
+        GlobalFunctions.FireRedrawOverlay(pActiveX);
     }
 
     unsafe void OnExportFileDeleted(object sender, EventArgs e)
     {
-        Module1.FireExportFileDeleted(pActiveX);
+        GlobalFunctions.FireExportFileDeleted(pActiveX);
     }
 }

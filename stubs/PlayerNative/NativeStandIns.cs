@@ -1,6 +1,6 @@
 // Stand-ins for native parts of the player's DirectShow side (C++ in the product, not here): the
 // live and replay source filters and the MP4 muxer the stream sinks hold pointers to, and the few
-// native helper functions (Module1) that managed code calls. Plain stand-ins that let the player run.
+// native helper functions (GlobalFunctions) that managed code calls. Plain stand-ins that let the player run.
 using System;
 using System.Runtime.InteropServices;
 using qualelia.CaptureCAM;
@@ -33,7 +33,7 @@ namespace qualelia.CaptureCAM.Filters.mp4.muxer
 }
 
 /// <summary>Native helper functions called from managed code.</summary>
-internal static partial class Module1
+internal static partial class GlobalFunctions
 {
     /// <summary>Frees native memory of a frame buffer.</summary>
     internal static unsafe void jld(void* p)

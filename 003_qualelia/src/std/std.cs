@@ -14,12 +14,12 @@ namespace std
     {
         public unsafe static void Copy(exception_ptr* destination, exception_ptr* source)
         {
-            Module1.__ExceptionPtrCopy(destination, source);
+            GlobalFunctions.__ExceptionPtrCopy(destination, source);
         }
 
         public unsafe static void Destroy(exception_ptr* ptr)
         {
-            Module1.__ExceptionPtrDestroy(ptr);
+            GlobalFunctions.__ExceptionPtrDestroy(ptr);
         }
     }
 }
@@ -88,7 +88,7 @@ namespace msclr.interop
 
         private unsafe void ReleaseBuffer()
         {
-            Module1.ask(_ptr);
+            GlobalFunctions.ask(_ptr);
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -96,7 +96,7 @@ namespace msclr.interop
         {
             if (disposing)
             {
-                unsafe {Module1.ask(_ptr);}
+                unsafe {GlobalFunctions.ask(_ptr);}
             }
             else
             {

@@ -3,7 +3,7 @@ using qualelia.Capture.Encoders;
 using qualelia.CaptureCAM;
 using qualelia.Logging;
 using Cvb;
-using static Module1;
+using static GlobalFunctions;
 
 namespace qualelia.Capture.GigE
 {

@@ -8,7 +8,7 @@ using qualelia.CaptureCAM;
 using qualelia.CaptureCAM.Utility;
 using qualelia.Logging;
 using qualelia.Capture.Encoders;
-using static Module1;
+using static GlobalFunctions;
 
 namespace qualelia.Capture.GigE
 {

@@ -39,7 +39,7 @@ namespace qualelia.Capture.GigE
             }
             catch (Exception ex)
             {
-                Module1.LogDiscoveryException(ex);
+                GlobalFunctions.LogDiscoveryException(ex);
             }
             finally
             {

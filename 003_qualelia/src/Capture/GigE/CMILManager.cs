@@ -613,7 +613,7 @@ namespace qualelia.Capture.GigE
         private unsafe bool AllocDigitizers(ref string errorMsg)
         {
             System.Text.StringBuilder info = new System.Text.StringBuilder("");
-            CamCount = (int)Module1.MsysInquire(milSystem, 2004L, 0);
+            CamCount = (int)GlobalFunctions.MsysInquire(milSystem, 2004L, 0);
             qualeliaLogger.LogFormat(Level.Info, "Found {0} digitizers on the system.", CamCount);
 
             // With the slots fixed at 8, any digitizers beyond the eighth are never used.

@@ -5,7 +5,7 @@ using qualelia.Capture.Encoders;
 using qualelia.CaptureCAM;
 using qualelia.Logging;
 using PvDotNet;
-using static Module1;
+using static GlobalFunctions;
 
 namespace qualelia.Capture.GigE
 {

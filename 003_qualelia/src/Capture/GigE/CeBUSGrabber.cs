@@ -14,7 +14,7 @@ using qualelia.Capture.Encoders;
 using qualelia.Logging;
 using qualelia.Utility;
 using PvDotNet;
-using static Module1;
+using static GlobalFunctions;
 
 namespace qualelia.Capture.GigE
 {

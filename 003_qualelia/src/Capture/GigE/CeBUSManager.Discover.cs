@@ -27,7 +27,7 @@ namespace qualelia.Capture.GigE
                             PvDeviceInfo di = pvInterface.GetDeviceInfo(i);
                             if (di.Type != PvDeviceInfoType.GEV)
                                 continue;
-                            GigEStats stats = Module1.ProcessDeviceInfo(di as PvDeviceInfoGEV, pvInterface.UniqueID);
+                            GigEStats stats = GlobalFunctions.ProcessDeviceInfo(di as PvDeviceInfoGEV, pvInterface.UniqueID);
                             if (stats != null)
                                 found.Add(stats);
                         }
@@ -42,7 +42,7 @@ namespace qualelia.Capture.GigE
             }
             catch (Exception ex)
             {
-                Module1.LogEBUSDiscoveryException(ex);
+                GlobalFunctions.LogEBUSDiscoveryException(ex);
             }
             finally
             {

@@ -11,7 +11,7 @@ namespace qualelia.Capture.GigE
         /// </summary>
         public unsafe Job()
         {
-            m_handle = Module1.CreateKillOnCloseJobObject(out m_bIsProcessInJob);
+            m_handle = GlobalFunctions.CreateKillOnCloseJobObject(out m_bIsProcessInJob);
         }
     }
 }

@@ -22,8 +22,8 @@ namespace qualelia.Capture.GigE
         public unsafe int AssignProcessToJob(void* procHandle)
         {
             int err = 0;
-            if (Module1.AssignProcessToJobObject(m_handle, procHandle) == 0)
-                err = (int)Module1.GetLastError();
+            if (GlobalFunctions.AssignProcessToJobObject(m_handle, procHandle) == 0)
+                err = (int)GlobalFunctions.GetLastError();
             return err;
         }
 
@@ -36,7 +36,7 @@ namespace qualelia.Capture.GigE
                 {
                     // Important: call dtor only once !
                     m_disposed = true;
-                    unsafe {Module1.CloseHandle(m_handle);}
+                    unsafe {GlobalFunctions.CloseHandle(m_handle);}
                     m_handle = null;
                 }
             }
@@ -44,7 +44,7 @@ namespace qualelia.Capture.GigE
 
         private unsafe void Close()
         {
-            Module1.CloseHandle(m_handle);
+            GlobalFunctions.CloseHandle(m_handle);
             m_handle = null;
         }
 

@@ -290,7 +290,7 @@ namespace qualelia.CaptureCAM
             /// <summary>
             /// Indicate if image adjustment is supported by the current display mode. They are supported only for PLANAR (YUV) output modes.
             /// </summary>
-            public unsafe bool IsImageAdjustmentSupported => Module1.cds_is_image_adjustment(graph);
+            public unsafe bool IsImageAdjustmentSupported => GlobalFunctions.cds_is_image_adjustment(graph);
 
             /// <summary>
             /// The video rotation. The rotation angle can be:  0 (no rotation), 90, 180 or 270 degree. 
@@ -304,7 +304,7 @@ namespace qualelia.CaptureCAM
                     // current flip, and only once a graph exists.
                     iRotation = value;
                     if (graph != null)
-                        Module1.cds_set_orientation(graph, value, bFlip);
+                        GlobalFunctions.cds_set_orientation(graph, value, bFlip);
                 }
             }
 
@@ -319,7 +319,7 @@ namespace qualelia.CaptureCAM
                 {
                     bFlip = value;
                     if (graph != null)
-                        Module1.cds_set_orientation(graph, iRotation, value);
+                        GlobalFunctions.cds_set_orientation(graph, iRotation, value);
                 }
             }
 

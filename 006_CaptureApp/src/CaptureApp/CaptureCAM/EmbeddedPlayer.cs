@@ -30,17 +30,17 @@ namespace qualelia.CaptureCAM
 
         unsafe protected override CDSGraphManager* CreateGraphManager()
         {
-            CEmbeddedDSGraphManager* graph = (CEmbeddedDSGraphManager*)global::Module1.@new(1232ul);
+            CEmbeddedDSGraphManager* graph = (CEmbeddedDSGraphManager*)global::GlobalFunctions.@new(1232ul);
             try
             {
                 if (graph != null)
-                    return (CDSGraphManager*)global::Module1.ConstructEmbeddedGraphManager(graph, this);
+                    return (CDSGraphManager*)global::GlobalFunctions.ConstructEmbeddedGraphManager(graph, this);
                 else
                     return null;
             }
             catch (Exception)
             {
-                global::Module1.delete(graph, 1232ul);
+                global::GlobalFunctions.delete(graph, 1232ul);
                 throw;
             }
         }

@@ -34,13 +34,13 @@ namespace qualelia.CaptureCAM.NoRecordsFrames
         {
             if (pData != null)
             {
-                Module1.jld(pData);
+                GlobalFunctions.jld(pData);
             }
             pData = null;
 
             if (pPFrameData != null)
             {
-                Module1.jld(pPFrameData);
+                GlobalFunctions.jld(pPFrameData);
             }
             pPFrameData = null;
             alFrames.Clear();

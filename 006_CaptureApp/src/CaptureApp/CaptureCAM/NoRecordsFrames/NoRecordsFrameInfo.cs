@@ -3,7 +3,7 @@ using System;
 namespace qualelia.CaptureCAM.NoRecordsFrames
 {
     /// <summary>
-    /// Owns the native Data buffer; Dispose releases it through Module1.jld and nulls the pointer
+    /// Owns the native Data buffer; Dispose releases it through GlobalFunctions.jld and nulls the pointer
     /// so a second Dispose does nothing.
     /// </summary>
     class NoRecordsFrameInfo : IDisposable
@@ -31,7 +31,7 @@ namespace qualelia.CaptureCAM.NoRecordsFrames
             // Nulled after release so the same pointer is never handed to jld twice.
             if (Data != null)
             {
-                Module1.jld(Data);
+                GlobalFunctions.jld(Data);
                 Data = null;
             }
 		}

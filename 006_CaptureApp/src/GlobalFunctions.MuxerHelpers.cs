@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-internal unsafe partial class Module1
+internal unsafe partial class GlobalFunctions
 {
     internal static int EnsureMinBuffers(CaptureApp.CaptureCAM.Filters.mp4.muxer.MuxInput* input, _AllocatorProperties* pProps)
     {

@@ -9,7 +9,7 @@ using CaptureApp.CaptureCAM.Filters;
 using CaptureApp.CaptureCAM.Filters.mp4;
 using CaptureApp.CaptureCAM.Filters.mp4.demux;
 
-internal partial class Module1 {
+internal partial class GlobalFunctions {
     /// <summary>
     /// Releases whatever the exception_ptr at self holds, through the runtime helper rather than by
     /// clearing the field.

@@ -5,7 +5,7 @@ using System.Text;
 using qualelia.Capture.GigE;
 using qualelia.Logging;
 
-internal partial class Module1
+internal partial class GlobalFunctions
 {
     #region user-defined code
 

@@ -7,7 +7,7 @@ using CibaSchedule =
 using CAdvisePacket =
     CaptureApp.CaptureCAM.Filters.CibaSchedule.CAdvisePacket;
 
-internal partial class Module1
+internal partial class GlobalFunctions
 {
     /// <summary>
     /// The packet's first 8 bytes hold the link to the next packet, and *list is the head slot.

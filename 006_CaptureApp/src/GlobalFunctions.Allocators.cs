@@ -7,7 +7,7 @@ using System.Security;
 using System.Threading;
 using Microsoft.Win32;
 
-internal partial class Module1
+internal partial class GlobalFunctions
 {
     /// <summary>
     /// Copies the range [_First, _Last) of callback item pointers to _Dest and returns the pointer

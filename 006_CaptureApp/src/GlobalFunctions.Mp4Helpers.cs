@@ -1,4 +1,4 @@
-internal partial class Module1
+internal partial class GlobalFunctions
 {
     internal static unsafe CaptureApp.CaptureCAM.Filters.mp4.qualeliaBlackFrame*** PassThroughBlackFrameRef(CaptureApp.CaptureCAM.Filters.mp4.qualeliaBlackFrame*** _Arg) { return _Arg; }
     internal static unsafe CaptureApp.CaptureCAM.Filters.mp4.hs* AsHsPointer(CaptureApp.CaptureCAM.Filters.mp4.hs* _Arg) { return _Arg; }
