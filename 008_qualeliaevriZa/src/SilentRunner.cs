@@ -4,12 +4,12 @@ namespace qualelia.evriZa
 	{
 		public static void CreateSupportFile()
 		{
-			using (Form1 form1 = new Form1())
+			using (SupportFileForm supportFileForm = new SupportFileForm())
 			{
 				// Custom path is only set when setting the last path returns false.
-				if (!form1.SetLastPath())
+				if (!supportFileForm.SetLastPath())
 				{
-					form1.SetCustomPath();
+					supportFileForm.SetCustomPath();
 				}
 			}
 		}

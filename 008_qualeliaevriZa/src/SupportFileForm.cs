@@ -11,7 +11,7 @@ namespace qualelia.evriZa
 	/// The support-file window: packs the Manager's log folder (below the user's application data) into a time-stamped zip file, in the folder
 	/// used last time or in one the user picks.
 	/// </summary>
-	public class Form1 : Form
+	public class SupportFileForm : Form
 	{
 		private const string RegistryKey = "Software\\qualelia\\garreNix-CAM\\evriZa";
 		private const string LastPathValue = "LastPath";
