@@ -186,7 +186,7 @@ namespace qualelia.Tests
         public void ManagerStartsTheGrabberProcessWhichValidatesTheCamera()
         {
             const int port = 19866;
-            ulong macId = (ulong)HelperClass.MACStringToInt64(CameraMac);
+            ulong macId = (ulong)MacAddressHelper.MACStringToInt64(CameraMac);
             string exe = CGrabberWrapper.GrabberExecutable;
             int basePort = GrabberCoreToProcessParams.GrabberC2PControlBasePort, range = GrabberCoreToProcessParams.GrabberC2PControlPortRange;
             CGrabberWrapper.GrabberExecutable = typeof(StatusViewModel).Assembly.Location;

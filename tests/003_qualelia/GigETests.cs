@@ -133,7 +133,7 @@ namespace qualelia.Tests
         {
             var config = new CGigECamSourceConfig();
             config.ActiveGigESDK = GigESDK.eBUS;
-            config.CameraMAC = (ulong)HelperClass.MACStringToInt64(CameraMac);
+            config.CameraMAC = (ulong)MacAddressHelper.MACStringToInt64(CameraMac);
             config.CameraName = "Cam 1";
             config.Dataformat = CameraSettingsFile(width);
             config.UpdateDigitizerConfiguration();
@@ -164,7 +164,7 @@ namespace qualelia.Tests
         public void ManagerStartsAGrabberProcessThatDeliversEncodedFramesToSharedMemory()
         {
             const int port = 19862;
-            ulong macId = (ulong)HelperClass.MACStringToInt64(CameraMac);
+            ulong macId = (ulong)MacAddressHelper.MACStringToInt64(CameraMac);
             string exe = CGrabberWrapper.GrabberExecutable;
             int basePort = GrabberCoreToProcessParams.GrabberC2PControlBasePort, range = GrabberCoreToProcessParams.GrabberC2PControlPortRange;
             CGrabberWrapper.GrabberExecutable = typeof(StatusViewModel).Assembly.Location;
@@ -225,7 +225,7 @@ namespace qualelia.Tests
         [Fact]
         public void GrabberValidationReportsAWidthTheEncoderRefuses()
         {
-            ulong macId = (ulong)HelperClass.MACStringToInt64(CameraMac);
+            ulong macId = (ulong)MacAddressHelper.MACStringToInt64(CameraMac);
             using (var context = NewContext(macId))
             using (var wrapper = new CeBUSGrabberWrapper(CameraData(), 0))
             {
@@ -254,11 +254,11 @@ namespace qualelia.Tests
             File.WriteAllText(settings, "# GenApi persistence file\nPixelFormat\tRGB8\nWidth\t320\nGevCurrentIPAddress\t1\n");
             var config = CameraConfig(320);
             config.ActiveGigESDK = GigESDK.CVB;
-            config.CameraMAC = (ulong)HelperClass.MACStringToInt64(cvbMac);
+            config.CameraMAC = (ulong)MacAddressHelper.MACStringToInt64(cvbMac);
             config.Dataformat = settings;
             config.UpdateDigitizerConfiguration();
 
-            ulong macId = (ulong)HelperClass.MACStringToInt64(cvbMac);
+            ulong macId = (ulong)MacAddressHelper.MACStringToInt64(cvbMac);
             bool autoInstall = System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall;
             System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
             CVBContext newContext;

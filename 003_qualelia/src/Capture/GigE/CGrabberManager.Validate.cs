@@ -40,7 +40,7 @@ namespace qualelia.Capture.GigE
                             if (w.DeviceNumber == gigEConfig.DeviceNumber)
                             {
                                 wrapper = w;
-                                gigEConfig.CameraMAC = (ulong)HelperClass.MACStringToInt64(w.MACAddress);
+                                gigEConfig.CameraMAC = (ulong)MacAddressHelper.MACStringToInt64(w.MACAddress);
                                 break;
                             }
                         }
@@ -48,7 +48,7 @@ namespace qualelia.Capture.GigE
                 }
                 if (wrapper == null)
                 {
-                    CGigEManager.LogValidationAttempt(string.Format(Localizer.GetString("GigE_Error_MACNotFound"), HelperClass.Int64ToMACString((long)mac)), callback);
+                    CGigEManager.LogValidationAttempt(string.Format(Localizer.GetString("GigE_Error_MACNotFound"), MacAddressHelper.Int64ToMACString((long)mac)), callback);
                     return reply;
                 }
                 if (dictGrabberValidating.ContainsKey(mac) && dictGrabberValidating[mac])
@@ -116,7 +116,7 @@ namespace qualelia.Capture.GigE
                     return;
                 foreach (GigEStats device in found)
                 {
-                    ulong mac = (ulong)HelperClass.MACStringToInt64(device.MACAddress);
+                    ulong mac = (ulong)MacAddressHelper.MACStringToInt64(device.MACAddress);
                     if (mac == 0 || grabbers.ContainsKey(mac))
                         continue;
                     grabbers[mac] = create(device, grabbers.Count);

@@ -41,7 +41,7 @@ namespace qualelia.Capture.GigE
             width = (int)MilRuntime.MdigInquire(milDigitizer, MilRuntime.M_SIZE_X);
             height = (int)MilRuntime.MdigInquire(milDigitizer, MilRuntime.M_SIZE_Y);
             CameraMAC = (ulong)MilRuntime.MdigInquire(milDigitizer, MilRuntime.M_GC_MAC_ADDRESS);
-            camMACStr = HelperClass.Int64ToMACString((long)CameraMAC);
+            camMACStr = MacAddressHelper.Int64ToMACString((long)CameraMAC);
             camVendor = "Matrox";
             camModel = "GigE digitizer";
             HasError = false;

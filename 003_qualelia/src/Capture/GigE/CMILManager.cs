@@ -141,7 +141,7 @@ namespace qualelia.Capture.GigE
                         //no usable camera MAC, take the one of the configured device
                         if (index < 0 || index >= MILGrabbers.Length)
                         {
-                            CGigEManager.LogValidationAttempt(string.Format(Localizer.GetString("GigE_Error_MACNotFound"), HelperClass.Int64ToMACString((long)gigEConfig.CameraMAC)), callback);
+                            CGigEManager.LogValidationAttempt(string.Format(Localizer.GetString("GigE_Error_MACNotFound"), MacAddressHelper.Int64ToMACString((long)gigEConfig.CameraMAC)), callback);
                             reply.Status = GigEValidationStatus.CameraNotAvailable;
                             return reply;
                         }
@@ -180,7 +180,7 @@ namespace qualelia.Capture.GigE
                         {
                             if (bHasNonError)
                             {
-                                CGigEManager.LogValidationAttempt(string.Format(Localizer.GetString("GigE_Error_MACNotFound"), HelperClass.Int64ToMACString((long)gigEConfig.CameraMAC)), callback);
+                                CGigEManager.LogValidationAttempt(string.Format(Localizer.GetString("GigE_Error_MACNotFound"), MacAddressHelper.Int64ToMACString((long)gigEConfig.CameraMAC)), callback);
                             }
                             reply.Status = GigEValidationStatus.CameraNotAvailable;
                             return reply;
@@ -189,7 +189,7 @@ namespace qualelia.Capture.GigE
                     CMILGrabber grabber = MILGrabbers[index];
                     if (grabber == null)
                     {
-                        CGigEManager.LogValidationAttempt(string.Format(Localizer.GetString("GigE_Error_MACNotFound"), HelperClass.Int64ToMACString((long)gigEConfig.CameraMAC)), callback);
+                        CGigEManager.LogValidationAttempt(string.Format(Localizer.GetString("GigE_Error_MACNotFound"), MacAddressHelper.Int64ToMACString((long)gigEConfig.CameraMAC)), callback);
                         reply.Status = GigEValidationStatus.CameraNotAvailable;
                         return reply;
                     }

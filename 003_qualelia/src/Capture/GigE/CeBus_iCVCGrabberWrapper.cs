@@ -52,7 +52,7 @@ namespace qualelia.Capture.GigE
             this.camIPStr = device.IPAddress;
             this.camMACStr = device.MACAddress;
             this.camName = device.CameraUsername;
-            this.macId = (ulong)HelperClass.MACStringToInt64(device.MACAddress);
+            this.macId = (ulong)MacAddressHelper.MACStringToInt64(device.MACAddress);
             this.winProcess = null;
             this.grabberC2PControlService = null;
             // -1 until Validate stores the configured id.

@@ -4,7 +4,7 @@ using System.ServiceModel;
 
 namespace qualelia.Capture.GigE
 {
-    public class HelperClass
+    public class MacAddressHelper
     {
         public static long MACStringToInt64(string inMacAddress)
         {
