@@ -666,14 +666,14 @@ internal partial class GlobalFunctions
     /// Used when cleanup after a failed load throws too; both exceptions are kept in the new one.
     /// </summary>
     internal static void ThrowNestedLoadException(Exception innerException, Exception nestedException) => 
-        throw new d.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
 
-    internal static void ThrowModuleLoadException(string errorMessage) => throw new d.ModuleLoadException(errorMessage);
+    internal static void ThrowModuleLoadException(string errorMessage) => throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
 
     internal static void ThrowModuleLoadException(string errorMessage, Exception innerException) => 
-        throw new d.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
 
-    internal static void RegisterUnloadHandler(EventHandler handler) => d.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+    internal static void RegisterUnloadHandler(EventHandler handler) => CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
 
     /// <summary>
     /// True only while the recorded native DLL entry reason is above 1.
@@ -701,13 +701,13 @@ internal partial class GlobalFunctions
 
     internal static void ClearExitFlag() => fli = false;
 
-    internal static void ResetLoadProgress() => flj = d.Progress.NotStarted;
+    internal static void ResetLoadProgress() => flj = CrtImplementationDetails.Progress.NotStarted;
 
-    internal static void ResetUnloadProgress() => fkz = d.Progress.NotStarted;
+    internal static void ResetUnloadProgress() => fkz = CrtImplementationDetails.Progress.NotStarted;
 
-    internal static void ResetRegistrationProgress() => fll = d.Progress.NotStarted;
+    internal static void ResetRegistrationProgress() => fll = CrtImplementationDetails.Progress.NotStarted;
 
-    internal static void ResetBootProgress() => flb = d.Progress.NotStarted;
+    internal static void ResetBootProgress() => flb = CrtImplementationDetails.Progress.NotStarted;
 
     [SecuritySafeCritical]
     internal static unsafe void SetAppDomainLoadFailure(d.LanguageSupport* self)

@@ -2,7 +2,7 @@ using System;
 using System.Security;
 using System.Runtime.Serialization;
 
-namespace d
+namespace CrtImplementationDetails
 {
     /// <summary>
     /// Typical exception class. Take this and change it into whatever.
