@@ -127,6 +127,10 @@ namespace RenviMex
             {
                 AutodetectLocalIp();
             }
+            else
+            {
+                LocalIp = localEndPoint.Address;
+            }
         }
 
         /// <summary>
@@ -175,6 +179,10 @@ namespace RenviMex
             if (localEndPoint == null)
             {
                 AutodetectLocalIp();
+            }
+            else
+            {
+                LocalIp = localEndPoint.Address;
             }
         }
 
