@@ -232,10 +232,10 @@ namespace qualelia.View.velveNor
                     xmlOut.WriteStartElement("ButtonActionPars");
                     for (int i = 0; i < parList.Count; i++)
                     {
-                        xmlOut.WriteStartElement("ButtonActionPar");
                         AxisButtonActionConfigSetting.AxisButtonActionConfigSettingPar par = parList[i];
                         if (par != null)
                         {
+                            xmlOut.WriteStartElement("ButtonActionPar");
                             bool supportsXml = par.ParameterObject != null && par.ParameterObject.HasXmlWriter;
                             XmlHelper.AddElement(xmlOut, "ParType", par.ParType);
                             XmlHelper.AddElement(xmlOut, "ParIndex", par.ParIndex);

@@ -452,6 +452,36 @@ namespace qualelia.Tests
         }
 
         /// <summary>
+        /// Settings whose jog dial button holds a null parameter entry save to XML and load back: the
+        /// button's other parameter, the keypad's button and the view's next element keep their places.
+        /// </summary>
+        [Fact]
+        public void SettingsWithANullButtonParameterLoadBack()
+        {
+            var settings = new CamViewSettings();
+            var jog = settings.AxisButtonActionConfigSetting.AddSetting(AxisDevices.JogDial, (int)JogDialButton.Next, 1);
+            jog.AddPar(1, null, (int)AxisButtonActionParameterTypes.NoWriterActionData, null);
+            jog.ParList.Add(null);
+            settings.AxisButtonActionConfigSetting.AddSetting(AxisDevices.Keypad, (int)KeyPadButton.One, 1);
+            var text = new StringWriter();
+            using (var xmlOut = new System.Xml.XmlTextWriter(text))
+            {
+                xmlOut.WriteStartElement("CamView");
+                settings.SaveToXml(xmlOut);
+                xmlOut.WriteElementString("TimeLine", "");
+                xmlOut.WriteEndElement();
+            }
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml(text.ToString());
+            Assert.NotNull(doc.DocumentElement["TimeLine"]);
+            var loaded = new CamViewSettings();
+            loaded.LoadFromXml(doc.DocumentElement, null);
+            var jogLoaded = Assert.Single(loaded.AxisButtonActionConfigSetting.JogDialSettings);
+            Assert.Equal(new[] { 1 }, jogLoaded.ParList.Select(par => par.ParIndex).ToArray());
+            Assert.Equal((int)KeyPadButton.One, Assert.Single(loaded.AxisButtonActionConfigSetting.KeyPadSettings).ButtonIndex);
+        }
+
+        /// <summary>
         /// Clearing the selection (as the scenario's start does) clears it on the tiles too; with no tile
         /// the next-camera command does nothing.
         /// </summary>
