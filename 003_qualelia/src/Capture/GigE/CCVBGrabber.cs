@@ -654,24 +654,28 @@ namespace qualelia.Capture.GigE
                 {
                     var vstr = System.Text.RegularExpressions.Regex.Match(pixelFmt, @"\d+").Value;
                     runningConfig.BandSize = int.Parse(vstr);
+                    runningConfig.EncConfig.BayerCtrlFlag = Encoders.BayerGrid.GR;
                 }
                 else if (pixelFmt == "BayerRG8" || pixelFmt == "BayerRG10" || pixelFmt == "BayerRG12" ||
                             pixelFmt == "BayerRG10Packed" || pixelFmt == "BayerRG12Packed" || pixelFmt == "BayerRG16")
                 {
                     var vstr = System.Text.RegularExpressions.Regex.Match(pixelFmt, @"\d+").Value;
                     runningConfig.BandSize = int.Parse(vstr);
+                    runningConfig.EncConfig.BayerCtrlFlag = Encoders.BayerGrid.RG;
                 }
                 else if (pixelFmt == "BayerGB8" || pixelFmt == "BayerGB10" || pixelFmt == "BayerGB12" ||
                             pixelFmt == "BayerGB10Packed" || pixelFmt == "BayerGB12Packed" || pixelFmt == "BayerGB16")
                 {
                     var vstr = System.Text.RegularExpressions.Regex.Match(pixelFmt, @"\d+").Value;
                     runningConfig.BandSize = int.Parse(vstr);
+                    runningConfig.EncConfig.BayerCtrlFlag = Encoders.BayerGrid.GB;
                 }
                 else if (pixelFmt == "BayerBG8" || pixelFmt == "BayerBG10" || pixelFmt == "BayerBG12" ||
                             pixelFmt == "BayerBG10Packed" || pixelFmt == "BayerBG12Packed" || pixelFmt == "BayerBG16")
                 {
                     var vstr = System.Text.RegularExpressions.Regex.Match(pixelFmt, @"\d+").Value;
                     runningConfig.BandSize = int.Parse(vstr);
+                    runningConfig.EncConfig.BayerCtrlFlag = Encoders.BayerGrid.BG;
                 }
             }
 
