@@ -663,5 +663,33 @@ namespace qualelia.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// A wait form started off the UI thread (the configuration's IServiceMonitor, as a worker loading or saving
+        /// calls it) is shown on the UI thread with its message.
+        /// </summary>
+        [Fact]
+        public void WaitFormStartedOffTheUiThreadIsShown()
+        {
+            var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+            using (var form = new Form())
+            {
+                var control = new qualelia.CaptureCAM.Controls.ServerConfigControl(configVm) { Dock = DockStyle.Fill };
+                form.Controls.Add(control);
+                form.Show();
+                Application.DoEvents();
+                Task start = Task.Run(() => control.StartWaitForLoading());
+                try
+                {
+                    Assert.True(PlayerTestHelper.Until(() => start.IsCompleted, 10000), "starting the wait form did not end");
+                    Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.Controls.OfType<DevExpress.XtraWaitForm.ProgressPanel>().Any(p => p.Description == Resources.CameraConfiguration_Loading));
+                }
+                finally
+                {
+                    control.StopWaitForm();
+                    Application.DoEvents();
+                }
+            }
+        }
     }
 }

@@ -122,20 +122,18 @@ namespace qualelia.CaptureCAM.Controls
 
 	    private void ShowWaitingForm(string message)
 	    {
-	        // The flag is claimed before marshalling to the UI thread, so the re-entrant call from
-	        // SafeInvoke finds it already set and returns; only one wait form is requested until
-	        // StopWaitForm resets the flag to 0.
-	        if (Interlocked.Exchange(ref iWaitingFormDisplay, 1) != 0)
-	            return;
 	        bool ret;
-	        // Off the UI thread this re-enters ShowWaitingForm on the UI thread, where the flag is
-	        // already 1, so that call returns at once and the form is never shown from either
-	        // thread.
+	        // Off the UI thread this re-runs ShowWaitingForm on the UI thread and returns here; ret
+	        // is true in that case.
 	        this.SafeInvoke(new Action<string>(ShowWaitingForm), out ret, message);
 	        if (ret)
 	        {
 	            return;
 	        }
+	        // The flag is claimed on the UI thread, so only one wait form is requested until
+	        // StopWaitForm resets the flag to 0.
+	        if (Interlocked.Exchange(ref iWaitingFormDisplay, 1) != 0)
+	            return;
 	        // A form still being created counts as shown, so a second one is not started on top of
 	        // it.
 	        if (SplashScreenManager.FormInPendingState)
