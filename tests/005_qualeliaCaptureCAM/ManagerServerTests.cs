@@ -691,5 +691,18 @@ namespace qualelia.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// A value below a spin editor's range that starts at zero or below is brought into the range; a negative
+        /// value (a setting switched off) against a range above zero keeps its sign.
+        /// </summary>
+        [Fact]
+        public void SpinValueBelowARangeFromZeroIsBroughtIntoIt()
+        {
+            Assert.Equal(0, (-3).CheckSpinValue(0, 10));
+            Assert.Equal(-15, (-15).CheckSpinValue(-20, -10));
+            Assert.Equal(0.0, (-3.0).CheckSpinValue(0.0, 90.0));
+            Assert.Equal(-10, (-15).CheckSpinValue(1, 10));
+        }
     }
 }

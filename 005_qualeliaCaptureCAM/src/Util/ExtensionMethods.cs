@@ -292,14 +292,15 @@ namespace qualelia.CaptureCAM.Util
         }
 
         /// <summary>
-        /// Clamps the absolute value and keeps the sign, e.g. with range 1..10, -15 becomes -10 and
-        /// -0 stays 0, which is below min but keeps the sign rule. Negative values are not clamped
-        /// against a negative min.
+        /// With a min above zero, clamps the absolute value and keeps the sign (a negative value
+        /// marks a setting switched off, e.g. the storage's day limit), e.g. with range 1..10, -15
+        /// becomes -10 and -3 becomes -3. With a min of zero or below, the value itself is clamped,
+        /// e.g. with range 0..10, -3 becomes 0.
         /// </summary>
         public static int CheckSpinValue(this int value, int min, int max)
         {
             int sign = 1;
-            if (value < 0)
+            if (value < 0 && min > 0)
             {
                 sign = -1;
                 // Negating int.MinValue overflows back to int.MinValue.
@@ -315,7 +316,7 @@ namespace qualelia.CaptureCAM.Util
         public static double CheckSpinValue(this double value, double min, double max)
         {
             int sign = 1;
-            if (value < 0)
+            if (value < 0 && min > 0)
             {
                 sign = -1;
                 value = (-1) * value;
