@@ -704,5 +704,38 @@ namespace qualelia.Tests
             Assert.Equal(0.0, (-3.0).CheckSpinValue(0.0, 90.0));
             Assert.Equal(-10, (-15).CheckSpinValue(1, 10));
         }
+
+        /// <summary>
+        /// The Axis video page of a camera that offers only encodings the Manager leaves out (JPEG, MJPEG) loads the
+        /// camera's settings and takes input; the camera's encoding is kept.
+        /// </summary>
+        [Fact]
+        public void AxisPageOfACameraWithOnlyLeftOutEncodingsTakesInput()
+        {
+            using (var camera = new AxisCamera.AxisCamera(18080, "root", "pass"))
+            {
+                camera.Parameters["root.Properties.Image.Format"] = "jpeg,mjpeg";
+                camera.Start();
+                var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+                var source = new AxisSource(new AxisSourceConfig()) { CamConfigVm = new CameraConfigViewModel(configVm, new CameraConfig { Id = "1", Name = "Line 1", CamType = CameraType.HMICam }) };
+                using (var form = new Form())
+                {
+                    var page = new qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.Axis.AxisVideoSettingsControl(source) { Dock = DockStyle.Fill };
+                    form.Controls.Add(page);
+                    form.Show();
+                    source.Address.RelativeAddress = "127.0.0.1:18080";
+                    source.UserName = "root";
+                    source.Pwd = "pass";
+                    var done = new TaskCompletionSource<string>();
+                    source.ChallengeLogin((ok, message) => done.TrySetResult(ok ? null : message), null, CancellationToken.None, false);
+                    Assert.True(PlayerTestHelper.Until(() => done.Task.IsCompleted, 60000), "login check did not end");
+                    Assert.Null(done.Task.Result);
+                    Application.DoEvents();
+                    Assert.True(source.EnableSettingsInput);
+                    Assert.True(page.Controls.Find("seCompression", true).Single().Enabled);
+                    Assert.Equal("jpeg", source.CodingFormat);
+                }
+            }
+        }
     }
 }

@@ -565,11 +565,12 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
                     {
                         CodingFormatsAvailable = GetFilteredCodingFormats(codingFormats);
                         // Same order as for resolution, except the fallback takes the first entry
-                        // of the filtered, sorted list.
+                        // of the filtered, sorted list; when the camera lists only ignored formats
+                        // the stored encoding is kept.
                         if (!string.IsNullOrEmpty(axisSource.StreamEncoding) && CodingFormatsAvailable.Contains(axisSource.StreamEncoding))
                             CodingFormat = axisSource.StreamEncoding;
                         else if (string.IsNullOrEmpty(CodingFormat) || !CodingFormatsAvailable.Contains(CodingFormat))
-                            CodingFormat = CodingFormatsAvailable[0];
+                            CodingFormat = CodingFormatsAvailable.Count > 0 ? CodingFormatsAvailable[0] : axisSource.StreamEncoding;
                     }
 
                     #endregion Coding format
@@ -692,8 +693,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
 
         /// <summary>
         /// Drops ignored formats and duplicates, then sorts by string order. The result can be
-        /// empty if every format is ignored, and then indexing its first entry in RefreshSettings
-        /// throws into that method's catch.
+        /// empty if every format is ignored.
         /// </summary>
         private List<string> GetFilteredCodingFormats(string[] input)
         {
