@@ -737,5 +737,51 @@ namespace qualelia.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// The GigE page's camera search on a running server whose encoder program is not running (GigE port 0): the
+        /// search says at once that the encoder is not running.
+        /// </summary>
+        [Fact]
+        public void GigESearchWithoutEncoderProgramSaysSo()
+        {
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\qualelia\garreNix-CAM\qualeliaCapEncoder"))
+            using (var host = new RecordingServerHost("127.0.0.1"))
+            {
+                object before = key.GetValue("PortNr");
+                key.SetValue("PortNr", 0);
+                host.Open();
+                try
+                {
+                    using (var server = new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1"))
+                    {
+                        Assert.True(SpinWait.SpinUntil(() => server.IsInitialized && server.ServerIsRunning, 30000));
+                        var configVm = new ServerConfigViewmodel(server);
+                        configVm.CaptureStatus = new CCStatus { ServerState = (int)ServerRunState.Running, ServerStateV4 = 0x100 | (int)ServerRunState.Running };
+                        var source = new GigeVisionSource(new CGigECamSourceConfig()) { CamConfigVm = new CameraConfigViewModel(configVm, new CameraConfig { Id = "1", Name = "Line 1", CamType = CameraType.HMICam }) };
+                        using (var form = new Form())
+                        {
+                            var page = new qualelia.CaptureCAM.Controls.ServerConfig.CameraSettings.GigEVisionControl(source) { Dock = DockStyle.Fill };
+                            form.Controls.Add(page);
+                            form.Show();
+                            source.Init(page, true);
+                            Assert.True(PlayerTestHelper.Until(() => !source.IsSearchingCams, 30000), "the first search did not end");
+                            Control error = page.Controls.Find("lblError", true).Single();
+                            error.Text = "";
+                            ((SimpleButton)page.Controls.Find("btnDiscoverCams", true).Single()).PerformClick();
+                            Assert.True(PlayerTestHelper.Until(() => error.Text != "", 30000), "the search did not end");
+                            Assert.Equal(Resources.GigeVisionConfig_EncoderNotRunning, error.Text);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (before != null)
+                        key.SetValue("PortNr", before);
+                    else
+                        key.DeleteValue("PortNr", false);
+                }
+            }
+        }
     }
 }

@@ -927,7 +927,7 @@ namespace qualelia.CaptureCAM.ViewModel.ServerConfig.CameraConfig
 					int counter = 0;
 					// The loop polls every 500 ms and gives up after about 21 checks (roughly 10
 					// seconds).
-					while (!CamConfigVm.ServerConfigVm.CaptureStatus.CheckRunStatus(ServerRunState.Error, CamConfigVm.ServerConfigVm.ServerIsV4))
+					while (!CamConfigVm.ServerConfigVm.CaptureStatus.CheckRunStatus(ServerRunState.Running, CamConfigVm.ServerConfigVm.ServerIsV4))
 					{
 						if (counter++ >= 20)
 							throw new Exception(Resources.GigeVisionConfig_ServiceNotRunning);
