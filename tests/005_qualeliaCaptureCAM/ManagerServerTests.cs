@@ -671,13 +671,15 @@ namespace qualelia.Tests
         [Fact]
         public void WaitFormStartedOffTheUiThreadIsShown()
         {
-            var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
+            using (var host = new RecordingServerHost("127.0.0.1"))
             using (var form = new Form())
             {
+                host.Open();
+                var configVm = new ServerConfigViewmodel(new CCServer(CCServer.QualeliaServerPrefix + "127.0.0.1", true));
                 var control = new qualelia.CaptureCAM.Controls.ServerConfigControl(configVm) { Dock = DockStyle.Fill };
                 form.Controls.Add(control);
                 form.Show();
-                Application.DoEvents();
+                Assert.True(PlayerTestHelper.Until(() => !configVm.IsInitializing && !configVm.IsLoadingConfig && !configVm.IsLoadingServerConfig, 30000), "the configuration did not load");
                 Task start = Task.Run(() => control.StartWaitForLoading());
                 try
                 {
